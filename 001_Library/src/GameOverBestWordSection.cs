@@ -1,0 +1,67 @@
+using WELREREN;
+using System;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class GameOverBestWordSection : MonoBehaviour
+{
+    private const string YOU = "YOU";
+    private const string THEY = "THEY";
+
+    #region REFERENCES
+
+    [Space]
+    [Header("GAMEOBJECT REFERENCES")]
+    [SerializeField]
+    private LetterTileLayout _letterTileLayout;
+
+    [SerializeField]
+    private WELRERENText _bestWordPlayerText;
+
+    #endregion REFERENCES
+
+    #region PUBLIC_METHODS
+
+    /// <summary>
+    /// In a draw, always shows the current player's word labelled "YOU".
+    /// </summary>
+    public void InitUI(MultiPlayerGame mpGame, MultiPlayerGame.GameCompletionType completionType)
+    {
+        string playerAndWord = "";
+        // Despite its name, this holds the current player's best word and the next line holds the
+        // opponent's.
+        MultiPlayerGame.BestWord opponentPlayerBestWord = mpGame.CurrentPlayer.BestWordFormed;
+        MultiPlayerGame.BestWord opponentPlayerBestWord2 = mpGame.OpponentPlayer.BestWordFormed;
+
+        MultiPlayerGame.BestWord bestWordToShow = null;
+
+        if(completionType == MultiPlayerGame.GameCompletionType.DRAW)
+        {
+            bestWordToShow = opponentPlayerBestWord;
+            playerAndWord = YOU;
+        }
+        else
+        {
+            // Ties go to the current player: with 12 vs 12, "YOU" is shown.
+            if (opponentPlayerBestWord.score >= opponentPlayerBestWord2.score)
+            {
+                bestWordToShow = opponentPlayerBestWord;
+                playerAndWord = YOU;
+            }
+            else
+            {
+                bestWordToShow = opponentPlayerBestWord2;
+                playerAndWord = THEY;
+            }
+        }
+
+        _bestWordPlayerText.text = playerAndWord;
+
+        // The word is shown in upper case with its score as text, so a score of 14 shows as "14".
+        _letterTileLayout.Init(bestWordToShow.word.ToUpper(), bestWordToShow.score.ToString());
+        _letterTileLayout.gameObject.SetActive(true);
+    }
+
+    #endregion PUBLIC_METHODS
+}

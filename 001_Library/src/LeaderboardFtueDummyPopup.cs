@@ -1,0 +1,24 @@
+public class LeaderboardFtueDummyPopup
+{
+    public static bool CheckPopupRequirements()
+    {
+
+
+        // Shown only when the leaderboard is in its FTUE state.
+        return UIController.instance != null && UIController.instance.CheckAndShowLeaderboardPopup(StateMachine.LeaderBoardStateMachineManager.LeaderBoardStates.LeaderBoardFTUEState);
+    }
+
+    /// <summary>
+    /// The V3 popup shows when the new leaderboard is enabled; otherwise V2 shows.
+    /// </summary>
+    public static void TriggerAlternateCallback() {
+        if (!LeaderBoardDataManager.Instance.IsNewLeaderboardEnabled())
+        {
+          PSScreenManager.ShowPopup<LeaderBoardFTUEPopupV2>();
+        }
+        else
+        {
+          PSScreenManager.ShowPopup<LeaderBoardFTUEPopupV3>();
+        }
+    }
+}

@@ -1,0 +1,44 @@
+using ZallaVan;
+
+public class LeaderboardResultDummyPopup
+{
+    /// <summary>
+    /// True only when a UI controller exists and it reports that the reward-state leaderboard popup
+    /// was handled; otherwise false, including when no controller is present.
+    /// </summary>
+    public static bool CheckPopupRequirements()
+    {
+        if(UIController.instance != null &&
+            UIController.instance.CheckAndShowLeaderboardPopup(
+                    MonsterLove.StateMachine.LeaderBoardStateMachineManager.LeaderBoardStates.LeaderBoardRewardState))
+        {
+            return true;
+        }
+
+        return false;
+    }
+
+    /// <summary>
+    /// V3 whenever the new leaderboard is enabled; otherwise V2New when PopupUi is 1 or more, else
+    /// V2.
+    /// </summary>
+    public static void TriggerAlternateCallback()
+    {
+        if (!LeaderBoardDataManager.Instance.IsNewLeaderboardEnabled()
+            && Experiments.PopupUi >= 1)
+        {
+            PSScreenManager.ShowPopup<LeaderboardResultsPopupV2New>();
+        }
+        else
+        {
+            if (LeaderBoardDataManager.Instance.IsNewLeaderboardEnabled() == true)
+            {
+                PSScreenManager.ShowPopup<LeaderboardResultsPopupV3>();
+            }
+            else
+            {
+                PSScreenManager.ShowPopup<LeaderboardResultsPopupV2>();
+            }
+        }
+    }
+}
