@@ -8,6 +8,14 @@ public class AcceptDeclinePanelV2 : MovePanelV2
     private const float DECLINE_ANIM_DURATION = 0.2f;
 
     [SerializeField] private CanvasGroup _canvasGroup;
+    [SerializeField] private RectTransform _crossButtonRectTransform;
+
+    public RectTransform CrossButtonRectTransform => _crossButtonRectTransform;
+
+    /// <summary>
+    /// Raised when a card's decline (cross) button is pressed.
+    /// </summary>
+    public static event System.Action OnDeclineButtonClicked;
 
     /// <summary>
     /// Accept runs first, so the click event sees the game already accepted.
@@ -35,6 +43,7 @@ public class AcceptDeclinePanelV2 : MovePanelV2
     public virtual void DeclineButtonClicked()
     {
         Track.TrackCounter("game", _mpGame.GetGameIdForTracking(), "decline","",_panelNumber.ToString(),"",_mpGame.GetOpponentRefIdForTracking(),"","");
+        OnDeclineButtonClicked?.Invoke();
         ShowPanelDeclineAnimation();
     }
     

@@ -166,7 +166,7 @@ public class AdNetwork : MonoBehaviour
 		_instance = this;
 		CreateDiffAdObjects();
 		PSScreenManager.OnScreenManagerScreenOpened += CheckAndShowBannerAd;
-		GameEvents.OnUserConsentUpdated += UpdateMopubConsent;
+		common_infra.Unity.PSPrivacyHelper.OnUserConsentUpdated += UpdateMopubConsent;
 	}
 
 	private void CreateDiffAdObjects()
@@ -1059,6 +1059,6 @@ public class AdNetwork : MonoBehaviour
 	private void OnDestroy()
 	{
 		PSScreenManager.OnScreenManagerScreenOpened -= CheckAndShowBannerAd;
-		GameEvents.OnUserConsentUpdated -= UpdateMopubConsent;
+		common_infra.Unity.PSPrivacyHelper.OnUserConsentUpdated -= UpdateMopubConsent;
 	}
 }

@@ -227,7 +227,7 @@ public class AnonymousLoginV2 : PopupScreen
             //First time setup if Login Completion was never done before. Post registration set up.
             if (User.UserInstance.SyncId != "" && Game.GameInstance != null)
             {
-                Game.GameInstance.SyncToServer(PSConstants.ActionController.NONE, false);
+                Game.GameInstance.SyncToServer(PSConstants.ACTION_NONE, false);
             }
 
             PSGameUtil.RequestSaveContent(User.UserInstance, false);

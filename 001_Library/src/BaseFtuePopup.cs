@@ -21,14 +21,20 @@ public class BaseFtuePopup : PopupScreen
     private static readonly Vector3 POPUP_UP_SCALE = new Vector3(1.03f, 1.03f, 1.0f);
     
     [SerializeField] private CanvasGroup popupCanvasGroup;
-    [SerializeField] private RectTransform popupRect;
-    [SerializeField] private RectTransform spotLightRect;
+    [SerializeField] protected RectTransform popupRect;
+    [SerializeField] protected RectTransform spotLightRect;
     [SerializeField] private CanvasGroup spotLightCanvasGroup;
-    [SerializeField] private RectTransform arrowImageRect;
+    [SerializeField] protected RectTransform arrowImageRect;
     [SerializeField] private WELRERENImage arrowImage;
     
     // Tracking
     protected string trackO;
+
+    /// <summary>
+    /// Final spotlight scale when a subclass sets one before the intro; otherwise the prefab's.
+    /// </summary>
+    protected Vector3 spotlightTargetScale;
+    protected event System.Action OnIntroAnimationComplete;
 
     public override void IntroAnimation()
     {
@@ -36,7 +42,7 @@ public class BaseFtuePopup : PopupScreen
 
         // Final scales are read from the prefab before being zeroed, so the layout's scale is
         // where the overshoot returns to.
-        Vector3 SPOT_LIGHT_FINAL_SCALE = spotLightRect.localScale;
+        Vector3 SPOT_LIGHT_FINAL_SCALE = spotlightTargetScale != Vector3.zero ? spotlightTargetScale : spotLightRect.localScale;
         Vector3 ARROW_IMAGE_FINAL_SCALE = arrowImageRect.localScale;
         
         spotLightRect.localScale = Vector3.zero;
@@ -67,6 +73,7 @@ public class BaseFtuePopup : PopupScreen
         // Arrow overshoot ends at 1.30 s; this settle is appended at 1.30 s and runs to 1.50 s.
         sequence.Append(arrowImageRect.DOScale(ARROW_IMAGE_FINAL_SCALE, ANIMATION_DURATION_12_FRAMES));
         sequence.Insert(1.05f, arrowImage.DOFillAmount(1f, ANIMATION_DURATION_15_FRAMES));
+        sequence.OnComplete(() => OnIntroAnimationComplete?.Invoke());
     }
 
     public virtual void DismissPopup()

@@ -18,9 +18,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
-using static DebugProperties.DebugProperties;
 using Obsario.UI;
-using ScreenManager = WellaLor.Screen.ScreenManager;
 
 public class BaseGameboardScreen : TweenedScreen
 {
@@ -45,6 +43,7 @@ public class BaseGameboardScreen : TweenedScreen
     [SerializeField] protected BingoUIComponent _bingoUIComponent;
     [SerializeField] protected Transform infoButtonTransform;
     protected bool wordFormedAnimationInProgress = false;
+    public bool IsWordFormedAnimationInProgress() => wordFormedAnimationInProgress;
     protected bool tileFlyAnimationSequenceInProgres = false;
     protected Sequence tileFlyAnimationSequence = null;
     protected bool isPlayingSwapAnimation = false;

@@ -204,7 +204,7 @@ public class BaseUITile : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDr
     [Header("BASE CLASS GAMEOBJECT REFERENCES")]
     [SerializeField] public CanvasGroup _canvasGroup;
     [SerializeField] private GameObject shine;
-    [SerializeField] private WELRERENText letter;
+    [SerializeField] protected WELRERENText letter;
     [SerializeField] private WELRERENText score;
     [SerializeField] private GameObject tileDragAreaParticle;
     [SerializeField] private AnimationCurve handAnimationCurve;

@@ -68,7 +68,7 @@ public class BingoBingoAnimAction : GameAction
                 }
             
                 BaseGameboardScreen gameboard = PSScreenManager.GetTopMostTweenedScreen() as BaseGameboardScreen;
-                gameboard.CheckAndPlayBingoAnimation();
+                gameboard.CheckAndPlayBingoAnimation(gameboard.AssociatedGame.GetLastPlayedSet(MultiPlayerGame.PlayerType.PLAYER).LastRowPlayed);
                 break;
         }
         

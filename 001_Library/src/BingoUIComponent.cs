@@ -206,7 +206,7 @@ public class BingoUIComponent : MonoBehaviour
             // Starts are staggered 0.03 seconds apart, so with 10 stars the last one leaves about
             // 0.3 seconds after the first.
             yield return new WaitForSeconds(BINGO_STAR_PARTICLE_TRAVEL_WAIT_TIME);
-            StartCoroutine(AnimationManager.instance.DoPathAnimationWithRotation(go, path, BINGO_STAR_PARTICLE_TRAVEL_TIME, 180.0f));
+            StartCoroutine(AnimationManager.instance.DoPathAnimationWithRotation(go, path, BINGO_STAR_PARTICLE_TRAVEL_TIME, 180));
         }
 
         yield return new WaitForSeconds(BINGO_CHECKPOINT_ENABLE_WAIT_TIME);

@@ -72,6 +72,7 @@ public class Booster
 
 	public enum BoosterType
 	{
-		PLUS_1_GEM
+		PLUS_1_GEM,
+		PLUS_2_GEM
 	}
 }

@@ -407,6 +407,8 @@ public class BottomNavHud : MonoBehaviour
         return  _questsButton.transform.position;
     }
 
+    public Transform GetFriendsButtonTransform() => _friendsButton.transform;
+
     //Friends
     
     private void OnFriendAdded(AddedFriendSource addedFriendSource)

@@ -13,7 +13,7 @@ public class ChatBlockOrReportPopupNew : BaseSystemPopup
     [SerializeField] private WELRERENText _reportText;
     [SerializeField] private WELRERENImage _chatImage;
 
-    private Obsario.MultiPlayerGame _mpgame = null;
+    private MultiPlayerGame _mpgame = null;
     private ChatManager.MuteType _muteType;
     private const string BLOCK_UNBLOCK_STRING = "{BLOCK_TYPE} {OPP_NAME}'s chat";
     private const string BLOCK_TEXT = "Block";
@@ -30,7 +30,7 @@ public class ChatBlockOrReportPopupNew : BaseSystemPopup
         // stays null and the mute lookup below dereferences it.
         if (parameters.Length == 1)
         {
-            _mpgame = parameters[0] as Obsario.MultiPlayerGame;
+            _mpgame = parameters[0] as MultiPlayerGame;
         }
         // A player who is already muted is offered Unmute, and anyone else is offered Mute.
         _muteType = ChatManager.instance.ChatManagerLocalData.MutedPlayersList.Contains(_mpgame.OpponentPlayer.PlayerId)

@@ -9,7 +9,6 @@ using UnityEngine.Serialization;
 using System;
 using Firebase.Database;
 using SimpleJSON;
-using Util = Library.Util;
 
 [Serializable]
 public class ChatManagerLocalData

@@ -19,7 +19,7 @@ public class ChatReportPopupNew : BaseSystemPopup
     [SerializeField] private WELRERENGradient _buttonGradient;
     [SerializeField] private PSTrueShadow _buttonDepth;
     [SerializeField] private GameObject _excedeedLength;
-    private Obsario.MultiPlayerGame _mpGame = null;
+    private MultiPlayerGame _mpGame = null;
 
     private const string BLOCK_TEXT = "{NAME} will not be able to message you but you can continue playing with this player.";
     private const string TOASTER_TEXT_EMPTY_EMAIL = "Please enter your Email ID";
@@ -32,7 +32,7 @@ public class ChatReportPopupNew : BaseSystemPopup
     {
         if (parameters.Length == 1)
         {
-            _mpGame = parameters[0] as Obsario.MultiPlayerGame;
+            _mpGame = parameters[0] as MultiPlayerGame;
         }
 
         trackO = "block_confirm";

@@ -615,8 +615,8 @@ public class ChatScreen : PopupScreen
             string handleTag = FriendsDataManager.FriendsDataManagerInstance.TypeOfFriend(_mpGame.GetOpponentRefIdForTracking());
 
             MultiPlayerGame.GameType gameType = bot.IsBot
-                ? MultiPlayerGame.GameType.BOT_1V1
-                : MultiPlayerGame.GameType.HUMAN_1V1;
+                ? MultiPlayerGame.GameType.BOT
+                : MultiPlayerGame.GameType.REAL;
             MultiPlayerGame.GameboardGridType gridType = MultiPlayerGame.GameboardGridType.GbDefault;
             MultiPlayerGame.BotGameType botGameType = MultiPlayerGame.BotGameType.NONE;
 

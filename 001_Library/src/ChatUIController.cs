@@ -188,6 +188,11 @@ public class ChatUIController : MonoBehaviour
         return false;
     }
 
+    public void ShowChatIntroPopup()
+    {
+        PSScreenManager.ShowPopup<ChatIntroPopup>();
+    }
+
     public bool CanShowChatPromptOnTopHud(MultiPlayerGame mpGame)
     {
         // All checks must hold: live game, human opponent, round reached, at most once per 86400

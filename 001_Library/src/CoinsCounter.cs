@@ -74,7 +74,7 @@ public class CoinsCounter : MonoBehaviour
     /// <summary>
     /// -1 means read the current total from Economy when the refresh runs.
     /// </summary>
-    public static void RaiseOnRefreshEconomy(bool withAnimation, int finalValue = -1)
+    public static void RaiseOnRefreshEconomy(bool withAnimation = true, int finalValue = -1)
     {
         onRefreshEconomy?.Invoke(withAnimation, finalValue);
     }

@@ -68,7 +68,7 @@ public class CompletedGameOptionsPopup : PopupScreen
         ProfileData oppProfileData = ProfileManager.profileManager.GetProfile(mpGame.GetOpponentRefId());
         // A bot opponent gives a bot turn-based rematch; anyone else gives a friend turn-based
         // one.
-        MultiPlayerGame.GameType gameType = oppProfileData.IsBot ? MultiPlayerGame.GameType.BOT_TURN_BASED : MultiPlayerGame.GameType.FRIEND_TURN_BASED;
+        MultiPlayerGame.GameType gameType = oppProfileData.IsBot ? MultiPlayerGame.GameType.BOT_REMATCH : MultiPlayerGame.GameType.REMATCH;
         MultiPlayerGame.GameboardGridType desiredGameboard = MultiPlayerGame.GameboardGridType.GbDefault;
         MultiPlayerGame.BotGameType botGameType = MultiPlayerGame.BotGameType.NONE;
         // The gameboard variation applies only when the experiment is on and the opponent is one

@@ -50,7 +50,7 @@ public class CompletedGamePanel : MovePanel
         string gameTypeAnalytics = "rematch";
         string pagename = "main";
         string opponentType = FriendsDataManager.FriendsDataManagerInstance.TypeOfFriend(_mpGame.GetOpponentRefId());
-        MultiPlayerGame.GameType gameType = _oppProfileData.IsBot ? MultiPlayerGame.GameType.BOT_TURN_BASED : MultiPlayerGame.GameType.FRIEND_TURN_BASED;
+        MultiPlayerGame.GameType gameType = _oppProfileData.IsBot ? MultiPlayerGame.GameType.BOT_REMATCH : MultiPlayerGame.GameType.REMATCH;
         MultiPlayerGame.GameboardGridType desiredGameboard = MultiPlayerGame.GameboardGridType.GbDefault;
         MultiPlayerGame.BotGameType botGameType = MultiPlayerGame.BotGameType.NONE;
 

@@ -9,7 +9,7 @@ using UnityEngine.Networking;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.Events;
-using PSGameManager;
+using static PSGameManager;
 using UnityEngine.PSProfiler;
 
 /// <summary>
@@ -299,7 +299,7 @@ public class ConnectionWrapper : MonoBehaviour
             // set.
             if(!PSUtil.IsJsonObjectNull(userData))
             {
-                UserWrapper.Instance.RestoreContent(userData);
+                UserWrapper.Instance.RestoreContent(userData, 0);
                 data = UserWrapper.Instance.GetUserInfo(data);
             }else {
                 string syncId = string.Empty;

@@ -240,7 +240,7 @@ public class DLRHardStreakCard : MonoBehaviour
         sequence.InsertCallback(0f, () => { _claimedStateObj.SetActive(true); });
         sequence.Insert(0f, _claimedStateCanvasGroup.DOFade(1f, 0.166f));
         sequence.Insert(0f, _outline.DOFade(0f, 0.166f));
-        sequence.Insert(0f, _bottomImage.DOColor(BOTTOM_NORMAL_COLOR, 0.166f));
+        sequence.Insert(0f, _bottomImage.DOColor(BOTTOM_NORMAL_COLOR.color, 0.166f));
         return sequence;
     }
 
@@ -277,7 +277,7 @@ public class DLRHardStreakCard : MonoBehaviour
             _outline.DOFade(0f, 0f);
         });
         sequence.Insert(0f, _outline.DOFade(1f, 0.15f));
-        sequence.Insert(0f, _bottomImage.DOColor(BOTTOM_GREEN_COLOR, 0.15f));
+        sequence.Insert(0f, _bottomImage.DOColor(BOTTOM_GREEN_COLOR.color, 0.15f));
         sequence.Insert(0f, _bgImage.DOColor(BG_COLOR_ACTIVE_CARD, 0.15f));
 
         if (_dlrHardStreakCardData.DayNo == 7)

@@ -6,7 +6,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.UI;
-using Util = WELREREN.Util;
 
 /// <summary>
 /// Card for the monthly daily-login streak. Init must run before any Play or Update method, because

@@ -69,7 +69,7 @@ public class DailyLoginHardStreakCard : MonoBehaviour
             {
                 // Loaded once and cached; coinStackSpriteName must be set before the first read,
                 // because a later name change is ignored while the cached sprite is non-null.
-                coinStackSprite = WordOnAssetLoader.LoadAsset(coinStackSprite, PSAssetLoader.AssetTypes.ASSET_TYPE_SPRITE, coinStackSpriteName, COMMON_BUNDLE_NAME);
+                coinStackSprite = (Sprite)WordOnAssetLoader.LoadAsset(coinStackSprite, PSAssetLoader.AssetTypes.ASSET_TYPE_SPRITE, coinStackSpriteName, COMMON_BUNDLE_NAME);
             }
             return coinStackSprite;
         }
@@ -82,7 +82,7 @@ public class DailyLoginHardStreakCard : MonoBehaviour
         {
             if(_daySevenFooter == null)
             {
-                _daySevenFooter = WordOnAssetLoader.LoadAsset(_daySevenFooter, PSAssetLoader.AssetTypes.ASSET_TYPE_SPRITE, "BottomRoundedTopCurve", DLR_BUNDLE_NAME);
+                _daySevenFooter = (Sprite)WordOnAssetLoader.LoadAsset(_daySevenFooter, PSAssetLoader.AssetTypes.ASSET_TYPE_SPRITE, "BottomRoundedTopCurve", DLR_BUNDLE_NAME);
             }
             return _daySevenFooter;
         }
@@ -95,7 +95,7 @@ public class DailyLoginHardStreakCard : MonoBehaviour
         {
             if(_daySevenBg == null)
             {
-                _daySevenBg = WordOnAssetLoader.LoadAsset(_daySevenBg, PSAssetLoader.AssetTypes.ASSET_TYPE_SPRITE, "DesignBgDlr", DLR_BUNDLE_NAME);
+                _daySevenBg = (Sprite)WordOnAssetLoader.LoadAsset(_daySevenBg, PSAssetLoader.AssetTypes.ASSET_TYPE_SPRITE, "DesignBgDlr", DLR_BUNDLE_NAME);
             }
             return _daySevenBg;
         }

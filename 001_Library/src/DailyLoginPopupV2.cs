@@ -128,7 +128,7 @@ public class DailyLoginPopupV2 : BaseDealsAndSalesPopup
 
     private void SetupCoinsCounter()
     {
-        _coinsCounter.Init(-1,canAnim: true);
+        _coinsCounter.Init(-1);
     }
 
     private void CheckAndAdjustPopupPosition()

@@ -110,7 +110,7 @@ public class DailyQuest
         SytezoQuestsManager sytezoQuestsManager = SytezoQuestsManager.Instance;
         List<string> claimedQuests = new List<string>();
         claimedQuests.Add(questId);
-        sytezoQuestsManager.ClaimListOfQuests(claimedQuests);
+        sytezoQuestsManager.ClaimQuests(claimedQuests);
         questCompletionStatus = DAILY_QUEST_STATUS.CLAIMED;
         // Keeps the raw int status in step with the enum.
         questStatus = (int) questCompletionStatus;

@@ -261,8 +261,7 @@ public class DailyQuestPanel : MonoBehaviour
             {
                 done = true;
                 SytezoQuestsManager.Instance.GetQuestList();
-            },
-            quest: true);
+            });
 
         while (!done)
         {

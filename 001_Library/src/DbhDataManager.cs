@@ -636,7 +636,7 @@ public class DbhDataManager : BaseGameDataManager
         DbhSpGame.OnGameOver += OnDbhGameOver;
         SetCurrentDbhSpGameParams(DbhSpGame.GameId, DbhSpGame.CreatedTs);
         // The FTUE state is entered until the Daily Bingo Hunt FTUE has been played.
-        var gameState = FTUEManager.Instance.isFTUEPlayed(DbhDataManager.FTUE_DAILY_BINGO_HUNT) ? DbhStateMachine.States.Gameplay : DbhStateMachine.States.FTUE;
+        var gameState = FTUEManager.Instance.isFTUEPlayed(DbhDataManager.FTUE_DAILY_BINGO_HUNT) ? DbhStateMachine.States.InProgress : DbhStateMachine.States.Ftue;
         DbhStateMachine.Instance.ChangeState(gameState);
         Track.TrackCounter("game", DbhSpGame.GameId,
             "rack_assign", DbhSpGame.RoundNo.ToString(), DbhSpGame.Rack);

@@ -160,7 +160,7 @@ public class DbhFtueIntroPopup : BaseFtuePopup
         CheckHide();
         // Tapping the spotlight closes the popup and opens the game mode as if its button was
         // clicked.
-        GameModesSection.RaiseOnGameModeButtonClicked(false, true);
+        GameModesSection.RaiseOnGameModeButtonClicked(false);
         Track.TrackCounter("dialog", "", "", "dbh_intro", "game_modes");
     }
 

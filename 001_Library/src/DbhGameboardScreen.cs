@@ -830,7 +830,7 @@ public class DbhGameboardScreen : TweenedScreen
         UpdateDbhSpGame(rowIndex);
 
         Track.TrackCounter(Constants.NomenclatureCounter.game, _dbhSinglePlayerGame.GameId, Constants.NomenclatureCounter.play, _dbhSinglePlayerGame.RoundNo.ToString(), _wordSelected.ToUpper());
-        Track.TrackCounter(Constants.NomenclatureCounter.move, _dbhSinglePlayerGame.GameId, _dbhSinglePlayerGame.RoundNo.ToString(),_dbhSinglePlayerGame.Rack.SegregateStringBasedOnDelimiter(), _wordSelected.SegregateStringBasedOnDelimiter(), rowIndex.ToString());
+        Track.TrackCounter(Constants.NomenclatureCounter.move, _dbhSinglePlayerGame.GameId, _dbhSinglePlayerGame.RoundNo.ToString(),Util.SegregateStringBasedOnDelimiter(_dbhSinglePlayerGame.Rack), Util.SegregateStringBasedOnDelimiter(_wordSelected), rowIndex.ToString());
 
         UpdateDbhGridRowData();
         _dbhSinglePlayerGame.SyncToServer(Constants.ActionController.updateDailyBingoHuntGame);
@@ -1001,13 +1001,13 @@ public class DbhGameboardScreen : TweenedScreen
             {
                 continue;
             }
-            activeRackSlots[i].DbhUITile.Recall(playSound: false);
+            activeRackSlots[i].DbhUITile.Recall();
         }
 
         for (int i = index; i < activeRackSlots.Count; i++)
         {
             var tile = activeRackSlots[i].DbhUITile;
-            tile.Recall(playSound: false);
+            tile.Recall();
         }
 
         // Once the last letter is revealed, nothing more is charged and a prompt is shown instead.
@@ -1110,7 +1110,7 @@ public class DbhGameboardScreen : TweenedScreen
                 break;
             }
         }
-        tileToBeMoved.GoToRackSlot(true, playSound:false, raiseEvent:raiseEvent);
+        tileToBeMoved.GoToRackSlot(true, raiseEvent:raiseEvent);
     }
 
     private void ShowHintPromptOnBottomHud()

@@ -1,7 +1,6 @@
 using System.Collections;
 using DG.Tweening;
 using WELREREN;
-using Track = ObsaRioAnalytics.Track;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

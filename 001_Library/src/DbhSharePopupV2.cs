@@ -148,7 +148,7 @@ public class DbhSharePopupV2 : BaseDealsAndSalesPopup {
 
     private void SetupProfileImage()
     {
-        _profileImage.Setup(ProfileManager.profileManager.GetProfile(UserWrapper.Instance.SyncId, false), showLevelUpArtImage: false, isForSummaryScreenOnly: false);
+        _profileImage.Setup(ProfileManager.profileManager.GetProfile(UserWrapper.Instance.SyncId, false), false, false);
     }
 
     private void SetupFrameName()

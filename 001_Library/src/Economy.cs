@@ -14,6 +14,10 @@ public class Economy
 
 	public const int NEW_ECONOMY_MULTIPLIER = 10;
 
+	// Tracking values for coins earned.
+	public const string EARN = "earn";
+	public const string W2E = "w2e";
+
 	public static Economy instance;
 
     /// <summary>
@@ -40,6 +44,11 @@ public class Economy
 	{
         PSEngineEvents.onAllEntititesRead -= SendWalletBalanceTracking;
     }
+
+    /// <summary>
+    /// Coin values are those of the new economy (NEW_ECONOMY_MULTIPLIER times the old ones).
+    /// </summary>
+    public bool IsNewEconomyEnabled => true;
 
     public static int INITIAL_COIN_GRANT {
         get => RuntimeWrapper.FreeCoins[Experiments.IapPricing].coins;

@@ -413,7 +413,7 @@ public class EditProfilePopupV2 : PopupScreen
         }
         else
         {
-            UIController.instance.ShowToaster(INACTIVE_UPDATE_BUTTON_TOASTER_TEXT);
+            UIController.instance.ShowToaster(INACTIVE_UPDATE_BUTTON_TOASTER_TEXT, Toaster.Type.INFO);
             if (string.IsNullOrWhiteSpace(inputField.text))
             {
                 Track.TrackCounter("dialog", string.Empty, string.Empty, "edit_profile", "save", "error", "empty_name", string.Empty, string.Empty);
@@ -459,7 +459,7 @@ public class EditProfilePopupV2 : PopupScreen
     {
         SoundController.instance.PlayTapSound();
         Track.TrackCounter("dialog", string.Empty, string.Empty, "edit_profile", "apple_login", string.Empty, string.Empty, string.Empty, string.Empty);
-        UIController.RaiseOnToggleLoadingScreen(true);
+        UIController.RaiseOnToggleLoadingScreen(true, "Loading");
         appleLoginButton.DoAppleLogin();
     }
 

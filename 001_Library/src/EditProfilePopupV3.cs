@@ -307,7 +307,7 @@ public class EditProfilePopupV3 : BaseDealsAndSalesPopup
             }
             // With no preset picture chosen, an uploaded photo is applied. CUSTOM images are saved
             // to the sprite map and any other non-default type uses the Facebook picture.
-            if (string.IsNullOrEmpty(_newProfilePic) && ProfilesScroll.uploadedPhoto && ProfilesScroll.profilePicType != Game.ProfilePicType.DEFAULT)
+            if (string.IsNullOrEmpty(_newProfilePic) && ProfilesScroll.uploadedPhoto && ProfilesScroll.profilePicType != Game.ProfilePicType.NONE)
             {
                 if (ProfilesScroll.profilePicType == Game.ProfilePicType.CUSTOM)
                 {

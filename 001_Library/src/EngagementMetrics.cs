@@ -126,6 +126,11 @@ public class EngagementMetrics : EngagementMetricsWrapper<EngagementMetricType>
         return GetTotalMetricValueForLastNTrackedValues(EngagementMetricType.DailyLogins, nDays, includeToday);
     }
 
+    public int GetNumberOfSessionsForLast30Days(bool includeToday = false)
+    {
+        return GetTotalMetricValueForLastNTrackedValues(EngagementMetricType.DailySessionCount, 30, includeToday);
+    }
+
     public int GetTotalTurnsPlayedInLastNDays(int nDays, bool includeToday = false)
     {
         return GetTotalMetricValueForLastNTrackedValues(EngagementMetricType.DailyTurnCount, nDays, includeToday);
@@ -295,7 +300,7 @@ public class EngagementMetrics : EngagementMetricsWrapper<EngagementMetricType>
         bool isSuccess = base.SetCurrentMetricValue(metricType, value, periodType);
         if (isSuccess)
         {
-            PSGameUtil.RequestSaveContent(Game.GameInstance, withCloud: false);
+            PSGameUtil.RequestSaveContent(Game.GameInstance, false);
         }
 
         return isSuccess;
@@ -307,7 +312,7 @@ public class EngagementMetrics : EngagementMetricsWrapper<EngagementMetricType>
         bool isSuccess = base.IncrementCurrentPeriodMetric(metricType, valueToAdd, periodType);
         if (isSuccess)
         {
-            PSGameUtil.RequestSaveContent(Game.GameInstance, withCloud: false);
+            PSGameUtil.RequestSaveContent(Game.GameInstance, false);
         }
 
         return isSuccess;
@@ -319,7 +324,7 @@ public class EngagementMetrics : EngagementMetricsWrapper<EngagementMetricType>
         bool isSuccess = base.DecrementCurrentPeriodMetric(metricType, valueToSubtract, periodType);
         if (isSuccess)
         {
-            PSGameUtil.RequestSaveContent(Game.GameInstance,withCloud:false);
+            PSGameUtil.RequestSaveContent(Game.GameInstance, false);
         }
 
         return isSuccess;

@@ -132,7 +132,7 @@ public class EngagementMetricsWrapper<T> where T : Enum
     /// Only metrics whose PeriodType matches are shifted. Returns true whenever any metric exists,
     /// even if none matched.
     /// </summary>
-    public bool OnPeriodChanged(EngagementMetricPeriodType periodType, int elapsedPeriod)
+    public bool OnPeriodChanged(EngagementMetricPeriodType periodType, int elapsedPeriod = 1)
     {
         if (_trackedEngagementMetricsClasses != null && _trackedEngagementMetricsClasses.Count > 0)
         {

@@ -43,6 +43,35 @@ public class Experiments
     private const string EXP_REFLECTION_OPTS = "reflection_opts";
     private const string EXP_W2E_OPTS = "w2e_opts";
     private const string EXP_IAP_PRICING = "iap_pricing_v2";
+    private const string EXP_HOME_SCREEN_REVAMP = "home_screen_revamp";
+    private const string EXP_UNLIMITED_SWAPS = "unlimited_swaps";
+    private const string EXP_ONBOARDING_OPTS_V3 = "onboarding_opts_v3";
+    private const string EXP_IAP_OPTIMISATIONS = "iap_optimisations";
+    private const string EXP_ADD_FRIEND_OPTS = "add_friend_opts";
+    private const string EXP_GAMEBOARD_VARIATION = "gameboard_variation";
+    private const string EXP_WOTD = "wotd";
+    private const string EXP_LOGIN_FLOW_OPT = "login_flow_opt";
+    private const string EXP_LOGIN_FLOW_V2 = "login_flow_v2";
+    private const string EXP_ONBOARDING_CHANGES = "onboarding_changes";
+    private const string EXP_BOT_RESPONSE = "bot_response";
+    private const string EXP_MORE_GAMES_POPUP_UI = "more_games_popup_ui";
+    private const string EXP_CCPA = "ccpa";
+    private const string EXP_DQ_FEEDBACK = "dq_feedback";
+    private const string EXP_DAILY_BINGO_HUNT = "daily_bingo_hunt";
+    private const string EXP_DBH_OPTS_V2 = "dbh_opts_v2";
+    private const string EXP_DLR_OPTS = "dlr_opts";
+    private const string EXP_IN_GAME_NOTIFS = "in_game_notifs";
+    private const string EXP_PROFILE_REVAMP = "profile_revamp";
+    private const string EXP_QUEST_CENTER = "quest_center";
+    private const string EXP_REFILL_COINS_POPUP = "refill_coins_popup";
+    private const string EXP_W2E_SURFACING = "w2e_surfacing";
+    private const string EXP_SWAP_PRICING = "swap_pricing";
+
+    // Variant values that callers compare the experiments above against.
+    public static class SoloOptsData { public const int CONTROL = 0; }
+    public enum SoloOptionsValues { NONE = 0 }
+    public static class PopupUiState { public const int NoChange = 0; }
+    public enum PopupUiTypes { Control = 0, BasicPopupRefactor = 1 }
 
 
     public static int GetExperimentVariant(string expName)
@@ -113,5 +142,29 @@ public class Experiments
     public static int W2EOpts => GetExperimentVariant(EXP_W2E_OPTS);
 
     public static int IapPricing => GetExperimentVariant(EXP_IAP_PRICING);
+
+    public static int HomeScreenRevamp => GetExperimentVariant(EXP_HOME_SCREEN_REVAMP);
+    public static int UnlimitedSwaps => GetExperimentVariant(EXP_UNLIMITED_SWAPS);
+    public static int OnboardingOptsV3 => GetExperimentVariant(EXP_ONBOARDING_OPTS_V3);
+    public static int IAPOptimisations => GetExperimentVariant(EXP_IAP_OPTIMISATIONS);
+    public static int AddFriendOpts => GetExperimentVariant(EXP_ADD_FRIEND_OPTS);
+    public static int GameboardVariation => GetExperimentVariant(EXP_GAMEBOARD_VARIATION);
+    public static int Wotd => GetExperimentVariant(EXP_WOTD);
+    public static int LoginFlowOpt => GetExperimentVariant(EXP_LOGIN_FLOW_OPT);
+    public static int LoginFlowV2 => GetExperimentVariant(EXP_LOGIN_FLOW_V2);
+    public static int OnboardingChanges => GetExperimentVariant(EXP_ONBOARDING_CHANGES);
+    public static int BotResponse => GetExperimentVariant(EXP_BOT_RESPONSE);
+    public static int MoreGamesPopupUi => GetExperimentVariant(EXP_MORE_GAMES_POPUP_UI);
+    public static int CCPA => GetExperimentVariant(EXP_CCPA);
+    public static int DQFeedback => GetExperimentVariant(EXP_DQ_FEEDBACK);
+    public static int DailyBingoHunt => GetExperimentVariant(EXP_DAILY_BINGO_HUNT);
+    public static int DbhOptsV2 => GetExperimentVariant(EXP_DBH_OPTS_V2);
+    public static int DlrOpts => GetExperimentVariant(EXP_DLR_OPTS);
+    public static int InGameNotifs => GetExperimentVariant(EXP_IN_GAME_NOTIFS);
+    public static int ProfileRevamp => GetExperimentVariant(EXP_PROFILE_REVAMP);
+    public static int QuestCenter => GetExperimentVariant(EXP_QUEST_CENTER);
+    public static int RefillCoinsPopup => GetExperimentVariant(EXP_REFILL_COINS_POPUP);
+    public static int W2E_SURFACING => GetExperimentVariant(EXP_W2E_SURFACING);
+    public static int SwapPricing => GetExperimentVariant(EXP_SWAP_PRICING);
 
 }

@@ -12,6 +12,17 @@ public class FTUEManager
     public Dictionary<string, bool> FtueSeen;
     public const string FTUE_SEEN = "ftue";
 
+    /// <summary>
+    /// Names of the FTUE action sequences; a sequence's name is also its key in FtueSeen.
+    /// </summary>
+    public const string ACTION_SEQ_NAME_1 = "FTUE_Action_Sequence_1";
+    public const string ACTION_SEQ_NAME_1_EXIT = "FTUE_Action_Sequence_1_Exit";
+    public const string ACTION_SEQ_NAME_2 = "FTUE_Action_Sequence_2";
+    public const string ACTION_SEQ_NAME_ONBOARDING = "OnboardingFtue";
+    public const string ACTION_SEQ_NAME_ECONOMY_CHANGE = "FTUE_Economy_Changes";
+
+    public enum FTUEArray { FTUE_Solo_series_intro }
+
     Game gameManger;
 
     public static FTUEManager Instance

@@ -1,5 +1,6 @@
 using Firebase.Analytics;
 using Firebase.Extensions;
+using System.Threading.Tasks;
 using UnityEngine;
 
 public class FirebaseAnalyticsManager : MonoBehaviour

@@ -111,7 +111,7 @@ public class FirebaseNotificationInitializer : BaseMonoGameDataManager
         }
     }
 
-    public static void RaiseOnNotifDataReceived(List<string> data, Action postNotifHandlerExecution, bool processClicks)
+    public static void RaiseOnNotifDataReceived(List<string> data, Action postNotifHandlerExecution, bool processClicks = true)
     {
         onNotifDataReceived?.Invoke(data, postNotifHandlerExecution, processClicks);
     }

@@ -71,10 +71,10 @@ public class FreeSwapEvent : ClassicEvent
         var totalTurnPlayed = EngagementMetrics.Instance.GetTotalTurnsPlayedToday();
         var freeSwapEvent = EventsManager.Instance.GetActiveEvent("FreeSwapEvent");
         // Experiment value 3 uses the variant3 unlock turn count; every other value uses variant2.
-        var unlockTurn = RuntimeWrapper.UnlimitedSwapsUnlockMoves.variant2;
+        var unlockTurn = Runtime.UnlimitedSwapsUnlockMoves.variant2;
         if (Experiments.UnlimitedSwaps == 3)
         {
-            unlockTurn = RuntimeWrapper.UnlimitedSwapsUnlockMoves.variant3;
+            unlockTurn = Runtime.UnlimitedSwapsUnlockMoves.variant3;
         }
         if (freeSwapEvent != null &&
             !InventoryManager.Instance.IsItemAddedToInventory("UnlimitedSwap_Reward_1") &&
@@ -96,10 +96,10 @@ public class FreeSwapEvent : ClassicEvent
 
         var freeSwapEvent = EventsManager.Instance.GetActiveEvent("FreeSwapEvent");
         var totalTurnPlayed = EngagementMetrics.Instance.GetTotalTurnsPlayedToday();
-        var unlockTurn = RuntimeWrapper.UnlimitedSwapsUnlockMoves.variant2;
+        var unlockTurn = Runtime.UnlimitedSwapsUnlockMoves.variant2;
         if (Experiments.UnlimitedSwaps == 3)
         {
-            unlockTurn = RuntimeWrapper.UnlimitedSwapsUnlockMoves.variant3;
+            unlockTurn = Runtime.UnlimitedSwapsUnlockMoves.variant3;
         }
         // With no active event, the offer may start once install days and today's turns qualify
         // and the event has never completed before. Here one turn fewer is enough (>=
@@ -151,8 +151,8 @@ public class FreeSwapEvent : ClassicEvent
         {
             // Only experiment values 2 and 3 have a days-since-install threshold, so value 1 never
             // passes this check.
-            return (Experiments.UnlimitedSwaps == 2 && Game.GameInstance.CalculateDaysSinceInstall() >= RuntimeWrapper.UnlimitedSwapsUnlockDays.variant2)
-                   || (Experiments.UnlimitedSwaps == 3 && Game.GameInstance.CalculateDaysSinceInstall() >= RuntimeWrapper.UnlimitedSwapsUnlockDays.variant3);
+            return (Experiments.UnlimitedSwaps == 2 && Game.GameInstance.CalculateDaysSinceInstall() >= Runtime.UnlimitedSwapsUnlockDays.variant2)
+                   || (Experiments.UnlimitedSwaps == 3 && Game.GameInstance.CalculateDaysSinceInstall() >= Runtime.UnlimitedSwapsUnlockDays.variant3);
         }
     }
 
@@ -242,9 +242,9 @@ public class FreeSwapEvent : ClassicEvent
             // The cast applies before the division; a remaining time beyond the int range would
             // overflow here.
             int minutes = (int)time / 60;
-            if (minutes+1 > RuntimeWrapper.UnlimitedSwapsTimer.time)
+            if (minutes+1 > Runtime.UnlimitedSwapsTimer.time)
             {
-                return RuntimeWrapper.UnlimitedSwapsTimer.time;
+                return Runtime.UnlimitedSwapsTimer.time;
             }
             else
             {
@@ -267,6 +267,6 @@ public class FreeSwapEvent : ClassicEvent
     
     public static int GetDurationRuntimeOverridenValue()
     {
-        return RuntimeWrapper.UnlimitedSwapsTimer.time;
+        return Runtime.UnlimitedSwapsTimer.time;
     }
 }

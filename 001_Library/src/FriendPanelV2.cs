@@ -1,5 +1,6 @@
 using UnityEngine;
 using PSCommon.Game;
+using static Game;
 using System.Text;
 
 /// <summary>

@@ -460,7 +460,7 @@ public class FriendsDataManager : BaseGameDataManager
 
         foreach (Friend friend in _psFriendsList)
         {
-            ProfileData profileData = ProfileManager.profileManager.GetProfile(friend.syncId, fetchIfAbsent: false);
+            ProfileData profileData = ProfileManager.profileManager.GetProfile(friend.syncId);
 
             bool psIdValid = !string.IsNullOrEmpty(friend.syncId);
             bool profileAvailable = profileData != null;

@@ -1,5 +1,6 @@
 using DG.Tweening;
 using WELREREN;
+using ZallaVan;
 using UnityEngine;
 
 public class FriendsSection : MonoBehaviour {
@@ -144,7 +145,7 @@ public class FriendsSection : MonoBehaviour {
 
     public void FacebookButtonClicked() {
         SoundController.instance.PlayTapSound();
-        FacebookWrappper.Login(needCallbackOnFinished: true);
+        FacebookWrappper.Login();
         Track.TrackCounter("main", "footer", "friends", "fb_connect");
     }
 

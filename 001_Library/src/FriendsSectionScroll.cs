@@ -16,6 +16,10 @@ public class FriendsSectionScroll : OSA<FriendsScrollParams, BaseItemViewsHolder
     private bool _scrollInited = false;
     private readonly Vector3 INTERMEDIATE_CARD_SCALE = new Vector3(1.1f, 1.1f, 1);
     public static List<FriendDataModel> FriendsCardDataModelList;
+    /// <summary>
+    /// Raised each time the friends cards have been set up.
+    /// </summary>
+    public static event System.Action OnFriendsSectionSetupComplete;
     private const float MAX_SCALE_SCROLL_ELEMENTS = 1.2f;
     private const float CARD_APPEAR_DELAY = 0.33f;
     private const float TIME_18_FRAMES = 0.3f;
@@ -122,6 +126,7 @@ public class FriendsSectionScroll : OSA<FriendsScrollParams, BaseItemViewsHolder
         {
             PlayCardAppearAnimation();
         }
+        OnFriendsSectionSetupComplete?.Invoke();
     }
 
     private void PlayCardAppearAnimation()

@@ -163,7 +163,7 @@ public class FtueUiTile : BaseUITile
 
     protected override void FireOnPlacedTracking(bool isTileClicked)
     {
-        Track.TrackCounter("ftue", OnPlacedTrackP, _scoreValue, ch: Ch, extra1: "tile_touched", extra2: "",extra3: isTileClicked?"tap":"drag",extra4: "",extra5: "");
+        Track.TrackCounter("ftue", OnPlacedTrackP, _scoreValue, Ch, "tile_touched", "", isTileClicked?"tap":"drag", "", "");
     }
 
 

@@ -436,7 +436,7 @@ public class GameBoardBottomHudV3 : MonoBehaviour
 			{
 				PSScreenManager.ShowPopup<GameboardMoreGamesPopup>(false);
 			}
-			BaseGameboardScreen.ToggleActivityTracker(isActivityTracker: false);
+			BaseGameboardScreen.ToggleActivityTracker(false);
 		}
 	}
 
@@ -635,7 +635,7 @@ public class GameBoardBottomHudV3 : MonoBehaviour
 
 	public void NudgeButtonClicked()
 	{
-		ProfileData opponentProfile = ProfileManager.profileManager.GetProfile(mpGame.GetOpponentRefId(), forceGet: true);
+		ProfileData opponentProfile = ProfileManager.profileManager.GetProfile(mpGame.GetOpponentRefId());
 		// The first nudge sends a notification and marks the game as nudged. Later taps only show
 		// the "recently nudged" message, either as an in-game notification or as a toaster,
 		// depending on the experiment.
@@ -652,11 +652,11 @@ public class GameBoardBottomHudV3 : MonoBehaviour
 			nudgeSentText.Replace("%NAME%", Util.GetFirstName(opponentProfile.Name));
 			if (Experiments.InGameNotifs == 0)
 			{
-				GameEvents.RaiseOnInGameNotifTrigger(InGameNotifType.SpamNudge, nudgeSentText.ToString(), null, false, opponentProfile);
+				GameEvents.RaiseOnInGameNotifTrigger(InGameNotifType.SpamNudge, nudgeSentText.ToString(), null, opponentProfile, false);
 			}
 			else
 			{
-				UIController.instance.ShowToaster("You just nudged! Try again later!", Toaster.Type.SPAMNUDGE);
+				UIController.instance.ShowToaster("You just nudged! Try again later!", Toaster.Type.WARNING);
 			}
 		}
 		Track.TrackCounter("game", mpGame.GetGameIdForTracking(), "nudge", mpGame.RoundNo.ToString(), "", "", mpGame.GetOpponentRefIdForTracking());
@@ -797,7 +797,7 @@ public class GameBoardBottomHudV3 : MonoBehaviour
 		SoundController.instance.PlayTapSound();
 		Track.TrackCounter("game", mpGame.GetGameIdForTracking(), "more", "", "", "", mpGame.GetOpponentRefIdForTracking());
 		PSScreenManager.ShowPopup<GameBoardOptionsPopupNew>(StateMachineManager.Instance.CurrentlyPlayedGame);
-		BaseGameboardScreen.ToggleActivityTracker(isActivityTracker: true);
+		BaseGameboardScreen.ToggleActivityTracker(true);
 	}
 
 	private void ShowMoreGamesButtonPulsatingAnimation()

@@ -25,6 +25,10 @@ public class GameEvents
     /// On turn played
     /// </summary>
     public static Action OnTurnPlayed;
+    /// <summary>
+    /// On nudge sent to an opponent
+    /// </summary>
+    public static Action OnNudgeButtonClicked;
 
     /// <summary>
     /// For notifying any active experiments have loaded on the client

@@ -71,7 +71,7 @@ public class GameManager : MonoBehaviour
         PSJobManager.AddDependency(userWrapper, new List<PSJobManager.IManager>());
 
         GamesAdsDataManager gamesAdsDataManager = GamesAdsDataManager.Instance;
-        gamesAdsDataManager.RegisterComponent(new List<string>() { "gamesAdsData.dat" }, PSGameUtil.LoadContentActionType.OnGameLoad);
+        gamesAdsDataManager.RegisterComponent(new List<string>() { "gamesAdsData.dat" }, PSGameUtil.LoadContentActionType.OnGameLoad, PSConstants.CONTROLLER_NONE);
         PSJobManager.AddDependency(gamesAdsDataManager, new List<PSJobManager.IManager>());
 
         Game gameInfo = Game.GameInstance;
@@ -110,7 +110,7 @@ public class GameManager : MonoBehaviour
         PSJobManager.AddDependency(friendsDataManager, new List<PSJobManager.IManager> { gameInfo });
 
         VersusStatsDataManager versusStatsDataManager = new VersusStatsDataManager(0);
-        versusStatsDataManager.RegisterComponent(new List<string>() { "vsStats.dat" }, PSGameUtil.LoadContentActionType.OnGameLoad);
+        versusStatsDataManager.RegisterComponent(new List<string>() { "vsStats.dat" }, PSGameUtil.LoadContentActionType.OnGameLoad, PSConstants.CONTROLLER_NONE, PSConstants.ACTION_NONE);
         PSJobManager.AddDependency(versusStatsDataManager, new List<PSJobManager.IManager> { gameInfo });
 
         RandomPlayersDataManager randomPlayersDataManager = new RandomPlayersDataManager(0);

@@ -455,7 +455,7 @@ using Random = UnityEngine.Random;
 			StartCoroutine( AnimationManager.instance.PlayBurstAnimationEnumerator( _gemsAssetReference.GetAsset(), startPosition.transform.position, targetPos,
 					() => { OnGemAnimationComplete(fromBoosterButton); },
 					null,
-					gemsCount: gemsCount ) ); //send directly for reward
+					count: gemsCount ) ); //send directly for reward
 
 			
 			// Gem sounds start after the 0.2s burst plus the 0.3s move-up wait.

@@ -242,7 +242,7 @@ public class GameOverLeaderboardPopupV2 : MonoBehaviour
 			_realPlayersList = new List<KeyValuePair<string, int>>(LeaderBoardDataManager.Instance.GetSortedLeaderboardList(value));
 		}
 
-		realPayersList = _realPlayersList.GetRange(totalPlayersOnLeaderboard);
+		realPayersList = PSUtil.GetRange(_realPlayersList, totalPlayersOnLeaderboard);
 		int index = 0;
 		int scoreIndex = 0;
 		foreach (var v in realPayersList)
@@ -347,7 +347,7 @@ public class GameOverLeaderboardPopupV2 : MonoBehaviour
 
 		_animSequence.Insert(0f, AnimationManager.instance.
 			AnimateFadeInWithSlightMoveUp(leaderboardPanelCanvasGroup, 30f, 
-				durationFadeIn: 0.3f));
+				duration: 0.3f));
 
 
 		_animSequence.InsertCallback(0.3f, () =>
@@ -527,8 +527,7 @@ public class GameOverLeaderboardPopupV2 : MonoBehaviour
 			startPosition.transform.position, toPosition, () =>
 			{
 				OnGemAnimationComplete(fromBoosterButton);
-			}, gemsCount: gemsCount, followDurationAfterSpread: 0.8f, randomizeFollowDurationBetweenRange: true,
-			fadeOutDuration: 0));
+			}, count: gemsCount));
 
 		// Each gem's sound starts 0.5 s in and is staggered by 0.1 s. Example: three gems play at
 		// 0.5, 0.6 and 0.7 s.

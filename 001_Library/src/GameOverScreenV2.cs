@@ -1302,8 +1302,8 @@ public class GameOverScreenV2 : WellaLor.PopupScreen
 
         string entrypoint = "game_over";
         string friendType = FriendsDataManager.FriendsDataManagerInstance.TypeOfFriend(_mpGame.GetOpponentRefIdForTracking());
-        // A bot opponent gets an INSTANT_BOT rematch, anyone else a REAL one.
-        var gameType = profileData.IsBot ? MultiPlayerGame.GameType.INSTANT_BOT : MultiPlayerGame.GameType.REAL;
+        // A bot opponent gets a BOT rematch, anyone else a REAL one.
+        var gameType = profileData.IsBot ? MultiPlayerGame.GameType.BOT : MultiPlayerGame.GameType.REAL;
         var gameGridType = MultiPlayerGame.GameboardGridType.GbDefault;
         MultiPlayerGame.BotGameType botGameType = MultiPlayerGame.BotGameType.NONE;
         // In FTUE games these three bot ids map to grids Gb1 to Gb3 as instant bot games; any

@@ -13,6 +13,11 @@ public class GamePopupManager : PopupManager
     /// </summary>
     public static long lastPopupSeenAt = 0;
     private static int lastPopupSeenMoveCount = 0;
+    /// <summary>
+    /// Set when a notification tap asks for a popup; the move cooldown then passes until the next
+    /// popup is seen.
+    /// </summary>
+    public static bool ForceSatisfyMoveCooldown = false;
     public override bool IsPopupCooldownSatisfied()
     {
         // For example, last seen at 1000 with a cooldown of 300: popups are allowed again from
@@ -23,7 +28,7 @@ public class GamePopupManager : PopupManager
     public override bool IsPopupMoveCooldownSatisfied()
     {
         // With the interruption experiment at zero the move cooldown is skipped entirely.
-        if (Experiments.PopupInterruptionsExp == 0)
+        if (Experiments.PopupInterruptionsExp == 0 || ForceSatisfyMoveCooldown)
         {
             return true;
         }
@@ -45,6 +50,7 @@ public class GamePopupManager : PopupManager
     public override void SetLastPopupSeenMoveCount()
     {
         lastPopupSeenMoveCount = EngagementMetrics.Instance.GetTurnsPlayedInCurrentSession();
+        ForceSatisfyMoveCooldown = false;
     }
 
     protected override List<PopupListData> GetPopupAssetList()

@@ -62,7 +62,7 @@ public class GameboardBestMatchPanel : MovePanel
     private string TypeOfOpponent()
     {
         if (_mpGame.GetBotGameType == MultiPlayerGame.BotGameType.BOT_INSTANT) return "bm_inst";
-        else if (_mpGame.GetBotGameType == MultiPlayerGame.BotGameType.BOT_REAL) return "bm_real";
+        else if (_mpGame.GetBotGameType == MultiPlayerGame.BotGameType.NONE) return "bm_real";
         else return "bm_mp_bot";
     }
     #endregion

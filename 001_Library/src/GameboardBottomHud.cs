@@ -367,6 +367,14 @@ public class GameboardBottomHud : MonoBehaviour
 			return;
 		}
 
+		ExecuteMoreGamesButtonAction();
+	}
+
+	/// <summary>
+	/// Opens the more games popup; the button checks first that no action sequence is running.
+	/// </summary>
+	public void ExecuteMoreGamesButtonAction()
+	{
 		ToggleMoreGamesButtonPrompt(false);
 
 		Track.TrackCounter("game", mpGame.GetGameIdForTracking(), "next_game", "", "", "", mpGame.GetOpponentRefIdForTracking());

@@ -406,13 +406,13 @@ public class GameboardScreen : BaseGameboardScreen
         if (associatedGame != null)
         {
             // RoundNo counts from 0, so the header shows RoundNo + 1. For example, RoundNo 2 shows
-            // "ROUND 3 OF MAX". Once RoundNo reaches MAX_ROUNDS_PER_GAME, the number is held at
+            // "ROUND 3 OF MAX". Once RoundNo reaches MAX_NO_OF_ROUNDS, the number is held at
             // MAX instead of going past it.
             int currentRoundNo = associatedGame.RoundNo + 1;
 
-            if (associatedGame.RoundNo == MultiPlayerGame.MAX_ROUNDS_PER_GAME)
+            if (associatedGame.RoundNo == MultiPlayerGame.MAX_NO_OF_ROUNDS)
             {
-                currentRoundNo = MultiPlayerGame.MAX_ROUNDS_PER_GAME;
+                currentRoundNo = MultiPlayerGame.MAX_NO_OF_ROUNDS;
             }
 
             StringBuilder builder = new StringBuilder();
@@ -422,7 +422,7 @@ public class GameboardScreen : BaseGameboardScreen
             builder.Append(" ");
             builder.Append("OF");
             builder.Append(" ");
-            builder.Append(MultiPlayerGame.MAX_ROUNDS_PER_GAME.ToString());
+            builder.Append(MultiPlayerGame.MAX_NO_OF_ROUNDS.ToString());
             roundInfoHeaderText.text = builder.ToString();
         }
     }
@@ -458,7 +458,7 @@ public class GameboardScreen : BaseGameboardScreen
     protected override void InitUISlots()
     {
         // Nothing is set up for a finished game or once all rounds have been played.
-        if (associatedGame == null || associatedGame.CurrentPlayer == null || associatedGame.GameOver || associatedGame.RoundNo == MultiPlayerGame.MAX_ROUNDS_PER_GAME)
+        if (associatedGame == null || associatedGame.CurrentPlayer == null || associatedGame.GameOver || associatedGame.RoundNo == MultiPlayerGame.MAX_NO_OF_ROUNDS)
             return;
 
         base.InitUISlots();
@@ -466,13 +466,13 @@ public class GameboardScreen : BaseGameboardScreen
 
     private void InitUITiles()
     {
-        if (associatedGame == null || associatedGame.CurrentPlayer == null || associatedGame.GameOver || associatedGame.RoundNo == MultiPlayerGame.MAX_ROUNDS_PER_GAME)
+        if (associatedGame == null || associatedGame.CurrentPlayer == null || associatedGame.GameOver || associatedGame.RoundNo == MultiPlayerGame.MAX_NO_OF_ROUNDS)
             return;
 
         string rack = associatedGame.CurrentPlayer.Rack;
         // This uses the same 0-based to 1-based rule as the header, clamped at the final round.
         // The letter score map is rebuilt for that round before any tile reads its score.
-        int roundNo = associatedGame.RoundNo < MultiPlayerGame.MAX_ROUNDS_PER_GAME ? associatedGame.RoundNo + 1 : associatedGame.RoundNo;
+        int roundNo = associatedGame.RoundNo < MultiPlayerGame.MAX_NO_OF_ROUNDS ? associatedGame.RoundNo + 1 : associatedGame.RoundNo;
         associatedGame.LBag.MakeLetterScoreMap(roundNo, true);
         // Tiles are set up only when tile and slot counts match. Rack must have at least that many
         // characters, and every letter must be a key in LetterScoreMap.
@@ -1584,7 +1584,7 @@ public class GameboardScreen : BaseGameboardScreen
         // For the player, the round number passed in counts from 0 and is turned into a 1-based
         // number, but never above MAX. Opponent numbers are used as they are. This is why player
         // callers pass roundPlayed - 1 while opponent callers pass roundPlayed.
-        roundNo = ((!isOpponent) && (roundNo < MultiPlayerGame.MAX_ROUNDS_PER_GAME)) ? roundNo + 1 : roundNo;
+        roundNo = ((!isOpponent) && (roundNo < MultiPlayerGame.MAX_NO_OF_ROUNDS)) ? roundNo + 1 : roundNo;
 
         // Row indices outside the grid are ignored without any error.
         if (rowIndex > -1 && rowIndex < grdRows.Length)
@@ -1597,7 +1597,7 @@ public class GameboardScreen : BaseGameboardScreen
     void CheckAndAssignRack(MultiPlayerGame.PlayerType type = MultiPlayerGame.PlayerType.PLAYER)
     {
         // Nothing is reassigned once the last move's round number is past the final round.
-        if (associatedGame.GetLastPlayedSet(type).PlayerRoundNo > MultiPlayerGame.MAX_ROUNDS_PER_GAME)
+        if (associatedGame.GetLastPlayedSet(type).PlayerRoundNo > MultiPlayerGame.MAX_NO_OF_ROUNDS)
         {
             return;
         }
@@ -1701,8 +1701,8 @@ public class GameboardScreen : BaseGameboardScreen
             List<int> _activeRows = associatedGame.CurrentPlayer.playerMoves.Keys.ToList();
             // This is how many of the player's moves are drawn again on the grid. It is the full
             // round count once the game is over or the last round has been played.
-            int movesPlayed = (associatedGame.GameOver || associatedGame.CurrentPlayer.LastPlayedMove.PlayerRoundNo == MultiPlayerGame.MAX_ROUNDS_PER_GAME)
-                ? MultiPlayerGame.MAX_ROUNDS_PER_GAME : associatedGame.CurrentPlayer.LastPlayedMove.PlayerRoundNo;
+            int movesPlayed = (associatedGame.GameOver || associatedGame.CurrentPlayer.LastPlayedMove.PlayerRoundNo == MultiPlayerGame.MAX_NO_OF_ROUNDS)
+                ? MultiPlayerGame.MAX_NO_OF_ROUNDS : associatedGame.CurrentPlayer.LastPlayedMove.PlayerRoundNo;
 
             Dictionary<int, int> rowToRoundWiseMapping = associatedGame.CurrentPlayer.rowToRoundMapping;
 
@@ -1745,7 +1745,7 @@ public class GameboardScreen : BaseGameboardScreen
             if ((associatedGame.CurrentPlayer.GameStatus == StateMachineManager.GameStates.CompletedState
                 || associatedGame.CurrentPlayer.GameStatus == StateMachineManager.GameStates.GameWonState
                 || associatedGame.CurrentPlayer.GameStatus == StateMachineManager.GameStates.GameLostState)
-                    && (associatedGame.GameOver || associatedGame.CurrentPlayer.LastPlayedMove.PlayerRoundNo == MultiPlayerGame.MAX_ROUNDS_PER_GAME))
+                    && (associatedGame.GameOver || associatedGame.CurrentPlayer.LastPlayedMove.PlayerRoundNo == MultiPlayerGame.MAX_NO_OF_ROUNDS))
             {
                 // When the opponent's latest word is about to be animated, one fewer move is drawn
                 // up front, so the animation is what reveals that word.
@@ -1756,7 +1756,7 @@ public class GameboardScreen : BaseGameboardScreen
                 }
                 else
                 {
-                    movesPlayed = MultiPlayerGame.MAX_ROUNDS_PER_GAME;
+                    movesPlayed = MultiPlayerGame.MAX_NO_OF_ROUNDS;
                 }
             }
             else
@@ -1802,7 +1802,7 @@ public class GameboardScreen : BaseGameboardScreen
                 // Rows with no word yet, or played at or after movesPlayed, are set up with the
                 // hidden flag so that animation can reveal them. When movesPlayed equals MAX,
                 // every row is set up normally.
-                if (movesPlayed != MultiPlayerGame.MAX_ROUNDS_PER_GAME && (grdRowData.roundNo == -1 || grdRowData.roundNo >= movesPlayed))
+                if (movesPlayed != MultiPlayerGame.MAX_NO_OF_ROUNDS && (grdRowData.roundNo == -1 || grdRowData.roundNo >= movesPlayed))
                 {
                     oppGridRows[i].Init(grdRowData, true);
                 }
@@ -2553,6 +2553,27 @@ public class GameboardScreen : BaseGameboardScreen
         _mpGameProgressBar.Init(associatedGame);
     }
 
+    /// <summary>
+    /// Refreshes the progress bar from the game (the bar has no animated refresh).
+    /// </summary>
+    public void UpdateMpProgressBar(bool withAnimation)
+    {
+        InitMpGameProgressBar();
+    }
+
+    /// <summary>
+    /// The height of the scrolling gameboard area, which the word-of-the-day popup covers.
+    /// </summary>
+    public float GetWotdPopupHeight()
+    {
+        return ((RectTransform)scrollRect.transform).rect.height;
+    }
+
+    public Vector3 GetGameboardPosition()
+    {
+        return scrollRect.transform.position;
+    }
+
     #endregion
     #region CONTEXTUAL SWAP TOASTER
     private void OnMovesGeneratedForSelf(MultiPlayerGame multiPlayerGame)
@@ -2985,7 +3006,7 @@ public class GameboardScreen : BaseGameboardScreen
 
     private void PlayWordForSimulatedGame()
     {
-        if (GameSimulationIndex != -1 && GameSimulationIndex < MultiPlayerGame.MAX_ROUNDS_PER_GAME)
+        if (GameSimulationIndex != -1 && GameSimulationIndex < MultiPlayerGame.MAX_NO_OF_ROUNDS)
         {
             DebugPlayWordAutomatically();
         }

@@ -10,7 +10,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using static BaseGameboardScreen;
-using static ContextualTileRackCoordinates;
 using Coffee.UIExtensions;
 using UnityEngine.Assertions.Must;
 using WellaLor;
@@ -134,7 +133,7 @@ public class GameboardScreenV2 : BaseGameboardScreen
 		BaseGameboardScreen.onSuccessfullWordPlayed += new BaseGameboardScreen.OnSuccessfullWordPlayed(OnPlayWord);
         GameEvents.onRoundChanged += new GameEvents.OnRoundChanged(OnRoundChanged);
         GameEvents.OnShowPrioritisedPopup += new System.Action<Constants.ShowPrioritisedPopupScreen,bool>(CheckAndShowPopup);
-        OnSwapClicked += new System.Action(Swap);
+        OnSwapClicked += new System.Action<bool>(Swap);
         OnRecallClicked += new System.Action(Recall);
         OnShuffleClicked += new System.Action(Shuffle);
         OnResignClicked += new System.Action(ResignGame);
@@ -148,7 +147,7 @@ public class GameboardScreenV2 : BaseGameboardScreen
         GameEvents.OnSelfMovesGenerated += new System.Action<MultiPlayerGame>(OnMovesGeneratedForSelf);
         DictionaryFtuePopup.OnFtuePopupShown += new System.Action(HighlightGridRowForDictionaryFtue);
         GridRow.OnGridRowTouched += new System.Action<string, bool>(ShowDictionaryPopup);
-        PSEngineEvents.OnPopupShown += new System.Action<bool>(OnPopupShown);
+        PSScreenManager.OnPopupShown += new System.Action<bool>(OnPopupShown);
         OnInitCoinsCounter += new System.Action<int>(InitCoinsCounter);
 
 	}
@@ -714,7 +713,7 @@ public class GameboardScreenV2 : BaseGameboardScreen
 
 			RegisterMoveTracking();
 			this.associatedGame.PlayTurn();
-			ActionSequenceManager.instance.ToggleSequence(false);
+			ActionSequenceManager.Instance.ToggleSequence(false);
 			InitMpGameProgressBar();
 
 		}
@@ -787,7 +786,7 @@ public class GameboardScreenV2 : BaseGameboardScreen
 
 		List<BaseUITile> inactiveUiTiles = GetTilesInDragArea();
 
-		ResetGrid(usedRows, fillEmptyRows: true);
+		ResetGrid(usedRows);
 		for (int i = 0; i < inactiveUiTiles.Count; i++)
 		{
 			inactiveUiTiles[i].HideWithFade();
@@ -1426,7 +1425,7 @@ public class GameboardScreenV2 : BaseGameboardScreen
             {
 				// On the first result view of a won or lost game that still owes the opponent
 				// animation, the opponent's last word is held back so it can animate in.
-				if(this.associatedGame.ResultScreenViews == 0 && this.associatedGame.CurrentPlayer.GameStatus != StateMachine.StateMachineManager.GameStates.CompletedState && this.associatedGame.ShouldShowOpponentWordFormedAnimation())
+				if(this.associatedGame.CurrentPlayer.PlayerResultScreenView == 0 && this.associatedGame.CurrentPlayer.GameStatus != StateMachine.StateMachineManager.GameStates.CompletedState && this.associatedGame.ShouldShowOpponentWordFormedAnimation())
                 {
 					iterationCount = this.associatedGame.CurrentPlayer.LastPlayedMove.PlayerRoundNo - 1;
 				}
@@ -1526,7 +1525,7 @@ public class GameboardScreenV2 : BaseGameboardScreen
 		}
 	}
 
-	 protected override void Swap()
+	 protected override void Swap(bool isW2Swap = false)
 	{
 		if (tileFlyAnimationSequenceInProgres)
 		{
@@ -1647,7 +1646,7 @@ public class GameboardScreenV2 : BaseGameboardScreen
 
 			Track.TrackCounter(Constants.TrackCounterTypes.COUNTER_TRACK_TYPE_GAME, associatedGame.GetGameIdForTracking(), Constants.TrackCounterActions.COUNTER_TRACK_ACTION_POWERUP_USE, Constants.PowerupTypes.POWERUP_TYPE_SWAP, track_f, (this.associatedGame.CurrentPlayer.LastPlayedMove.PlayerRoundNo + 1).ToString(),associatedGame.GetOpponentRefIdForTracking());
             Track.TrackCounter(Constants.TrackCounterTypes.COUNTER_TRACK_TYPE_GAME, associatedGame.GetGameIdForTracking(), Constants.TrackCounterActions.COUNTER_TRACK_LABEL_SWAP, swapTrackCounterLabel, track_f, (this.associatedGame.CurrentPlayer.LastPlayedMove.PlayerRoundNo + 1).ToString(),associatedGame.GetOpponentRefIdForTracking());
-			AdjustEventManager.FireAdjustEvent(PSConstants.CASUALWORDON_SWAP_USED_EVENT_TOKEN, "swap_used");
+			AdjustEventManager.FireAdjustEvent(AdjustEventManager.SWAP_USED, "swap_used");
 
 			PSGameUtil.RequestSaveContent(this.associatedGame.mpGameDataManager);
 
@@ -1713,9 +1712,9 @@ public class GameboardScreenV2 : BaseGameboardScreen
         }
     }
 
-    public override void ShowThinkingUI(bool showUI = false)
+    public override void ShowThinkingUI(bool showUI = false, string uiText = "")
     {
-        RaiseOnThinkinUIToggle(showUI);
+        RaiseOnThinkinUIToggle(showUI, uiText);
     }
 
     public override void DoBeforeHide()
@@ -1739,18 +1738,18 @@ public class GameboardScreenV2 : BaseGameboardScreen
 			tileBurnAnimationSequence.Kill(true);
 		}
 
-		if (ActionSequenceManager.instance != null)
+		if (ActionSequenceManager.Instance != null)
 		{
 			if (associatedGame != null && associatedGame.CurrentPlayer != null && associatedGame.CurrentPlayer.LastPlayedMove != null)
 			{
 				associatedGame.CurrentPlayer.LastPlayedMove.RoundsPerMove = 0;
 			}
-			ActionSequenceManager.instance.KillAllSequences();
+			ActionSequenceManager.Instance.KillAllSequences();
 			GameEvents.RaiseOnToggleEventSystem(true);
 		}
 		StopAllCoroutines();
 
-        ToggleActivityTracker(enabled: false);
+        ToggleActivityTracker(false);
         HideTilesAndSlots();
         HideLetterRackContextualPrompt();
         try
@@ -2050,7 +2049,7 @@ public class GameboardScreenV2 : BaseGameboardScreen
             {
                 PSScreenManager.ShowPopup<SpecialIAPGrabNowPopup>();
             }
-            else if (QuestCenterController.instance != null && QuestCenterController.instance.CanShowDailyQuestClaimPopup())
+            else if (QuestCenterController.instance != null && QuestCenterController.instance.IsAnyDailyQuestRewardClaimable())
             {
                 QuestCenterController.instance.ShowDailyQuestPopup(false, "auto_complete");
             }
@@ -2069,7 +2068,7 @@ public class GameboardScreenV2 : BaseGameboardScreen
             StartCoroutine(ShowCoinsCounterJewelNotif(true,false));
 
         }
-        else if (DailyBonusEvent.CanShowPopup())
+        else if (DailyBonusEvent.CanClaimDailyLoginReward())
         {
             PSScreenManager.ShowPopup<DailyLoginPopup>();
         }
@@ -2093,7 +2092,7 @@ public class GameboardScreenV2 : BaseGameboardScreen
             showJewelNotif = false;
         }
 
-        coinsCounterObj.SetJewelNotifState(BottomPanelJewelNotifTag.DOT, showJewelNotif);
+        coinsCounterObj.SetJewelNotifState(JewelNotifType.Dot, showJewelNotif);
     }
 
     private void OnPopupShown(bool isShown)
@@ -2114,7 +2113,7 @@ public class GameboardScreenV2 : BaseGameboardScreen
             else
             {
                 // The word prompt does not return while an action sequence is playing.
-                if(!ActionSequenceManager.instance.IsAnySequenceInPlay())
+                if(!ActionSequenceManager.Instance.IsAnySequenceInPlay())
                 {
                     CheckAndShowWordContextualPrompt();
                 }
@@ -2416,7 +2415,7 @@ public class GameboardScreenV2 : BaseGameboardScreen
         BaseGameboardScreen.onSuccessfullTilePlacement -= new BaseGameboardScreen.OnSuccessfullTilePlacement(OnTilePlaced);
 		BaseGameboardScreen.onUiTileClicked -= new BaseGameboardScreen.OnUiTileClicked(OnUiTileClicked);
 		BaseGameboardScreen.onSuccessfullWordPlayed -= new BaseGameboardScreen.OnSuccessfullWordPlayed(OnPlayWord);
-		OnSwapClicked -= new System.Action(Swap);
+		OnSwapClicked -= new System.Action<bool>(Swap);
         OnRecallClicked -= new System.Action(Recall);
         OnShuffleClicked -= new System.Action(Shuffle);
         OnResignClicked -= new System.Action(ResignGame);
@@ -2432,7 +2431,7 @@ public class GameboardScreenV2 : BaseGameboardScreen
         GameEvents.OnSelfMovesGenerated -= new System.Action<MultiPlayerGame>(OnMovesGeneratedForSelf);
         DictionaryFtuePopup.OnFtuePopupShown -= new System.Action(HighlightGridRowForDictionaryFtue);
         GridRow.OnGridRowTouched -= new System.Action<string, bool>(ShowDictionaryPopup);
-        PSEngineEvents.OnPopupShown -= new System.Action<bool>(OnPopupShown);
+        PSScreenManager.OnPopupShown -= new System.Action<bool>(OnPopupShown);
         OnInitCoinsCounter -= new System.Action<int>(InitCoinsCounter);
 
     }
@@ -2447,7 +2446,7 @@ public class GameboardScreenV2 : BaseGameboardScreen
 	public void OnDebugInfoClicked()
 	{
 		var currentMpGame = StateMachine.StateMachineManager.Instance.CurrentlyPlayedGame;
-		if (ActionSequenceManager.instance.IsAnySequenceInPlay() || currentMpGame == null)
+		if (ActionSequenceManager.Instance.IsAnySequenceInPlay() || currentMpGame == null)
 			return;
 		PSScreenManager.ShowPopup<GameboardDebugPopup>(currentMpGame);
         ToggleActivityTracker(true);

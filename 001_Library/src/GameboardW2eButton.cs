@@ -144,7 +144,7 @@ public class GameboardW2eButton : MonoBehaviour
 
         long timeInSeconds = GamesAdsManager.instance.GetTimeLeftInRewardedVideoCooldown();
 
-        string formattedTime = TimeManager.GetTimeFormatted(timeInSeconds);
+        string formattedTime = TimeManager.GetTimeFormatted(timeInSeconds, TimeManager.TimerFormat.HM);
         string message = "More videos in %TIME%.".Replace("%TIME%", formattedTime);
         UIController.instance.ShowToaster(message, Toaster.Type.INFO, 2f);
 

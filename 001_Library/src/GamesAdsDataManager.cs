@@ -107,4 +107,14 @@ public class GamesAdsDataManager : BaseGameDataManager
         _gamesAdsManagerLocalData = new GamesAdsManagerLocalData();
         return new JSONObject();
     }
+
+    /// <summary>
+    /// How many rewarded videos the player may watch in one reset window (payers and non-payers
+    /// have their own caps).
+    /// </summary>
+    public int GetW2EMaxCap()
+    {
+        var w2eCaps = RuntimeWrapper.W2EOptsRuntime[Experiments.W2EOpts];
+        return Game.GameInstance.IsPayer ? w2eCaps.payerW2eCap : w2eCaps.nonPayerW2eCap;
+    }
 }

@@ -650,7 +650,7 @@ public class GamesAdsManager : MonoBehaviour
             // An undefined consent counts as accepted when the current privacy policy is accepted,
             // or when acceptance is required. Anything else sends false, including the case where
             // UserWrapper.Instance is null.
-            if (consent == PSPrivacyHelper.ConsentType.NotDefined
+            if (consent == PSPrivacyHelper.ConsentType.None
                 && (PSPrivacyHelper.Instance.IsCurrentPrivacyAccepted() || PSPrivacyHelper.Instance.IsPrivacyAcceptanceRequired()))
             {
                 consent = PSPrivacyHelper.ConsentType.Accepted;
@@ -972,7 +972,7 @@ public class GamesAdsManager : MonoBehaviour
         ResetRewardedVideoParams();
 
         // Always STATIC. GetInterstitialAdTypeToShowOnGameboard is not called here.
-        AdType adTypeToShow = AdType.STATIC;
+        AdType adTypeToShow = AdType.StaticInterstitial;
         bool showSuccessful = false;
         
         _baseAdMediation.ShowInterstitialAd(out showSuccessful, adTypeToShow);
@@ -1028,36 +1028,36 @@ public class GamesAdsManager : MonoBehaviour
         
         switch (_lastInterstitialShownAdTypeToCountKvp.Key)
         {
-            case AdType.NONE:
-                retVal = AdType.VIDEO;
+            case AdType.None:
+                retVal = AdType.VideoInterstitial;
                 break;
             
-            case AdType.VIDEO:
+            case AdType.VideoInterstitial:
                 int count = _lastInterstitialShownAdTypeToCountKvp.Value;
                 if (count < RuntimeWrapper.VideoInterstitialFrequency)
                 {
-                    retVal = AdType.VIDEO;
+                    retVal = AdType.VideoInterstitial;
                 }
                 else
                 {
-                    retVal = AdType.STATIC;
+                    retVal = AdType.StaticInterstitial;
                 }
                 break;
             
-            case AdType.STATIC:
+            case AdType.StaticInterstitial:
                 count = _lastInterstitialShownAdTypeToCountKvp.Value;
                 if (count < RuntimeWrapper.StaticInterstitialFrequency)
                 {
-                    retVal = AdType.STATIC;
+                    retVal = AdType.StaticInterstitial;
                 }
                 else
                 {
-                    retVal = AdType.VIDEO;
+                    retVal = AdType.VideoInterstitial;
                 }
                 break;
             
             default:
-                retVal = AdType.STATIC;
+                retVal = AdType.StaticInterstitial;
                 PSGameUtil.LoggerError("GamesAdsManager", "GetInterstitialAdTypeToShowOnGameboard", $"Wrong adtype passed. Please Check And Fix the error");
                 break;
         }

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 using ZallaVan;
 using WellaLor;
 using WELREREN;
-using Tracking;
+using static Tracking;
 using UnityEngine;
 using UnityEngine.UI;
 using ScreenType = ZallaVan.ScreenType;
@@ -433,9 +433,9 @@ public class HomeScreenV2 : TweenedScreen
     {
         if (!String.IsNullOrEmpty(DbhDataManager.toasterText))
         {
-            UIController.instance.ShowToaster(toasterText: DbhDataManager.toasterText, Toaster.Type.INFO, showTime: 1f);
+            UIController.instance.ShowToaster(DbhDataManager.toasterText, Toaster.Type.INFO, 1f);
             // The toaster text is reset after showing, so it appears only once.
-            DbhDataManager.SetToasterString();
+            DbhDataManager.SetToasterString(string.Empty);
         }
     }
 

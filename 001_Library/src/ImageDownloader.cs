@@ -1,4 +1,5 @@
 using System.Collections;
+using Match3;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;

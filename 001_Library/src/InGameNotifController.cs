@@ -20,6 +20,8 @@ public class InGameNotifController : MonoBehaviour
     [SerializeField] private InGameNotifSliderController inGameNotifSliderController = default;
     private bool isInGameNotifInView = false;
     private bool areInGameNotifsEnabled = true;
+    private bool areInGameNotifsStored = false;
+    private System.Action storedInGameNotif;
 
     /// <summary>
     /// Raised with false by a panel when its close tween ends and by the slider after a swipe-away,
@@ -34,8 +36,31 @@ public class InGameNotifController : MonoBehaviour
         onInGameNotifClosed?.Invoke(isNotifInView);
     }
 
+    private static System.Action<bool> onStoreInGameNotifs;
+
+    /// <summary>
+    /// With true, a notification requested meanwhile is held instead of shown; with false, the
+    /// first one held is shown.
+    /// </summary>
+    public static void RaiseOnStoreInGameNotifs(bool store)
+    {
+        onStoreInGameNotifs?.Invoke(store);
+    }
+
+    private void StoreInGameNotifs(bool store)
+    {
+        areInGameNotifsStored = store;
+        System.Action held = storedInGameNotif;
+        storedInGameNotif = null;
+        if (!store)
+        {
+            held?.Invoke();
+        }
+    }
+
     private void Awake()
     {
+        onStoreInGameNotifs += StoreInGameNotifs;
         GameEvents.onInGameNotifTrigger += TriggerIngameNotif;
         GameEvents.OnToggleInGameNotifs += ToggleInGameNotifs;
         onInGameNotifClosed += SetInGameNotifValue;
@@ -57,6 +82,13 @@ public class InGameNotifController : MonoBehaviour
             return;
         }
         
+        if (areInGameNotifsStored)
+        {
+            if (storedInGameNotif == null)
+                storedInGameNotif = () => TriggerIngameNotif(inGameNotifType, notifText, onIngameNotifClicked, profileData, isInGameNotifForCurrGame);
+            return;
+        }
+
         if (isInGameNotifInView)
         {
             return;
@@ -104,6 +136,7 @@ public class InGameNotifController : MonoBehaviour
 
     private void OnDestroy()
     {
+        onStoreInGameNotifs -= StoreInGameNotifs;
         GameEvents.onInGameNotifTrigger -= TriggerIngameNotif;
         GameEvents.OnToggleInGameNotifs -= ToggleInGameNotifs;
         onInGameNotifClosed -= SetInGameNotifValue;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using PSJobManager;
+using static PSJobManager;
 using UnityEngine;
 
 public class JobInitialize

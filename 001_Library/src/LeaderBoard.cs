@@ -5,7 +5,7 @@ using FirestoreLeaderboard;
 using hardcoded;
 using Newtonsoft.Json;
 using StateMachine;
-using StateMachine.LeaderBoardStateMachineManager;
+using static StateMachine.LeaderBoardStateMachineManager;
 using StateMachine.Shared;
 
 /// <summary>

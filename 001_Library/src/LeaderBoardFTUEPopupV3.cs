@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using DG.Tweening;
 using WellaLor;
+using WELREREN;
 using TMPro;
 using UnityEngine;
 

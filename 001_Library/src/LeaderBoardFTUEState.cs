@@ -1,4 +1,5 @@
 using System;
+using StateMachine;
 using UnityEngine;
 
 /// <summary>

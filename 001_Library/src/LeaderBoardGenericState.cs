@@ -1,3 +1,4 @@
+using StateMachine;
 using UnityEngine;
 
 /// <summary>

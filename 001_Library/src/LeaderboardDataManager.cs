@@ -676,9 +676,9 @@ public class LeaderBoardDataManager : BaseGameDataManager
                 if (obj.HasField(LEADERBOARD_CURRENT_CONFIG))
                 {
                     currentLeaderBoard.RestoreContent(obj.GetField(LEADERBOARD_CURRENT_CONFIG));
-                    // Boards restored with state None are thrown away, so no current or next board
+                    // Boards restored with state NotSet are thrown away, so no current or next board
                     // is set from them.
-                    if (currentLeaderBoard.LeaderBoardStatus != StateMachine.LeaderBoardStateMachineManager.LeaderBoardStates.None)
+                    if (currentLeaderBoard.LeaderBoardStatus != StateMachine.LeaderBoardStateMachineManager.LeaderBoardStates.NotSet)
                         CurrentLeaderBoard = currentLeaderBoard;
                 }
 
@@ -687,7 +687,7 @@ public class LeaderBoardDataManager : BaseGameDataManager
                 if (obj.HasField(LEADERBOARD_NEXT_CONFIG))
                 {
                     currentLeaderBoard.RestoreContent(obj.GetField(LEADERBOARD_NEXT_CONFIG));
-                    if (currentLeaderBoard.LeaderBoardStatus != StateMachine.LeaderBoardStateMachineManager.LeaderBoardStates.None)
+                    if (currentLeaderBoard.LeaderBoardStatus != StateMachine.LeaderBoardStateMachineManager.LeaderBoardStates.NotSet)
                         NextLeaderBoard = currentLeaderBoard;
                 }
 
@@ -1786,9 +1786,9 @@ public class LeaderBoardDataManager : BaseGameDataManager
         if (prevState == LeaderBoardStateMachineManager.LeaderBoardStates.LeaderBoardActiveState
             && currentState == LeaderBoardStateMachineManager.LeaderBoardStates.LeaderBoardRewardState)
         {
-            GameEvents.RaiseOnInGameNotifTrigger(type: InGameNotifType.LeaderboardComplete,
-                message: "Leaderboard completed! Check the final standings.",
-                onClick: () =>
+            GameEvents.RaiseOnInGameNotifTrigger(InGameNotifType.LeaderboardComplete,
+                "Leaderboard completed! Check the final standings.",
+                () =>
                 {
                     UIController.instance.ShowLeaderboardScreen("notif");
                 });

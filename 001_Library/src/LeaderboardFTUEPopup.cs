@@ -63,7 +63,7 @@ public class LeaderboardFTUEPopup : PopupScreen
         if (LeaderBoardDataManager.Instance != null && LeaderBoardDataManager.Instance.CurrentLeaderBoard != null && 
             LeaderBoardDataManager.Instance.CurrentLeaderBoard.LeaderBoardStatus == LeaderBoardStateMachineManager.LeaderBoardStates.LeaderBoardFTUEState)
         {
-            LeaderBoardDataManager.Instance.stateManager.FireLeaderBoardEvent(LeaderBoardDataManager.Instance.CurrentLeaderBoard, LeaderBoardStateMachineManager.Events.Activate);
+            LeaderBoardDataManager.Instance.StateManager.FireLeaderBoardEvent(LeaderBoardDataManager.Instance.CurrentLeaderBoard, LeaderBoardStateMachineManager.Events.Activate);
         }
 
         // The first page is assumed to be showing, so "ftue_1" is tracked before any scroll event

@@ -1,7 +1,17 @@
 public class LeaderboardFtueDummyPopup
 {
+    /// <summary>
+    /// Set by a leaderboard notification tap: the next check passes once.
+    /// </summary>
+    public static bool ForceShowPopup;
+
     public static bool CheckPopupRequirements()
     {
+        if (ForceShowPopup)
+        {
+            ForceShowPopup = false;
+            return true;
+        }
 
 
         // Shown only when the leaderboard is in its FTUE state.

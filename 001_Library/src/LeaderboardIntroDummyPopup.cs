@@ -2,8 +2,18 @@ using WellaLor;
 
 public class LeaderboardIntroDummyPopup
 {
+    /// <summary>
+    /// Set by a leaderboard notification tap: the next check passes once.
+    /// </summary>
+    public static bool ForceShowPopup;
+
     public static bool CheckPopupRequirements()
     {
+        if (ForceShowPopup)
+        {
+            ForceShowPopup = false;
+            return true;
+        }
         // Under this experiment, the intro is skipped on the same day the matching tutorial
         // version was last shown.
         if (Experiments.PopupInterruptionsExp == 1) {

@@ -39,7 +39,7 @@ public class LeaderboardLockedRewardObj : MonoBehaviour
 		// The null sprite only supplies the type argument for LoadAsset; the returned asset is
 		// what gets shown.
 		Sprite sprite = null;
-		(_rewardImage).sprite = WordOnAssetLoader.LoadAsset(
+		(_rewardImage).sprite = (Sprite)WordOnAssetLoader.LoadAsset(
 			sprite, 
 			PSAssetLoader.AssetTypes.ASSET_TYPE_SPRITE, 
 			LeaderboardPlayerRankHelperV2.GetRewardSpriteNameFromRank(rank), 
@@ -68,7 +68,7 @@ public class LeaderboardLockedRewardObj : MonoBehaviour
 		}
 		
 		Sprite sprite = null;
-		(_rewardImage).sprite = WordOnAssetLoader.LoadAsset(
+		(_rewardImage).sprite = (Sprite)WordOnAssetLoader.LoadAsset(
 			sprite, 
 			PSAssetLoader.AssetTypes.ASSET_TYPE_SPRITE, 
 			LeaderboardPlayerRankHelperV3.GetRewardSpriteNameFromRank(rank), 

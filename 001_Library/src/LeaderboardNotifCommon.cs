@@ -81,4 +81,14 @@ public class LeaderboardNotifCommon : BaseLocalNotif
     {
         return "";
     }
+
+    // Only handles taps on the leaderboard reminders; it never schedules a notification itself.
+    protected override bool CheckRequirementsForNotif() => false;
+    public override string GetTitleText() => "";
+    public override string GetSubTitleText() => "";
+    public override int GetNotifId() => 0;
+    public override LocalNotifType GetLocalNotifType() => default(LocalNotifType);
+    public override LocalNotifChannelID GetChannelId() => default(LocalNotifChannelID);
+    public override JObject GetExtraData() => new JObject();
+    public override DateTime GetScheduleTime() => DateTime.MinValue;
 }

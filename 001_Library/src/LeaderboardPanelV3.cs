@@ -1,7 +1,7 @@
 using System.Text;
 using System.Collections;
 using Coffee.UIExtensions;
-using PSAssetLoader;
+using static PSAssetLoader;
 using WELREREN;
 using UnityEngine;
 using UnityEngine.UI;
@@ -346,7 +346,7 @@ public class LeaderboardPanelV3 : MonoBehaviour
 
         // The loader takes a sprite argument and its result is assigned; null is passed here.
         Sprite sprite = null;
-        _rewardImage.sprite = WordOnAssetLoader.LoadAsset(sprite, PSAssetLoader.AssetTypes.ASSET_TYPE_SPRITE, spriteName,
+        _rewardImage.sprite = (Sprite)WordOnAssetLoader.LoadAsset(sprite, PSAssetLoader.AssetTypes.ASSET_TYPE_SPRITE, spriteName,
             "leaderboardv3");
         _rewardImage.gameObject.SetActive(true);
 

@@ -40,7 +40,7 @@ public class LeaderboardProfilePopupPrompt : PopupScreen
     public override void PostShow()
     {
         FTUEManager.Instance.SetFTUEPlayed(FTUEType.leaderboardScreenProfileIntroToaster);
-        Track.TrackCounter(Track.TrackingType.dialog,actionArg2:"profile_lb_ftue",actionArg3:"view");
+        Track.TrackCounter("dialog", o: "profile_lb_ftue", f: "view");
         base.PostShow();
     }
 
@@ -65,7 +65,7 @@ public class LeaderboardProfilePopupPrompt : PopupScreen
     {
         RaiseOnRemoveLbPlayerPanelCanvas();
         
-        Track.TrackCounter(Track.TrackingType.dialog,actionArg2:"profile_lb_ftue",actionArg3:"close",actionArg4:"user_dismissed");
+        Track.TrackCounter("dialog", o: "profile_lb_ftue", f: "close", g: "user_dismissed");
         
         // Closing goes through the back-button path so the booster panel is shown again.
         HardwareBackButtonPressed();
@@ -74,8 +74,7 @@ public class LeaderboardProfilePopupPrompt : PopupScreen
     public void EditProfileClicked()
     {
         RaiseOnRemoveLbPlayerPanelCanvas();
-        EditProfilePopupV2.SetPopupShownMetrics();
-        Track.TrackCounter(Track.TrackingType.dialog, actionArg2: "profile_lb_ftue", actionArg3: "edit_profile");
+        Track.TrackCounter("dialog", o: "profile_lb_ftue", f: "edit_profile");
         PSScreenManager.ShowPopup<EditProfilePopupV2>();
         HardwareBackButtonPressed();
     }

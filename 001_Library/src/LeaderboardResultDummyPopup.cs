@@ -6,11 +6,21 @@ public class LeaderboardResultDummyPopup
     /// True only when a UI controller exists and it reports that the reward-state leaderboard popup
     /// was handled; otherwise false, including when no controller is present.
     /// </summary>
+    /// <summary>
+    /// Set by a leaderboard notification tap: the next check passes once.
+    /// </summary>
+    public static bool ForceShowPopup;
+
     public static bool CheckPopupRequirements()
     {
+        if (ForceShowPopup)
+        {
+            ForceShowPopup = false;
+            return true;
+        }
         if(UIController.instance != null &&
             UIController.instance.CheckAndShowLeaderboardPopup(
-                    MonsterLove.StateMachine.LeaderBoardStateMachineManager.LeaderBoardStates.LeaderBoardRewardState))
+                    StateMachine.LeaderBoardStateMachineManager.LeaderBoardStates.LeaderBoardRewardState))
         {
             return true;
         }

@@ -208,7 +208,7 @@ public class LeaderboardResultsPopupV2 : PopupScreen
                 timerSetToActualTime              = true;
                 nextLbTimerPrefix.text = NEXT_LEADERBOARD_STARTS_IN_PREFIX;
                 TimeManager.Instance.RegisterTextComponentToBeUpdated(nextLbTimer, nextLbStartTimestamp,
-                                                                      TimeManager.TimerFormat.DHMNoSeperator, padZeroes: true, showZeroForDay:true);
+                                                                      TimeManager.TimerFormat.DHMNoSeperator);
             }
         }
 
@@ -265,14 +265,14 @@ public class LeaderboardResultsPopupV2 : PopupScreen
         // the current total; e.g. 1200 coins with a 300 prize starts the counter at 900 and ends
         // at 1200.
         coinsCounter.Init(Economy.Instance.TotalCoins - _reward);
-        CoinsCounter.RaiseCoinBurstAnimation(numberOfCoins: 50, startPosition: coinStack.transform.position,
-                                             coinsCounter: coinsCounter, onAnimationComplete: () =>
+        CoinsCounter.RaiseCoinBurstAnimation(50, coinStack.transform.position,
+                                             coinsCounter, () =>
                                              {
                                                  claimButton.gameObject.SetActive(false);
                                                  coinStack.gameObject.SetActive(false);
                                                  otherButtons.SetActive(true);
                                                  timerPanel.SetActive(true);
-                                             }, skipSoundEffect: true, effectDurationMultiplier: 1f, avoidParticleCreation: true, yOffset: 150f);
+                                             });
     }
 
     public void ShowLeaderboardScreenButtonClicked()

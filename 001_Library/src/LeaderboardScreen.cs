@@ -33,6 +33,21 @@ public class LeaderboardScreen : TweenedScreen
     {
         OnReinitializeRequested?.Invoke();
     }
+
+    private static event System.Action<bool> OnToggleBoosterPanel;
+    /// <summary>
+    /// Shows or hides the booster panel of the open leaderboard screen.
+    /// </summary>
+    public static void RaiseOnToggleBoosterPanel(bool show)
+    {
+        OnToggleBoosterPanel?.Invoke(show);
+    }
+
+    private void ToggleBoosterPanel(bool show)
+    {
+        if (_leaderBoosterPanel != null)
+            _leaderBoosterPanel.SetActive(show);
+    }
     #endregion
 
     #region Getters
@@ -90,6 +105,7 @@ public class LeaderboardScreen : TweenedScreen
         // Subscribed on every Initialize and removed in DoBeforeHide, so both must stay paired to
         // avoid duplicate reinitialisation.
         OnReinitializeRequested += ReinitializeScreen;
+        OnToggleBoosterPanel += ToggleBoosterPanel;
         Track.TrackCounter("main", "footer", "leaderboard", "view", source);
         PSEngineEvents.RaiseOnQueuePopups(TweenedScreenState.PostShow);
 
@@ -136,6 +152,7 @@ public class LeaderboardScreen : TweenedScreen
     public override void DoBeforeHide()
     {
         OnReinitializeRequested -= ReinitializeScreen;
+        OnToggleBoosterPanel -= ToggleBoosterPanel;
     }
     #endregion
 

@@ -200,7 +200,7 @@ public class LeaderboardScroll : MonoBehaviour, IBeginDragHandler, IEndDragHandl
                 _realPlayersList = new List<KeyValuePair<string, int>>(LeaderBoardDataManager.Instance.GetSortedLeaderboardList());
             }
 
-            limitedLeaderboardList =  _realPlayersList.GetRange(totalPlayersOnLeaderboard);
+            limitedLeaderboardList =  PSUtil.GetRange(_realPlayersList, totalPlayersOnLeaderboard);
 
         }
         else if (state == LeaderboardTab.TAB_STATE.FRIENDS)
@@ -209,7 +209,7 @@ public class LeaderboardScroll : MonoBehaviour, IBeginDragHandler, IEndDragHandl
             {
                 _allfriendsList = new List<KeyValuePair<string, int>>(LeaderBoardDataManager.Instance.GetSortedLeaderboardFriendsList(MAX_NO_OF_FRIENDS_TO_SHOW, !_hasNoFriends));
             }
-            limitedLeaderboardList  = _allfriendsList.GetRange(totalPlayersOnLeaderboard);
+            limitedLeaderboardList  = PSUtil.GetRange(_allfriendsList, totalPlayersOnLeaderboard);
 
         }
         else

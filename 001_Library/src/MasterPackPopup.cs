@@ -13,7 +13,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using static IAPManager;
-using static IAPOptimisationScreenshotHelper;
 using static UnityEngine.Purchasing.Product;
 
 /// <summary>

@@ -78,6 +78,12 @@ public class MiniStorePopup : PopupScreen
     public static void RaiseOnIapPackagePurchased(RectTransform coinImageRT, CoinsCounter _coinsCounter)
         => onIapPackagePurchased?.Invoke(coinImageRT, _coinsCounter);
 
+    /// <summary>
+    /// The mini store is offered instead of a coin video to players who have bought coins before.
+    /// </summary>
+    public static bool CanShowMiniStorePopup()
+        => Game.GameInstance != null && Game.GameInstance.IsPayer && IAPManager.instance != null;
+
     #region Mono
     private void Awake()
     {
@@ -182,7 +188,7 @@ public class MiniStorePopup : PopupScreen
                 // Shown only once the cooldown, in days converted to seconds, has passed since the
                 // last IAP purchase.
                 if (PSUtil.PassesBasicSyncChecks(Game.GameInstance.LastIapPurchaseTs,
-                        PSConstants.TimeConstants.SECONDS_IN_A_DAY * RuntimeWrapper.SpecailIapCooldownInDays))
+                        PSConstants.SECONDS_IN_DAY * RuntimeWrapper.SpecailIapCooldownInDays))
                 {
                     isPackageShown = true;
                     IAPPackage package = IAPManager.instance.GetCoinPackageFromId(IAPManager.SpecialIapPackage.productId);

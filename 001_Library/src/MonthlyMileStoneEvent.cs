@@ -65,6 +65,18 @@ public class MonthlyMileStoneEvent : ClassicEvent {
         return base.GetDaysRemaining();
     }
 
+    /// <summary>
+    /// Time left until the event ends, Duration days after its start; zero once it has passed.
+    /// </summary>
+    public TimeSpan GetTimeRemainingForEvent () {
+        if (EventServerData == null || EventContextData == null) {
+            return TimeSpan.Zero;
+        }
+        DateTime eventEnd = PSUtil.ConvertTimestampToDateTime(EventServerData.EventStartedDateTimeStamp).AddDays(EventContextData.Duration);
+        TimeSpan remaining = eventEnd - PSUtil.ConvertTimestampToDateTime(PSUtil.GetCurrentTimestamp());
+        return remaining > TimeSpan.Zero ? remaining : TimeSpan.Zero;
+    }
+
     public override void GrantRewardForToday () {
         if (EventServerData != null && EventContextData != null && InventoryManager.Instance != null) {
             int streakDay = EventServerData.ActiveStreakDay;

@@ -78,8 +78,8 @@ public class MotdCard : CarouselCard
 			string friendType = FriendsDataManager.FriendsDataManagerInstance.TypeOfFriend(_oppProfileData.RefId);
 
 			MultiPlayerGame.GameType gameType = _oppProfileData.IsBot
-				? MultiPlayerGame.GameType.WITH_BOT
-				: MultiPlayerGame.GameType.RANDOM;
+				? MultiPlayerGame.GameType.BOT
+				: MultiPlayerGame.GameType.REAL;
 
 			MultiPlayerGame.CreateNewGame(_oppProfileData
 				, gameType

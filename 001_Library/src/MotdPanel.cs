@@ -36,7 +36,7 @@ public class MotdPanel : MovePanel
         string source = Utility.RCS_MOTD;
         string pageId = Utility.RCS_MAIN;
         string typeOfFriend = FriendsDataManager.FriendsDataManagerInstance.TypeOfFriend(_oppProfileData.RefId);
-        var gameType = _oppProfileData.IsBot ? MultiPlayerGame.GameType.MotdBot : MultiPlayerGame.GameType.MOTD;
+        var gameType = _oppProfileData.IsBot ? MultiPlayerGame.GameType.BOT_MATCH_OF_THE_DAY : MultiPlayerGame.GameType.MATCH_OF_THE_DAY;
         MultiPlayerGame.CreateNewGame(_oppProfileData, gameType, MultiPlayerGame.BotGameType.NONE, true,
             MultiPlayerGame.GameCreationType.SELF_STARTED_MANUAL, false, false,
             MultiPlayerGame.GameboardGridType.GbDefault, false, false, source, pageId, typeOfFriend);

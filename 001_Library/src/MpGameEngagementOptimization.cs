@@ -194,14 +194,14 @@ public class MpGameEngagementOptimization
                                     profileData
                                     ,gameType
                                     ,botGameType
-                                    ,isChallanging          : false
-                                    ,gameCreationType       : MultiPlayerGame.GameCreationType.SELF_STARTED_AUTOMATIC_IN_BACKGROUND
-                                    ,localNotif             : false
-                                    ,isChatEnabled          : false
-                                    ,gridType               : MultiPlayerGame.GameboardGridType.GbDefault
-                                    ,instantGameOnlinePlayer: false
-                                    ,shouldTrack            : true
-                                    ,trackingExtraData      : new object[] {trackingContext, trackingSubContext, trackingRefId}
+                                    ,false
+                                    ,MultiPlayerGame.GameCreationType.SELF_STARTED_AUTOMATIC_IN_BACKGROUND
+                                    ,false
+                                    ,false
+                                    ,MultiPlayerGame.GameboardGridType.GbDefault
+                                    ,false
+                                    ,false
+                                    ,trackingContext, trackingSubContext, trackingRefId
                                      );
 
         if(mpGame == null)

@@ -15,7 +15,7 @@ public class MpGamePanel : MonoBehaviour
     {
         if (mp == null || mp.CurrentPlayer == null || mp.OpponentPlayer == null)
         {
-            PSGameUtil.LoggerError("MpGamePanel", "Error in initialization");
+            PSGameUtil.LoggerError("MpGamePanel", "Init", "Error in initialization");
             return;
         }
         gameId.text = mp.GameId;

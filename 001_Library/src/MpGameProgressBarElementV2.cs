@@ -1,5 +1,5 @@
 using DG.Tweening;
-using MultiPlayerGame;
+using static MultiPlayerGame;
 using WELREREN;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-using MultiPlayerGame;
+using static MultiPlayerGame;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -12,9 +12,9 @@ public class MpGameProgressBarV2 : MonoBehaviour
     /// Kept from Init so UpdateProgressBar can read the round number later; UpdateProgressBar
     /// assumes Init has run first.
     /// </summary>
-    MultiPlayerGame.MultiPlayerGame _mpGame;
+    MultiPlayerGame _mpGame;
     public MpGameProgressBarElementV2[] ProgressBarElements { get => _progressBarElements; }
-    public void Init(MultiPlayerGame.MultiPlayerGame mpGame)
+    public void Init(MultiPlayerGame mpGame)
     {
         _mpGame = mpGame;
 

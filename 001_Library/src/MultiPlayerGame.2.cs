@@ -5,10 +5,8 @@ using UnityEngine;
 using StateMachine;
 using Appccelerate.StateMachine.Persistence;
 using Appccelerate.StateMachine.Syntax.On;
-using PS.WordBlitz.Authentication;
 using JetBrains.Annotations;
 using Newtonsoft.Json;
-using PS.CrosswordX.MultiPlayer;
 
 public partial class MultiPlayerGame : IStateMachineSaver<StateMachineManager.GameStates, StateMachineManager.Events>, IStateMachineLoader<StateMachineManager.GameStates, StateMachineManager.Events>,
                                IComparable<MultiPlayerGame>, IEqualityComparer<MultiPlayerGame>
@@ -567,7 +565,7 @@ public partial class MultiPlayerGame : IStateMachineSaver<StateMachineManager.Ga
                     // Against a bot, the local turn completes and the turn passes in a single
                     // event. Against a friend, the turn is handed to the opponent and the client
                     // waits.
-                    var gameState = Bot ? StateMachineManager.Events.PlayCompleteAndPass : StateMachineManager.Events.PassToOpponent;
+                    var gameState = Bot ? StateMachineManager.Events.PassToBot : StateMachineManager.Events.PassToOpponent;
                     stateManager.ApplyTurn(this, gameState);
                     break;
                 case StateMachineManager.GameStates.WaitForTurnState:

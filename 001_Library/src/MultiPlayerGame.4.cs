@@ -4,7 +4,6 @@ using Appccelerate.StateMachine.Infrastructure;
 using Appccelerate.StateMachine.Persistence;
 using System.Collections.Generic;
 using StateMachine;
-using TileTrail;
 using UnityEngine;
 
 /// <summary>

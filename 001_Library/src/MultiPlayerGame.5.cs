@@ -11,9 +11,7 @@ using Appccelerate.StateMachine.Persistence;
 using UnityEngine.Purchasing;
 using StateMachine;
 using StateMachine.GameStates;
-using StateMachineAndModel.Models.NetworkModels;
 using UnityEngine.Profiling;
-using Task = StateMachine.GameStates.Task;
 
 public partial class MultiPlayerGame : IStateMachineSaver<StateMachineManager.GameStates, StateMachineManager.Events>,
     IStateMachineLoader<StateMachineManager.GameStates, StateMachineManager.Events>, IComparable<MultiPlayerGame>,
@@ -761,7 +759,7 @@ public partial class MultiPlayerGame : IStateMachineSaver<StateMachineManager.Ga
 
     public virtual Game.LEVEL FetchPlayerLevel()
     {
-        if (GameSimulationType != GameSimulationTypeEnum.NOT_RUNNING)
+        if (GameSimulationType != GameSimulationTypeEnum.NONE)
         {
             return FetchPlayerLevelForSimulatedGame();
         }
@@ -839,7 +837,7 @@ public partial class MultiPlayerGame : IStateMachineSaver<StateMachineManager.Ga
                         }
                         int score = CalculateRowScore(winWord, i, PlayerType.PLAYER, false);
 
-                        if (GameSimulationType != GameSimulationTypeEnum.NOT_RUNNING)
+                        if (GameSimulationType != GameSimulationTypeEnum.NONE)
                         {
                             var completeMoveCalculation = CalculateMoveToPlayForSimulatedGame(score, playerScore,
                                 winWord, i,

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Text;
 using Rand = UnityEngine.Random;
 using Debug = UnityEngine.Debug;
-using Appccelerate.StateMachine.AsyncMachine;
 using I2.Loc;
 using Sirenix.OdinInspector;
 using UnityEngine;
@@ -12,7 +11,6 @@ using Appccelerate.StateMachine;
 using Appccelerate.StateMachine.Persistence;
 using System.Linq;
 using StateMachine;
-using PlayfabAuthLbContract = Leaderboard.PlayfabAuthLbContract;
 using Newtonsoft.Json.Linq;
 
 /// <summary>
@@ -506,7 +504,8 @@ public partial class MultiPlayerGame : IStateMachineSaver<StateMachineManager.Ga
     {
         BOT_STARTED,
         SELF_STARTED_MANUAL,
-        SELF_STARTED_AUTOMATIC_IN_BACKGROUND
+        SELF_STARTED_AUTOMATIC_IN_BACKGROUND,
+        USER_DECLINED
     }
 
     public enum GameSimulationTypeEnum
@@ -653,9 +652,9 @@ public partial class MultiPlayerGame : IStateMachineSaver<StateMachineManager.Ga
             get => _gameStatus;
             set
             {
-                // Setting the same state again is ignored, except for Idle, which is always
+                // Setting the same state again is ignored, except for NotSet, which is always
                 // written.
-                if (_gameStatus != StateMachineManager.GameStates.Idle && _gameStatus == value)
+                if (_gameStatus != StateMachineManager.GameStates.NotSet && _gameStatus == value)
                 {
                     return;
                 }

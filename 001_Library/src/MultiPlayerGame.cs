@@ -1,4 +1,3 @@
-using PigeonCross.Scripts;
 using Facebook.Unity;
 using System;
 using System.Collections;

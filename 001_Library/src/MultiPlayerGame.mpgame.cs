@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using ServiceUtils;
 using Appccelerate.StateMachine;
 using Appccelerate.StateMachine.Persistence;
 using StateMachine;
@@ -810,7 +809,7 @@ public partial class MultiPlayerGame : IStateMachineSaver<StateMachineManager.Ga
 
             // For bot games the bot's rack is logged too. Round numbers are the next round, last
             // played plus one.
-            if (this._botGameType != BotGameType.Unknown)
+            if (this._botGameType != BotGameType.NONE)
             {
                 string botGameType = "multi_bot";
                 if (this._botGameType == BotGameType.BOT_INSTANT)

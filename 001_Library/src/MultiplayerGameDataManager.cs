@@ -29,6 +29,7 @@ public class MultiplayerGameDataManager : BaseMonoGameDataManager
 		DIRTY_GAMES,
 		BOT_STARTED_GAMES,
 		SOLO_BOT_GAMES,
+		NEWLY_SEND_MATCH_REQUEST,
 	}
 
 	public enum ResultGamePriorty
@@ -2180,6 +2181,33 @@ public class MultiplayerGameDataManager : BaseMonoGameDataManager
 			retVal = new List<MultiPlayerGame>(MpGameDictionary[MpListType.YOUR_MOVE]);
 		}
 		return retVal;
+	}
+
+	/// <summary>
+	/// Challenges are your-move games the player has not accepted yet.
+	/// </summary>
+	public int GetChallengeGamesCount()
+	{
+		return GetYourMoveMpGamesList().FindAll(game => game != null && !game.IsAcceptedGame()).Count;
+	}
+
+	public void ForceSortYourMoveGamesList()
+	{
+		if (MpGameDictionary.ContainsKey(MpListType.YOUR_MOVE))
+		{
+			Tuple<List<MultiPlayerGame>, List<string>> sorted = SortYourMoveGames(MpGameDictionary[MpListType.YOUR_MOVE]);
+			MpGameDictionary[MpListType.YOUR_MOVE] = sorted.Item1;
+			MpGameIdDictionary[MpListType.YOUR_MOVE] = sorted.Item2;
+		}
+	}
+
+	/// <summary>
+	/// Bot-started games (ids with "nogid") in the your-move list with the given id.
+	/// </summary>
+	public List<MultiPlayerGame> GetNogidBotStartedMpgamesFromYourMoveList(string gameId)
+	{
+		return GetYourMoveMpGamesList().FindAll(game => game != null && game.GameId == gameId && game.GameId.Contains("nogid")
+			&& game.CreationType == MultiPlayerGame.GameCreationType.BOT_STARTED);
 	}
 	public List<MultiPlayerGame> GetTheirMoveMpGameList()
 	{

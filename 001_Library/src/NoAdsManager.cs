@@ -233,7 +233,7 @@ public class NoAdsManager
 		if (iAPPackage.totalGrantValue > 0)
 		{
 			Economy.Instance.AddCoins(iAPPackage.totalGrantValue, "purchase", iAPPackage.price.Substring(1).Trim(), iAPPackage.dollarPrice.Substring(1).Trim());
-			CoinsCounter.RaiseOnRefreshEconomy(within_gameplay:false);
+			CoinsCounter.RaiseOnRefreshEconomy(false);
 		}
 
 		LastScreenShownTimes.Instance.ResetTotalShownCountForScreen<NoAdsPackagePopup>();

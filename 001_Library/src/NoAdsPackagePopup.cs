@@ -5,6 +5,7 @@ using ZallaVan;
 using WELREREN;
 using StateMachine;
 using UnityEngine;
+using WellaLor;
 
 using k = Constants.k;
 

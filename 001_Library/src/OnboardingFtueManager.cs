@@ -297,7 +297,7 @@ public class OnboardingFtueManager
         }
 
 		Economy.Instance.AddCoins(ONBOARDING_STEP3_COIN_GRANT_VALUE, "earn", "free_coins");
-		CoinsCounter.RaiseOnRefreshEconomy(within_gameplay: true);
+		CoinsCounter.RaiseOnRefreshEconomy(true);
 		PlayerPrefs.SetInt("FTUE_STEP3_COIN_GRANT", 1);
 		PlayerPrefs.Save();
 	}

@@ -4,6 +4,7 @@ using DG.Tweening;
 using WELREREN;
 using TMPro;
 using UnityEngine;
+using WellaLor;
 using UnityEngine.UI;
 
 /// <summary>
@@ -233,12 +234,12 @@ public class OpponentProfileStatsPopupV2 : BaseDealsAndSalesPopup
         _opponentProfileImage.Setup(_opponentProfileData, false, false);
         _opponentName.text = _opponentProfileData.Name;
 
-        string word = _opponentProfileData.HighestScoreWord;
-        string score = _opponentProfileData.HighestWordScore.ToString();
+        string word = WordListManager.GetWordForIndex(_opponentProfileData.BestWordId);
+        string score = _opponentProfileData.BestWordScore.ToString();
 
         // Bots always show the highest-scoring word section; real players only when their best
         // word scored above zero.
-        if (_opponentProfileData.IsBot || (_opponentProfileData.HighestWordScore != 0 && !_opponentProfileData.IsBot))
+        if (_opponentProfileData.IsBot || (_opponentProfileData.BestWordScore != 0 && !_opponentProfileData.IsBot))
         {
             _highestScoringWordSection.SetActive(true);
             _highestScoringWord.Init(word, score, false);

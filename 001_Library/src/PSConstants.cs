@@ -214,7 +214,27 @@ public class PSConstants
     public const string TRACK_VIEW = "view";
     public const string TRACK_NETWORK_ERROR = "network_error";
     public const string TRACK_RESPONSE_ERROR = "response_error";
+
+    public const string TRACKING_F_SESSION = TRACK_SESSION;
+    public const string TRACKING_F_USER = "user";
+    public const string TRACKING_F_PUSH = "push";
+    public const string TRACKING_F_DEBUG = TRACK_DEBUG;
+    public const string TRACKING_ACT_CLICK = TRACK_CLICK;
+    public const string TRACKING_ACT_APP_LAUNCH = "app_launch";
+    public const string TRACKING_ACT_APP_PAUSE = "app_pause";
+    public const string TRACKING_ACT_APP_RESUME = "app_resume";
+    public const string TRACKING_ATPN_INGAME = "ingame";
+    public const string YOUR_TURN_LENGTH = "your_turn";
+    public const string NEXT_GAME_LENGTH = "next_game";
+    public const string FTUE_TRACKING_F = "ftue";
+    public const string FTUE_STEP_4_ACT = "step_4";
+    public const string FTUE_GAME_START_TRACK = "game_start";
+    public const string FB_CONNECT_ACTION_TRACK = "fb_connect";
     // TRACKING STRINGS
+
+    public const string EMPTY_STRING = "";
+    public const string TRUE_STRING = "true";
+    public const string IOS_INTERNET_CHECK_URL = PING_URL;
 
     public const string ANDROID_CLASS_PSUTIL = "in.obsario.common.PSUtil";
 

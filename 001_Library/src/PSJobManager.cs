@@ -102,7 +102,7 @@ public class PSJobManager : MonoBehaviour {
         PSDummyManager dummyRoot = JobManager.gameObject.AddComponent<PSDummyManager>();
         dummyRoot.SetId(PSJobManager.JOB_ROOT);
         _managers[PSJobManager.JOB_ROOT] = dummyRoot;
-        dummyRoot.RegisterComponent(new List<string>(), PSGameUtil.LoadContentActionType.OnGameLoad);
+        dummyRoot.RegisterComponent(new List<string>(), PSGameUtil.LoadContentActionType.OnGameLoad, PSConstants.CONTROLLER_NONE);
 
         Debug.Log("Starting Initialization");
         _jobInitialize = new JobInitialize(_managers, _dependenciesFromTo);

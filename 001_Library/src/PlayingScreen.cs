@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Firebase.FirestoreProject.Managers;
 using JuicedPackage.StateMachine;
 using Newtonsoft.Json;
 using WellaLor;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using PS;
 using PS.Attributions;
-using Unity.Services.Core.Environments.Internal;
 using UnityEngine;
 
 [Serializable]

@@ -1,4 +1,4 @@
-using Game;
+using static Game;
 using WELREREN;
 using TMPro;
 using UnityEngine;

@@ -29,7 +29,7 @@ public class ProfileManager : BaseGameDataManager
     private HashSet<string> profilesToSync = new HashSet<string>();
 
     //required for loading in order of priority.
-    private PriorityQueue<string> profilesToSyncQueue = new PriorityQueue<string>();
+    private PriorityQueue<string, int> profilesToSyncQueue = new PriorityQueue<string, int>();
 
     private bool botStatsUpdated = false;
 
@@ -169,7 +169,7 @@ public class ProfileManager : BaseGameDataManager
 
             foreach (var profile in profileMap)
             {
-                profilesObj.AddField(profile.Key, profile.Value.SaveContent());
+                profilesObj.AddField(profile.Key, profile.Value.SaveContent(true));
             }
 
             jObj.AddField(PROFILE_KEY, profilesObj);
@@ -236,7 +236,7 @@ public class ProfileManager : BaseGameDataManager
         lastImpFieldsSyncTime = 0;
         lastSyncTimeForProfile = new Dictionary<string, long>();
         profiles_requested_queue =  new HashSet<string>();
-        profilesToSyncQueue = new PriorityQueue<string>();
+        profilesToSyncQueue = new PriorityQueue<string, int>();
         return jObj;
     }
 
@@ -277,7 +277,7 @@ public class ProfileManager : BaseGameDataManager
         // callbacks fill them again. CleanupProfiles then drops every non-bot profile that nobody
         // added this time.
         profilesToSync.Clear();
-        profilesToSyncQueue  = new PriorityQueue<string>();
+        profilesToSyncQueue  = new PriorityQueue<string, int>();
 
         if(addProfiles != null){
             addProfiles();
@@ -803,7 +803,7 @@ public class ProfileManager : BaseGameDataManager
         }
     }
 
-    public PriorityQueue<string> GetPriorityQueue(){
+    public PriorityQueue<string, int> GetPriorityQueue(){
         return profilesToSyncQueue;
     }
 

@@ -4,6 +4,7 @@ using DG.Tweening;
 using I2.Loc;
 using ZallaVan;
 using WELREREN;
+using WellaLor;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using common_infra.Unity.Sytezo.DataModels;
 using WELREREN;
-using Tracking;
+using static Tracking;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,6 @@
 using ZallaVan;
 using WELREREN;
-using Tracking;
+using static Tracking;
 using UnityEngine;
 using UnityEngine.UI;
 

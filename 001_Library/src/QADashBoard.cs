@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using DG.Tweening;
-using PSGameManager;
+using static PSGameManager;
 using UnityEngine;
 using UnityEngine.UI;
 using WellaLor;

@@ -354,6 +354,14 @@ public class QuestCenterController : MonoBehaviour
         return areAllDailyQuestsForTodayCompletedOrClaimed;
     }
 
+    /// <summary>
+    /// Daily quest progress can be shown while the quests are unlocked and some are still open.
+    /// </summary>
+    public static bool CanShowDailyQuestProgressFlow()
+    {
+        return instance != null && instance.IsDailyQuestUnlocked() && !instance.AreAllDailyQuestsForTodayCompletedOrClaimed();
+    }
+
     public bool IsAnyDailyQuestRewardClaimable()
     {
         if (_dailyQuestList != null)

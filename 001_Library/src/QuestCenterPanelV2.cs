@@ -192,7 +192,7 @@ public class QuestCenterPanelV2 : MonoBehaviour
 
             Sprite sp = null;
 
-            _questCenterPanelStruct.QuestIcon.sprite = WordOnAssetLoader.LoadAsset(sp,
+            _questCenterPanelStruct.QuestIcon.sprite = (Sprite)WordOnAssetLoader.LoadAsset(sp,
                 PSAssetLoader.AssetTypes.ASSET_TYPE_SPRITE,
                 iconSpriteName, "questcenterv2", true);
         }
@@ -388,7 +388,7 @@ public class QuestCenterPanelV2 : MonoBehaviour
     private void SetupCoinStackImage()
     {
         string coinStackSpriteString = GetCoinStackSpriteName();
-        _questCenterPanelStruct.CoinStackImage.sprite = WordOnAssetLoader.LoadAsset(_questCenterPanelStruct.CoinStackImage.sprite,
+        _questCenterPanelStruct.CoinStackImage.sprite = (Sprite)WordOnAssetLoader.LoadAsset(_questCenterPanelStruct.CoinStackImage.sprite,
             PSAssetLoader.AssetTypes.ASSET_TYPE_SPRITE,
             coinStackSpriteString, "artbundlev2", true);
     }
@@ -610,10 +610,10 @@ public class QuestCenterPanelV2 : MonoBehaviour
                                 MultiPlayerGame.BotGameType.BOT_INSTANT,
                                 true,
                                 MultiPlayerGame.GameCreationType.SELF_STARTED_MANUAL,
-                                isQuickGame: true,
-                                isCoinGame: false,
+                                true,
+                                false,
                                 MultiPlayerGame.GameboardGridType.GbDefault,
-                                isChallengeGameplayQuest: false,
+                                false,
                                 false, otherValues
                                 );
         }

@@ -23,7 +23,7 @@ public class RateUsDummyPopup
                EngagementMetrics.Instance.GetTotalTurnsPlayedToday() >= 1 &&
                PSUtil.PassesBasicSyncChecks(lastShownTs, 259200L) &&
                Game.GameInstance.LastRatedBuildVersion < Util.GetVersionCode() &&
-               Game.GameInstance.CalculateDaysSinceInstall(false) >= 1;
+               Game.GameInstance.CalculateDaysSinceInstall() >= 1;
     }
 
     public static void TriggerAlternateCallback()

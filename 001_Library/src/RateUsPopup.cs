@@ -122,7 +122,7 @@ public class RateUsPopup : PopupScreen
         {
             if (_rateUsFeedbackTogglePanelPrefab == null)
             {
-                GameObject togglePanelAsset = WordOnAssetLoader.LoadAsset<GameObject>(_rateUsFeedbackTogglePanelPrefab, PSAssetLoader.AssetTypes.ASSET_TYPE_GAMEOBJECT, RATE_US_TOGGLE_PREFAB_NAME, "rateusbundle");
+                GameObject togglePanelAsset = (GameObject)WordOnAssetLoader.LoadAsset(_rateUsFeedbackTogglePanelPrefab, PSAssetLoader.AssetTypes.ASSET_TYPE_GAMEOBJECT, RATE_US_TOGGLE_PREFAB_NAME, "rateusbundle");
                 _rateUsFeedbackTogglePanelPrefab = togglePanelAsset != null ? togglePanelAsset.GetComponent<RateUsFeedbackTogglePanel>() : null;
             }
             return _rateUsFeedbackTogglePanelPrefab;
@@ -463,7 +463,7 @@ public class RateUsPopup : PopupScreen
         {
             if (unratedOwlSprite == null)
             {
-                unratedOwlSprite = WordOnAssetLoader.LoadAsset<Sprite>(unratedOwlSprite, PSAssetLoader.AssetTypes.ASSET_TYPE_SPRITE, UNRATED_OWL_SPRITE_ASSET_NAME, "rateusbundle");
+                unratedOwlSprite = WordOnAssetLoader.LoadAsset(unratedOwlSprite, PSAssetLoader.AssetTypes.ASSET_TYPE_SPRITE, UNRATED_OWL_SPRITE_ASSET_NAME, "rateusbundle") as Sprite;
             }
             return unratedOwlSprite;
         }
@@ -472,7 +472,7 @@ public class RateUsPopup : PopupScreen
             int ratedOwlSpriteArrayIndex = _currentSelectedRating - 1;
             if (ratedOwlSprites[ratedOwlSpriteArrayIndex] == null)
             {
-                ratedOwlSprites[ratedOwlSpriteArrayIndex] = WordOnAssetLoader.LoadAsset<Sprite>(ratedOwlSprites[ratedOwlSpriteArrayIndex], PSAssetLoader.AssetTypes.ASSET_TYPE_SPRITE, OWL_SPRITE_ASSET_NAMES[ratedOwlSpriteArrayIndex], "rateusbundle");
+                ratedOwlSprites[ratedOwlSpriteArrayIndex] = WordOnAssetLoader.LoadAsset(ratedOwlSprites[ratedOwlSpriteArrayIndex], PSAssetLoader.AssetTypes.ASSET_TYPE_SPRITE, OWL_SPRITE_ASSET_NAMES[ratedOwlSpriteArrayIndex], "rateusbundle") as Sprite;
             }
             return ratedOwlSprites[_currentSelectedRating - 1];
         }

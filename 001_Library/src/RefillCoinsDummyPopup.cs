@@ -41,7 +41,7 @@ public class RefillCoinsDummyPopup : MonoBehaviour
     {
         bool result = true;
         // Not offered over the gameboard screen on top, nor on the install day.
-        if (PSScreenManager.GetTopMostTweenedScreen() is DbhGameboardScreen || Game.GameInstance.CalculateDaysSinceInstall(false) == 0 )
+        if (PSScreenManager.GetTopMostTweenedScreen() is DbhGameboardScreen || Game.GameInstance.CalculateDaysSinceInstall() == 0 )
         {
             result = false;
         }

@@ -31,7 +31,7 @@ public class RefillCoinsPopup : PopupScreen
         {
             if (_coinStackSprite == null)
             {
-                _coinStackSprite = WordOnAssetLoader.LoadAsset<Sprite>(_coinStackSprite, PSAssetLoader.AssetTypes.ASSET_TYPE_SPRITE, COINSTACK_SPRITE_NAME, "common");
+                _coinStackSprite = WordOnAssetLoader.LoadAsset(_coinStackSprite, PSAssetLoader.AssetTypes.ASSET_TYPE_SPRITE, COINSTACK_SPRITE_NAME, "common") as Sprite;
             }
             return _coinStackSprite;
         }

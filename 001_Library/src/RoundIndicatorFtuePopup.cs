@@ -1,6 +1,7 @@
 using System.Collections;
 using DG.Tweening;
 using WellaLor;
+using StateMachine;
 using UnityEngine;
 
 public class RoundIndicatorFtuePopup : BaseFtuePopup

@@ -1,4 +1,5 @@
 using System;
+using Match3;
 using System.Collections.Generic;
 using Facebook.MiniJSON;
 using PelmeRia;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Match3;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -3292,6 +3293,40 @@ public class RuntimeWrapper : BaseGameDataManager
     private static NewLeaderboardBoosterPricing _newLeaderboardBoosterPricing;
     public static NewLeaderboardBoosterPricing NewLeaderboardBoosterPricing => _newLeaderboardBoosterPricing;
 
+    /// <summary>
+    /// The first leaderboard booster's pricing, with the same fallback as the parse below.
+    /// </summary>
+    public static BoosterPricing BoosterPricing =>
+        _newLeaderboardBoosterPricing.boosterPricingMap != null && _newLeaderboardBoosterPricing.boosterPricingMap.ContainsKey(0)
+            ? _newLeaderboardBoosterPricing.boosterPricingMap[0]
+            : new BoosterPricing { price = 1000, boostedGames = 3 };
+
+    /// <summary>
+    /// Remote-config values stored as JSON under their runtime key (field names as in RemoteConfig.cs).
+    /// A missing or unreadable value gives the fallback.
+    /// </summary>
+    private static T GetRuntimeJson<T>(string key, T fallback)
+    {
+        string runtimeString = GetRuntimeString(key);
+        if (string.IsNullOrEmpty(runtimeString))
+            return fallback;
+        try
+        {
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<T>(runtimeString);
+        }
+        catch (Exception e)
+        {
+            PSGameUtil.LogException("RuntimeWrapper", "GetRuntimeJson", "Exception while parsing runtime: " + key, e);
+            return fallback;
+        }
+    }
+
+    public static FtueGamePrompt FtueGamePrompt => GetRuntimeJson("ftue_game_prompt", new FtueGamePrompt());
+    public static NotifGameAccept NotifGameAccept => GetRuntimeJson("notif_game_accept", new NotifGameAccept { value = 1 });
+    public static FTUESkipStruct FTUESkipStruct => GetRuntimeJson("ftue_skip", new FTUESkipStruct());
+    public static GameboardW2eUnlockStruct GameboardW2eUnlock => GetRuntimeJson("gameboard_w2e_unlock", new GameboardW2eUnlockStruct { moves = 15 });
+    public static InAppUpdate InAppUpdate => GetRuntimeJson("in_app_update", new InAppUpdate { minBuild = new int[2], maxBuild = new int[2] });
+
     private static void CreateNewLeaderboardBoosterRuntime()
     {
         bool isExceptionCaughtWhileParsingRuntime = false;
@@ -3584,7 +3619,7 @@ public class RuntimeWrapper : BaseGameDataManager
 		}
 	}
 	
-	private RuntimeWrapper(long syncDuration) : base(syncDuration)
+	protected RuntimeWrapper(long syncDuration = 0) : base(syncDuration)
 	{
 	
 	}

@@ -273,7 +273,7 @@ public class ScrollViewController : MonoBehaviour, IBeginDragHandler, IDragHandl
             // where it was grabbed without jumping. Neighbours are placed one Screen.width to
             // either side in screen space.
             RectTransformUtility.ScreenPointToLocalPointInRectangle(pages[currentPageID], eventData.position, null, out touch);
-            Vector2 normTouch = pages[currentPageID].rect.PointToNormalized(touch);
+            Vector2 normTouch = Rect.PointToNormalized(pages[currentPageID].rect, touch);
             if (previousPgaeID != nullConstant)
             {
                 pages[previousPgaeID].pivot = new Vector2(normTouch.x, 0.5f);

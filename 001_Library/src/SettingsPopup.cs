@@ -57,7 +57,7 @@ public class SettingsPopup : BaseSystemPopup
             return;
         }
 
-        SoundController.instance.ChangeSoundState((int)PSGameUtil.CommonUtil.SoundState.ON);
+        SoundController.instance.ChangeSoundState(SoundController.SOUND_ON);
 
         Track.TrackCounter("dialog", "", "", "settings", "sound", "on", "", "", "");
     }
@@ -69,7 +69,7 @@ public class SettingsPopup : BaseSystemPopup
             return;
         }
 
-        SoundController.instance.ChangeSoundState((int)PSGameUtil.CommonUtil.SoundState.OFF);
+        SoundController.instance.ChangeSoundState(SoundController.SOUND_OFF);
 
         Track.TrackCounter("dialog", "", "", "settings", "sound", "off", "", "", "");
     }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
-using Constants = StateMachine.StateMachineManager.Constants;
+using StateMachine;
 using GameStates = StateMachine.StateMachineManager.GameStates;
 
 /// <summary>
@@ -130,7 +130,7 @@ public class SoloMultiPlayerGame : MultiPlayerGame
         Game.GameInstance.UpdateGameCreated();
         IsPlayingAsOpponent = false;
         CurrentPlayer = new PlayerMetaData(UserWrapper.Instance.SyncId, Game.GameInstance.Name, UserWrapper.Instance.Fbbid);
-        OpponentPlayer = new PlayerMetaData(botToPlaySoloMpGame.RefId, botToPlaySoloMpGame.Name);
+        OpponentPlayer = new PlayerMetaData(botToPlaySoloMpGame.RefId, botToPlaySoloMpGame.Name, "");
         Bot = true;
         GetGameType = GameType.SOLO_BOT;
         // The "_nogid_" marker makes SyncToServer send startSoloMpGame for this game. Splitting
@@ -371,7 +371,7 @@ public class SoloMultiPlayerGame : MultiPlayerGame
             IsPlayingAsOpponent = UserWrapper.Instance.SyncId != playerId;
             // The opponent's previous move type is recorded before its meta is replaced, so a
             // change to ACCEPTGAME can be spotted below.
-            var oldMoveType = OpponentPlayer != null && OpponentPlayer.LastPlayedMove != null ? OpponentPlayer.LastPlayedMove.LastMoveType : MoveType.TILE_DROP;
+            var oldMoveType = OpponentPlayer != null && OpponentPlayer.LastPlayedMove != null ? OpponentPlayer.LastPlayedMove.LastMoveType : MoveType.NONE;
             if (IsPlayingAsOpponent)
             {
                 if (localCopy || CurrentPlayer == null)
@@ -634,7 +634,7 @@ public class SoloMultiPlayerGame : MultiPlayerGame
 
     public override Game.LEVEL FetchPlayerLevel()
     {
-        if (GameSimulationType != GameSimulationTypes.NONE)
+        if (GameSimulationType != GameSimulationTypeEnum.NONE)
         {
             return FetchPlayerLevelForSimulatedGame();
         }

@@ -128,7 +128,7 @@ public class SoloSeriesHowToPlayPopup : PopupScreen
         {
             // The panel starts at the info button's world position with zero scale, then moves to
             // anchored position zero while growing to full size over INTRO_ANIMATION_DURATION.
-            RectTransform infoButtonRectTransform = (PSScreenManager.GetTopMostTweenedScreen() as BaseGameboardScreen).InfoButtonTransform;
+            RectTransform infoButtonRectTransform = (RectTransform)(PSScreenManager.GetTopMostTweenedScreen() as BaseGameboardScreen).InfoButtonTransform;
             panelRectTransform.position = infoButtonRectTransform.position;
             panelRectTransform.localScale = Vector3.zero;
 
@@ -147,7 +147,7 @@ public class SoloSeriesHowToPlayPopup : PopupScreen
         {
             // The top tweened screen is looked up again at close time and is assumed to still be
             // the gameboard; the cast yields null if another screen has been tweened on top.
-            RectTransform infoButtonRectTransform = (PSScreenManager.GetTopMostTweenedScreen() as BaseGameboardScreen).InfoButtonTransform;
+            RectTransform infoButtonRectTransform = (RectTransform)(PSScreenManager.GetTopMostTweenedScreen() as BaseGameboardScreen).InfoButtonTransform;
             panelRectTransform.DOMove(infoButtonRectTransform.position, OUTRO_ANIMATION_DURATION, false);
             // The callback is attached with OnKill, which fires on completion and also if the
             // tween is killed early, so the close flow finishes either way.

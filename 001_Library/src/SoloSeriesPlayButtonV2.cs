@@ -110,7 +110,7 @@ public class SoloSeriesPlayButtonV2 : MonoBehaviour
 
         // The screen is captured at Init time; every later tracking choice between game modes,
         // game over and next game uses this snapshot, not the screen on top at click time.
-        _baseScreen = WellaLor.PSScreenManager.GetTopMostBaseScreen();
+        _baseScreen = PSScreenManager.GetTopMostBaseScreen();
     }
 
     /// <summary>
@@ -251,11 +251,11 @@ public class SoloSeriesPlayButtonV2 : MonoBehaviour
 
         // This checks the top screen at the time of the call, which can differ from the
         // _baseScreen captured in Init.
-        if (WellaLor.PSScreenManager.IsTopBaseScreenOfType(typeof(GameModesScreen)))
+        if (PSScreenManager.IsTopBaseScreenOfType(typeof(GameModesScreen)))
         {
             screenType = "game_modes";
         }
-        else if (WellaLor.PSScreenManager.IsTopBaseScreenOfType(typeof(SoloSeriesGameOverScreen)))
+        else if (PSScreenManager.IsTopBaseScreenOfType(typeof(SoloSeriesGameOverScreen)))
         {
             screenType = "game_over_solo";
         }
@@ -374,7 +374,7 @@ public class SoloSeriesPlayButtonV2 : MonoBehaviour
 
         if (Economy.instance.TotalCoins < RuntimeWrapper.SoloSeriesRuntime.paidMatchCoinsCount)
         {
-            WellaLor.BaseScreen topMostBaseScreen = WellaLor.PSScreenManager.GetTopMostBaseScreen();
+            WellaLor.BaseScreen topMostBaseScreen = PSScreenManager.GetTopMostBaseScreen();
             // The flag is set before the popup's back handler runs, which lets that popup see the
             // click came from the solo panel.
             if (topMostBaseScreen is MoreGamesPopupNew || topMostBaseScreen is GameboardMoreGamesPopup)

@@ -1,5 +1,5 @@
 using DG.Tweening;
-using MultiPlayerGame;
+using static MultiPlayerGame;
 using WELREREN;
 using System;
 using UnityEngine;
@@ -22,7 +22,7 @@ public class SwapButtonV3 : MonoBehaviour
 
     private const float FREE_SWAP_TEXT_LEFT_OFFSET = 39.769f;
     private const float PAID_SWAP_TEXT_LEFT_OFFSET = 57.341f;
-    private MultiPlayerGame.MultiPlayerGame mpGame;
+    private MultiPlayerGame mpGame;
 
     /// <summary>
     /// Static events let any caller reach every live swap button; each instance subscribes in Awake
@@ -55,16 +55,16 @@ public class SwapButtonV3 : MonoBehaviour
     {
         if (!gameObject.activeSelf || !gameObject.activeInHierarchy)
             return;
-        if (args[0] is MultiPlayerGame.MultiPlayerGame)
+        if (args[0] is MultiPlayerGame)
         {
-            mpGame = (MultiPlayerGame.MultiPlayerGame)args[0];
+            mpGame = (MultiPlayerGame)args[0];
             InitSwapUi();
         }
     }
 
     private void InitSwapUi()
     {
-        int maxFreeSwapsAllowed = MultiPlayerGame.MultiPlayerGame.MaxFreeSwapsAllowed;
+        int maxFreeSwapsAllowed = MultiPlayerGame.MaxFreeSwapsAllowed;
         // Example: 3 allowed with 1 used leaves 2 free; used above the maximum gives a negative
         // count, used below zero gives a count above the maximum, and both fall to the paid
         // layout.
@@ -83,7 +83,7 @@ public class SwapButtonV3 : MonoBehaviour
             infoLayout.padding.left = 38;
             infoLayout.spacing = -8.22f;
             coinImage.SetActive(true);
-            infoText.text = MultiPlayerGame.MultiPlayerGame.MaximumCoinsForSwap.ToString();
+            infoText.text = MultiPlayerGame.MaximumCoinsForSwap.ToString();
             _swapTextRectTransform.anchoredPosition = new Vector2(PAID_SWAP_TEXT_LEFT_OFFSET, _swapTextRectTransform.anchoredPosition.y);
         }
         else

@@ -71,13 +71,13 @@ public class SytezoQuestsManager : BaseGameDataManager {
         return isQuestCenterInitialized;
     }
     
-    private void OnAppPaused() => _handler.OnAppPausedUnityThread();
+    private void OnAppPaused() => _handler.OnAppPausedUnityThread(null);
     /// <summary>
     /// Resume notifies the handler first, then asks for the quest list again.
     /// </summary>
     private void OnAppResumed()
     {
-        _handler.OnAppResumedUnityThread();
+        _handler.OnAppResumedUnityThread(null);
         GetQuestList();
     }
     
@@ -158,6 +158,23 @@ public class SytezoQuestsManager : BaseGameDataManager {
     
     public void ResetDailyQuestsComplete() {
         _handler.ResetDailyQuestsComplete();
+        PlayerPrefs.SetString(PREF_DQ_RESET_TS, PSUtil.GetCurrentTimestamp().ToString());
+    }
+
+    private const string PREF_DQ_RESET_TS = "dq_reset_ts";
+    private const string PREF_DQ_RESET_FLOW_SEEN_TS = "dq_reset_flow_seen_ts";
+
+    /// <summary>
+    /// The daily quest reset flow is owed when the quests were reset after it was last seen.
+    /// </summary>
+    public static bool CanShowDailyQuestResetFlow() {
+        long.TryParse(PlayerPrefs.GetString(PREF_DQ_RESET_TS), out long resetTs);
+        long.TryParse(PlayerPrefs.GetString(PREF_DQ_RESET_FLOW_SEEN_TS), out long seenTs);
+        return resetTs > seenTs;
+    }
+
+    public void UpdateDailyQuestResetFlowSeenTimeStamp() {
+        PlayerPrefs.SetString(PREF_DQ_RESET_FLOW_SEEN_TS, PSUtil.GetCurrentTimestamp().ToString());
     }
 
     public void XPromoQuestClicked(string questId) {

@@ -373,7 +373,7 @@ public class TimeManager : MonoBehaviour
     /// days are dropped, so a 1 day 2 hour span shows as 2h. MM and DHMNoSeperator have no branch
     /// and return an empty string.
     /// </summary>
-    public static string GetTimeFormatted(TimeSpan time, TimerFormat timerFormat, bool putSpaceBetweenSeparators = true)
+    public static string GetTimeFormatted(TimeSpan time, TimerFormat timerFormat, bool putSpaceBetweenSeparators = true, bool forceShowHrs = false)
     {
         StringBuilder builder = new StringBuilder();
         string timeText = "";
@@ -442,9 +442,9 @@ public class TimeManager : MonoBehaviour
         {
             SEP = " ";
 
-            // Under one hour only minutes are shown. Exactly one hour uses the singular suffix,
-            // for example 1hr 5m versus 2hrs 5m.
-            if (time.Hours >= 1)
+            // Under one hour only minutes are shown, unless forceShowHrs. Exactly one hour uses the
+            // singular suffix, for example 1hr 5m versus 2hrs 5m.
+            if (time.Hours >= 1 || forceShowHrs)
             {
                 builder.Append(time.Hours);
                 if (time.Hours > 1)

@@ -75,4 +75,19 @@ public class TogglePanelGroup <T> where T : TogglePanel
 
         return outList;
     }
+
+    public List<T> GetNonActiveTogglesList()
+    {
+        List<T> outList = new List<T>();
+
+        foreach(string key in _toggles.Keys)
+        {
+            if(!_activeToggleIDs.Contains(key))
+            {
+                outList.Add(_toggles[key]);
+            }
+        }
+
+        return outList;
+    }
 }

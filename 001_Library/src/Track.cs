@@ -56,6 +56,14 @@ public class Track : BaseMonoGameDataManager
 	private const string _REGEX_PATTERN_SANATIZE_TRACKING_DATA = @"[^a-zA-Z0-9_:^.]";
 	private const string _S3_UPLOAD_FILE_PREFIX = "track";
 
+	// Tracking values used by the game over screen.
+	public const string DIALOG = "dialog";
+	public const string GAME = "game";
+	public const string GAME_OVER = "game_over";
+	public const string VIEW = "view";
+	public const string GRANT = "grant";
+	public const string FAILED = "failed";
+
 
 
 	public const char TRACK_FIELD_SEPERATOR = ':';

@@ -14,7 +14,6 @@ using Newtonsoft.Json.Linq;
 using Obsario.Ads.ObsaRio.Scripts;
 using ZallaVan;
 using SetSynaxis;
-using Firebase.JobDispatcher;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.Purchasing;
@@ -326,7 +325,7 @@ public class UIController : MonoBehaviour
             // needs it before it starts.
             if (WordOnAssetLoader.ArtAssetBundle == null)
             {
-                WordOnAssetLoader.ArtAssetBundle = AssetLoader.LoadAssetBundle(PSConstants.ART_ASSET_BUNDLE_NAME);
+                WordOnAssetLoader.ArtAssetBundle = AssetLoader.LoadAssetBundle(WordOnAssetLoader.ART_BUNDLE);
             }
             // Each call adds another subscription; OnSequenceComplete removes one only when a
             // tracked sequence completes.
@@ -334,7 +333,7 @@ public class UIController : MonoBehaviour
             ActionSequenceManager.Instance.ExecuteSequence(FTUEManager.ACTION_SEQ_NAME_ONBOARDING);
             // This marks the economy change sequence, not the onboarding sequence it just started.
             FTUEManager.Instance.SetFTUEPlayed(FTUEManager.ACTION_SEQ_NAME_ECONOMY_CHANGE);
-            AdjustEventManager.FireAdjustEvent(PSConstants.GAMEMANIA_ADJUST_APP_TOKEN, PSConstants.FTUE_START, null);
+            AdjustEventManager.FireAdjustEvent(AdjustEventManager.FTUE_START, AdjustEventManager.NAME_FTUE_START, null);
         }
         
     }
@@ -1064,7 +1063,7 @@ public class UIController : MonoBehaviour
         return false;
     }
 
-    public bool CheckAndShowLeaderboardPopup(LeaderBoardStateMachineManager.LeaderBoardStates lbStatus)
+    public bool CheckAndShowLeaderboardPopup(LeaderBoardStateMachineManager.LeaderBoardStates? lbStatus = null)
     {
         bool statePopupObtained = false;
 
@@ -1095,9 +1094,9 @@ public class UIController : MonoBehaviour
         {
             LeaderBoardGenericState state = LeaderBoardStateMachineManager.Instance.AllStates[
                 LeaderBoardDataManager.Instance.CurrentLeaderBoard.LeaderBoardStatus];
-            // A popup is checked only when the requested status matches the current leaderboard
-            // status.
-            if (state != null && lbStatus == LeaderBoardDataManager.Instance.CurrentLeaderBoard.LeaderBoardStatus)
+            // A popup is checked only when the requested status, if any, matches the current
+            // leaderboard status.
+            if (state != null && (lbStatus == null || lbStatus == LeaderBoardDataManager.Instance.CurrentLeaderBoard.LeaderBoardStatus))
             {
                 statePopupObtained = state.CheckAndShowStatePopup();
             }
@@ -1150,6 +1149,12 @@ public class UIController : MonoBehaviour
     {
         // Throws if no screen has opened the bottom HUD yet.
         return _bottomNavHud.getQuestButtonTransform();
+    }
+
+    public Transform GetBottomNavFriendsButtonTransform()
+    {
+        // Throws if no screen has opened the bottom HUD yet.
+        return _bottomNavHud.GetFriendsButtonTransform();
     }
     
     /// <summary>

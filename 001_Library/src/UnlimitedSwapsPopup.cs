@@ -34,7 +34,7 @@ public class UnlimitedSwapsPopup : PopupScreen
     {
         // The "{minutes}" placeholder is replaced with the timer value as is, so a time of 30
         // reads "For 30 mins".
-        labelText.text = SWAPS_LABEL_TEXT.Replace("{minutes}", RuntimeWrapper.UnlimitedSwapsTimer.time.ToString());
+        labelText.text = SWAPS_LABEL_TEXT.Replace("{minutes}", Runtime.UnlimitedSwapsTimer.time.ToString());
         PlayPulseAnimation();
         // GetActiveEvent can return null when the event is not running; in that case the popup
         // still shows and tracks but grants nothing.

@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
 using Firebase.Analytics;
-using FB = commonInfra.Unity.ServerCommWrapper.FB;
 
 
 
@@ -24,7 +23,7 @@ public class User : UserWrapper
         PSEngineEvents.OnSyncToServer += RequestServerSync;
         PSEngineEvents.onAllEntititesRead += InitUserConfigForFlutterEngine;
         PSEngineEvents.onLoginFlowComplete += InitUserConfigForFlutterEngine;
-        GameEvents.OnUserConsentUpdated += UpdateUserConsent;
+        common_infra.Unity.PSPrivacyHelper.OnUserConsentUpdated += UpdateUserConsent;
         GameEvents.OnMultipleLoginPopupServerData += ServerDataCallback;
         
     }
@@ -34,7 +33,7 @@ public class User : UserWrapper
         PSEngineEvents.OnSyncToServer -= RequestServerSync;
         PSEngineEvents.onAllEntititesRead -= InitUserConfigForFlutterEngine;
         PSEngineEvents.onLoginFlowComplete -= InitUserConfigForFlutterEngine;
-        GameEvents.OnUserConsentUpdated -= UpdateUserConsent;
+        common_infra.Unity.PSPrivacyHelper.OnUserConsentUpdated -= UpdateUserConsent;
         GameEvents.OnMultipleLoginPopupServerData -= ServerDataCallback;
         
     }
@@ -70,11 +69,11 @@ public class User : UserWrapper
         }
     }
 
-    private void RequestServerSync(PSGameManager.IGameData manager, bool forceSave = false, PSConstants.ActionController actionController = PSConstants.ActionController.NONE)
+    private void RequestServerSync(PSGameManager.IGameDataManager manager, bool forceSave = false, string actionController = PSConstants.ACTION_NONE)
     {
         // Ignores requests meant for other managers and forced saves; only a plain sync of this
         // user is queued.
-        if (manager == (PSGameManager.IGameData)this && !forceSave)
+        if (manager == (PSGameManager.IGameDataManager)this && !forceSave)
             PSGameUtil.RequestedSyncToServer(this);
     }
 
@@ -105,11 +104,11 @@ public class User : UserWrapper
     public void ResetSyncAndFetchProgress()
     {
         var jm = PSJobManager.JobManager;
-        jm.ResetSync();
+        PSJobManager.ResetSyncComplete();
         PSEngineEvents.RaiseOnAllEntitiesReset();
         if (PSGameManager.gameManager.AllEntitiesRead && !PSJobManager.AllEntitiesSynced)
         {
-            jm.RestoreProgress();
+            PSJobManager.RunJobRestoreProgress();
         }
     }
 
@@ -157,7 +156,7 @@ public class User : UserWrapper
             // login.
             if (PSGameManager.gameManager.AllEntitiesRead && !PSJobManager.AllEntitiesSynced)
             {
-                PSJobManager.JobManager.RestoreProgress();
+                PSJobManager.RunJobRestoreProgress();
             }
         }
 
@@ -339,6 +338,16 @@ public class User : UserWrapper
 
         FbPermissions = finalPermistion.ToString();
     }
+
+    /// <summary>
+    /// The user's consent as the name of a UserConsentStatus value; empty until a choice is made.
+    /// </summary>
+    public string ConsentStatus { get; set; }
+
+    /// <summary>
+    /// The privacy policy state of an older client ("accepted" once accepted).
+    /// </summary>
+    public string PrivacyPolicyState { get; set; }
 
     public enum UserConsentStatus{
         Unknown = 0, Consented = 1, Denied = 2, 
@@ -649,7 +658,7 @@ public class NativeCallbackManager : MonoBehaviour
         bool.TryParse(data[0], out success);
         var reason = data[1];
 
-        GameEvents.RaiseOnUserConsentUpdated(success, reason);
+        common_infra.Unity.PSPrivacyHelper.RaiseOnUserConsentUpdated(success, reason);
         
     }
 

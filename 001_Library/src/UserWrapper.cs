@@ -10,7 +10,6 @@ using Facebook.Unity;
 using System.Linq;
 using com.adjust.sdk;
 using Firebase.Analytics;
-using Google.Impl;
 using Purchasing;
 using Newtonsoft.Json;
 #endregion
@@ -982,7 +981,7 @@ public class UserWrapper : BaseGameDataManager
     /// A new request contractor is created and sent in below subroutine
     /// </summary>
     /// <param name="daysLapsed">Total days lapsed can be ignored as of now</param>
-    private void SendDailyActivityEvent(int daysLapsed)
+    protected void SendDailyActivityEvent(int daysLapsed = 0)
     {
         JSONObject jObj = GetUserObject();
         jObj.AddField("v", "2");

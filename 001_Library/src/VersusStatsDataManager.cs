@@ -3,6 +3,7 @@ using ObsaRio.Common;
 using ObsaRio.Scripts;
 using System.Collections.Generic;
 using UnityEngine;
+using Match3;
 using DG.Tweening;
 using System;
 

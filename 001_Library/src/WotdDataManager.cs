@@ -64,6 +64,22 @@ public class WotdDataManager : BaseGameDataManager
 
     public DictionaryWord WOTD { get; private set; }
 
+    /// <summary>
+    /// Today's word-of-the-day progress; a new word starts it afresh, with every letter unused.
+    /// </summary>
+    public WotdData WotdData { get; private set; } = new WotdData();
+
+    public bool IsWotdFeatureUnlocked(bool forceUnlock) => forceUnlock || WOTD != null;
+
+    /// <summary>
+    /// Time left until the word changes, at the next midnight of the app's current time.
+    /// </summary>
+    public TimeSpan GetWotdRemainingTime()
+    {
+        DateTime now = PSUtil.ConvertTimestampToDateTime(PSUtil.GetCurrentTimestamp());
+        return now.Date.AddDays(1) - now;
+    }
+
     public void RegisterComponent(List<string> fileNames, PSGameUtil.LoadContentActionType type, string controller, string action)
     {
         PSGameUtil.MapComponentToContent(this, fileNames, type, controller, action);
@@ -88,6 +104,12 @@ public class WotdDataManager : BaseGameDataManager
             DictionaryManager.instance.GetWordInfo(word, (dictWord) =>
             {
                 WOTD = dictWord;
+                if (dictWord != null && WotdData.Wotd?.Word != dictWord.Word)
+                {
+                    WotdData = new WotdData { Wotd = dictWord };
+                    foreach (char letter in dictWord.Word ?? string.Empty)
+                        WotdData.LetterToTileStatusMap.Add(new KeyValuePair<string, WotdTileStatus>(letter.ToString(), WotdTileStatus.Unused));
+                }
                 
                 RaiseOnWOTDFetched();                
             });

@@ -1,4 +1,3 @@
-using IronSourceAdQuality.Scripts;
 
 // ReSharper disable once CheckNamespace
 public class AmazonAdNetworkBanner

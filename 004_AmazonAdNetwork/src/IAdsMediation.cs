@@ -88,7 +88,10 @@ public interface IBaseAdMediation
 
 public enum MediationType
 {
-    IronSource
+    IronSource,
+    // Names used by the older GameAdNetwork.
+    IRON_SOURCE = IronSource,
+    MOPUB,
 }
 
 public enum AdType
@@ -98,4 +101,12 @@ public enum AdType
     StaticInterstitial,
     VideoInterstitial,
     Rewarded,
+    // Names used by the older ad managers (GameAdNetwork, and GamesAdsManager before it moved to the
+    // names above) for the same ad types.
+    NONE = None,
+    UNDEFINED = None,
+    STATIC = StaticInterstitial,
+    INTERSTITIAL = StaticInterstitial,
+    VIDEO = VideoInterstitial,
+    VIDEO_INTERSTITIAL = VideoInterstitial,
 }

@@ -1,5 +1,4 @@
 using System;
-using IronSourceAdQuality.Scripts;
 
 
 /// <summary>

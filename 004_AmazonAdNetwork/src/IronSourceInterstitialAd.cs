@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using UnityEngine;
 
-using IronSourceAdQuality.Scripts;
 public class IronSourceInterstitialAd : AdUnit
 {
     public Action<string, string> OnInterstitialRequested;

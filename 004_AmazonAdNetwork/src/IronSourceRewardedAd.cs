@@ -1,6 +1,5 @@
 using System;
 
-using IronSourceAdQuality.Scripts;
 public class IronSourceRewardedAd : AdUnit
 {
     public Action<string> OnRewardedVideoClicked;

@@ -35,7 +35,7 @@ using UnityEngine;
             _ironSourcePriceCeilingObj = new IronSourcePriceCeiling(_ironSourceAdMediation);
             // Creates the Amazon and ad-type objects on the mediation object itself, so
             // InitFeatures can reach them later.
-            _ironSourceAdMediation.AmazonAdNetworkObj = new AmazonAdNetwork(_ironSourceAdMediation, instanceMediationDynamicConfig.IsTablet());
+            _ironSourceAdMediation.AmazonAdNetworkObj = new AmazonAdNetwork.AmazonAdNetwork(_ironSourceAdMediation, instanceMediationDynamicConfig.IsTablet());
             _ironSourceAdMediation.AdTypeInitializationObj = new AdTypeInitialization();
             
             _userBuildNum = instanceMediationDynamicConfig.VersionCode();

@@ -500,22 +500,22 @@ public class MopubAdMediation : BaseAdMediation
 
     private void InterstitalRequested(string adUnit)
     {
-        OnInterstitialRequested?.Invoke(adUnit);
+        OnInterstitialRequested?.Invoke(adUnit, "");
     }
 
     private void InterstitialLoaded(string adUnit)
     {
-        OnInterstitialLoaded?.Invoke(adUnit);
+        OnInterstitialLoaded?.Invoke(adUnit, "");
     }
 
     private void InterstitialShown(string adUnit)
     {
-        OnInterstitialShown?.Invoke(adUnit);
+        OnInterstitialShown?.Invoke(adUnit, "");
     }
 
     private void InterstitialFailed(string adUnit, string errorMsg)
     {
-        OnInterstitialAdLoadFailed?.Invoke(adUnit);
+        OnInterstitialAdLoadFailed?.Invoke(adUnit, errorMsg);
     }
 
     private void InterstitialDismissed(string adUnit)
@@ -559,12 +559,12 @@ public class MopubAdMediation : BaseAdMediation
 
     private void RewardedVideoShown(string adUnit)
     {
-        OnRewardedVideoShown?.Invoke(adUnit);
+        OnRewardedVideoShown?.Invoke(adUnit, "");
     }
 
     private void RewardedVideoFailed(string adUnit, string errorMsg)
     {
-        OnRewardedVideoLoadFailed?.Invoke(adUnit);
+        OnRewardedVideoLoadFailed?.Invoke(adUnit, errorMsg);
     }
 
     private void RewardedVideoClosed(string adUnit)

@@ -78,7 +78,7 @@ namespace Library
 			{
 				if(string.IsNullOrEmpty(User.UserInstance.ConsentStatus))
 				{
-					GameEvents.RaiseOnUserConsentUpdated(true, "");
+					common_infra.Unity.PSPrivacyHelper.RaiseOnUserConsentUpdated(true, "");
 				}
 				
 				return false;
@@ -119,7 +119,7 @@ namespace Library
 				Track.TrackCounter("dialog", "", "", "gdpr", "view", "", "", "", "");
 			}
 
-			PSScreenManager.ShowPopup<PrivacyPolicyPopup>().Init(country, Experiments.CCPA);
+			PSScreenManager.ShowPopup<PrivacyPolicyPopup>().Init();
 		}
 
 		public static void UpdateCountry(JSONObject j)
@@ -196,7 +196,7 @@ namespace Library
 
 			PSGameUtil.RequestSaveContent(User.UserInstance, false);
 
-			GameEvents.RaiseOnUserConsentUpdated(true, "");
+			common_infra.Unity.PSPrivacyHelper.RaiseOnUserConsentUpdated(true, "");
 		}
 
 		public static bool IsCurrentPrivacyAccepted()
@@ -264,7 +264,7 @@ namespace Library
 			keyValues.AddField("a", "privacy");
 
 			ConnectionWrapper conn = ConnectionWrapper.Conn;
-			conn.SendRequest(PSConstants.LOGIN_SERVER_REST, keyValues, null);
+			conn.SendRequest(PSConstants.LOGIN_SERVER_REST, keyValues);
 		}
 	}
 }

@@ -75,6 +75,29 @@ namespace Library.LocalNotifications
             return DateTime.Now.AddSeconds(7.0);
         }
 
+        /// <summary>
+        /// Runs when the player taps this notification; the tap data is its extra data.
+        /// </summary>
+        public virtual void HandleNotifClick(JObject notifData)
+        {
+        }
+
+        /// <summary>
+        /// The native class that shows the notification; empty for the plain one.
+        /// </summary>
+        public virtual string GetAndroidClassName()
+        {
+            return "";
+        }
+
+        /// <summary>
+        /// The class that handles the tap, by full type name.
+        /// </summary>
+        public virtual string GetUnityClassName()
+        {
+            return GetType().ToString();
+        }
+
         public LocalNotifChannelID GetDebugChannelID()
         {
             return LocalNotifChannelID.WordBingo;

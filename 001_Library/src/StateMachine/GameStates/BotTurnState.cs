@@ -2,7 +2,6 @@ using Common.StateMachine;
 using Library.GameAssets;
 using Library.LocalNotifications;
 using StateMachine.GameStates;
-using StateMachineManager.Interface;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using Common.StateMachine;
 using StateMachine.GameStates;
-using StateMachineManager.Interface;
 using System;
 using UnityEngine;
 

@@ -108,7 +108,7 @@ namespace common_infra.Unity.Sytezo {
 			_adwallCallbacksProvider = adwallCallbacks;
 			// Must exist before Initialize, because its adwall info is embedded in the initialize
 			// message.
-			_sytezoAdwallHandler = new SytezoAdwallHandler(_adwallInitParamsProvider, _adwallCallbacksProvider, useQuestCenterState: true);
+			_sytezoAdwallHandler = new SytezoAdwallHandler(_adwallInitParamsProvider, _adwallCallbacksProvider, initFromQuestCenter: true);
 
 			// The bridge instance is created before UpdateExperimentInfo below, which may already
 			// fire a bridge call.

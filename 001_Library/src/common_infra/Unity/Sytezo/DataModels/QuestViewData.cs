@@ -2,6 +2,11 @@ namespace common_infra.Unity.Sytezo.DataModels
 {
     public class QuestViewData
     {
+        /// <summary>
+        /// Values of status: 0 and 1 in progress, 2 completed and not claimed, 3 claimed.
+        /// </summary>
+        public enum CompositeStatus { NOT_STARTED = 0, IN_PROGRESS = 1, COMPLETED = 2, CLAIMED = 3 }
+
         public string questId;
         public string description;
         public string questType;

@@ -1,0 +1,8 @@
+/// <summary>
+/// Remote-config values filled by RuntimeWrapper/Runtime from the runtime string.
+/// Interval in minutes.
+/// </summary>
+public struct ChatPushNotifInterval
+{
+    public int notifInterval;
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Variants of the daily quest feedback experiment (Experiments.DQFeedback).
+/// </summary>
+public static class DQFeedbackVariant
+{
+    public const int Control = 0;
+    public const int V1 = 1;
+}

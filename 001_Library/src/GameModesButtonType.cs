@@ -1,0 +1,9 @@
+/// <summary>
+/// What a game modes button opens.
+/// </summary>
+public enum GameModesButtonType
+{
+    GameModes,
+    QuickGame,
+    DailyShowdown
+}

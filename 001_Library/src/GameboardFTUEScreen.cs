@@ -1,0 +1,59 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// The first tutorial game board. It plays as GameboardFtueScreenV2 and adds a skip button that
+/// the instructions show when the configured step is reached.
+/// </summary>
+public class GameboardFTUEScreen : GameboardFtueScreenV2
+{
+    private const string FTUE_EXIT_SEQUENCE = "FTUE_Action_Sequence_1_Exit";
+
+    [SerializeField] private GameObject skipButton;
+
+    private static Action onShowSkipButton;
+
+    public static void RaiseOnShowSkipButton()
+    {
+        onShowSkipButton?.Invoke();
+    }
+
+    protected override void Awake()
+    {
+        base.Awake();
+        onShowSkipButton += ShowSkipButton;
+    }
+
+    protected override void OnDestroy()
+    {
+        onShowSkipButton -= ShowSkipButton;
+        base.OnDestroy();
+    }
+
+    private void ShowSkipButton()
+    {
+        if (skipButton != null)
+        {
+            skipButton.SetActive(true);
+        }
+    }
+
+    /// <summary>
+    /// Stops the running tutorial sequence and plays its exit.
+    /// </summary>
+    public void SkipButtonClicked()
+    {
+        ActionSequenceManager actionSequenceManager = ActionSequenceManager.Instance;
+        if (actionSequenceManager == null)
+        {
+            return;
+        }
+        if (skipButton != null)
+        {
+            skipButton.SetActive(false);
+        }
+        actionSequenceManager.KillCurrentSequence();
+        actionSequenceManager.ExecuteSequence(FTUE_EXIT_SEQUENCE);
+        Track.TrackCounter("ftue", String.Empty, "skip", "", "", "", "", "", "");
+    }
+}

@@ -1,0 +1,12 @@
+/// <summary>
+/// Variants of the OnboardingOptsV3 experiment (Experiments.OnboardingOptsV3).
+/// </summary>
+public static class OnboardingOptsVariants
+{
+    public const int CONTROL = 0;
+
+    /// <summary>
+    /// The first FTUE gameboard shows only the essential options.
+    /// </summary>
+    public const int ONBOARD3_FOCUS_SINGLE_OPTION = 1;
+}

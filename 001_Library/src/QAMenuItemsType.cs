@@ -1,0 +1,7 @@
+/// <summary>
+/// Sub-menus of the QA dashboard.
+/// </summary>
+public enum QAMenuItemsType
+{
+    BestMatch
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Section of the friend search a card belongs to.
+/// </summary>
+public enum SearchFriendCardType
+{
+    FriendSection,
+    AddFriendSection,
+    RecommendedSection
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// What the solo series play button offers.
+/// </summary>
+public enum SoloSeriesPlayButtonType
+{
+    None,
+    Play,
+    Free,
+    Paid,
+    WatchToEarn
+}

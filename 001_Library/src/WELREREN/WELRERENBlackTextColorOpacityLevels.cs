@@ -1,0 +1,9 @@
+namespace WELREREN
+{
+    public enum WELRERENBlackTextColorOpacityLevels
+    {
+        OpacityMax,
+        OpacityMed,
+        OpacityMin
+    }
+}

@@ -1,0 +1,10 @@
+namespace WELREREN
+{
+    /// <summary>
+    /// The themes the theme engine can apply.
+    /// </summary>
+    public enum WELRERENThemes
+    {
+        ThemeWOCurrent
+    }
+}

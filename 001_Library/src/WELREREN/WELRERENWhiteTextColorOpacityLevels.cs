@@ -1,0 +1,9 @@
+namespace WELREREN
+{
+    public enum WELRERENWhiteTextColorOpacityLevels
+    {
+        OpacityMax,
+        OpacityMed,
+        OpacityMin
+    }
+}

@@ -1,0 +1,148 @@
+// Stand-in for the Firebase Unity SDK (Google): Dynamic Links. No link service is reached: a "short" link is the long
+// link built from the components themselves.
+using System;
+using System.Collections.Generic;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace Firebase.DynamicLinks
+{
+    public enum DynamicLinkPathLength
+    {
+        Default,
+        Short,
+        Unguessable,
+    }
+
+    public sealed class DynamicLinkOptions
+    {
+        public DynamicLinkPathLength PathLength { get; set; }
+    }
+
+    public sealed class IOSParameters
+    {
+        public IOSParameters(string bundleId)
+        {
+            BundleId = bundleId;
+        }
+
+        public string BundleId { get; }
+
+        public Uri FallbackUrl { get; set; }
+
+        public Uri IPadFallbackUrl { get; set; }
+    }
+
+    public sealed class AndroidParameters
+    {
+        public AndroidParameters(string packageName)
+        {
+            PackageName = packageName;
+        }
+
+        public string PackageName { get; }
+
+        public Uri FallbackUrl { get; set; }
+    }
+
+    public sealed class SocialMetaTagParameters
+    {
+        public string Title { get; set; }
+
+        public string Description { get; set; }
+
+        public Uri ImageUrl { get; set; }
+    }
+
+    public sealed class DynamicLinkComponents
+    {
+        public DynamicLinkComponents(Uri link, string domainUriPrefix)
+        {
+            Link = link;
+            DomainUriPrefix = domainUriPrefix;
+        }
+
+        public Uri Link { get; }
+
+        public string DomainUriPrefix { get; }
+
+        public IOSParameters IOSParameters { get; set; }
+
+        public AndroidParameters AndroidParameters { get; set; }
+
+        public SocialMetaTagParameters SocialMetaTagParameters { get; set; }
+
+        /// <summary>The link with all its parameters in the query, under the domain prefix.</summary>
+        public Uri LongDynamicLink
+        {
+            get
+            {
+                var query = new StringBuilder();
+                Add(query, "link", Link);
+                Add(query, "apn", AndroidParameters?.PackageName);
+                Add(query, "afl", AndroidParameters?.FallbackUrl);
+                Add(query, "ibi", IOSParameters?.BundleId);
+                Add(query, "ifl", IOSParameters?.FallbackUrl);
+                Add(query, "ipfl", IOSParameters?.IPadFallbackUrl);
+                Add(query, "st", SocialMetaTagParameters?.Title);
+                Add(query, "sd", SocialMetaTagParameters?.Description);
+                Add(query, "si", SocialMetaTagParameters?.ImageUrl);
+                return new Uri(DomainUriPrefix.TrimEnd('/') + "/?" + query);
+            }
+        }
+
+        private static void Add(StringBuilder query, string name, object value)
+        {
+            if (value == null)
+            {
+                return;
+            }
+
+            if (query.Length > 0)
+            {
+                query.Append('&');
+            }
+
+            string text = value is Uri uri ? uri.OriginalString : value.ToString();
+            query.Append(name).Append('=').Append(Uri.EscapeDataString(text));
+        }
+    }
+
+    public sealed class ShortDynamicLink
+    {
+        internal ShortDynamicLink(Uri url)
+        {
+            Url = url;
+        }
+
+        public Uri Url { get; }
+
+        public IEnumerable<string> Warnings { get; } = new List<string>();
+    }
+
+    public sealed class ReceivedDynamicLink
+    {
+        public Uri Url { get; internal set; }
+    }
+
+    public sealed class ReceivedDynamicLinkEventArgs : EventArgs
+    {
+        public ReceivedDynamicLinkEventArgs(ReceivedDynamicLink receivedDynamicLink)
+        {
+            ReceivedDynamicLink = receivedDynamicLink;
+        }
+
+        public ReceivedDynamicLink ReceivedDynamicLink { get; }
+    }
+
+    public static class DynamicLinks
+    {
+        /// <summary>Raised when the app is opened from a link; no link opens this process.</summary>
+        public static event EventHandler<ReceivedDynamicLinkEventArgs> DynamicLinkReceived;
+
+        public static Task<ShortDynamicLink> GetShortLinkAsync(DynamicLinkComponents components, DynamicLinkOptions options)
+        {
+            return Task.FromResult(new ShortDynamicLink(components.LongDynamicLink));
+        }
+    }
+}
