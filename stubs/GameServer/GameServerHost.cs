@@ -1,0 +1,25 @@
+// Stands in for the game's server: plugs an in-process GameServer into the engine stand-in's web transport,
+// so every request to the game's placeholder hosts (*.example) is answered here and nothing goes over the network.
+using UnityEngine.Networking;
+
+public static class GameServerHost
+{
+    /// <summary>The server answering now (null until Install).</summary>
+    public static GameServer Server { get; private set; }
+
+    /// <summary>
+    /// Starts a fresh server (empty memory) and hands it every web request; it answers the game's
+    /// hosts, and any other host is unreachable, as on a device with no route to it.
+    /// </summary>
+    public static void Install()
+    {
+        Server = new GameServer();
+        WebTransport.InProcess = exchange => Server.Handle(exchange) || Unreachable(exchange);
+    }
+
+    static bool Unreachable(WebExchange exchange)
+    {
+        exchange.error = "Cannot resolve destination host";
+        return true;
+    }
+}

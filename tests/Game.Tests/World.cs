@@ -1,0 +1,29 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+// The game keeps singletons in statics, so tests run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+public static class World
+{
+    // A fresh engine and an empty data folder, as on a new install.
+    public static string Fresh()
+    {
+        Engine.Reset();
+        var dir = Path.Combine(Path.GetTempPath(), "wordgame-test-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        Application.persistentDataPath = dir;
+        return dir;
+    }
+
+    // The first scene started as the Player starts it, on a fresh data folder unless one is given.
+    public static void Start(string dataPath = null)
+    {
+        if (dataPath == null)
+            dataPath = Fresh();
+        else
+            Engine.Reset();
+        FirstScene.Start(dataPath);
+    }
+}
