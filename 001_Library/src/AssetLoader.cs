@@ -10,10 +10,14 @@ public class AssetLoader : PSAssetLoader
 	//This has to be the same for all projects
 	public static UnityEngine.Object LoadAssetInternal(UnityEngine.Object obj, PSAssetLoader.AssetTypes assetType, string assetName, UnityEngine.AssetBundle assetBundle)
 	{
-		// Sprite and audio need a typed load; other types fall back to the untyped overload.
+		// Sprite, atlas and audio need a typed load; other types fall back to the untyped overload.
 		if (assetType == PSAssetLoader.AssetTypes.ASSET_TYPE_SPRITE)
 		{
 			obj = assetBundle.LoadAsset<UnityEngine.Sprite>(assetName);
+		}
+		else if (assetType == PSAssetLoader.AssetTypes.ASSET_TYPE_ATLAS)
+		{
+			obj = assetBundle.LoadAsset<UnityEngine.U2D.SpriteAtlas>(assetName);
 		}
 		else if (assetType == PSAssetLoader.AssetTypes.ASSET_TYPE_AUDIO_CLIP)
 		{

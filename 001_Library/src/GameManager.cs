@@ -196,6 +196,8 @@ public class GameManager : MonoBehaviour
         freshdeskSupportMailManager.RegisterComponent(new List<string>(), PSGameUtil.LoadContentActionType.OnGameLoad, Constants.NetworkController.support.ToString());
         PSJobManager.AddDependency(freshdeskSupportMailManager, new List<PSJobManager.IManager>());
 
+        GameObject.Instantiate(_gamesAdsManagerPreab.GetAsset());
+
         // Managers start only if the job manager exists; otherwise nothing registered above is
         // initialized in this method.
         if (PSJobManager.JobManager != null)

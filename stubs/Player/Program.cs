@@ -12,7 +12,7 @@ public static class Program
         string data = args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "wordgame-data");
         int maxFrames = args.Length > 1 ? int.Parse(args[1]) : 3000;
         FirstScene.Start(data);
-        bool home = Engine.RunUntil(() => FirstScene.Current is HomeScreenV2, maxFrames);
+        bool home = Engine.RunUntil(() => { NewPlayer.Act(); return FirstScene.Current is HomeScreenV2; }, maxFrames);
         Debug.Log(home ? "Player: home screen shown" : "Player: no home screen after " + maxFrames + " frames");
         return home ? 0 : 1;
     }
@@ -23,8 +23,8 @@ public static class FirstScene
     // The objects the first scene holds, in the order their Awake expects.
     public static readonly Type[] Objects =
     {
-        typeof(PSGameManager), typeof(GameManager), typeof(TimeManager),
-        typeof(UIController), typeof(ScreenManager), typeof(WordOnAssetLoader)
+        typeof(WordOnAssetLoader), typeof(GameNativeCallbackHandler), typeof(PSAppLifecycleEvents), typeof(PSGameManager), typeof(GameManager),
+        typeof(TimeManager), typeof(UIController), typeof(ScreenManager)
     };
 
     public static WellaLor.BaseScreen Current => PSScreenManager._instance == null ? null : PSScreenManager._instance.Focus;
@@ -35,16 +35,58 @@ public static class FirstScene
         Application.persistentDataPath = dataPath;
         GameServerHost.Install();
         PSScreenManager.OnScreenManagerScreenOpened += (screen, a) => Debug.Log("Player: screen shown: " + screen.GetType().Name);
+        // The scene's objects with their serialized fields: StreamingAssets/scene/<Type>.prefab.
+        var scene = AssetBundle.LoadFromFile(Path.Combine(Application.streamingAssetsPath, "scene"));
         foreach (var type in Objects)
         {
             // A scene object is loaded like a prefab: its serialized references are wired, then it wakes.
-            var saved = new GameObject(type.Name);
-            saved.SetActive(false);
-            saved.AddComponent(type);
+            var saved = scene == null ? null : scene.LoadAsset<GameObject>(type.Name);
+            if (saved == null)
+            {
+                saved = new GameObject(type.Name);
+                saved.SetActive(false);
+                saved.AddComponent(type);
+            }
             var loaded = UnityEngine.Object.Instantiate(saved);
             loaded.name = type.Name;
-            UnityEngine.Object.Destroy(saved);
+            if (scene == null) UnityEngine.Object.Destroy(saved);
             loaded.SetActive(true);
         }
+        if (scene != null) scene.Unload(false);
+    }
+}
+
+// What a first-time player does on the screens that wait for a tap: goes on as a guest named
+// "Guest" and skips the tutorial game, through the handlers those screens' buttons call.
+public static class NewPlayer
+{
+    static object s_lastTapped;
+
+    public static void Act()
+    {
+        var top = PSScreenManager._instance == null ? null : PSScreenManager.GetTopMostBaseScreen();
+        if (top == null || ReferenceEquals(top, s_lastTapped) || !top.gameObject.activeInHierarchy) return;
+        s_lastTapped = top;
+        switch (top)
+        {
+            case LoginScreen login: Tap("guest login", login.GuestLoginClicked); break;
+            case LoginConfirmationPopup confirm: Tap("not now", confirm.NotNowClicked); break;
+            case AnonymousLogin guest:
+                var field = (WELREREN.WELRERENInputField)typeof(AnonymousLogin).GetField("inputField", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(guest);
+                field.text = "Guest";
+                Tap("done", guest.Login);
+                break;
+            case GameboardFtueScreenV2 _:
+                // The tutorial board's skip button: stop the running sequence, run the exit sequence.
+                Tap("skip tutorial", () => { ActionSequenceManager.Instance.KillCurrentSequence(); ActionSequenceManager.Instance.ExecuteSequence(FTUEManager.ACTION_SEQ_NAME_1_EXIT); });
+                break;
+            default: s_lastTapped = null; break;
+        }
+    }
+
+    static void Tap(string what, Action handler)
+    {
+        Debug.Log("Player: new player taps " + what);
+        handler();
     }
 }

@@ -99,22 +99,23 @@ namespace UnityEngine
                 if (t == null || !typeof(Component).IsAssignableFrom(t)) { Debug.LogError("Prefab " + name + ": unknown component type '" + c + "'"); continue; }
                 if (!typeof(Transform).IsAssignableFrom(t) && go.GetComponent(t) == null) go.AddComponent(t);
             }
+            foreach (JObject ch in json["children"] ?? new JArray()) LoadPrefab(ch, "GameObject", go.transform);
             if (json["fields"] is JObject fields)
                 foreach (var p in fields.Properties())
                 {
                     var comp = go.m_components.FirstOrDefault(x => x.GetType().Name == p.Name || x.GetType().FullName == p.Name);
-                    if (comp != null && p.Value is JObject fv) Populate(fv, comp);
+                    if (comp != null && p.Value is JObject fv) Populate(fv, comp, go);
                 }
-            foreach (JObject ch in json["children"] ?? new JArray()) LoadPrefab(ch, "GameObject", go.transform);
             if (parent == null)
                 foreach (var g in go.SelfAndDescendants(true).ToList())
                     foreach (var c in g.m_components.ToList()) if (!(c is Transform)) SerializedFields.FillReferences(c, 0);
             return go;
         }
 
-        void Populate(JObject json, object target)
+        // A prefab's Component/GameObject field named by a string: the object of that name under the holder, else anywhere in the prefab.
+        void Populate(JObject json, object target, GameObject holder = null)
         {
-            var settings = new JsonSerializerSettings { ContractResolver = new FieldResolver(), Converters = { new AssetRefConverter(this) }, ObjectCreationHandling = ObjectCreationHandling.Replace };
+            var settings = new JsonSerializerSettings { ContractResolver = new FieldResolver(), Converters = { new AssetRefConverter(this), new SceneRefConverter(holder) }, ObjectCreationHandling = ObjectCreationHandling.Replace };
             try { JsonConvert.PopulateObject(json.ToString(), target, settings); }
             catch (Exception e) { Debug.LogError("Asset data for " + target.GetType().Name + ": " + e.Message); }
         }
@@ -136,6 +137,25 @@ namespace UnityEngine
                 var p = base.CreateProperty(member, memberSerialization);
                 p.Readable = p.Writable = true;
                 return p;
+            }
+        }
+
+        sealed class SceneRefConverter : JsonConverter
+        {
+            readonly GameObject m_holder;
+            public SceneRefConverter(GameObject holder) { m_holder = holder; }
+            public override bool CanConvert(Type t) => m_holder != null && (typeof(Component).IsAssignableFrom(t) || t == typeof(GameObject));
+            public override bool CanWrite => false;
+            public override void WriteJson(JsonWriter w, object v, JsonSerializer s) => throw new NotSupportedException();
+            public override object ReadJson(JsonReader r, Type t, object existing, JsonSerializer s)
+            {
+                var tok = JToken.Load(r);
+                if (tok.Type != JTokenType.String) return null;
+                var root = m_holder.transform;
+                while (root.parent != null) root = root.parent;
+                var go = m_holder.SelfAndDescendants(true).Concat(root.gameObject.SelfAndDescendants(true)).FirstOrDefault(g => g.name == (string)tok);
+                if (go == null) return null;
+                return t == typeof(GameObject) ? go : (object)go.GetComponent(t);
             }
         }
 

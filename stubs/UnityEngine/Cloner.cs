@@ -41,7 +41,7 @@ namespace UnityEngine
         static bool IsList(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
         static bool IsPlainSerializable(Type t) =>
             t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && t != typeof(string) && t.IsSerializable &&
-            t.GetConstructor(Type.EmptyTypes) != null && !typeof(IEnumerable).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t);
+            !typeof(IEnumerable).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t);
 
         // As Unity's serializer leaves them: no null strings, arrays, lists, events or [Serializable] class fields.
         internal static void FillDefaults(object obj) => FillDefaults(obj, 0);
@@ -57,7 +57,7 @@ namespace UnityEngine
                 else if (ft.IsArray && ft.GetArrayRank() == 1) v = Array.CreateInstance(ft.GetElementType(), 0);
                 else if (IsList(ft)) v = Activator.CreateInstance(ft);
                 else if (typeof(UnityEventBase).IsAssignableFrom(ft) && !ft.IsAbstract) v = Activator.CreateInstance(ft);
-                else if (IsPlainSerializable(ft) && ft != obj.GetType()) { v = Activator.CreateInstance(ft); FillDefaults(v, depth + 1); }
+                else if (IsPlainSerializable(ft) && ft != obj.GetType()) { v = ft.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(ft) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(ft); FillDefaults(v, depth + 1); }
                 if (v != null) f.SetValue(obj, v);
             }
         }
@@ -80,6 +80,8 @@ namespace UnityEngine
                 {
                     var child = BlankChild(c, f.Name);
                     var added = child.gameObject.AddComponent(ft);
+                    // A mesh effect decorates a graphic on its object: the blank one gets a blank image.
+                    if (added is UI.BaseMeshEffect && child.gameObject.GetComponent<UI.Graphic>() == null) child.gameObject.AddComponent<UI.Image>();
                     FillReferences(added, depth + 1);
                     v = added;
                 }
@@ -222,9 +224,10 @@ namespace UnityEngine
                 foreach (var e in (IList)value) nl.Add(TryCopy(e, null, map, depth + 1, out var ce) ? ce : null);
                 result = nl; return true;
             }
-            if (t.IsSerializable && depth < 8 && t.GetConstructor(Type.EmptyTypes) != null && !typeof(IEnumerable).IsAssignableFrom(t))
+            if (t.IsSerializable && depth < 8 && !typeof(IEnumerable).IsAssignableFrom(t))
             {
-                var n = Activator.CreateInstance(t);
+                // Unity's serializer builds [Serializable] objects without running a constructor.
+                var n = t.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(t) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
                 CopyFields(value, n, map, depth + 1);
                 result = n; return true;
             }

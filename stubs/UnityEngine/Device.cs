@@ -9,12 +9,14 @@ namespace UnityEngine
         public string className { get; }
         public AndroidJavaObject(string className, params object[] args) { this.className = className; Debug.Log("AndroidJavaObject: new " + className); }
         public void Call(string methodName, params object[] args) => Debug.Log("AndroidJavaObject: " + className + "." + methodName + "()");
-        public T Call<T>(string methodName, params object[] args) { Debug.Log("AndroidJavaObject: " + className + "." + methodName + "() -> default"); return default; }
+        public T Call<T>(string methodName, params object[] args) { Debug.Log("AndroidJavaObject: " + className + "." + methodName + "() -> default"); return Ret<T>(methodName); }
         public void CallStatic(string methodName, params object[] args) => Debug.Log("AndroidJavaClass: " + className + "." + methodName + "()");
-        public T CallStatic<T>(string methodName, params object[] args) { Debug.Log("AndroidJavaClass: " + className + "." + methodName + "() -> default"); return default; }
-        public T Get<T>(string fieldName) => default;
+        public T CallStatic<T>(string methodName, params object[] args) { Debug.Log("AndroidJavaClass: " + className + "." + methodName + "() -> default"); return Ret<T>(methodName); }
+        public T Get<T>(string fieldName) => Ret<T>(fieldName);
         public void Set<T>(string fieldName, T val) { }
-        public T GetStatic<T>(string fieldName) { Debug.Log("AndroidJavaClass: " + className + "." + fieldName + " -> default"); return default; }
+        public T GetStatic<T>(string fieldName) { Debug.Log("AndroidJavaClass: " + className + "." + fieldName + " -> default"); return Ret<T>(fieldName); }
+        // A Java object asked for is a blank one of that name (the device always has it); other values are defaults.
+        T Ret<T>(string member) => typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(className + "." + member) : default;
         public void SetStatic<T>(string fieldName, T val) { }
         public void Dispose() { }
     }

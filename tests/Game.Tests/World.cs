@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using UnityEngine;
+using Xunit;
 
 // The game keeps singletons in statics, so tests run one at a time.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -25,5 +26,20 @@ public static class World
         else
             Engine.Reset();
         FirstScene.Start(dataPath);
+    }
+}
+
+// The game keeps its managers in statics for the whole process (a second start finds the first one's
+// jobs still subscribed), so these tests share one game, started as the Player starts it, and run together.
+[CollectionDefinition(Name)]
+public class StartedGame : ICollectionFixture<StartedGame>
+{
+    public const string Name = "Started game";
+
+    public StartedGame()
+    {
+        World.Start();
+        Assert.True(Engine.RunUntil(() => PSGameManager.gameManager.AllEntitiesRead, 600));
+        Engine.Run(30);
     }
 }
