@@ -199,9 +199,8 @@ public class DbhSpGame
             }
             else
             {
-                // Other lengths take a fixed count with no size check, so GetRange throws if the
-                // list has fewer than TOP_N_WORDS entries.
-                topHintCount = topHintCount.GetRange(0, Constants.TOP_N_WORDS);
+                // Other lengths take at most TOP_N_WORDS entries.
+                topHintCount = topHintCount.GetRange(0, Math.Min(item.Value.Count, Constants.TOP_N_WORDS));
             }
             if (HintDictionary.ContainsKey(item.Key))
             {

@@ -33,7 +33,10 @@ public class PSAssetLoader : MonoBehaviour
     public const string WOTD_CONTROL_OBJECT_NAME = "WotdControlScriptableObject";
     public const string WOTD_VARIANT_OBJECT_NAME = "WotdVariantScriptableObject";
 
-    private static readonly Dictionary<string, AssetBundle> _contentBundles = new Dictionary<string, AssetBundle>();
+    /// <summary>
+    /// The bundle map shared with WordOnAssetLoader and ObsaRioAssetLoader, so a bundle is opened once.
+    /// </summary>
+    private static Dictionary<string, AssetBundle> _contentBundles => ZallaVan.ObsaRioAssetLoader.Instance._assetBundles ?? (ZallaVan.ObsaRioAssetLoader.Instance._assetBundles = new Dictionary<string, AssetBundle>());
 
     private DbhRackListScriptableObject _dbhRackListScriptableObject;
     private MiniStoreScriptableObject _miniStoreScriptableObject;

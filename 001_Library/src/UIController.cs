@@ -730,7 +730,6 @@ public class UIController : MonoBehaviour
 	{
 	    // Ignores the click while a force upgrade popup is on top, when the player has not
 	    // accepted the game, or while input is disabled.
-	    Debug.Log("H9DBG ContinueGame " + (mpGame==null) + " acc=" + (mpGame?.CurrentPlayer?.AcceptedGame) + " evdis=" + IsEventSystemDisabled() + " top=" + PSScreenManager.GetTopMostTweenedScreen());
 	    if (mpGame == null)
             return;
              

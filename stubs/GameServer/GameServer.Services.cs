@@ -10,6 +10,10 @@ public partial class GameServer
     /// <summary>Each user's experiments as last sent (exp/update userExp), by sync id.</summary>
     public Dictionary<string, string> UserExperiments { get; } = new Dictionary<string, string>();
 
+    /// <summary>The experiments running, in the config form ExperimentWrapper decodes
+    /// (name:version:dim:android:ios:{probs};...); none by default.</summary>
+    public string ExperimentConfig { get; set; } = "";
+
     /// <summary>Each user's leaderboard data (lbscore, lbBucketId, ...), by sync id.</summary>
     public Dictionary<string, JObject> LeaderboardData { get; } = new Dictionary<string, JObject>();
 
@@ -45,12 +49,12 @@ public partial class GameServer
                 return Ok(new JObject());
             case "fetch":
             {
-                // No experiment is running (exp is empty), so the game keeps its defaults; the user's own
-                // record comes back in the Json format ExperimentWrapper reads.
+                // The experiments running (none unless ExperimentConfig is set, so the game keeps its defaults);
+                // the user's own record comes back in the Json format ExperimentWrapper reads.
                 string userExp;
                 UserExperiments.TryGetValue(syncId, out userExp);
                 string record = string.IsNullOrEmpty(userExp) ? "" : Compact(new JObject { ["Experiment"] = userExp });
-                return Ok(new JObject { ["refId"] = syncId, ["lastUpdate"] = "0", ["userExp"] = record, ["exp"] = "" }, "sync");
+                return Ok(new JObject { ["refId"] = syncId, ["lastUpdate"] = "0", ["userExp"] = record, ["exp"] = ExperimentConfig ?? "" }, "sync");
             }
         }
         return null;

@@ -1,5 +1,6 @@
-// The start: stands in for the Unity player. It loads the first scene's objects, hands the game's
-// server hosts to the in-process server stand-in and runs frames of the stand-in engine; nothing more.
+// The start: stands in for the Unity player. It loads the first scene's objects (StreamingAssets/scene),
+// hands the game's server hosts to the in-process server stand-in and runs frames of the stand-in engine;
+// a first-time player's taps (guest login, tutorial skip) make the next start a returning user's.
 using System;
 using System.IO;
 using UnityEngine;
