@@ -251,12 +251,10 @@ public class LeaderBoard :
 
     public void SaveHistoryStates(IReadOnlyDictionary<LeaderBoardStates, LeaderBoardStates> historyStates)
     {
-        throw new System.NotSupportedException();
     }
 
     public void SaveEvents(IReadOnlyCollection<Appccelerate.StateMachine.EventInformation<StateMachine.LeaderBoardStateMachineManager.Events>> events)
     {
-        throw new System.NotSupportedException();
     }
 
     public IInitializable<LeaderBoardStates> LoadCurrentState()
@@ -267,7 +265,7 @@ public class LeaderBoard :
 
     public IReadOnlyDictionary<LeaderBoardStates, LeaderBoardStates> LoadHistoryStates()
     {
-        // No history states or events are kept, so both loads return null and both saves throw.
+        // No history states or events are kept, so both loads return null and both saves keep nothing.
         return null;
     }
 

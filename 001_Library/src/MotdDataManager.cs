@@ -99,7 +99,7 @@ public class MotdDataManager : BaseGameDataManager
         }
         else
         {
-            ProfileData bot = BotStats.GetRandomBotToPlay();
+            ProfileData bot = MultiplayerGameDataManager.instance == null ? null : MultiplayerGameDataManager.instance.GetRandomBotToPlay();
             if (bot != null && !HasGameWith(bot.RefId))
             {
                 motd = new Motd(bot.Name, bot.RefId, bot.FbId, MotdType.BOT);

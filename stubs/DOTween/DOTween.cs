@@ -80,7 +80,16 @@ namespace DG.Tweening
                     KillTween(t);
                     continue;
                 }
-                t.Step(dt);
+                try
+                {
+                    t.Step(dt);
+                }
+                catch (Exception e)
+                {
+                    // as DOTween's safe mode: a tween whose target is gone is killed, the others play on
+                    Debug.LogWarning("DOTween: a tween failed and was killed: " + e.Message);
+                    KillTween(t);
+                }
             }
         }
     }

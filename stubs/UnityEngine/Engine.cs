@@ -29,6 +29,7 @@ namespace UnityEngine
                     if (Messages.Call(mb, "Start") is IEnumerator r) mb.StartCoroutine(r);
                 }
             foreach (var mb in AllBehaviours()) if (mb.m_started && mb.isActiveAndEnabled) Messages.Call(mb, "Update");
+            MainThreadContext.RunPosted();
             Invokes.Run();
             for (int i = 0; i < s_pollers.Count; i++)
             {

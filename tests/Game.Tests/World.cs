@@ -18,14 +18,10 @@ public static class World
         return dir;
     }
 
-    // The first scene started as the Player starts it, on a fresh data folder unless one is given.
-    public static void Start(string dataPath = null)
+    // The first scene started as the Player starts it, on a fresh data folder.
+    public static void Start()
     {
-        if (dataPath == null)
-            dataPath = Fresh();
-        else
-            Engine.Reset();
-        FirstScene.Start(dataPath);
+        FirstScene.Start(Fresh());
     }
 }
 

@@ -1,0 +1,26 @@
+// Stand-in for Unity's main-thread SynchronizationContext (Unity engine): work posted to the main thread
+// (e.g. a BackgroundWorker's completion) runs on a later frame, on the thread that runs the frames.
+using System.Collections.Concurrent;
+using System.Threading;
+
+namespace UnityEngine
+{
+    internal sealed class MainThreadContext : SynchronizationContext
+    {
+        static readonly MainThreadContext s_instance = new MainThreadContext();
+        readonly ConcurrentQueue<(SendOrPostCallback, object)> _posted = new ConcurrentQueue<(SendOrPostCallback, object)>();
+
+        public override void Post(SendOrPostCallback d, object state) => _posted.Enqueue((d, state));
+
+        // Called by each frame on the frames' thread: makes this the thread's context and runs what was posted.
+        internal static void RunPosted()
+        {
+            if (Current != s_instance) SetSynchronizationContext(s_instance);
+            int count = s_instance._posted.Count;
+            for (int i = 0; i < count && s_instance._posted.TryDequeue(out var work); i++)
+            {
+                try { work.Item1(work.Item2); } catch (System.Exception e) { Debug.LogException(e); }
+            }
+        }
+    }
+}

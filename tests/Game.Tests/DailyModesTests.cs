@@ -1,0 +1,178 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+using Object = UnityEngine.Object;
+
+[Collection(StartedGame.Name)]
+public class DailyModesTests
+{
+    // The started game's new player goes on as a guest and leaves the tutorial, as the Player does.
+    static void SignedIn()
+    {
+        Assert.True(Engine.RunUntil(() => { NewPlayer.Act(); return !string.IsNullOrEmpty(Game.GameInstance.RefId) && FTUEManager.Instance.isFTUEPlayed(FTUEManager.ACTION_SEQ_NAME_ONBOARDING); }, 3000));
+        Engine.Run(30);
+    }
+
+    // The player taps a tile of each letter in turn, which moves it onto the rack.
+    static void TapLetters(string word)
+    {
+        var tiles = Object.FindObjectsOfType<DbhUITile>().ToList();
+        foreach (char c in word)
+        {
+            var tile = tiles.First(t => t.gameObject.activeInHierarchy && string.Equals(t.Ch, c.ToString(), StringComparison.OrdinalIgnoreCase));
+            tiles.Remove(tile);
+            tile.OnPointerClick(new PointerEventData(EventSystem.current));
+            Engine.Run(15);
+        }
+    }
+
+    // The letters the board shows on a row's first slots.
+    static string RowShown(int row, int slots) =>
+        string.Concat(GameObject.Find("row" + row).GetComponentsInChildren<DbhBoardSlot>(true).Take(slots).Select(s => s.GetComponentInChildren<TMPro.TMP_Text>(true).text));
+
+    // A new player taps the hunt: the server starts the game on the tutorial's rack, on rows of 5, 5, 5, 6
+    // and 7 slots. Letters that make no word show on no row; the player recalls them, taps the letters of a
+    // word, sees it on the free rows it fits, plays it on one, and the game keeps the move. The first hint
+    // is free: it shows the first letter of a word for the next empty row.
+    [Fact]
+    public void DailyBingoHuntWordTappedShowsOnTheGridAndIsPlayed()
+    {
+        SignedIn();
+        new GameObject("dbh").AddComponent<DbhHomeScreenButton>().DailyBingoHuntButtonClicked();
+        Assert.True(Engine.RunUntil(() => FirstScene.Current is DbhGameboardScreen, 600));
+        var game = DbhDataManager.instance.DbhSpGame;
+        Assert.Equal("CHEERAT", (string)GameServerHost.Server.DailyBingoHuntGames[game.GameId]["Rack"]);
+
+        string word = game.HintDictionary[5][0].ToUpper();
+        int row = game.GridData.First(r => r.Value.Count == 5).Key;
+        TapLetters("TCHEA");
+        Assert.Equal("", RowShown(row, 5));
+        DbhGameboardScreen.RaiseOnRecallClicked();
+        Engine.Run(30);
+
+        TapLetters(word);
+        Assert.Equal(new[] { 5, 5, 5, 6, 7 }, game.GridData.Values.Select(r => r.Count));
+        Assert.Equal(word, RowShown(row, 5));
+        Assert.Equal(word, RowShown(row + 1, 5));
+        GameObject.Find("row" + row + "score").GetComponent<DbhScoreSlot>().PlayWord();
+        Engine.Run(60);
+        Assert.Equal(word, game.RowToWordMapping[row]);
+        Assert.Equal(1, game.RoundNo);
+
+        // The played tiles fly to the row, then the rack is dealt again.
+        Assert.True(Engine.RunUntil(() => DbhTileRack.instance.GetActiveTileRackSlots().Count == 0, 300));
+        int coins = Economy.Instance.TotalCoins;
+        Object.FindObjectOfType<DbhHintButton>().HintButtonCLicked();
+        Engine.Run(30);
+        Assert.Equal(row + 1, game.CurrentHintRowIndex);
+        Assert.Equal(game.CurrentHintWord.Substring(0, 1), RowShown(row + 1, 1));
+        Assert.Equal(coins, Economy.Instance.TotalCoins);
+        Assert.True(DbhDataManager.instance.DbhData.FreeHintUsed);
+    }
+
+    // Five words end the hunt's game (game over raised once, five rounds); each word on the hinted row
+    // moves the hint to the next empty row. A rack with fewer words of a length than the hint
+    // list holds still gets its hints.
+    [Fact]
+    public void DailyBingoHuntGameEndsAfterFiveWordsAndTheHintFollowsTheEmptyRows()
+    {
+        SignedIn();
+        var game = new DbhSpGame().CreateNewGame("CHEERAT");
+        Assert.Equal(new[] { "create" }, game.HintDictionary[6]);
+        int overs = 0;
+        game.OnGameOver += () => overs++;
+
+        Assert.Equal(0, game.CurrentHintRowIndex);
+        string[] words = { "CHEAT", "TEACH", "REACH", "CREATE", "TEACHER" };
+        for (int row = 0; row < 4; row++)
+        {
+            game.UpdateSpGame(row, words[row]);
+            Assert.Equal(row + 1, game.CurrentHintRowIndex);
+        }
+        Assert.False(game.GameOver);
+        game.UpdateSpGame(4, words[4]);
+
+        Assert.True(game.GameOver);
+        Assert.Equal(DbhSpGame.MAX_NO_OF_ROUNDS, game.RoundNo);
+        Assert.Equal(1, overs);
+    }
+
+    // A player with the moves that unlock the solo series taps Daily Showdown: the series screen shows the
+    // day's first level, free; playing it starts a game against the day's solo bot on the server, kept as
+    // the series' active game, and costs no coins. Resigning it loses the level: the level stays the one
+    // to play, the loss is counted, and the next play of the day is no longer free.
+    [Fact]
+    public void SoloSeriesFreePlayStartsTheFirstLevelAndALossKeepsIt()
+    {
+        SignedIn();
+        Game.GameInstance.TotalTurnCount = 50;
+        GameEvents.RaiseOnTurnPlayed();
+        int coins = Economy.Instance.TotalCoins;
+
+        new GameObject("modes").AddComponent<GameModesSection>().DailyShowdownButtonClicked();
+        Engine.Run(30);
+        Assert.IsType<SoloSeriesScreen>(FirstScene.Current);
+        Assert.Equal(1, SoloSeriesManager.instance.GetActiveGameLevel());
+        Assert.Equal(SoloSeriesPlayButtonType.Free, SoloSeriesUIController.instance.GetSoloSeriesPlayButtonType());
+
+        Object.FindObjectOfType<SoloSeriesPlayButton>().GetComponentInChildren<UnityEngine.UI.Button>(true).onClick.Invoke();
+        Engine.Run(120);
+
+        string id = SoloSeriesManager.instance.GetActiveSoloMpGameId();
+        Assert.True(GameServerHost.Server.SoloGames.ContainsKey(id));
+        Assert.Contains("%SOLOBOT%", (string)GameServerHost.Server.SoloGames[id]["oid"]);
+        Assert.IsType<GameboardScreen>(FirstScene.Current);
+        Assert.Equal(coins, Economy.Instance.TotalCoins);
+        Assert.Equal(SoloSeriesPlayButtonType.Play, SoloSeriesUIController.instance.GetSoloSeriesPlayButtonType());
+
+        MultiplayerGameDataManager.instance.GetSoloMpGames().First(g => g.GameId == id).Resign();
+        Engine.Run(120);
+        Assert.Equal("", SoloSeriesManager.instance.GetActiveSoloMpGameId());
+        Assert.Equal(1, SoloSeriesManager.instance.GetActiveGameLevel());
+        Assert.Equal(1, SoloSeriesManager.instance.GetConsecutiveGameLosses());
+        Assert.DoesNotContain(SoloSeriesUIController.instance.GetSoloSeriesPlayButtonType(), new[] { SoloSeriesPlayButtonType.Free, SoloSeriesPlayButtonType.Play });
+    }
+
+    // Today's word comes from the config the server sends, with every letter unused; the word of the day
+    // popup's Play Now takes the player to a game board.
+    [Fact]
+    public void WordOfTheDayIsTodaysConfigWordAndPlayNowOpensAGame()
+    {
+        SignedIn();
+        WotdDataManager.instance.SetTodaysWOTD();
+        Engine.Run(120);
+        var wotd = WotdDataManager.instance.WOTD;
+        Assert.NotNull(wotd);
+        Assert.Equal(WotdDataManager.instance.GetWOTDStringForADate(PSUtil.ConvertTimestampToDateTime(PSUtil.GetCurrentTimestamp())), wotd.Word, ignoreCase: true);
+        Assert.Equal(wotd.Word.Length, WotdDataManager.instance.WotdData.LetterToTileStatusMap.Count);
+        Assert.All(WotdDataManager.instance.WotdData.LetterToTileStatusMap, l => Assert.Equal(WotdTileStatus.Unused, l.Value));
+
+        PSScreenManager.ShowPopup<WOTDPopupV2>();
+        Engine.Run(30);
+        ((WOTDPopupV2)PSScreenManager.GetTopMostBaseScreen()).PlayNowButtonClicked();
+        Engine.Run(120);
+        Assert.IsType<GameboardScreen>(FirstScene.Current);
+    }
+
+    // The match of the day card starts a game with the day's opponent on the server and marks the match
+    // started.
+    [Fact]
+    public void MatchOfTheDayStartsAGameWithTheDaysOpponent()
+    {
+        SignedIn();
+        var motd = MotdDataManager.instance.GetMotd();
+        Assert.NotNull(motd);
+        var card = Object.Instantiate((GameObject)WordOnAssetLoader.LoadAsset(null, PSAssetLoader.AssetTypes.ASSET_TYPE_GAMEOBJECT, "MotdCard", "prefabbundle", false)).GetComponent<MotdCard>();
+        card.Init(new CarouselCardDataModel { CarouselData = motd }, 0);
+        Func<int> gamesWithOpponent = () => GameServerHost.Server.Games.Values.Count(g => (string)g["oid"] == motd.SyncId);
+        int before = gamesWithOpponent();
+
+        card.MotdCardClicked();
+        Engine.Run(120);
+        Assert.True(motd.MpGameStarted);
+        Assert.IsType<GameboardScreen>(FirstScene.Current);
+        Assert.Equal(before + 1, gamesWithOpponent());
+    }
+}

@@ -1,0 +1,219 @@
+using System.Linq;
+using System.Reflection;
+using Firebase.Database;
+using StateMachine;
+using UnityEngine;
+using Xunit;
+using States = StateMachine.StateMachineManager.GameStates;
+
+[Collection(StartedGame.Name)]
+public class SocialAndRewardsTests
+{
+    static bool s_signedIn;
+
+    // The started game taken on as the Player's new player takes it on (a guest, signed in with the server),
+    // until the home screen or the player's saved game is back from the server; then home, as the tutorial's exit
+    // would show it.
+    static void SignedIn()
+    {
+        if (!s_signedIn)
+            Engine.RunUntil(() => { NewPlayer.Act(); return FirstScene.Current is HomeScreenV2 || !string.IsNullOrEmpty(Game.GameInstance.RefId); }, 3000);
+        s_signedIn = true;
+        if (!(FirstScene.Current is HomeScreenV2))
+            UIController.instance.ShowHomeScreen();
+        Engine.Run(5);
+        Assert.False(string.IsNullOrEmpty(UserWrapper.Instance.SyncId));
+    }
+
+    // A game against a real player (not a bot), the one on the board, as chat and its options read it.
+    static MultiPlayerGame GameAgainst(string oppId)
+    {
+        var game = new MultiPlayerGame { GameId = "me_" + oppId + "_1" };
+        game.CurrentPlayer = new MultiPlayerGame.PlayerMetaData(UserWrapper.Instance.SyncId, "Me", "") { AcceptedGame = true, GameStatus = States.PlayerTurnState };
+        game.OpponentPlayer = new MultiPlayerGame.PlayerMetaData(oppId, "Ann Lee", "") { GameStatus = States.WaitForTurnState };
+        StateMachineManager.Instance.CurrentlyPlayedGame = game;
+        return game;
+    }
+
+    static T Field<T>(object owner, string name) =>
+        (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+
+    static T Top<T>() where T : WellaLor.BaseScreen => Assert.IsType<T>(PSScreenManager.GetTopMostBaseScreen());
+
+    [Fact]
+    public async System.Threading.Tasks.Task ChatMessageSentReachesTheDatabaseAndPushesToTheOpponent()
+    {
+        SignedIn();
+        GameAgainst("opp-chat");
+        ChatUIController.instance.ShowChatScreen("test");
+        Engine.Run(5);
+        var chat = Top<ChatScreen>();
+        Field<WELREREN.WELRERENInputField>(chat, "_welrerenInputfield").text = " Good move ";
+        chat.SendButtonClicked();
+        Engine.Run(10);
+
+        var push = Assert.Single(GameServerHost.Server.ChatPushes, p => (string)p["oppSyncId"] == "opp-chat");
+        Assert.EndsWith(": Good move", (string)push["message"]);
+        var stored = await FirebaseDatabase.DefaultInstance.GetReference("chats/chat_st/opp-chat").GetValueAsync();
+        Assert.Equal("Good move", (string)stored.Children.Single().Child("msg").Value);
+    }
+
+    // One push an opponent within the interval; another opponent still gets theirs.
+    [Fact]
+    public void ChatPushesToOneOpponentWaitForTheInterval()
+    {
+        SignedIn();
+        ChatManager.instance.SendChatPushNotif("opp-push-1", "Me : hi");
+        ChatManager.instance.SendChatPushNotif("opp-push-1", "Me : again");
+        ChatManager.instance.SendChatPushNotif("opp-push-2", "Me : hi");
+        Engine.Run(10);
+        Assert.Equal(new[] { "opp-push-1", "opp-push-2" },
+            GameServerHost.Server.ChatPushes.Select(p => (string)p["oppSyncId"]).Where(id => id.StartsWith("opp-push")));
+    }
+
+    // Block from the chat options mutes the opponent here and on the server; the same button then unblocks.
+    [Fact]
+    public void BlockingAnOpponentMutesThemAndTheSameButtonUnblocks()
+    {
+        SignedIn();
+        var game = GameAgainst("opp-block");
+        var me = UserWrapper.Instance.SyncId;
+        PSScreenManager.ShowPopup<ChatBlockOrReportPopupNew>(game);
+        Top<ChatBlockOrReportPopupNew>().BlockButtonClicked();
+        Engine.Run(10);
+        Assert.True(ChatManager.instance.CheckIfPlayerExistsInMutedPlayersList("opp-block"));
+        Assert.Contains("opp-block", GameServerHost.Server.MutedPlayers[me]);
+
+        PSScreenManager.ShowPopup<ChatBlockOrReportPopupNew>(game);
+        Top<ChatBlockOrReportPopupNew>().BlockButtonClicked();
+        Engine.Run(10);
+        Assert.False(ChatManager.instance.CheckIfPlayerExistsInMutedPlayersList("opp-block"));
+        Assert.DoesNotContain("opp-block", GameServerHost.Server.MutedPlayers[me]);
+    }
+
+    [Fact]
+    public void AddingAFriendFromTheOpponentsProfileKeepsThemOnTheServer()
+    {
+        SignedIn();
+        var game = GameAgainst("opp-friend");
+        ProfileManager.profileManager.profileMap["opp-friend"] = new ProfileData("opp-friend", "", "Ann Lee");
+        PSScreenManager.ShowPopup<OpponentProfileStatsPopupV2>(game, "opp-friend");
+        Top<OpponentProfileStatsPopupV2>().AddFriendButtonClicked();
+        Engine.Run(10);
+        Assert.True(FriendsDataManager.FriendsDataManagerInstance.CheckIfPlayerIsFriend("opp-friend"));
+        Assert.Contains("opp-friend", GameServerHost.Server.Friends[UserWrapper.Instance.SyncId]);
+    }
+
+    // A friend already added, or no id, sends nothing more.
+    [Fact]
+    public void AFriendIsAddedOnce()
+    {
+        SignedIn();
+        var friends = FriendsDataManager.FriendsDataManagerInstance;
+        friends.AddFriend("opp-once");
+        friends.AddFriend("opp-once");
+        friends.AddFriend("");
+        Engine.Run(10);
+        Assert.Single(friends.InGameFriendsList, "opp-once");
+        Assert.Single(GameServerHost.Server.Friends[UserWrapper.Instance.SyncId], "opp-once");
+        Assert.DoesNotContain("", friends.InGameFriendsList);
+    }
+
+    // Too few coins for a booster: none is bought and the store opens.
+    [Fact]
+    public void BoosterWithoutTheCoinsOpensTheStore()
+    {
+        SignedIn();
+        int price = RuntimeWrapper.BoosterPricing.price;
+        Economy.Instance.SubtractCoins(Economy.Instance.TotalCoins - (price - 1), "test");
+        var booster = new GameObject("booster").AddComponent<LeaderboardBoosterButton>();
+        bool? bought = null;
+        System.Action<bool> clicked = b => bought = b;
+        LeaderboardBoosterButton.OnClicked += clicked;
+        booster.ButtonClicked();
+        LeaderboardBoosterButton.OnClicked -= clicked;
+        Engine.Run(5);
+        Assert.False(bought);
+        Assert.Equal(price - 1, Economy.Instance.TotalCoins);
+        Assert.IsType<StoreScreenV2>(FirstScene.Current);
+    }
+
+    // A new player sees the leaderboard locked until enough games are played; a booster bought there costs its price.
+    [Fact]
+    public void NewPlayersLeaderboardIsLockedAndABoosterCostsItsPrice()
+    {
+        SignedIn();
+        UIController.instance.ShowLeaderboardScreen("leaderboard");
+        Engine.Run(10);
+        var screen = Assert.IsType<LeaderboardScreenV2>(FirstScene.Current);
+        var locked = Field<LeaderboardLockedAndFriendsSection>(screen, "_leaderboardLockedAndFriendsSection");
+        int toPlay = RuntimeWrapper.LeaderboardUnlockGamesCount - Game.GameInstance.TotalGamesPlayed;
+        Assert.Contains(toPlay.ToString(), Field<WELREREN.WELRERENText>(locked, "_titleText").text);
+
+        var booster = screen.gameObject.AddComponent<LeaderboardBoosterButton>();
+        int price = RuntimeWrapper.BoosterPricing.price;
+        Economy.Instance.AddCoins(price, "test");
+        int before = Economy.Instance.TotalCoins;
+        booster.ButtonClicked();
+        Assert.Equal(before - price, Economy.Instance.TotalCoins);
+        Assert.True(LeaderBoardDataManager.Instance.IsBoosterActive());
+    }
+
+    // Another player who published their profile to the open search is found by a prefix of their name; a prefix
+    // nobody has shows the no-result text.
+    [Fact]
+    public void SearchFindsAPlayerByNamePrefix()
+    {
+        SignedIn();
+        var other = Newtonsoft.Json.Linq.JObject.Parse(Game.GameInstance.GetMiniProfile().ToString());
+        other["syncId"] = "opp-search";
+        other["nm"] = other["fnm"] = "Zorabel";
+        GameServerHost.Server.SearchProfiles["opp-search"] = other;
+        PSScreenManager.ShowScreen<SearchScreen>();
+        var screen = Assert.IsType<SearchScreen>(FirstScene.Current);
+        var input = Field<WELREREN.WELRERENInputField>(screen, "_searchInputfield");
+
+        input.text = "Zora";
+        screen.SearchButtonClicked();
+        Engine.Run(10);
+        Assert.Equal("Zorabel", ProfileManager.profileManager.GetProfile("opp-search").Name);
+        Assert.True(Field<GameObject>(screen, "_showingResultLabelSection").activeSelf);
+
+        input.text = "Xqxq";
+        screen.SearchButtonClicked();
+        Engine.Run(10);
+        Assert.True(Field<WELREREN.WELRERENText>(screen, "_noResultText").gameObject.activeSelf);
+    }
+
+    // A leaderboard is saved on every transition of its state machine (no history states or events are kept):
+    // the status the machine moved to is the one the leaderboard keeps.
+    [Fact]
+    public void LeaderboardTransitionSavesTheNewStatus()
+    {
+        SignedIn();
+        var data = LeaderBoardDataManager.Instance;
+        var machine = StateMachine.LeaderBoardStateMachineManager.Instance;
+        var lb = new LeaderBoard();
+        data.CurrentLeaderBoard = lb;
+        try
+        {
+            machine.FireLeaderBoardEvent(lb, StateMachine.LeaderBoardStateMachineManager.Events.Begin);
+            Assert.NotEqual(StateMachine.LeaderBoardStateMachineManager.LeaderBoardStates.NotSet, lb.LeaderBoardStatus);
+        }
+        finally
+        {
+            data.CurrentLeaderBoard = null;
+        }
+    }
+
+    // The quest centre is a native module: until it hands over its quests, the player gets a notice, not a screen.
+    [Fact]
+    public void QuestCentreNotReadyShowsANotice()
+    {
+        SignedIn();
+        Assert.Empty(QuestCenterController.instance.QuestList);
+        QuestCenterController.instance.ShowQuestCenterScreen();
+        Assert.IsNotType<QuestCenterScreenV2>(FirstScene.Current);
+        Assert.Equal("Quests Center will be ready soon", ToasterV2.instance.toasterText.text);
+    }
+}

@@ -1,0 +1,35 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+public class StartTests
+{
+    // The Player as the README starts it, in its own process, on the given data folder.
+    static (int code, string log) RunPlayer(string data)
+    {
+        var player = Path.Combine(AppContext.BaseDirectory, "Player.dll");
+        var run = Process.Start(new ProcessStartInfo("dotnet", $"\"{player}\" \"{data}\" 3000") { RedirectStandardOutput = true, RedirectStandardError = true });
+        var log = run.StandardOutput.ReadToEndAsync();
+        run.StandardError.ReadToEnd();
+        run.WaitForExit();
+        return (run.ExitCode, log.Result);
+    }
+
+    // A new user goes from the splash to login and the tutorial game; the next start with the same data lands home.
+    [Fact]
+    public void NewUserGetsLoginAndTutorialThenReturnsToHome()
+    {
+        var data = Path.Combine(Path.GetTempPath(), "wordgame-start-" + Guid.NewGuid().ToString("N"));
+        var first = RunPlayer(data);
+        Assert.Contains("screen shown: SplashScreen", first.log);
+        Assert.Contains("screen shown: LoginScreen", first.log);
+        Assert.Contains("screen shown: GameboardFtueScreenV2", first.log);
+        Assert.Contains("\"c\":\"user\",\"a\":\"login2\"", first.log);
+
+        var second = RunPlayer(data);
+        Assert.Equal(0, second.code);
+        Assert.Contains("screen shown: HomeScreenV2", second.log);
+        Assert.DoesNotContain("screen shown: LoginScreen", second.log);
+    }
+}

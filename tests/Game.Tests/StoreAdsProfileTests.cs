@@ -1,0 +1,348 @@
+using System.Linq;
+using System.Reflection;
+using common_infra.Unity;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+[Collection(StartedGame.Name)]
+public class StoreAdsProfileTests
+{
+    static WellaLor.BaseScreen Top => PSScreenManager.GetTopMostBaseScreen();
+
+    // The started game's new player goes on as the Player's taps take them (guest login, then skip the
+    // tutorial board; the ad SDK starts at the login's end), synced with the server stand-in.
+    public StoreAdsProfileTests()
+    {
+        Assert.True(Engine.RunUntil(() =>
+        {
+            NewPlayer.Act();
+            return UserWrapper.loginDone && !string.IsNullOrEmpty(Game.GameInstance.RefId);
+        }, 3000), "not signed in; top " + Top?.GetType().Name);
+        Engine.RunUntil(() =>
+        {
+            NewPlayer.Act();
+            return Top != null && !(Top is GameboardFtueScreenV2);
+        }, 600);
+        if (Top == null)
+            ShowHome();
+        Engine.Run(30);
+    }
+
+    static void ShowHome()
+    {
+        PSScreenManager.ShowScreen<HomeScreenV2>();
+        Engine.Run(30);
+    }
+
+    static void ClosePopup()
+    {
+        if (Top is WellaLor.PopupScreen popup)
+            popup.CheckHide();
+        Engine.Run(30);
+    }
+
+    static T Field<T>(object owner, string name) =>
+        (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+
+    // The runtime config as the game downloads it ("key,value" under "r"), answered for this one sync.
+    static void SetRuntime(string keyValue)
+    {
+        var server = UnityEngine.Networking.WebTransport.InProcess;
+        UnityEngine.Networking.WebTransport.InProcess = ex =>
+        {
+            if (!ex.url.EndsWith("/runtime.json"))
+                return server(ex);
+            ex.responseCode = 200;
+            ex.responseBody = System.Text.Encoding.UTF8.GetBytes("{\"lu\": 8, \"r\": \"" + keyValue + "\"}");
+            return true;
+        };
+        try
+        {
+            string[] kv = keyValue.Split(',');
+            RuntimeWrapper.Instance.SyncToServer("none", true);
+            Assert.True(Engine.RunUntil(() => RuntimeWrapper.GetRuntimeString(kv[0]) == kv[1], 300));
+        }
+        finally
+        {
+            UnityEngine.Networking.WebTransport.InProcess = server;
+        }
+    }
+
+    // The experiments running, as the server answers exp/fetch; the game allocates and reports back (exp/update).
+    static void RunExperiments(string config)
+    {
+        GameServerHost.Server.ExperimentConfig = config;
+        ExperimentWrapper.Instance.SyncToServer("none", true);
+        Engine.Run(30);
+    }
+
+    // The no-ads times as the game's save keeps them (unlock, purchase; -1 for none).
+    static void RestoreNoAds(long unlockTs, long purchaseTs)
+    {
+        var data = new JSONObject();
+        data.AddField("nadk", PSUtil.StringifyInnerJson(new JSONObject("{\"nafut\":" + unlockTs + ",\"nappt\":" + purchaseTs + "}")));
+        NoAdsManager.Instance.RestoreContent(data);
+    }
+
+    // Coins: the master inventory's "Coins" item granted goes to the wallet; spending takes coins off.
+    [Fact]
+    public void CoinsGrantedAsAnItemAndSpentChangeTheWallet()
+    {
+        int before = Economy.Instance.TotalCoins;
+        InventoryManager.Instance.GrantItem("Coins", 50);
+        Assert.Equal(before + 50, Economy.Instance.TotalCoins);
+        Economy.Instance.SubtractCoins(20, "spend", "test");
+        Assert.Equal(before + 30, Economy.Instance.TotalCoins);
+        Assert.True(InventoryManager.Instance.IsItemAddedToInventory("Coins"));
+    }
+
+    // An item the master inventory does not list grants nothing; the wallet keeps no more than the coin maximum.
+    [Fact]
+    public void UnknownItemGrantsNothingAndTheWalletStopsAtTheMaximum()
+    {
+        int before = Economy.Instance.TotalCoins;
+        InventoryManager.Instance.GrantItem("NoSuchItem", 50);
+        Assert.Equal(before, Economy.Instance.TotalCoins);
+        Assert.False(InventoryManager.Instance.IsItemAddedToInventory("NoSuchItem"));
+
+        Economy.Instance.AddCoins(IAPScriptableObject.DEFAULT_COIN_MAX_VALUE);
+        Assert.Equal(IAPScriptableObject.DEFAULT_COIN_MAX_VALUE, Economy.Instance.TotalCoins);
+        Economy.Instance.Coins = before;
+    }
+
+    // Store: the footer's store button shows the store with a row for each coin pack.
+    [Fact]
+    public void StoreButtonShowsTheStoreWithEveryCoinPack()
+    {
+        ShowHome();
+        Object.FindObjectOfType<BottomNavHud>(true).StoreButtonClicked();
+        Engine.Run(30);
+        Assert.IsType<StoreScreenV2>(Top);
+        Assert.Equal(IAPManager.CoinPackages.Count, StoreScreenV2.instance.GetComponentsInChildren<IapPanel>(true).Length);
+        ShowHome();
+    }
+
+    // Mini store: the popup the game opens when coins run short lists the coin packs too.
+    [Fact]
+    public void MiniStoreListsTheCoinPacks()
+    {
+        ShowHome();
+        UIController.instance.ShowMiniStorePopup();
+        Engine.Run(30);
+        var mini = Assert.IsType<MiniStorePoupV2>(Top);
+        Assert.NotEmpty(mini.GetComponentsInChildren<IapPanel>(true));
+        ClosePopup();
+    }
+
+    // No-ads pack: bought (the billing hook approves it), ads are off; the pack lapses 365 days after purchase.
+    [Fact]
+    public void NoAdsPackTurnsAdsOffForAYear()
+    {
+        long now = PSUtil.GetCurrentTimestamp();
+        RestoreNoAds(now, -1);
+        try
+        {
+            PurchasingTestHooks.ApproveNextPurchase(NoAdsManager.Instance.GetNoAdsIapPackageFromPackageType(NoAdsPackageType.Basic).productId);
+            NoAdsManager.Instance.PurchaseNoAdsPack(NoAdsPackageType.Basic, null);
+            Engine.Run(10);
+            Assert.True(NoAdsManager.Instance.IsNoAdsPackageActive());
+            Assert.IsType<NoAdsPackPurchaseGratificationPopup>(Top);
+            ClosePopup();
+
+            RestoreNoAds(now - 400L * 86400, now - 366L * 86400);
+            Assert.False(NoAdsManager.Instance.IsNoAdsPackageActive());
+        }
+        finally
+        {
+            RestoreNoAds(-1, -1);
+        }
+    }
+
+    // Rewarded ads (watch to earn in the store), on for the player through the server's w2e_ads experiment:
+    // each video watched pays the W2E reward up to the runtime's cap, then the store cools down and a click
+    // pays nothing but tells the time left.
+    [Fact]
+    public void RewardedVideosInTheStorePayUntilTheCapThenCoolDown()
+    {
+        SetRuntime("w2e_cooldown,2#1#6:2#1#6");   // payer:non-payer, each videos#window hours#cooldown hours
+        RunExperiments("w2e_ads:1:9:1:1:{0,1}");  // all players in variant 1
+        try
+        {
+            Assert.Equal(1, Experiments.W2EAds);
+            Assert.Contains("w2e_ads:1:1", GameServerHost.Server.UserExperiments[UserWrapper.Instance.SyncId]);
+            ShowHome();
+            Object.FindObjectOfType<BottomNavHud>(true).StoreButtonClicked();
+            Engine.Run(30);
+            var panel = StoreScreenV2.instance.GetComponentsInChildren<W2ePanel>(true).Single();
+            int reward = Economy.Instance.GetValueForNewEconomy(Game.GameInstance.IsPayer ? RuntimeWrapper.W2ERewardForPayer : RuntimeWrapper.W2ERewardForNonPayer);
+            for (int i = 0; i < 2; i++)
+            {
+                Assert.True(Engine.RunUntil(() => GamesAdsManager.instance.CanShowRewardedVideoAd(), 900));
+                int before = Economy.Instance.TotalCoins;
+                panel.W2eButtonClicked();
+                Assert.True(Engine.RunUntil(() => Economy.Instance.TotalCoins == before + reward, 900));
+            }
+            Assert.True(Engine.RunUntil(() => GamesAdsManager.instance.CanShowRewardedVideoAd(), 900));
+            int capped = Economy.Instance.TotalCoins;
+            panel.W2eButtonClicked();
+            Engine.Run(300);
+            Assert.Equal(capped, Economy.Instance.TotalCoins);
+            Assert.StartsWith("More videos in", ToasterV2.instance.toasterText.text);
+            Assert.InRange(GamesAdsManager.instance.GetTimeLeftInRewardedVideoCooldown(), 5 * 3600, 6 * 3600);
+        }
+        finally
+        {
+            RunExperiments("");
+            SetRuntime("w2e_cooldown,1#1#1:2#1#1");
+            GamesAdsDataManager.Instance.LocalData.RewardedVideosShownBeforeCooldownResetCountControl = 0;
+            GamesAdsDataManager.Instance.LocalData.RewardedVideoCooldownStartTimeControl = 0;
+            ShowHome();
+        }
+    }
+
+    // With no experiment running every variant is control: no rewarded ads are offered.
+    [Fact]
+    public void WithoutTheExperimentNoRewardedAdIsOffered()
+    {
+        RunExperiments("");
+        Assert.Equal(0, Experiments.W2EAds);
+        Assert.False(GamesAdsManager.instance.CanShowRewardedVideoAd());
+    }
+
+    // Interstitials on the game board, on through the server's interstitial_ads experiment (variant 1): one
+    // shows once the player has played the runtime's unlock turns; right after it the turn and time
+    // cooldown holds the next one back.
+    [Fact]
+    public void InterstitialOnTheBoardShowsThenCoolsDown()
+    {
+        SetRuntime("ads_unlock,0:0");
+        RunExperiments("interstitial_ads:1:9:1:1:{0,1}");
+        try
+        {
+            new GameObject("_gameModesSection").AddComponent<GameModesSection>().QuickGameButtonClicked();
+            Engine.Run(60);
+            Assert.IsAssignableFrom<BaseGameboardScreen>(Top);
+            Assert.True(GamesAdsManager.CanShowInterstitialAdOnGameboard());
+            int shown = GamesAdsManager.instance.InterstitialShownToday;
+            // None was fetched while the experiment was off: nothing shows, and one is requested.
+            GamesAdsManager.instance.ShowInterstitialAdOnGameboard();
+            Assert.Equal(shown, GamesAdsManager.instance.InterstitialShownToday);
+            Assert.True(Engine.RunUntil(() => GamesAdsManager.instance.CanShowInterstitialAd(), 900));
+            GamesAdsManager.instance.ShowInterstitialAdOnGameboard();
+            Engine.Run(30);
+            Assert.Equal(shown + 1, GamesAdsManager.instance.InterstitialShownToday);
+            Assert.False(GamesAdsManager.CanShowInterstitialAdOnGameboard());
+        }
+        finally
+        {
+            RunExperiments("");
+            SetRuntime("ads_unlock,15:15");
+            ShowHome();
+        }
+    }
+
+    // Forced upgrade: a runtime minimum build above the installed one shows the force-upgrade popup; none without it.
+    [Fact]
+    public void RuntimeMinimumBuildAboveTheAppShowsForceUpgrade()
+    {
+        SetRuntime("afun," + (Util.GetVersionCode() + 1));
+        try
+        {
+            Assert.True(UIController.instance.CheckAndShowForceUpgradePopup());
+            Engine.Run(10);
+            Assert.IsType<ForceUpgradePopup>(Top);
+            ClosePopup();
+        }
+        finally
+        {
+            SetRuntime("afun,");
+        }
+        Assert.False(UIController.instance.CheckAndShowForceUpgradePopup());
+    }
+
+    // In-app update: Play answers no update, so an immediate update comes back and the upgrade popup shows instead.
+    [Fact]
+    public void ImmediateUpdateWithNoUpdateFallsBackToTheUpgradePopup()
+    {
+        var manager = new GameObject("AndroidUpdateManager").AddComponent<AndroidUpdateManager>();
+        Engine.Run(10);
+        manager.ShowImmediateUpdate();
+        Engine.Run(10);
+        Assert.IsType<ForceUpgradePopupV2>(Top);
+        ClosePopup();
+        Object.Destroy(manager.gameObject);
+    }
+
+    // QA menu: the debug console's menu opens the QA dashboard.
+    [Fact]
+    public void DebugMenuOpensTheQaDashboard()
+    {
+        IngameDebugConsole.DebugLogManager.ClickDebugMenu();
+        Engine.Run(10);
+        Assert.IsType<QADashBoard>(Top);
+        ClosePopup();
+    }
+
+    // Settings: the header's settings button opens settings; the sound switch turns sound off and on;
+    // how to play opens its slides.
+    [Fact]
+    public void SettingsSwitchSoundAndShowHowToPlay()
+    {
+        ShowHome();
+        Object.FindObjectOfType<TopNavHud>(true).SettingsButtonClicked();
+        Engine.Run(30);
+        var settings = Assert.IsType<SettingsScreen>(Top);
+        bool on = SoundController.instance.GetSoundsState();
+        settings.SoundToggleClicked();
+        Assert.Equal(!on, SoundController.instance.GetSoundsState());
+        settings.SoundToggleClicked();
+        Assert.Equal(on, SoundController.instance.GetSoundsState());
+        settings.HowToPlayClicked();
+        Engine.Run(30);
+        Assert.IsType<HowToPlayMiniPopup>(Top);
+        ClosePopup();
+    }
+
+    // Support: a support mail reaches the server, and the player is told it went.
+    [Fact]
+    public void SupportMailReachesTheServer()
+    {
+        int before = GameServerHost.Server.SupportMails.Count;
+        var mail = new JSONObject();
+        mail.AddField("subject", "Help");
+        FreshdeskSupportMailManager.instance.SendFreshDeskEmail(mail);
+        Assert.True(Engine.RunUntil(() => GameServerHost.Server.SupportMails.Count > before, 120));
+        Assert.Equal("Help", (string)GameServerHost.Server.SupportMails.Last()["subject"]);
+        Assert.True(Engine.RunUntil(() => ToasterV2.instance != null && ToasterV2.instance.toasterText.text == "Player successfully reported", 120));
+    }
+
+    // Privacy: the server's privacy answer names no law for this player, so nothing is asked or blocked.
+    [Fact]
+    public void PrivacyWithNoLawAsksNothingAndBlocksNothing()
+    {
+        PSPrivacyHelper.Instance.CheckAndRequestForPrivacyStatus();
+        Engine.Run(30);
+        Assert.False(PSPrivacyHelper.Instance.IsPrivacyAcceptanceRequired());
+        Assert.False(PSPrivacyHelper.Instance.BlockGameplay());
+    }
+
+    // Profile: the header's picture opens the profile; a new name saved in the edit popup reaches the server's save.
+    [Fact]
+    public void ProfileEditSavesTheNewNameToTheServer()
+    {
+        ShowHome();
+        Object.FindObjectOfType<TopNavHud>(true).ProfilePictureClicked();
+        Engine.Run(30);
+        Assert.IsType<ProfileScreen>(Top);
+        var popup = PSScreenManager.ShowPopup<EditProfilePopupV3>();
+        Engine.Run(30);
+        Field<WELREREN.WELRERENInputField>(popup, "inputField").text = "Robin";
+        popup.OnInputValueChanged();
+        popup.UpdateProfileButtonClicked();
+        Assert.Equal("Robin", Game.GameInstance.Name);
+        string syncId = UserWrapper.Instance.SyncId;
+        Assert.True(Engine.RunUntil(() => GameServerHost.Server.GameSaves.TryGetValue(syncId, out var save) && (string)save["nm"] == "Robin", 300));
+        ShowHome();
+    }
+}
