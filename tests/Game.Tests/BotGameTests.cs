@@ -43,6 +43,9 @@ public class BotGameTests
         return Engine.RunUntil(() => game.OpponentPlayer.playerMoves.Count == n && game.CurrentPlayer.GameStatus == States.PlayerTurnState, 2400);
     }
 
+    // The letters the board's rack tiles show.
+    static string RackOnBoard() => string.Concat(((GameboardScreen)FirstScene.Current).GetComponentsInChildren<UITile>().Select(t => t.Ch));
+
     // The player's side of the game as the server keeps it.
     static JObject SavedPlayer(MultiPlayerGame game) => JObject.Parse((string)GameServerHost.Server.Games[game.GameId]["pm"]);
 
@@ -55,6 +58,8 @@ public class BotGameTests
         Assert.Equal(States.PlayerTurnState, game.CurrentPlayer.GameStatus);
         Assert.Equal(5, game.GridData.Count);
         Assert.Equal(7, game.CurrentPlayer.Rack.Length);
+        // The game start sequence has dealt the rack's letters onto the board's tiles.
+        Assert.Equal(game.CurrentPlayer.Rack.OrderBy(c => c), RackOnBoard().OrderBy(c => c));
         Assert.True(GameServerHost.Server.Games.ContainsKey(game.GameId));
     }
 
@@ -73,6 +78,8 @@ public class BotGameTests
         Assert.True(expected > 0);
         Engine.Run(30);
         Assert.Equal(word, (string)SavedPlayer(game)["lwp"]);
+        // Back on the player's turn, the board's rack is dealt again from the refilled rack.
+        Assert.Equal(game.CurrentPlayer.Rack.OrderBy(c => c), RackOnBoard().OrderBy(c => c));
     }
 
     // A skipped turn (after a first move) counts as the player's round without a word, and the bot plays on.
@@ -91,21 +98,12 @@ public class BotGameTests
         Assert.Single(game.CurrentPlayer.playerMoves.Values, w => !string.IsNullOrEmpty(w));
     }
 
-    // The board's rack dealt as the game start sequence's "show" step (ChangeUIAction) deals it: the shipped
-    // GameStartSequence holds no actions, so the started game leaves the rack off the board.
-    static void DealRack()
-    {
-        StateMachineManager.Instance.MainGameBoard.ChangeUI(Player.PLAYER);
-        Engine.Run(30);
-    }
-
     // Swap button: the first swaps of a round are free, the next costs the swap price in coins, and without
     // the coins the swap is refused (the rack stays).
     [Fact]
     public void SwapsAreFreeThenPaidAndRefusedWithoutCoins()
     {
         var game = QuickGame();
-        DealRack();
         Economy.Instance.AddCoins(MultiPlayerGame.MaximumCoinsForSwap, "test");
         int coins = Economy.Instance.TotalCoins;
         for (int i = 0; i < MultiPlayerGame.MaxFreeSwapsAllowed; i++)
@@ -129,8 +127,7 @@ public class BotGameTests
         Assert.Equal(1, game.CurrentPlayer.NoOfPaidSwapsUsed);
     }
 
-    // Resigning ends the game as a loss by resign; its exit UI is the game over screen, as the lost state shows
-    // it once the end sequence has been seen (the shipped EndGameResignSequence holds no actions).
+    // Resigning ends the game as a loss by resign, and the lost state's end sequence shows the game over screen.
     [Fact]
     public void ResignedGameIsLostAndShowsTheGameOverScreen()
     {
@@ -140,7 +137,6 @@ public class BotGameTests
         Assert.Equal(MultiPlayerGame.GameCompletionType.LOSS_BY_RESIGN, game.CurrentPlayer.GameCompletionStatus);
         Assert.Equal(States.GameLostState, StateMachineManager.Instance.currentStateExtension.CurrentGameState);
 
-        UIController.instance.ShowExitUI(game.DetermineGameCompletionType(), game);
         Engine.Run(30);
         Assert.IsType<GameOverScreenV2>(PSScreenManager.GetTopMostBaseScreen());
     }

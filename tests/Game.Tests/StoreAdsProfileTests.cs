@@ -220,15 +220,21 @@ public class StoreAdsProfileTests
         RunExperiments("interstitial_ads:1:9:1:1:{0,1}");
         try
         {
-            new GameObject("_gameModesSection").AddComponent<GameModesSection>().QuickGameButtonClicked();
+            // The player's board: a game on their move continued as its panel's tap does, else a new quick game
+            // (the letter bag draws from the started game's own tile data, not from one a rules test put in the static).
+            LetterBag.tileDrawScriptableObject = null;
+            var game = MultiplayerGameDataManager.instance.GetYourMoveMpGamesList().FirstOrDefault();
+            if (game != null)
+                GameEvents.RaiseOnMultiplayerGameClicked(game);
+            else
+                new GameObject("_gameModesSection").AddComponent<GameModesSection>().QuickGameButtonClicked();
             Engine.Run(60);
             Assert.IsAssignableFrom<BaseGameboardScreen>(Top);
             Assert.True(GamesAdsManager.CanShowInterstitialAdOnGameboard());
-            int shown = GamesAdsManager.instance.InterstitialShownToday;
-            // None was fetched while the experiment was off: nothing shows, and one is requested.
-            GamesAdsManager.instance.ShowInterstitialAdOnGameboard();
-            Assert.Equal(shown, GamesAdsManager.instance.InterstitialShownToday);
+            // Fetched as the ad SDK's start fetches one for players in the experiment (it was off then).
+            GamesAdsManager.instance.RequestInterstitial();
             Assert.True(Engine.RunUntil(() => GamesAdsManager.instance.CanShowInterstitialAd(), 900));
+            int shown = GamesAdsManager.instance.InterstitialShownToday;
             GamesAdsManager.instance.ShowInterstitialAdOnGameboard();
             Engine.Run(30);
             Assert.Equal(shown + 1, GamesAdsManager.instance.InterstitialShownToday);
@@ -327,22 +333,31 @@ public class StoreAdsProfileTests
         Assert.False(PSPrivacyHelper.Instance.BlockGameplay());
     }
 
-    // Profile: the header's picture opens the profile; a new name saved in the edit popup reaches the server's save.
+    // Profile: the header's picture opens the profile; its edit button opens the profile popup (EditProfilePopupV3 for
+    // players in the server's pop_up_ui experiment), and a new name saved there reaches the server's save.
     [Fact]
     public void ProfileEditSavesTheNewNameToTheServer()
     {
-        ShowHome();
-        Object.FindObjectOfType<TopNavHud>(true).ProfilePictureClicked();
-        Engine.Run(30);
-        Assert.IsType<ProfileScreen>(Top);
-        var popup = PSScreenManager.ShowPopup<EditProfilePopupV3>();
-        Engine.Run(30);
-        Field<WELREREN.WELRERENInputField>(popup, "inputField").text = "Robin";
-        popup.OnInputValueChanged();
-        popup.UpdateProfileButtonClicked();
-        Assert.Equal("Robin", Game.GameInstance.Name);
-        string syncId = UserWrapper.Instance.SyncId;
-        Assert.True(Engine.RunUntil(() => GameServerHost.Server.GameSaves.TryGetValue(syncId, out var save) && (string)save["nm"] == "Robin", 300));
-        ShowHome();
+        RunExperiments("pop_up_ui:1:9:1:1:{0,1}");
+        try
+        {
+            ShowHome();
+            Object.FindObjectOfType<TopNavHud>(true).ProfilePictureClicked();
+            Engine.Run(30);
+            Assert.IsType<ProfileScreen>(Top).EditProfileClicked();
+            Engine.Run(30);
+            var popup = Assert.IsType<EditProfilePopupV3>(Top);
+            Field<WELREREN.WELRERENInputField>(popup, "inputField").text = "Robin";
+            popup.OnInputValueChanged();
+            popup.UpdateProfileButtonClicked();
+            Assert.Equal("Robin", Game.GameInstance.Name);
+            string syncId = UserWrapper.Instance.SyncId;
+            Assert.True(Engine.RunUntil(() => GameServerHost.Server.GameSaves.TryGetValue(syncId, out var save) && (string)save["nm"] == "Robin", 300));
+        }
+        finally
+        {
+            RunExperiments("");
+            ShowHome();
+        }
     }
 }

@@ -1,0 +1,74 @@
+using UnityEngine;
+using Xunit;
+
+[Collection(StartedGame.Name)]
+public class DailyLoginTests
+{
+    static bool s_signedIn;
+
+    // Signed in as the Player's new player (see SocialAndRewardsTests), home shown; the server runs the daily
+    // bonus experiment with its V2 popup, and the events start as they do after a turn.
+    static void SignedInWithDailyBonus()
+    {
+        if (!s_signedIn)
+            Engine.RunUntil(() => { NewPlayer.Act(); return FirstScene.Current is HomeScreenV2 || !string.IsNullOrEmpty(Game.GameInstance.RefId); }, 3000);
+        s_signedIn = true;
+        if (!(FirstScene.Current is HomeScreenV2))
+            UIController.instance.ShowHomeScreen();
+        Engine.Run(5);
+        GameServerHost.Server.ExperimentConfig = "daily_bonus:1:0:1:1:{0,1};dlr_opts:1:0:1:1:{0,1}";
+        ExperimentWrapper.Instance.SyncToServer("none", true);
+        Assert.True(Engine.RunUntil(() => Experiments.DailyBonus == 1 && Experiments.DlrOpts == 1, 300));
+        EventsManager.Instance.CheckEventRequirements();
+        // Home again (back from another screen): past the first view of the install day, the daily login counts.
+        PSScreenManager.ShowScreen<SearchScreen>();
+        UIController.instance.ShowHomeScreen();
+        Engine.Run(5);
+    }
+
+    static DailyBonusEvent Daily => (DailyBonusEvent)EventsManager.Instance.GetActiveEvent("DailyBonusEvent");
+
+    // The day's login: the popup's claim grants day 1's coins (the first daily bonus value), and the popup closes
+    // after its animation; opened again the same day, its button grants nothing more.
+    [Fact]
+    public void ClaimGrantsTheDaysCoinsOncePerDay()
+    {
+        SignedInWithDailyBonus();
+        Assert.True(DailyLoginDummyPopup.CheckPopupRequirements());
+        DailyLoginDummyPopup.TriggerAlternateCallback();
+        Engine.Run(5);
+        var popup = Assert.IsType<DailyLoginPopupV2>(PSScreenManager.GetTopMostBaseScreen());
+        int claimed = Economy.Instance.TotalCoins + RuntimeWrapper.DailyBonusRuntimeValues[1].dailyBonusRewards[0];
+
+        popup.ClaimButtonClicked();
+        Assert.Equal(claimed, Economy.Instance.TotalCoins);
+        Assert.Equal(1, Daily.GetCurrentProgress());
+        Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is HomeScreenV2, 600));
+        Assert.False(DailyBonusEvent.CanClaimDailyLoginReward());
+
+        PSScreenManager.ShowPopup<DailyLoginPopupV2>();
+        Engine.Run(5);
+        Assert.IsType<DailyLoginPopupV2>(PSScreenManager.GetTopMostBaseScreen()).ClaimButtonClicked();
+        Assert.Equal(claimed, Economy.Instance.TotalCoins);
+        Assert.Equal(1, Daily.GetCurrentProgress());
+    }
+
+    // The streak: the next day reopens the claim and keeps the streak; a missed day restarts it from day 1.
+    [Fact]
+    public void NextDayKeepsTheStreakAndAMissedDayRestartsIt()
+    {
+        const long day = 24 * 3600;
+        var bonus = new DailyBonusEvent { EventContextData = EventsManager.Instance.GetEventContext("DailyBonusEvent") };
+        bonus.EventServerData = new ClassicEventServerData { status = EventStatus.STARTED, ActiveStreakDay = 1, ClaimedRewardForTheDay = true,
+            EventStartedDateTimeStamp = PSUtil.GetCurrentTimestamp() - day - 60 };
+        Assert.False(bonus.OnDayChanged(1));
+        Assert.Equal(1, bonus.GetCurrentProgress());
+        Assert.True(bonus.CanGrantRewardForToday());
+
+        bonus.EventServerData = new ClassicEventServerData { status = EventStatus.STARTED, ActiveStreakDay = 1, ClaimedRewardForTheDay = true,
+            EventStartedDateTimeStamp = PSUtil.GetCurrentTimestamp() - 3 * day - 60 };
+        Assert.True(bonus.OnDayChanged(1));
+        Assert.Equal(0, bonus.GetCurrentProgress());
+        Assert.True(bonus.CanGrantRewardForToday());
+    }
+}
