@@ -146,6 +146,7 @@ public class Constants
         fetchGame,
         fetchGameV2,
         getGame,
+        getGameV2,
         updateGame,
         updateGameV2,
         completeGame,

@@ -21,6 +21,7 @@ public class ImageDownloader : MonoBehaviour {
         // The last instance to wake replaces any earlier one in the static field.
         instance = this;
         obj = new ImageQueue(MAX_ACTIVE_COROUTINE_ALLOWED);
+        GameNativeCallbackHandler.OnUserImageSelectedFromGallery += OnImageSelectedFromGallery;
     }
 
     /// <summary>
@@ -278,6 +279,7 @@ public class ImageDownloader : MonoBehaviour {
     }
 
     private void OnDestroy() {
+        GameNativeCallbackHandler.OnUserImageSelectedFromGallery -= OnImageSelectedFromGallery;
     }
 
 }

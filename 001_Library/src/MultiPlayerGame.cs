@@ -108,7 +108,7 @@ public partial class MultiPlayerGame : Appccelerate.StateMachine.Persistence.ISt
 
     public Dictionary<MultiPlayerGame.TimeStamps, long> TimeStampDictionary = new Dictionary<MultiPlayerGame.TimeStamps, long>();
 
-    private static Dictionary<GameboardGridType, string> _hardCodedGameboardGridTypeToEncodedGridMap;
+    private static Dictionary<GameboardGridType, string> _hardCodedGameboardGridTypeToEncodedGridMap = new Dictionary<GameboardGridType, string> { { GameboardGridType.Gb1, "000;0000;0000;00000;00000" }, { GameboardGridType.Gb2, "000;0000;00000;00000;000000" }, { GameboardGridType.Gb3, "000;0000;00000;000000;0000000" } };
 
     #region Game Properties
     public MultiplayerGameDataManager mpGameDataManager;

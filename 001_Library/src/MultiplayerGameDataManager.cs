@@ -992,6 +992,8 @@ public class MultiplayerGameDataManager : BaseMonoGameDataManager
 			case Constants.ActionController.completeGame:
 			case Constants.ActionController.updateGameV2:
 			case Constants.ActionController.completeGameV2:
+			case Constants.ActionController.getGame:
+			case Constants.ActionController.getGameV2:
 				mpGameObj2 = responseData.GetField(Constants.NetworkController.mpGame.ToString());
 				if (actionType == Constants.ActionController.updateGame)
 				{
@@ -1108,8 +1110,6 @@ public class MultiplayerGameDataManager : BaseMonoGameDataManager
 			case Constants.ActionController.sync:
 				break;
 			case Constants.ActionController.save:
-				break;
-			case Constants.ActionController.getGame:
 				break;
 			default:
 				break;
@@ -1720,7 +1720,7 @@ public class MultiplayerGameDataManager : BaseMonoGameDataManager
 		JSONObject obj = new JSONObject();
 		obj.AddField("d", objToSend);
 		obj.AddField("c", Constants.NetworkController.mpGame.ToString());
-		// The request goes out as getGame, whose reply case does nothing in HandleServerResponse.
+		// The request goes out as getGame; its reply is applied to the local game like an update's.
 		obj.AddField("a", Constants.ActionController.getGame.ToString() + v2String);
 		ConnectionWrapper connRef = ConnectionWrapper.Conn;
 		connRef.SendRequest(Constants.GAME_SERVER, obj, true);

@@ -1,5 +1,5 @@
 // Stand-in for the Firebase Unity SDK (Google): Dynamic Links. No link service is reached: a "short" link is the long
-// link built from the components themselves.
+// link built from the components themselves; a link opened on the device (OpenLink) reaches the app as the deep link it carries.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -137,8 +137,29 @@ namespace Firebase.DynamicLinks
 
     public static class DynamicLinks
     {
-        /// <summary>Raised when the app is opened from a link; no link opens this process.</summary>
+        /// <summary>Raised when the app is opened from a link (see <see cref="OpenLink"/>).</summary>
         public static event EventHandler<ReceivedDynamicLinkEventArgs> DynamicLinkReceived;
+
+        /// <summary>
+        /// The device opening the app from a tapped link: a dynamic link (one carrying a "link" parameter, as
+        /// GetShortLinkAsync makes them) is resolved to the deep link it carries, which the app receives; any
+        /// other link is received as it is.
+        /// </summary>
+        public static void OpenLink(string url)
+        {
+            var uri = new Uri(url);
+            foreach (string pair in uri.Query.TrimStart('?').Split('&'))
+            {
+                int eq = pair.IndexOf('=');
+                if (eq > 0 && pair.Substring(0, eq) == "link")
+                {
+                    uri = new Uri(Uri.UnescapeDataString(pair.Substring(eq + 1)));
+                    break;
+                }
+            }
+
+            DynamicLinkReceived?.Invoke(null, new ReceivedDynamicLinkEventArgs(new ReceivedDynamicLink { Url = uri }));
+        }
 
         public static Task<ShortDynamicLink> GetShortLinkAsync(DynamicLinkComponents components, DynamicLinkOptions options)
         {

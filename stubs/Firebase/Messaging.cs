@@ -1,5 +1,5 @@
 // Stand-in for the Firebase Unity SDK (Google): Cloud Messaging. The registration token is made in this process and
-// handed to TokenReceived subscribers on the next frame; nothing is received from a server.
+// handed to TokenReceived subscribers on the next frame; a message is received only when one is delivered to that token.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -57,6 +57,21 @@ namespace Firebase.Messaging
         public static Task<string> GetTokenAsync()
         {
             return Task.FromResult(token);
+        }
+
+        /// <summary>
+        /// A data message the messaging service delivers to the device holding `toToken`: handed to MessageReceived
+        /// subscribers on the next frame when it is this device's token; dropped otherwise.
+        /// </summary>
+        public static void Deliver(string toToken, IDictionary<string, string> data)
+        {
+            if (toToken != token)
+            {
+                return;
+            }
+
+            var message = new FirebaseMessage { Data = new Dictionary<string, string>(data) };
+            SdkLoop.Runner.Post(() => MessageReceived?.Invoke(null, new MessageReceivedEventArgs(message)));
         }
     }
 }

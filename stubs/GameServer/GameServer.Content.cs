@@ -11,6 +11,10 @@ public partial class GameServer
 {
     private void AnswerGet(WebExchange exchange, Uri uri)
     {
+        if (AnswerUploaded(exchange, uri))
+        {
+            return;
+        }
         string path = uri.AbsolutePath;
         string text = null;
         switch (path.Substring(path.LastIndexOf('/') + 1))

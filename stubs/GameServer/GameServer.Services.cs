@@ -67,9 +67,12 @@ public partial class GameServer
         {
             case "allocate":
             {
-                // Bucket ids read lb_<event>_<expiry>_<game>_<variant>:<bucket>; every player of an event
-                // shares bucket 1 of the control variant.
-                string bucketId = string.Join("_", "lb", Str(d, "lbeid"), Str(d, "expTs"), "20", "control:1");
+                // Bucket ids read lb_<event>_<expiry>_<lb mechanic variant>_<tuning variant>:<bucket>; the mechanic
+                // variant is the one the client sent (nlbmev), named as the game names variants (0 control, n varN);
+                // every player of an event shares bucket 1 of the control tuning variant.
+                string mechanic = Str(d, "nlbmev");
+                mechanic = mechanic == "" || mechanic == "0" ? "control" : "var" + mechanic;
+                string bucketId = string.Join("_", "lb", Str(d, "lbeid"), Str(d, "expTs"), mechanic, "control:1");
                 return Ok(new JObject { ["bucketId"] = bucketId });
             }
             case "multipleAllocate":

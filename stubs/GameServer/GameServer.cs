@@ -48,8 +48,8 @@ public partial class GameServer
         bool encrypted = form.ContainsKey("msg");
         if (!encrypted && !form.ContainsKey("data"))
         {
-            // Uploads (WWWForm: profile photos, screenshots, stats files) are accepted and not kept.
-            Reply(exchange, 200, "");
+            // Uploads (WWWForm: profile photos, screenshots, stats files) are kept (GameServer.Uploads.cs).
+            AnswerUpload(exchange);
             return;
         }
 

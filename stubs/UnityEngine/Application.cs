@@ -51,7 +51,7 @@ namespace UnityEngine
         public static event Action quitting;
         internal static void SetFocus(bool focus) { isFocused = focus; }
 
-        public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
+        public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); DeviceLog.OpenUrl(url); }
         public static void Quit() => Quit(0);
         public static void Quit(int exitCode)
         {

@@ -54,9 +54,9 @@ namespace UnityEngine
         public bool LoadImage(byte[] data) => LoadImage(data, false);
         public bool LoadImage(byte[] data, bool markNonReadable)
         {
-            if (data == null || data.Length < 24) return false;
+            if (data == null || data.Length < 11) return false;
             int w = 0, h = 0;
-            if (data[0] == 0x89 && data[1] == 0x50) { w = BE(data, 16); h = BE(data, 20); }
+            if (data[0] == 0x89 && data[1] == 0x50) { if (data.Length < 24) return false; w = BE(data, 16); h = BE(data, 20); }
             else if (data[0] == 0xFF && data[1] == 0xD8)
             {
                 for (int i = 2; i + 9 < data.Length;)

@@ -8,10 +8,16 @@ namespace UnityEngine
     {
         public string className { get; }
         public AndroidJavaObject(string className, params object[] args) { this.className = className; Debug.Log("AndroidJavaObject: new " + className); }
-        public void Call(string methodName, params object[] args) => Debug.Log("AndroidJavaObject: " + className + "." + methodName + "()");
-        public T Call<T>(string methodName, params object[] args) { Debug.Log("AndroidJavaObject: " + className + "." + methodName + "() -> default"); return Ret<T>(methodName); }
-        public void CallStatic(string methodName, params object[] args) => Debug.Log("AndroidJavaClass: " + className + "." + methodName + "()");
-        public T CallStatic<T>(string methodName, params object[] args) { Debug.Log("AndroidJavaClass: " + className + "." + methodName + "() -> default"); return Ret<T>(methodName); }
+        public void Call(string methodName, params object[] args) { Debug.Log("AndroidJavaObject: " + className + "." + methodName + "()"); DeviceLog.Call(className, methodName, args); }
+        public T Call<T>(string methodName, params object[] args) { Debug.Log("AndroidJavaObject: " + className + "." + methodName + "() -> default"); DeviceLog.Call(className, methodName, args); return Ret<T>(methodName); }
+        public void CallStatic(string methodName, params object[] args) { Debug.Log("AndroidJavaClass: " + className + "." + methodName + "()"); DeviceLog.Call(className, methodName, args); StaticHandler(className)?.Invoke(methodName, args); }
+        // Native modules that answer static calls on their Java class (registered by their stand-ins, e.g.
+        // stubs/SytezoQuestCentre); a class with none registered only logs.
+        static readonly Dictionary<string, Action<string, object[]>> s_staticHandlers = new Dictionary<string, Action<string, object[]>>();
+        static Action<string, object[]> StaticHandler(string name) { lock (s_staticHandlers) return s_staticHandlers.TryGetValue(name, out var h) ? h : null; }
+        public static void RegisterStaticHandler(string javaClass, Action<string, object[]> handler) { lock (s_staticHandlers) s_staticHandlers[javaClass] = StaticHandler(javaClass) + handler; }
+        public static void UnregisterStaticHandler(string javaClass, Action<string, object[]> handler) { lock (s_staticHandlers) { var h = StaticHandler(javaClass) - handler; if (h == null) s_staticHandlers.Remove(javaClass); else s_staticHandlers[javaClass] = h; } }
+        public T CallStatic<T>(string methodName, params object[] args) { Debug.Log("AndroidJavaClass: " + className + "." + methodName + "() -> default"); DeviceLog.Call(className, methodName, args); return Ret<T>(methodName); }
         public T Get<T>(string fieldName) => Ret<T>(fieldName);
         public void Set<T>(string fieldName, T val) { }
         public T GetStatic<T>(string fieldName) { Debug.Log("AndroidJavaClass: " + className + "." + fieldName + " -> default"); return Ret<T>(fieldName); }

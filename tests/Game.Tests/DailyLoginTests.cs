@@ -28,14 +28,13 @@ public class DailyLoginTests
 
     static DailyBonusEvent Daily => (DailyBonusEvent)EventsManager.Instance.GetActiveEvent("DailyBonusEvent");
 
-    // The day's login: the popup's claim grants day 1's coins (the first daily bonus value), and the popup closes
+    // The day's login: home shows the popup from its list; the popup's claim grants day 1's coins (the first daily bonus value), and the popup closes
     // after its animation; opened again the same day, its button grants nothing more.
     [Fact]
     public void ClaimGrantsTheDaysCoinsOncePerDay()
     {
         SignedInWithDailyBonus();
         Assert.True(DailyLoginDummyPopup.CheckPopupRequirements());
-        DailyLoginDummyPopup.TriggerAlternateCallback();
         Engine.Run(5);
         var popup = Assert.IsType<DailyLoginPopupV2>(PSScreenManager.GetTopMostBaseScreen());
         int claimed = Economy.Instance.TotalCoins + RuntimeWrapper.DailyBonusRuntimeValues[1].dailyBonusRewards[0];

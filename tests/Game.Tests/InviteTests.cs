@@ -1,0 +1,113 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using DynamicLinks = Firebase.DynamicLinks.DynamicLinks;
+
+[Collection(StartedGame.Name)]
+public class InviteTests
+{
+    const string InviteText = "Can you beat me in a game of Word Bingo?\nDownload now for free! ";
+
+    static bool s_signedIn;
+
+    // The started game's new player goes on as a guest named "Guest" and leaves the tutorial, as the Player does (the
+    // invite links are made for a named player); then home.
+    static void SignedIn()
+    {
+        if (!s_signedIn)
+            Assert.True(Engine.RunUntil(() => { NewPlayer.Act(); return !string.IsNullOrEmpty(Game.GameInstance.RefId) && FTUEManager.Instance.isFTUEPlayed(FTUEManager.ACTION_SEQ_NAME_ONBOARDING); }, 3000));
+        s_signedIn = true;
+        Engine.Run(60);
+        UIController.instance.ShowHomeScreen();
+        Engine.Run(5);
+    }
+
+    // The text the device's share sheet was given by the share calls made since `from`.
+    static string Shared(int from) =>
+        (string)Assert.Single(DeviceLog.Calls.Skip(from), c => c.Method == "putExtra" && ((string)c.Args[1]).StartsWith(InviteText)).Args[1];
+
+    // The deep link a shared dynamic link carries (its "link" parameter).
+    static string DeepLink(string dynamicLink) =>
+        Uri.UnescapeDataString(new Uri(dynamicLink).Query.TrimStart('?').Split('&').Single(p => p.StartsWith("link=")).Substring(5));
+
+    // The friends tab (the add-friends experiment's screen) lists the player's friends; its invite opens the share
+    // sheet with the invite text and the player's friends-screen link, which names the player as the inviter.
+    [Fact]
+    public void FriendsTabListsFriendsAndInviteSharesThePlayersLink()
+    {
+        SignedIn();
+        GameServerHost.Server.ExperimentConfig = "add_friends:1:0:1:1:{0,1}";
+        ExperimentWrapper.Instance.SyncToServer("none", true);
+        Assert.True(Engine.RunUntil(() => Experiments.Friends == 1, 300));
+        ProfileManager.profileManager.profileMap["opp-invite-friend"] = new ProfileData("opp-invite-friend", "", "Ann Lee");
+        FriendsDataManager.FriendsDataManagerInstance.AddFriend("opp-invite-friend");
+        Engine.Run(10);
+
+        UnityEngine.Object.FindObjectsOfType<BottomNavHud>().Single(b => b.gameObject.activeInHierarchy).FriendsButtonClicked();
+        Engine.Run(10);
+        var screen = Assert.IsType<FriendsScreenV2>(FirstScene.Current);
+        Assert.Contains(FriendsSectionScroll.FriendsCardDataModelList, f => f.SyncId == "opp-invite-friend" && f.ProfileData.Name == "Ann Lee");
+        Assert.Equal(FriendsSectionScroll.FriendsCardDataModelList.Count, screen.GetComponentsInChildren<FriendPanelV2>().Length);
+
+        int from = DeviceLog.Calls.Count;
+        screen.InviteButtonClicked();
+        string link = PlayerPrefs.GetString("friends_screen");
+        Assert.Equal(InviteText + "\n" + link, Shared(from));
+        Assert.Contains(DeviceLog.Calls.Skip(from), c => c.Method == "startActivity");
+        Assert.Equal("https://share.wordgame.example/misc_web_server/wordon/WebPages/wobi.html?data=" + UserWrapper.Instance.SyncId +
+            "::Guest:3&tracker=bt4yfly&campaign=friends_screen_staging", DeepLink(link));
+    }
+
+    // A player who has played the tutorial games opens an invite: a game against the inviter starts (kept on the
+    // server, the board shown). The same link again is expired and starts nothing; the player's own link starts nothing.
+    [Fact]
+    public void OpeningAnInviteStartsAGameAgainstTheInviterOnce()
+    {
+        SignedIn();
+        FTUEManager.Instance.SetFTUEPlayed(FTUEManager.ACTION_SEQ_NAME_2);
+        var notices = new System.Collections.Generic.List<string>();
+        GameEvents.OnInGameNotifTrigger noticed = (type, text, clicked, pd, current) => notices.Add(text);
+        GameEvents.onInGameNotifTrigger += noticed;
+        try
+        {
+            string invite = "https://share.wordgame.example/misc_web_server/wordon/WebPages/wobi.html?data=opp-inviter::Ann:3&tracker=bt4yfly&campaign=friends_screen_staging";
+            DynamicLinks.OpenLink(invite);
+            Engine.Run(30);
+            var game = StateMachine.StateMachineManager.Instance.CurrentlySelectedGame;
+            Assert.Equal("opp-inviter", game.GetOpponentRefId());
+            Assert.Equal("Ann", game.GetOpponentName());
+            Assert.True(GameServerHost.Server.Games.ContainsKey(game.GameId));
+            Assert.IsType<GameboardScreen>(FirstScene.Current);
+
+            int games = GameServerHost.Server.Games.Count;
+            DynamicLinks.OpenLink(invite);
+            DynamicLinks.OpenLink(PlayerPrefs.GetString("friends_screen"));
+            Engine.Run(30);
+            Assert.Equal(games, GameServerHost.Server.Games.Count);
+        }
+        finally
+        {
+            GameEvents.onInGameNotifTrigger -= noticed;
+        }
+        Assert.Single(notices, "Link Expired");
+    }
+
+    // The create screen lists the best matches as cards; its challenge-a-friend shares the create screen's link.
+    [Fact]
+    public void CreateScreenListsBestMatchesAndSharesItsInvite()
+    {
+        SignedIn();
+        PSScreenManager.ShowScreen<CreateScreen>("home");
+        Engine.Run(5);
+        var screen = Assert.IsType<CreateScreen>(FirstScene.Current);
+        var matches = RandomPlayersDataManager.instance.GetLocalBestMatchList();
+        Assert.NotEmpty(matches);
+        Assert.Equal(matches.Count, screen.GetComponentsInChildren<BestMatchCardSmall>().Length);
+
+        int from = DeviceLog.Calls.Count;
+        screen.ChallengeFriendClicked();
+        Assert.Equal(InviteText + "\n" + PlayerPrefs.GetString("create_screen"), Shared(from));
+        Assert.EndsWith("campaign=create_screen_staging", DeepLink(PlayerPrefs.GetString("create_screen")));
+    }
+}

@@ -1,0 +1,100 @@
+using UnityEngine;
+using Xunit;
+using LbStates = StateMachine.LeaderBoardStateMachineManager.LeaderBoardStates;
+using Rank = LeaderboardPlayerRankHelper.Rank;
+
+[Collection(StartedGame.Name)]
+public class LeaderboardRewardTests
+{
+    // A week of the new leaderboard (lb_mech variant 2): the new player, unlocked by games won, plays a quick
+    // game from the home prompt, is allocated by the server and goes through the three-page FTUE popup; three
+    // rivals the server keeps in the same bucket come in with the next refresh, one of them ahead of the player.
+    // On the week's rewards day, home shows the results popup with the rank-2 reward paid; its claim closes it,
+    // and nothing is paid again.
+    [Fact]
+    public void FinishedWeekPaysTheRankRewardOnceAndTheClaimClosesTheResults()
+    {
+        Assert.True(Engine.RunUntil(() => { NewPlayer.Act(); return UserWrapper.loginDone && FTUEManager.Instance.isFTUEPlayed(FTUEManager.ACTION_SEQ_NAME_ONBOARDING)
+            && MultiplayerGameDataManager.instance.CheckIfGameExistsInMpList(MultiplayerGameDataManager.MpListType.YOUR_MOVE, "%BOT%^1"); }, 3000));
+        Engine.Run(30);
+        GameServerHost.Server.ExperimentConfig = "lb_mech:1:0:1:1:{0,0,1}";
+        ExperimentWrapper.Instance.SyncToServer("none", true);
+        Assert.True(Engine.RunUntil(() => Experiments.NewLbMechanic == 2, 300));
+
+        // The weeks run Monday 00:00 UTC to Monday, the last day for rewards: the week is played from next Monday 01:00.
+        long day = PSUtil.GetCurrentTimestamp() / 86400;
+        PSUtil.TimeOffSet += ((day + 3) / 7 * 7 + 4) * 86400 + 3600 - PSUtil.GetCurrentTimestamp();
+        var data = LeaderBoardDataManager.Instance;
+        Game.GameInstance.TotalWins = RuntimeWrapper.LeaderboardUnlockGamesCount;
+        LetterBag.tileDrawScriptableObject = null;
+        UIController.instance.ShowHomeScreen();
+        Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is QuickGameButtonFtuePopup, 300));
+        ((QuickGameButtonFtuePopup)PSScreenManager.GetTopMostBaseScreen()).QuickGameButtonClicked();
+        Engine.Run(60);
+        StateMachine.StateMachineManager.Instance.CurrentlyPlayedGame.Resign();
+        Assert.True(Engine.RunUntil(() => data.CurrentLeaderBoard?.LeaderBoardStatus == LbStates.LeaderBoardFTUEState, 3000));
+        Assert.True(data.IsNewLeaderboardEnabled());
+
+        UIController.instance.ShowHomeScreen();
+        Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is LeaderBoardFTUEPopupV3, 300));
+        var ftue = (LeaderBoardFTUEPopupV3)PSScreenManager.GetTopMostBaseScreen();
+        for (int page = 0; page < 3; page++)
+            ftue.NextButtonClicked();
+        Engine.Run(30);
+        Assert.True(data.IsFTUEPlayed);
+        var lb = data.CurrentLeaderBoard;
+        Assert.Equal(LbStates.LeaderBoardActiveState, lb.LeaderBoardStatus);
+
+        // The first refresh (on entering the active state) is answered; rivals join the bucket after it.
+        Assert.True(Engine.RunUntil(() => data.LastPlayersListUpdate > 0, 300));
+        int[] rivalScores = { 20, 40, 150 };
+        for (int i = 0; i < rivalScores.Length; i++)
+        {
+            string id = "rival-" + (i + 1);
+            GameServerHost.Server.LeaderboardData[id] = new Newtonsoft.Json.Linq.JObject { ["lbBucketId"] = data.LeaderboardCurrentBucketId, ["lbscore"] = rivalScores[i].ToString() };
+            ProfileManager.profileManager.profileMap[id] = new ProfileData(id, "", "Rival " + (i + 1));
+        }
+        data.LeaderboardScore = 100;
+        PSUtil.TimeOffSet += 301;
+        Assert.True(Engine.RunUntil(() => data.LeaderBoardRealPlayers.Count == 3, 12000));
+        Assert.Equal(150, data.LeaderBoardRealPlayers["rival-3"]);
+        Assert.Equal(2, data.GetPlayerPosInCurrentLeaderboard());
+
+        PSUtil.TimeOffSet += lb.GetLeaderboardActivePeriodEndTime() + 60 - PSUtil.GetCurrentTimestamp();
+        Assert.True(Engine.RunUntil(() => lb.LeaderBoardStatus == LbStates.LeaderBoardRewardState, 4000));
+
+        int before = Economy.Instance.TotalCoins;
+        UIController.instance.ShowHomeScreen();
+        Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is LeaderboardResultsPopupV3, 300));
+        int paid = before + RuntimeWrapper.LeaderboardRewardsTopTier.tier2;
+        Assert.Equal(paid, Economy.Instance.TotalCoins);
+        ((LeaderboardResultsPopupV3)PSScreenManager.GetTopMostBaseScreen()).ClaimButtonClicked();
+        Assert.True(Engine.RunUntil(() => !(PSScreenManager.GetTopMostBaseScreen() is LeaderboardResultsPopupV3), 300));
+        Assert.Equal(paid, Economy.Instance.TotalCoins);
+
+        Assert.NotEqual(LbStates.LeaderBoardRewardState, lb.LeaderBoardStatus);
+        UIController.instance.ShowHomeScreen();
+        Engine.Run(4000);
+        Assert.False(PSScreenManager.GetTopMostBaseScreen() is LeaderboardResultsPopupV3);
+        Assert.Equal(paid, Economy.Instance.TotalCoins);
+    }
+
+    // Rank -> reward: positions 1, 2, 3 take the top tiers; 4-5, 6-10, 11-15 and 16-20 share the bottom tiers;
+    // past 20, or no position at all, pays nothing.
+    [Fact]
+    public void RankDecidesTheRewardTier()
+    {
+        var top = RuntimeWrapper.LeaderboardRewardsTopTier;
+        var bottom = RuntimeWrapper.LeaderboardRewardsBottomTier;
+        Assert.Equal(top.tier1, LeaderboardPlayerRankHelper.GetPlayerRewardFromLeaderboardPosition(1));
+        Assert.Equal(top.tier3, LeaderboardPlayerRankHelper.GetPlayerRewardFromLeaderboardPosition(3));
+        Assert.Equal(Rank.TIER_4, LeaderboardPlayerRankHelper.ConvertPlayerPosToRank(5));
+        Assert.Equal(Rank.TIER_5, LeaderboardPlayerRankHelper.ConvertPlayerPosToRank(6));
+        Assert.Equal(bottom.tier5, LeaderboardPlayerRankHelper.GetPlayerRewardFromLeaderboardPosition(10));
+        Assert.Equal(bottom.tier6, LeaderboardPlayerRankHelper.GetPlayerRewardFromLeaderboardPosition(11));
+        Assert.Equal(Rank.TIER_7, LeaderboardPlayerRankHelper.ConvertPlayerPosToRank(20));
+        Assert.Equal(0, LeaderboardPlayerRankHelper.GetPlayerRewardFromLeaderboardPosition(21));
+        Assert.Equal(0, LeaderboardPlayerRankHelper.GetPlayerRewardFromLeaderboardPosition(-1));
+        Assert.True(top.tier1 > top.tier2 && top.tier2 > top.tier3 && top.tier3 > bottom.tier4);
+    }
+}

@@ -1,0 +1,141 @@
+using System.IO;
+using System.Linq;
+using Firebase.Messaging;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+[Collection(StartedGame.Name)]
+public class PlayerExtrasTests
+{
+    static WellaLor.BaseScreen Top => PSScreenManager.GetTopMostBaseScreen();
+
+    // The started game's new player goes on as a guest and leaves the tutorial, as the Player does.
+    public PlayerExtrasTests()
+    {
+        Assert.True(Engine.RunUntil(() => { NewPlayer.Act(); return !string.IsNullOrEmpty(Game.GameInstance.RefId) && FTUEManager.Instance.isFTUEPlayed(FTUEManager.ACTION_SEQ_NAME_ONBOARDING); }, 3000));
+        Engine.Run(30);
+    }
+
+    static T Show<T>() where T : WellaLor.PopupScreen
+    {
+        PSScreenManager.ShowPopup<T>();
+        Engine.Run(30);
+        return Assert.IsType<T>(Top);
+    }
+
+    static T Field<T>(object owner, string name) =>
+        (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(owner);
+
+    // The device's calls since a point, by method name.
+    static JavaCall[] CallsSince(int from, string method) => DeviceLog.Calls.Skip(from).Where(c => c.Method == method).ToArray();
+
+    // Sharing the hunt's streak uploads the cropped screenshot under the player's id, then opens the share
+    // sheet with the frame's text.
+    [Fact]
+    public void DailyBingoHuntShareUploadsTheScreenshotThenOpensTheShareSheet()
+    {
+        var popup = Show<DbhSharePopupV2>();
+        int from = DeviceLog.Calls.Count;
+        popup.ShareButtonClicked();
+        Engine.Run(60);
+
+        Assert.True(GameServerHost.Server.Uploads.ContainsKey("dbh_screenshots/" + UserWrapper.Instance.SyncId + ".jpg"));
+        Assert.Contains(CallsSince(from, "putExtra"), c => c.Args[1] is string text && text.StartsWith("Hey I’m a " + DbhDataManager.instance.GetCurrentFrameName() + " now!"));
+        Assert.Single(CallsSince(from, "startActivity"));
+    }
+
+    // The word of the day popup's speaker reads today's word aloud.
+    [Fact]
+    public void WordOfTheDaySpeakerSaysTodaysWord()
+    {
+        WotdDataManager.instance.SetTodaysWOTD();
+        Engine.Run(120);
+        var popup = Show<WOTDPopupV2>();
+        int from = DeviceLog.Calls.Count;
+        popup.PlayTextToSpeechButtonClicked();
+
+        Assert.Equal(new object[] { WotdDataManager.instance.WOTD.Word }, Assert.Single(CallsSince(from, "PlayTextToSpeech")).Args);
+    }
+
+    // A photo picked from the gallery is uploaded under the player's id, and the profile shows it.
+    [Fact]
+    public void PickedPhotoIsUploadedAndBecomesThePicture()
+    {
+        int from = DeviceLog.Calls.Count;
+        Show<EditProfilePicPopup>().UploadPhotoButtonClicked();
+        Assert.Single(CallsSince(from, "OpenGalleryToChooseImage"));
+
+        // The gallery copies the picked photo into the app's folder and messages the game's native receiver.
+        byte[] photo = new Texture2D(64, 48).EncodeToJPG();
+        string path = Path.Combine(Application.persistentDataPath, "mypic.jpeg");
+        File.WriteAllBytes(path, photo);
+        GameObject.Find("GameNativeCallbackHandler").SendMessage("OnImageSelectionSuccess", path);
+        Engine.Run(60);
+
+        Assert.Equal(photo, GameServerHost.Server.Uploads["profile_pics/" + UserWrapper.Instance.SyncId + ".jpg"]);
+        Assert.Equal(Game.ProfilePicType.CUSTOM, Game.GameInstance.ProfilePicTypeSet);
+        // The home header's picture shows it.
+        PSScreenManager.ShowScreen<HomeScreenV2>();
+        Engine.Run(30);
+        var picture = Field<ProfileImage>(Object.FindObjectOfType<TopNavHud>(true), "_profileImage");
+        Assert.Equal(64, Field<WELREREN.WELRERENImage>(picture, "playerImage").sprite.texture.width);
+    }
+
+    // The push token reaches the server with the player's save; a push telling of a refused photo removes it.
+    [Fact]
+    public void PushTokenReachesTheServerAndARefusedPhotoPushRemovesThePicture()
+    {
+        string token = FirebaseMessaging.GetTokenAsync().Result;
+        string syncId = UserWrapper.Instance.SyncId;
+        Assert.True(Engine.RunUntil(() => GameServerHost.Server.GameSaves.TryGetValue(syncId, out var save) && (string)save["pushid"] == token, 300));
+
+        Game.GameInstance.OnPhotoUploaded(Game.GameInstance.GetProfilePicName(), Game.ProfilePicType.CUSTOM, true);
+        FirebaseMessaging.Deliver(token, new System.Collections.Generic.Dictionary<string, string>
+        {
+            ["infoNotifData"] = "{\"message\":\"refused\",\"displayType\":\"profileimage_upload_error\"}"
+        });
+        Engine.Run(10);
+        Assert.Equal(Game.ProfilePicType.NONE, Game.GameInstance.ProfilePicTypeSet);
+    }
+
+    // The notification permission prompt, as the popup queue's alternate callback shows it: the device's refusal
+    // is kept with the prompt's count, and a refused prompt is not shown again.
+    [Fact]
+    public void RefusedNotificationPermissionIsKeptAndNotAskedAgain()
+    {
+        var handler = NotificationPermissionHandler.Instance;
+        int shown = handler.GetPopupShownCount();
+        NativeNotificationPermissionPopup.TriggerAlternateCallback();
+
+        Assert.False(handler.CheckNotifPermission());
+        Assert.Equal(shown + 1, PlayerPrefs.GetInt("permission_popup_show_count"));
+        Assert.Equal(1, PlayerPrefs.GetInt("notification_permission_status"));
+        Assert.False(handler.CanShowNativePopup());
+        NativeNotificationPermissionPopup.TriggerAlternateCallback();
+        Assert.Equal(shown + 1, handler.GetPopupShownCount());
+    }
+
+    // Rate us: a high rating saves the rated build and opens the store page; a low one opens the help centre
+    // with the ticked feedback.
+    [Fact]
+    public void RateUsHighRatingOpensTheStoreAndALowOneTheHelpCentre()
+    {
+        var popup = Show<RateUsPopupV2>();
+        popup.StarClicked(4);
+        Engine.Run(30);
+        popup.SubmitButtonClicked();
+        Assert.StartsWith("market://details?id=", DeviceLog.OpenedUrls.Last());
+        Assert.Equal(Util.GetVersionCode(), Game.GameInstance.LastRatedBuildVersion);
+        string syncId = UserWrapper.Instance.SyncId;
+        Assert.True(Engine.RunUntil(() => GameServerHost.Server.GameSaves.TryGetValue(syncId, out var save) && (string)save["lrbv"] == Util.GetVersionCode().ToString(), 300));
+        Engine.Run(30);
+
+        popup = Show<RateUsPopupV2>();
+        popup.StarClicked(1);
+        Engine.Run(30);
+        int from = DeviceLog.Calls.Count;
+        popup.SubmitButtonClicked();
+        Assert.Contains(Assert.Single(CallsSince(from, "openHelpCenter")).Args, a => a is string text && text.StartsWith("FEEDBACK\n"));
+    }
+}

@@ -1,0 +1,52 @@
+using System.Linq;
+using System.Reflection;
+using common_infra.Unity.Sytezo.DataModels;
+using UnityEngine;
+using Xunit;
+
+[Collection(StartedGame.Name)]
+public class QuestTests
+{
+    // The started game taken on as the Player's new player takes it on (the quest centre starts when the login
+    // flow completes) until the quest list is in, then home.
+    static void Home()
+    {
+        Assert.True(Engine.RunUntil(() => { NewPlayer.Act(); return QuestCenterController.instance.QuestList.Count > 0; }, 3000));
+        if (!(FirstScene.Current is HomeScreenV2))
+            UIController.instance.ShowHomeScreen();
+        Engine.Run(5);
+    }
+
+    static QuestViewData Data(QuestCenterPanelV2 panel) =>
+        (QuestViewData)typeof(QuestCenterPanelV2).GetField("QuestData", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
+
+    static QuestCenterPanelV2 Panel(string questId) =>
+        PSScreenManager.GetTopMostTweenedScreen().GetComponentsInChildren<QuestCenterPanelV2>().Single(p => Data(p).questId == questId);
+
+    // The quest list the quest centre sends shows on the quest screen; a word played completes the first-word
+    // quest, and its claim (tapped twice) pays its coins once.
+    [Fact]
+    public void QuestCentreListShowsAndACompletedQuestsClaimPaysItsCoinsOnce()
+    {
+        Home();
+        var quests = QuestCenterController.instance;
+
+        Object.FindObjectOfType<BottomNavHud>().QuestButtonClicked();
+        Engine.Run(10);
+        Assert.IsType<QuestCenterScreenV2>(PSScreenManager.GetTopMostTweenedScreen());
+        Assert.Equal(QuestViewData.CompositeStatus.IN_PROGRESS, (QuestViewData.CompositeStatus)Data(Panel("lq_first_word")).status);
+        Assert.Equal("Play your first word", Data(Panel("lq_first_word")).description);
+        // Daily quests open on the install day only where the runtime config says so; by default they wait.
+        Assert.Empty(quests.DailyQuestList);
+
+        Game.GameInstance.UpdateTurnParameters(8, "WORD");
+        Assert.True(Engine.RunUntil(() => Data(Panel("lq_first_word")).status == (int)QuestViewData.CompositeStatus.COMPLETED, 300));
+
+        int coins = Economy.Instance.TotalCoins;
+        Panel("lq_first_word").ClaimButtonClicked();
+        Panel("lq_first_word").ClaimButtonClicked();
+        Engine.Run(120);
+        Assert.Equal(coins + 20, Economy.Instance.TotalCoins);
+        Assert.DoesNotContain(quests.QuestList, q => q.questId == "lq_first_word");
+    }
+}

@@ -1,0 +1,259 @@
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using StateMachine;
+using UnityEngine;
+using UnityEngine.Networking;
+using Xunit;
+using States = StateMachine.StateMachineManager.GameStates;
+using Player = MultiPlayerGame.PlayerType;
+
+// Games against another user of the server: the test plays that user's client through the server stand-in
+// (its requests, and its write to the player's realtime-database node, as the game's own client makes them).
+[Collection(StartedGame.Name)]
+public class RealOpponentTests
+{
+    static void SignedIn()
+    {
+        Engine.RunUntil(() => { NewPlayer.Act(); return FirstScene.Current is HomeScreenV2 || !string.IsNullOrEmpty(Game.GameInstance.RefId); }, 3000);
+        if (!(FirstScene.Current is HomeScreenV2))
+            UIController.instance.ShowHomeScreen();
+        Engine.Run(5);
+        Assert.False(string.IsNullOrEmpty(UserWrapper.Instance.SyncId));
+    }
+
+    // The other user's client sends a request to the server (plain form, as the dev server takes it); the reply.
+    static JObject OpponentSends(string c, string a, JObject d)
+    {
+        var request = new JObject { ["c"] = c, ["a"] = a, ["d"] = d }.ToString(Formatting.None);
+        var exchange = new WebExchange { method = "POST", url = "https://gameservice.example/rest", contentType = "application/x-www-form-urlencoded",
+            body = Encoding.UTF8.GetBytes("data=" + System.Net.WebUtility.UrlEncode(request)) };
+        Assert.True(GameServerHost.Server.Handle(exchange));
+        var reply = JObject.Parse(Encoding.UTF8.GetString(exchange.responseBody));
+        Assert.True((bool)reply["s"]);
+        return reply;
+    }
+
+    // A second user logs in on the server and is on the player's device as a profile (as a friend's card has it).
+    static ProfileData NewOpponent(string name)
+    {
+        string id = (string)OpponentSends("user", "login2", new JObject { ["name"] = name })["d"]["xid"];
+        return new ProfileData(id, "", name);
+    }
+
+    // The opponent's client has moved a game: it tells the player's realtime-database node, as UpdateOpponentData does.
+    static void NotifyPlayer(string gameId, long lastPlayed)
+    {
+        Firebase.Database.FirebaseDatabase.DefaultInstance.GetReference("mpGames/" + UserWrapper.Instance.SyncId + "/" + gameId)
+            .SetRawJsonValueAsync(new JObject { ["gi"] = gameId, ["lp"] = lastPlayed, ["mpv"] = 3, ["st"] = new JObject { [".sv"] = "timestamp" } }.ToString());
+    }
+
+    // The opponent accepts the player's challenge and plays a word on a row: its side of the game as the server
+    // keeps it gets the move, and it sends the game as its update.
+    static void OpponentPlays(string gameId, string word, int row, int score)
+    {
+        var game = (JObject)GameServerHost.Server.Games[gameId].DeepClone();
+        var opm = JObject.Parse((string)game["opm"]);
+        int round = (int)opm["prn"] + 1;
+        // The opponent moves after the last move (a second later at least, the timestamps' unit).
+        long now = System.Math.Max(GameServer.Now(), (long)game["lp"] + 1);
+        opm["acceptedGame"] = "True";
+        opm["prn"] = round.ToString();
+        opm["lwp"] = word;
+        opm["lwrp"] = row.ToString();
+        opm["lpmt"] = ((int)MultiPlayerGame.MoveType.PLAY).ToString();
+        opm["plm"] = Append((string)opm["plm"], row + "[:]" + word);
+        opm["ps"] = Append((string)opm["ps"], row + "[:]" + score);
+        opm["rrm"] = Append((string)opm["rrm"], row + "[:]" + round);
+        opm["gs"] = States.WaitForTurnState.ToString();
+        opm["lpts"] = now.ToString();
+        game["opm"] = opm.ToString(Formatting.None);
+        game["lp"] = now.ToString();
+        game["lpb"] = (string)game["oid"];
+        OpponentSends("mpGame", "updateGameV2", new JObject { ["MpGameObj"] = game.ToString(Formatting.None) });
+        NotifyPlayer(gameId, now);
+    }
+
+    static string Append(string list, string entry) => string.IsNullOrEmpty(list) ? entry : list + "[*]" + entry;
+
+    // The opponent challenges the player: its client starts a game it created (built here by the game's own class,
+    // seen from the player's side) and tells the player. The game's id on the server.
+    static string OpponentChallenges(ProfileData opponent)
+    {
+        string me = UserWrapper.Instance.SyncId;
+        long now = GameServer.Now();
+        var game = new MultiPlayerGame { GameId = opponent.RefId + "_" + me + "_nogid_" + now, IsPlayingAsOpponent = true,
+            LastPlayed = now, LastPlayedBy = opponent.RefId, CreatedBy = opponent.RefId };
+        game.CurrentPlayer = new MultiPlayerGame.PlayerMetaData(me, Game.GameInstance.Name, "") { GameStatus = States.PlayerTurnState };
+        game.OpponentPlayer = new MultiPlayerGame.PlayerMetaData(opponent.RefId, opponent.Name, "") { AcceptedGame = true, GameStatus = States.PlayerTurnState };
+        game.InitGridAndLetterBag(false);
+        var reply = OpponentSends("mpGame", "startV2", new JObject { ["MpGameObj"] = game.GetMultiPlayerGameObject().ToString() });
+        string id = (string)JObject.Parse((string)JToken.Parse("\"" + (string)reply["d"]["mpGame"] + "\""))["id"];
+        NotifyPlayer(id, now);
+        return id;
+    }
+
+    // The friend card's challenge button, as the friends screen's card calls it: the new game, on its board.
+    static MultiPlayerGame Challenge(ProfileData friend)
+    {
+        var panel = new GameObject("friendPanel").AddComponent<FriendPanelV2>();
+        typeof(FriendPanelV2).GetField("_friendDataModel", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(panel,
+            new FriendDataModel { ProfileData = friend, SyncId = friend.RefId, FriendType = FriendType.InGameFriend });
+        panel.ChallengeButtonClicked();
+        Engine.Run(60);
+        var game = StateMachineManager.Instance.CurrentlyPlayedGame;
+        Assert.Equal(friend.RefId, game.OpponentPlayer.PlayerId);
+        Assert.IsType<GameboardScreen>(FirstScene.Current);
+        return game;
+    }
+
+    // A word of the list of the row's length that the rack can make.
+    static string WordFrom(string rack, int length) => WordListManager.ScoreDictMap.Keys.First(w => w.Length == length && WordListManager.CheckIfWordPlayable(w)
+        && w.ToUpper().GroupBy(c => c).All(g => rack.Count(r => r == g.Key) >= g.Count()));
+
+    static string PlayFirstWord(MultiPlayerGame game)
+    {
+        string word = WordFrom(game.CurrentPlayer.Rack, 3);
+        game.SyncLastPlayedMove(Player.PLAYER, MultiPlayerGame.MoveType.PLAY, word, 0);
+        game.PlayTurn();
+        Engine.Run(60);
+        Assert.Equal(States.WaitForTurnState, game.CurrentPlayer.GameStatus);
+        return word;
+    }
+
+    static JObject Meta(JObject serverGame, string key) => JObject.Parse((string)serverGame[key]);
+
+    // A friend challenged from their card: the game is on the board and on the server for both users; the friend's
+    // reply reaches the player waiting at home, and the game's card continues it.
+    [Fact]
+    public void ChallengedFriendsGameIsKeptForBothAndTheirMoveReachesThePlayer()
+    {
+        SignedIn();
+        var friend = NewOpponent("Ann Lee");
+        var game = Challenge(friend);
+        string word = PlayFirstWord(game);
+
+        // The server lists the game among the open games of both users, with the player's word in it.
+        foreach (string user in new[] { UserWrapper.Instance.SyncId, friend.RefId })
+        {
+            var open = (string)OpponentSends("mpGame", "openGamesV2", new JObject { ["rid"] = user })["d"]["mpGames"];
+            Assert.Single(JArray.Parse((string)JToken.Parse("\"" + open + "\"")), g => (string)g["id"] == game.GameId);
+        }
+        var stored = GameServerHost.Server.Games[game.GameId];
+        Assert.Equal(word, (string)Meta(stored, "pm")["lwp"]);
+        Assert.Equal("False", (string)Meta(stored, "opm")["acceptedGame"]);
+
+        // The player waits at home; the opponent accepts and plays.
+        UIController.instance.ShowHomeScreen();
+        Engine.Run(30);
+        string reply = WordFrom((string)Meta(stored, "opm")["rack"], 3);
+        OpponentPlays(game.GameId, reply, 0, 9);
+        Engine.Run(60);
+        Assert.Equal(reply, game.OpponentPlayer.LastPlayedMove.LastWordPlayed);
+        Assert.True(game.OpponentPlayer.AcceptedGame);
+        Assert.Equal("9", game.OpponentPlayer.playerScores[0]);
+
+        // The game's card on the home screen continues it on the board, the player's turn again.
+        var card = FirstScene.Current.GetComponentsInChildren<MovePanelV2>(true).Single(p => p.MpGame == game);
+        card.OnPanelButtonClicked();
+        Engine.Run(60);
+        Assert.IsType<GameboardScreen>(FirstScene.Current);
+        Assert.Same(game, StateMachineManager.Instance.CurrentlyPlayedGame);
+        Assert.Equal(States.PlayerTurnState, game.CurrentPlayer.GameStatus);
+    }
+
+    // A challenge from another user comes in as an accept/decline card on the home screen; declined, the game is
+    // over, lost by decline, and the server has it over for the challenger too.
+    [Fact]
+    public void DeclinedChallengeEndsTheGame()
+    {
+        SignedIn();
+        var challenger = NewOpponent("Bo Chen");
+        string id = OpponentChallenges(challenger);
+        Assert.True(Engine.RunUntil(() => MultiplayerGameDataManager.instance.GetMpgameFromOpenGamesList(id) != null, 600));
+        var game = MultiplayerGameDataManager.instance.GetMpgameFromOpenGamesList(id);
+        Assert.False(game.CurrentPlayer.AcceptedGame);
+
+        UIController.instance.ShowHomeScreen();
+        Engine.Run(30);
+        var card = Assert.Single(FirstScene.Current.GetComponentsInChildren<AcceptDeclinePanelV2>(), p => p.MpGame == game);
+        card.DeclineButtonClicked();
+        Engine.Run(60);
+
+        Assert.True(game.GameOver);
+        Assert.Equal(MultiPlayerGame.GameCompletionType.LOSS_BY_DECLINE, game.CurrentPlayer.GameCompletionStatus);
+        var stored = GameServerHost.Server.Games[id];
+        Assert.Equal("True", (string)stored["go"]);
+        Assert.Equal("False", (string)Meta(stored, "opm")["acceptedGame"]);
+    }
+
+    // On the opponent's turn the board's nudge button sends one nudge for the opponent; a second tap sends none.
+    [Fact]
+    public void NudgeReachesTheServerForTheOpponent()
+    {
+        SignedIn();
+        var friend = NewOpponent("Cy Diaz");
+        var game = Challenge(friend);
+        PlayFirstWord(game);
+
+        var hud = FirstScene.Current.GetComponentsInChildren<GameboardBottomHud>(true).Single();
+        hud.NudgeButtonClicked();
+        hud.NudgeButtonClicked();
+        Engine.Run(10);
+
+        var nudge = Assert.Single(GameServerHost.Server.Nudges, n => ((string)n["nudgeData"]).Contains(friend.RefId));
+        Assert.Contains(game.GameId, (string)nudge["nudgeData"]);
+    }
+
+    // Waiting on the friend's turn, the board's next-game button opens the more-games popup; a best match tapped
+    // there starts a game against that player on the board, which the server keeps.
+    [Fact]
+    public void BestMatchFromTheBoardStartsAGameAgainstThem()
+    {
+        SignedIn();
+        var game = Challenge(NewOpponent("Ed Fox"));
+        PlayFirstWord(game);
+
+        FirstScene.Current.GetComponentsInChildren<GameboardBottomHud>(true).Single().ExecuteMoreGamesButtonAction();
+        Engine.Run(30);
+        var popup = Assert.IsType<GameboardMoreGamesPopup>(PSScreenManager.GetTopMostBaseScreen());
+        var match = popup.GetComponentsInChildren<GameboardBestMatchPanel>(true).First();
+        match.OnPanelButtonClicked();
+        Engine.Run(60);
+
+        var next = StateMachineManager.Instance.CurrentlyPlayedGame;
+        Assert.NotSame(game, next);
+        Assert.Equal(match.OppProfileData.RefId, next.OpponentPlayer.PlayerId);
+        Assert.IsType<GameboardScreen>(FirstScene.Current);
+        Assert.True(GameServerHost.Server.Games.ContainsKey(next.GameId));
+    }
+
+    // After a game with another user ends (here by the player's resign), the game over screen's rematch starts a
+    // new game against the same user, which the server keeps.
+    [Fact]
+    public void RematchFromGameOverStartsANewGameWithTheSameOpponent()
+    {
+        SignedIn();
+        var friend = NewOpponent("Di Ewe");
+        var game = Challenge(friend);
+        PlayFirstWord(game);
+        // A game lasts longer than the second its id carries.
+        System.Threading.Thread.Sleep(1000);
+        game.Resign();
+        Engine.Run(120);
+        var over = Assert.IsType<GameOverScreenV2>(PSScreenManager.GetTopMostBaseScreen());
+        // Its intro has played to the end (the choices shown, the back button working again).
+        Assert.True(Engine.RunUntil(() => !(bool)typeof(GameOverScreenV2).GetField("_isGameOverAnimInProgress", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(over), 900));
+
+        over.RematchButtonClicked();
+        Engine.Run(60);
+
+        var rematch = StateMachineManager.Instance.CurrentlyPlayedGame;
+        Assert.NotEqual(game.GameId, rematch.GameId);
+        Assert.Equal(friend.RefId, rematch.OpponentPlayer.PlayerId);
+        Assert.False(rematch.Bot);
+        Assert.Contains(GameServerHost.Server.Games.Values, g => (string)g["oid"] == friend.RefId && (string)g["id"] == rematch.GameId);
+    }
+}

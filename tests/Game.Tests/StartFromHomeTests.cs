@@ -1,0 +1,96 @@
+using System.Linq;
+using System.Reflection;
+using StateMachine;
+using UnityEngine;
+using Xunit;
+using Lists = MultiplayerGameDataManager.MpListType;
+
+[Collection(StartedGame.Name)]
+public class StartFromHomeTests
+{
+    // The bot game the tutorial's exit starts, in either turn list.
+    static MultiPlayerGame TutorialGame() => new[] { Lists.YOUR_MOVE, Lists.THIER_MOVE }
+        .SelectMany(l => MultiplayerGameDataManager.instance.MpGameDictionary.TryGetValue(l, out var games) ? games : new System.Collections.Generic.List<MultiPlayerGame>())
+        .FirstOrDefault(g => g.GetOpponentRefId() == "%BOT%^1");
+
+    // The game played and the screen on top right after the tutorial's exit.
+    static MultiPlayerGame s_tutorialGame, s_playedAfterTutorial;
+    static object s_screenAfterTutorial;
+
+    // The started game's new player goes on as a guest and leaves the tutorial by its skip button, as the Player does.
+    static MultiPlayerGame LeaveTutorial()
+    {
+        if (s_playedAfterTutorial == null)
+        {
+            Assert.True(Engine.RunUntil(() => { NewPlayer.Act(); return UserWrapper.loginDone && FTUEManager.Instance.isFTUEPlayed(FTUEManager.ACTION_SEQ_NAME_ONBOARDING) && TutorialGame() != null; }, 3000));
+            Engine.Run(30);
+            s_tutorialGame = TutorialGame();
+            s_playedAfterTutorial = StateMachineManager.Instance.CurrentlyPlayedGame;
+            s_screenAfterTutorial = FirstScene.Current;
+        }
+        return s_tutorialGame;
+    }
+
+    static T Field<T>(object owner, string name) =>
+        (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+
+    // The tutorial's next game is the first of the tutorial's bot games, on its fixed board: the five rows of
+    // the first fixed grid (3, 4, 4, 5, 5 slots), plain squares; the board shows it.
+    [Fact]
+    public void TutorialsNextBotGameStartsOnItsFixedBoard()
+    {
+        var game = LeaveTutorial();
+        Assert.Equal(MultiPlayerGame.GameboardGridType.Gb1, game.GridType);
+        Assert.Equal(new[] { 3, 4, 4, 5, 5 }, game.GridData.OrderBy(r => r.Key).Select(r => r.Value.Count));
+        Assert.All(game.GridData.Values.SelectMany(r => r), m => Assert.Equal(ScoreMultiplier.NONE, m));
+        Assert.Same(game, s_playedAfterTutorial);
+        Assert.IsType<GameboardScreen>(s_screenAfterTutorial);
+    }
+
+    // Home shows its carousel; its quick game button starts a game against a bot picked at random: the versus
+    // screen runs its strip of ten bots, lands on the opponent's name, and gives way to the board on the player's turn.
+    [Fact]
+    public void QuickGameFromHomeShowsTheVersusScreenAndReachesTheBoard()
+    {
+        var tutorial = LeaveTutorial();
+        UIController.instance.ShowHomeScreen();
+        Engine.Run(10);
+        var home = Assert.IsType<HomeScreenV2>(FirstScene.Current);
+        // Home's carousel shows a card for each of its cards (the invite card last).
+        Assert.Equal(CarouselSectionScroll.CarouselCardModelsList.Count, home.GetComponentsInChildren<CarouselCard>().Length);
+        Assert.Single(home.GetComponentsInChildren<InviteCarouselCard>());
+        LetterBag.tileDrawScriptableObject = null;
+        Field<GameModesSection>(home, "_gameModesSection").QuickGameButtonClicked();
+        Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is GameStartScreen, 120));
+        var versus = (GameStartScreen)PSScreenManager.GetTopMostBaseScreen();
+        var game = StateMachineManager.Instance.CurrentlyPlayedGame;
+        Assert.NotSame(tutorial, game);
+        Assert.True(game.Bot && game.ShowRandomOpponentSelectAnimation);
+        Assert.Equal(10, Field<WELREREN.WELRERENImage[]>(versus, "_randomGuestImages").Length);
+
+        Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is GameboardScreen, 600));
+        var opponent = ProfileManager.profileManager.GetProfile(game.GetOpponentRefId(), false);
+        Assert.Equal(Util.GetFirstName(opponent.Name), Field<WELREREN.WELRERENText>(versus, "_opponentNameText").text);
+        Assert.True(game.CurrentPlayer.IsGameStartScreenViewed);
+        Assert.Equal(StateMachineManager.GameStates.PlayerTurnState, game.CurrentPlayer.GameStatus);
+    }
+
+    // The home screen's popup list: a leaderboard reminder tapped asks for the leaderboard's intro, and home shows
+    // it on the next visit (one popup of the list a visit: the player closes any shown before it and comes back).
+    [Fact]
+    public void APopupFromTheListShowsAtHome()
+    {
+        LeaveTutorial();
+        LeaderboardIntroDummyPopup.ForceShowPopup = true;
+        for (int visit = 0; visit < 3 && !(PSScreenManager.GetTopMostBaseScreen() is LeaderBoardIntroPopupV2); visit++)
+        {
+            (PSScreenManager.GetTopMostBaseScreen() as WellaLor.PopupScreen)?.CheckHide();
+            PSScreenManager.ShowScreen<SearchScreen>();
+            UIController.instance.ShowHomeScreen();
+            Engine.Run(30);
+        }
+        Assert.IsType<LeaderBoardIntroPopupV2>(PSScreenManager.GetTopMostBaseScreen());
+        Assert.IsType<HomeScreenV2>(FirstScene.Current);
+        Assert.False(LeaderboardIntroDummyPopup.ForceShowPopup);
+    }
+}
