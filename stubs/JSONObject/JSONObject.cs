@@ -415,8 +415,14 @@ public class JSONObject
     }
 
     /// <summary>Every field with its value. Null when this is not an object.</summary>
+    // An empty object (saved with no fields, so printed as null) gives an empty dictionary.
     public Dictionary<string, JSONObject> ToDictionaryJson()
     {
+        if (type == Type.NULL)
+        {
+            return new Dictionary<string, JSONObject>();
+        }
+
         if (type != Type.OBJECT)
         {
             return null;

@@ -16,7 +16,8 @@ public class StartTests
         return (run.ExitCode, log.Result);
     }
 
-    // A new user goes from the splash to login and the tutorial game; the next start with the same data lands home.
+    // A new user goes from the splash to login and the tutorial game; the next start with the same data reads
+    // every saved file back and lands home.
     [Fact]
     public void NewUserGetsLoginAndTutorialThenReturnsToHome()
     {
@@ -31,5 +32,6 @@ public class StartTests
         Assert.Equal(0, second.code);
         Assert.Contains("screen shown: HomeScreenV2", second.log);
         Assert.DoesNotContain("screen shown: LoginScreen", second.log);
+        Assert.DoesNotContain("Issue in job read", second.log);
     }
 }
