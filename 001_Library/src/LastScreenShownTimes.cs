@@ -47,7 +47,7 @@ public class LastScreenShownTimes
 
     private static string GetToday()
     {
-        return DateTime.Now.ToString(DAY_FORMAT);
+        return PSUtil.ConvertTimestampToDateTime(PSUtil.GetCurrentTimestamp()).ToString(DAY_FORMAT);
     }
 
     private static ScreenShownData GetOrCreate(Dictionary<string, ScreenShownData> map, string key)

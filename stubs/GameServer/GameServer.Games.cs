@@ -138,6 +138,13 @@ public partial class GameServer
                 {
                     return Fail("no game data");
                 }
+                // The save carries the account's creation time ("c", from which the game counts days since install);
+                // a client that does not know it yet sends 0 and gets the one kept since the user's first login.
+                JObject user;
+                if ((Str(data, "c") == "" || Str(data, "c") == "0") && Users.TryGetValue(syncId, out user))
+                {
+                    data["c"] = (string)user["created"];
+                }
                 GameSaves[syncId] = data;
                 return Ok(new JObject { ["game"] = Stringify(Compact(data)), ["syncAhead"] = "False" }, "sync");
             }

@@ -36,6 +36,7 @@ public static class FirstScene
         Application.persistentDataPath = dataPath;
         GameServerHost.Install();
         SytezoQuestCentre.Install();
+        UnityUtilitiesPlugin.Install();
         PSScreenManager.OnScreenManagerScreenOpened += (screen, a) => Debug.Log("Player: screen shown: " + screen.GetType().Name);
         // The scene's objects with their serialized fields: StreamingAssets/scene/<Type>.prefab.
         var scene = AssetBundle.LoadFromFile(Path.Combine(Application.streamingAssetsPath, "scene"));

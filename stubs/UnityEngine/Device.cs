@@ -17,7 +17,19 @@ namespace UnityEngine
         static Action<string, object[]> StaticHandler(string name) { lock (s_staticHandlers) return s_staticHandlers.TryGetValue(name, out var h) ? h : null; }
         public static void RegisterStaticHandler(string javaClass, Action<string, object[]> handler) { lock (s_staticHandlers) s_staticHandlers[javaClass] = StaticHandler(javaClass) + handler; }
         public static void UnregisterStaticHandler(string javaClass, Action<string, object[]> handler) { lock (s_staticHandlers) { var h = StaticHandler(javaClass) - handler; if (h == null) s_staticHandlers.Remove(javaClass); else s_staticHandlers[javaClass] = h; } }
-        public T CallStatic<T>(string methodName, params object[] args) { Debug.Log("AndroidJavaClass: " + className + "." + methodName + "() -> default"); DeviceLog.Call(className, methodName, args); return Ret<T>(methodName); }
+        // Native modules that answer static calls with a value (registered by their stand-ins, e.g. stubs/UnityUtilities);
+        // a null answer, or a class with none registered, gives the default.
+        static readonly Dictionary<string, Func<string, object[], object>> s_valueHandlers = new Dictionary<string, Func<string, object[], object>>();
+        public static void RegisterStaticValueHandler(string javaClass, Func<string, object[], object> handler) { lock (s_valueHandlers) s_valueHandlers[javaClass] = handler; }
+        public T CallStatic<T>(string methodName, params object[] args)
+        {
+            Func<string, object[], object> handler;
+            lock (s_valueHandlers) s_valueHandlers.TryGetValue(className, out handler);
+            DeviceLog.Call(className, methodName, args);
+            if (handler?.Invoke(methodName, args) is T answer) { Debug.Log("AndroidJavaClass: " + className + "." + methodName + "() -> " + answer); return answer; }
+            Debug.Log("AndroidJavaClass: " + className + "." + methodName + "() -> default");
+            return Ret<T>(methodName);
+        }
         public T Get<T>(string fieldName) => Ret<T>(fieldName);
         public void Set<T>(string fieldName, T val) { }
         public T GetStatic<T>(string fieldName) { Debug.Log("AndroidJavaClass: " + className + "." + fieldName + " -> default"); return Ret<T>(fieldName); }

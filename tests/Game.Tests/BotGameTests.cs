@@ -43,8 +43,8 @@ public class BotGameTests
         return Engine.RunUntil(() => game.OpponentPlayer.playerMoves.Count == n && game.CurrentPlayer.GameStatus == States.PlayerTurnState, 2400);
     }
 
-    // The letters the board's rack tiles show.
-    static string RackOnBoard() => string.Concat(((GameboardScreen)FirstScene.Current).GetComponentsInChildren<UITile>().Select(t => t.Ch));
+    // The letters the board's rack tiles show (not the opponent's word's tiles flying in).
+    static string RackOnBoard() => string.Concat(((GameboardScreen)FirstScene.Current).GetComponentsInChildren<UITile>().Where(t => t.name.StartsWith("RackTile")).Select(t => t.Ch));
 
     // The player's side of the game as the server keeps it.
     static JObject SavedPlayer(MultiPlayerGame game) => JObject.Parse((string)GameServerHost.Server.Games[game.GameId]["pm"]);

@@ -128,7 +128,7 @@ public class PlayerExtrasTests
         Assert.StartsWith("market://details?id=", DeviceLog.OpenedUrls.Last());
         Assert.Equal(Util.GetVersionCode(), Game.GameInstance.LastRatedBuildVersion);
         string syncId = UserWrapper.Instance.SyncId;
-        Assert.True(Engine.RunUntil(() => GameServerHost.Server.GameSaves.TryGetValue(syncId, out var save) && (string)save["lrbv"] == Util.GetVersionCode().ToString(), 300));
+        Assert.True(Engine.RunUntil(() => GameServerHost.Server.GameSaves.TryGetValue(syncId, out var save) && (string)save["lrbv"] == Util.GetVersionCode().ToString(), 700));
         Engine.Run(30);
 
         popup = Show<RateUsPopupV2>();

@@ -49,4 +49,48 @@ public class QuestTests
         Assert.Equal(coins + 20, Economy.Instance.TotalCoins);
         Assert.DoesNotContain(quests.QuestList, q => q.questId == "lq_first_word");
     }
+
+    // Daily quests open on the second day after install (not the first); two swaps complete today's swap quest, and
+    // its claim in the daily quest popup that the game board's quest button opens (tapped twice) pays its coins once
+    // and shows it claimed.
+    [Fact]
+    public void DailyQuestClaimInTheGameboardPopupPaysItsCoinsOnceAndShowsItClaimed()
+    {
+        Home();
+        var quests = QuestCenterController.instance;
+        long installDay = PSUtil.TimeOffSet;
+        PSUtil.TimeOffSet += 86400 + 3600;
+        try
+        {
+            Assert.False(quests.IsDailyQuestUnlocked());
+            PSUtil.TimeOffSet += 86400;
+            Assert.True(quests.IsDailyQuestUnlocked());
+            new GameObject("_gameModesSection").AddComponent<GameModesSection>().QuickGameButtonClicked();
+            Assert.True(Engine.RunUntil(() => FirstScene.Current is GameboardScreen && quests.DailyQuestList.Count == 3, 300));
+
+            Game.GameInstance.SetTotalSwapUsed();
+            Game.GameInstance.SetTotalSwapUsed();
+            Assert.True(Engine.RunUntil(() => quests.IsAnyDailyQuestRewardClaimable(), 300));
+
+            Object.FindObjectOfType<GameboardTopHUDQuestCenterButton>(true).QuestCenterButtonClicked();
+            Engine.Run(30);
+            var panel = Object.FindObjectOfType<DailyQuestPopupV2>().GetComponentsInChildren<DailyQuestPanelV2>().Single(p => Data(p).questId == "dq_use_swaps");
+            Assert.True(panel.IsTaskCompleted && !panel.HasClaimedReward);
+
+            int coins = Economy.Instance.TotalCoins;
+            panel.ClaimButtonClicked();
+            panel.ClaimButtonClicked();
+            Engine.Run(120);
+            Assert.Equal(coins + 15, Economy.Instance.TotalCoins);
+            Assert.True(panel.HasClaimedReward);
+            Assert.Equal(3, quests.DailyQuestList.Single(q => q.questId == "dq_use_swaps").status);
+        }
+        finally
+        {
+            // Back to install day, with the quest list the quest centre gives then (no daily quests), for the other tests.
+            PSUtil.TimeOffSet = installDay;
+            SytezoQuestsManager.Instance.UpdateAllQuests();
+            Engine.RunUntil(() => quests.DailyQuestList.Count == 0, 300);
+        }
+    }
 }

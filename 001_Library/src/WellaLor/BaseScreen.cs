@@ -8,7 +8,7 @@ namespace WellaLor
     /// <summary>
     /// A screen or popup shown by the screen managers. Initialize shows it: the object is
     /// activated, the intro runs, then PostShow and the notch fill. CheckHide hides it once:
-    /// DoBeforeHide, then Hide, which runs the outro and destroys the object from its callback.
+    /// DoBeforeHide, then Hide, which runs the outro and deactivates and destroys the object from its callback.
     /// </summary>
     public abstract class BaseScreen : PSScreenBase
     {
@@ -65,6 +65,9 @@ namespace WellaLor
             {
                 if (this != null && gameObject != null)
                 {
+                    // Off at once (OnDisable runs now, so the screen no longer answers screen events
+                    // such as the next screen's popup check); the object goes at the frame's end.
+                    gameObject.SetActive(false);
                     Destroy(gameObject);
                 }
             });

@@ -1,0 +1,139 @@
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Newtonsoft.Json.Linq;
+using StateMachine;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+using States = StateMachine.StateMachineManager.GameStates;
+
+// The board as the player sees it: played words as tiles on their rows, a word's definition, and the
+// game over screen's other choices.
+[Collection(StartedGame.Name)]
+public class BoardAndGameOverTests
+{
+    static bool FirstGameStarted() => MultiplayerGameDataManager.instance.CheckIfGameExistsInMpList(MultiplayerGameDataManager.MpListType.YOUR_MOVE, "%BOT%^1")
+        || MultiplayerGameDataManager.instance.CheckIfGameExistsInMpList(MultiplayerGameDataManager.MpListType.THIER_MOVE, "%BOT%^1");
+
+    // A quick game against a bot, as the home screen's quick game button starts it (once the tutorial is left).
+    static MultiPlayerGame QuickGame()
+    {
+        Assert.True(Engine.RunUntil(() => { NewPlayer.Act(); return UserWrapper.loginDone && FTUEManager.Instance.isFTUEPlayed(FTUEManager.ACTION_SEQ_NAME_ONBOARDING) && FirstGameStarted(); }, 3000));
+        Engine.Run(30);
+        LetterBag.tileDrawScriptableObject = null;
+        new GameObject("_gameModesSection").AddComponent<GameModesSection>().QuickGameButtonClicked();
+        Engine.Run(60);
+        return StateMachineManager.Instance.CurrentlyPlayedGame;
+    }
+
+    static bool CanMake(string rack, string word) => word.ToUpper().GroupBy(c => c).All(g => rack.Count(r => r == g.Key) >= g.Count());
+
+    static string WordFrom(string rack, int length) => WordListManager.ScoreDictMap.Keys.First(w => w.Length == length && WordListManager.CheckIfWordPlayable(w) && CanMake(rack, w));
+
+    static GridRow Row(string name) => FirstScene.Current.GetComponentsInChildren<GridRow>(true).Single(r => r.name == name);
+
+    // The letters the tiles on a row of the board show.
+    static string TilesOn(string row) => string.Concat(Row(row).GridBoardTile.Where(t => t.gameObject.activeInHierarchy)
+        .Select(t => t.GetComponentsInChildren<TMP_Text>(true).First(x => x.name == "letterText").text));
+
+    // The player taps the word's letters on the board onto the tile rack, then the row's score slot.
+    static void PlayOnBoard(MultiPlayerGame game, string word, int row)
+    {
+        var used = new System.Collections.Generic.List<UITile>();
+        foreach (char c in word.ToUpper())
+        {
+            var tile = FirstScene.Current.GetComponentsInChildren<UITile>().First(t => t.Ch == c.ToString() && !used.Contains(t));
+            used.Add(tile);
+            tile.OnPointerClick(new PointerEventData(null));
+            Engine.Run(10);
+        }
+        Row("UserRow" + row).ScoreSlot.PlayWord();
+        // The word forms on the row, then the bot replies and the turn is the player's again.
+        Assert.True(Engine.RunUntil(() => game.OpponentPlayer.playerMoves.Count == 1 && game.CurrentPlayer.GameStatus == States.PlayerTurnState, 2400));
+        Engine.Run(60);
+    }
+
+    // A game with the player's word on row 0 and the bot's reply; the word played.
+    static string GameWithAMoveEach(out MultiPlayerGame game)
+    {
+        game = QuickGame();
+        string word = WordFrom(game.CurrentPlayer.Rack, 3);
+        PlayOnBoard(game, word, 0);
+        return word.ToUpper();
+    }
+
+    static GameOverScreenV2 Resigned(MultiPlayerGame game)
+    {
+        // A game lasts longer than the second its id carries.
+        System.Threading.Thread.Sleep(1000);
+        game.Resign();
+        Engine.Run(120);
+        var over = Assert.IsType<GameOverScreenV2>(PSScreenManager.GetTopMostBaseScreen());
+        Assert.True(Engine.RunUntil(() => !(bool)typeof(GameOverScreenV2).GetField("_isGameOverAnimInProgress", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(over), 900));
+        return over;
+    }
+
+    // The played word stands as tiles on its row; leaving the board and continuing the game from its card on
+    // the home screen draws the player's and the bot's words again.
+    [Fact]
+    public void PlayedWordShowsAsTilesAndAContinuedGameDrawsTheWordsAgain()
+    {
+        string word = GameWithAMoveEach(out var game);
+        Assert.Equal(word, TilesOn("UserRow0"));
+        var bot = game.OpponentPlayer.playerMoves.Single();
+
+        UIController.instance.ShowHomeScreen();
+        Engine.Run(30);
+        var card = FirstScene.Current.GetComponentsInChildren<MovePanelV2>(true).Single(p => p.MpGame == game);
+        card.OnPanelButtonClicked();
+        Engine.Run(120);
+
+        Assert.IsType<GameboardScreen>(FirstScene.Current);
+        Assert.Equal(word, TilesOn("UserRow0"));
+        Assert.Equal(bot.Value.ToUpper(), TilesOn("OppRow" + bot.Key));
+    }
+
+    // A played row tapped opens the dictionary popup with the word's meaning from the server. (A new player's
+    // first racks are the easy racks; the server's definitions hold a short word of each.)
+    [Fact]
+    public void TappedRowShowsThePlayedWordsDefinition()
+    {
+        var definitions = JObject.Parse(File.ReadAllText(Path.Combine(Path.GetDirectoryName(typeof(GameServer).Assembly.Location), "Data", "definitions.json")));
+        var game = QuickGame();
+        string word = definitions.Properties().Select(p => p.Name).First(w => w.Length <= game.GridData[0].Count && CanMake(game.CurrentPlayer.Rack, w));
+        PlayOnBoard(game, word, 0);
+
+        Row("UserRow0").OnRowTouched();
+        Engine.Run(60);
+
+        var popup = Assert.IsType<DictionaryPopup>(PSScreenManager.GetTopMostBaseScreen());
+        string meaning = popup.GetComponentsInChildren<TMP_Text>(true).Single(t => t.name == "_meaning").text;
+        Assert.Contains((string)definitions[word][0]["txt"], meaning);
+    }
+
+    // Game over's review board leaves the finished board in view with its words; its new match starts
+    // another game on the board, kept by the server.
+    [Fact]
+    public void GameOversReviewBoardShowsTheBoardAndRandomMatchStartsANewGame()
+    {
+        string word = GameWithAMoveEach(out var game);
+        var over = Resigned(game);
+
+        over.ReviewBoardButtonClicked();
+        Engine.Run(60);
+        Assert.IsType<GameboardScreen>(PSScreenManager.GetTopMostBaseScreen());
+        Assert.Equal(word, TilesOn("UserRow0"));
+
+        game = QuickGame();
+        over = Resigned(game);
+        over.RandomMatchButtonClicked();
+        Engine.Run(60);
+        var next = StateMachineManager.Instance.CurrentlyPlayedGame;
+        Assert.NotEqual(game.GameId, next.GameId);
+        Assert.False(next.GameOver);
+        Assert.IsType<GameboardScreen>(FirstScene.Current);
+        Assert.True(GameServerHost.Server.Games.ContainsKey(next.GameId));
+    }
+}
