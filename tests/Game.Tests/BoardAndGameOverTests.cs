@@ -14,20 +14,6 @@ using States = StateMachine.StateMachineManager.GameStates;
 [Collection(StartedGame.Name)]
 public class BoardAndGameOverTests
 {
-    static bool FirstGameStarted() => MultiplayerGameDataManager.instance.CheckIfGameExistsInMpList(MultiplayerGameDataManager.MpListType.YOUR_MOVE, "%BOT%^1")
-        || MultiplayerGameDataManager.instance.CheckIfGameExistsInMpList(MultiplayerGameDataManager.MpListType.THIER_MOVE, "%BOT%^1");
-
-    // A quick game against a bot, as the home screen's quick game button starts it (once the tutorial is left).
-    static MultiPlayerGame QuickGame()
-    {
-        Assert.True(Engine.RunUntil(() => { NewPlayer.Act(); return UserWrapper.loginDone && FTUEManager.Instance.isFTUEPlayed(FTUEManager.ACTION_SEQ_NAME_ONBOARDING) && FirstGameStarted(); }, 3000));
-        Engine.Run(30);
-        LetterBag.tileDrawScriptableObject = null;
-        new GameObject("_gameModesSection").AddComponent<GameModesSection>().QuickGameButtonClicked();
-        Engine.Run(60);
-        return StateMachineManager.Instance.CurrentlyPlayedGame;
-    }
-
     static bool CanMake(string rack, string word) => word.ToUpper().GroupBy(c => c).All(g => rack.Count(r => r == g.Key) >= g.Count());
 
     static string WordFrom(string rack, int length) => WordListManager.ScoreDictMap.Keys.First(w => w.Length == length && WordListManager.CheckIfWordPlayable(w) && CanMake(rack, w));
@@ -58,7 +44,7 @@ public class BoardAndGameOverTests
     // A game with the player's word on row 0 and the bot's reply; the word played.
     static string GameWithAMoveEach(out MultiPlayerGame game)
     {
-        game = QuickGame();
+        game = World.QuickGame();
         string word = WordFrom(game.CurrentPlayer.Rack, 3);
         PlayOnBoard(game, word, 0);
         return word.ToUpper();
@@ -101,7 +87,7 @@ public class BoardAndGameOverTests
     public void TappedRowShowsThePlayedWordsDefinition()
     {
         var definitions = JObject.Parse(File.ReadAllText(Path.Combine(Path.GetDirectoryName(typeof(GameServer).Assembly.Location), "Data", "definitions.json")));
-        var game = QuickGame();
+        var game = World.QuickGame();
         string word = definitions.Properties().Select(p => p.Name).First(w => w.Length <= game.GridData[0].Count && CanMake(game.CurrentPlayer.Rack, w));
         PlayOnBoard(game, word, 0);
 
@@ -126,7 +112,7 @@ public class BoardAndGameOverTests
         Assert.IsType<GameboardScreen>(PSScreenManager.GetTopMostBaseScreen());
         Assert.Equal(word, TilesOn("UserRow0"));
 
-        game = QuickGame();
+        game = World.QuickGame();
         over = Resigned(game);
         over.RandomMatchButtonClicked();
         Engine.Run(60);

@@ -9,29 +9,6 @@ using Player = MultiPlayerGame.PlayerType;
 [Collection(StartedGame.Name)]
 public class BotGameTests
 {
-    // The game against the tutorial's bot (%BOT%^1) that leaving the tutorial starts.
-    static bool FirstGameStarted() => MultiplayerGameDataManager.instance.CheckIfGameExistsInMpList(MultiplayerGameDataManager.MpListType.YOUR_MOVE, "%BOT%^1")
-        || MultiplayerGameDataManager.instance.CheckIfGameExistsInMpList(MultiplayerGameDataManager.MpListType.THIER_MOVE, "%BOT%^1");
-
-    // The new player of the started game goes on as a guest and leaves the tutorial board by its skip button, as
-    // the Player's new player does (the shared game may have been taken there already).
-    static void LeaveTutorial()
-    {
-        Assert.True(Engine.RunUntil(() => { NewPlayer.Act(); return UserWrapper.loginDone && FTUEManager.Instance.isFTUEPlayed(FTUEManager.ACTION_SEQ_NAME_ONBOARDING) && FirstGameStarted(); }, 3000));
-        Engine.Run(30);
-    }
-
-    // A quick game as the home screen's quick game button (GameModesSection) starts it.
-    static MultiPlayerGame QuickGame()
-    {
-        LeaveTutorial();
-        // The letter bag draws from the started game's own tile data, not from one a rules test put in the static.
-        LetterBag.tileDrawScriptableObject = null;
-        new GameObject("_gameModesSection").AddComponent<GameModesSection>().QuickGameButtonClicked();
-        Engine.Run(60);
-        return StateMachineManager.Instance.CurrentlyPlayedGame;
-    }
-
     // A word of the list of the row's length that the rack can make.
     static string WordFrom(string rack, int length) => WordListManager.ScoreDictMap.Keys.First(w => w.Length == length && WordListManager.CheckIfWordPlayable(w)
         && w.ToUpper().GroupBy(c => c).All(g => rack.Count(r => r == g.Key) >= g.Count()));
@@ -52,7 +29,7 @@ public class BotGameTests
     [Fact]
     public void QuickGameOpensABotGameOnItsBoardAndTheServerKeepsIt()
     {
-        var game = QuickGame();
+        var game = World.QuickGame();
         Assert.True(game.Bot);
         Assert.IsType<GameboardScreen>(FirstScene.Current);
         Assert.Equal(States.PlayerTurnState, game.CurrentPlayer.GameStatus);
@@ -67,7 +44,7 @@ public class BotGameTests
     [Fact]
     public void PlayedWordIsScoredSavedAndTheBotReplies()
     {
-        var game = QuickGame();
+        var game = World.QuickGame();
         string word = WordFrom(game.CurrentPlayer.Rack, 3);
         int expected = game.CalculateRowScore(word, 0, Player.PLAYER);
         game.SyncLastPlayedMove(Player.PLAYER, MultiPlayerGame.MoveType.PLAY, word, 0);
@@ -86,7 +63,7 @@ public class BotGameTests
     [Fact]
     public void SkippedTurnPassesToTheBot()
     {
-        var game = QuickGame();
+        var game = World.QuickGame();
         game.SyncLastPlayedMove(Player.PLAYER, MultiPlayerGame.MoveType.PLAY, WordFrom(game.CurrentPlayer.Rack, 3), 0);
         game.PlayTurn();
         Assert.True(BotReplied(game, 1));
@@ -103,7 +80,7 @@ public class BotGameTests
     [Fact]
     public void SwapsAreFreeThenPaidAndRefusedWithoutCoins()
     {
-        var game = QuickGame();
+        var game = World.QuickGame();
         Economy.Instance.AddCoins(MultiPlayerGame.MaximumCoinsForSwap, "test");
         int coins = Economy.Instance.TotalCoins;
         for (int i = 0; i < MultiPlayerGame.MaxFreeSwapsAllowed; i++)
@@ -131,7 +108,7 @@ public class BotGameTests
     [Fact]
     public void ResignedGameIsLostAndShowsTheGameOverScreen()
     {
-        var game = QuickGame();
+        var game = World.QuickGame();
         game.Resign();
         Assert.True(game.GameOver);
         Assert.Equal(MultiPlayerGame.GameCompletionType.LOSS_BY_RESIGN, game.CurrentPlayer.GameCompletionStatus);
@@ -146,8 +123,8 @@ public class BotGameTests
     [Fact]
     public void TutorialsExitStartsTheFirstBotGame()
     {
-        LeaveTutorial();
-        Assert.True(FirstGameStarted());
+        World.LeaveTutorial();
+        Assert.True(World.FirstGameStarted());
         Assert.Contains(GameServerHost.Server.Games.Keys, id => id.StartsWith(UserWrapper.Instance.SyncId + "_%BOT%^1_"));
     }
 }

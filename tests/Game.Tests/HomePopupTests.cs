@@ -23,9 +23,7 @@ public class HomePopupTests
     static void SignedIn()
     {
         if (s_firstHomeTop != null) return;
-        Assert.True(Engine.RunUntil(() => { NewPlayer.Act(); return UserWrapper.loginDone && FTUEManager.Instance.isFTUEPlayed(FTUEManager.ACTION_SEQ_NAME_ONBOARDING)
-            && MultiplayerGameDataManager.instance.CheckIfGameExistsInMpList(MultiplayerGameDataManager.MpListType.YOUR_MOVE, "%BOT%^1"); }, 3000));
-        Engine.Run(30);
+        World.LeaveTutorial();
         Engine.SendApplicationPause(true);
         Engine.SendApplicationPause(false);
         GameServerHost.Server.ExperimentConfig = "pop_up_ui:1:0:1:1:{0,1};dbh_streak_feedback:1:0:1:1:{0,1}";

@@ -14,9 +14,7 @@ public class LeaderboardRewardTests
     [Fact]
     public void FinishedWeekPaysTheRankRewardOnceAndTheClaimClosesTheResults()
     {
-        Assert.True(Engine.RunUntil(() => { NewPlayer.Act(); return UserWrapper.loginDone && FTUEManager.Instance.isFTUEPlayed(FTUEManager.ACTION_SEQ_NAME_ONBOARDING)
-            && MultiplayerGameDataManager.instance.CheckIfGameExistsInMpList(MultiplayerGameDataManager.MpListType.YOUR_MOVE, "%BOT%^1"); }, 3000));
-        Engine.Run(30);
+        World.LeaveTutorial();
         GameServerHost.Server.ExperimentConfig = "lb_mech:1:0:1:1:{0,0,1}";
         ExperimentWrapper.Instance.SyncToServer("none", true);
         Assert.True(Engine.RunUntil(() => Experiments.NewLbMechanic == 2, 300));
