@@ -114,6 +114,7 @@ public class HomePopupTests
     public void WonGameBringsTheProfilePromptThenRateUs()
     {
         SignedIn();
+        World.PastFtueGames();
         AwayFor(1);
         LetterBag.tileDrawScriptableObject = null;
         new GameObject("_gameModesSection").AddComponent<GameModesSection>().QuickGameButtonClicked();

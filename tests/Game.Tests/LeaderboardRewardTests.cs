@@ -15,6 +15,7 @@ public class LeaderboardRewardTests
     public void FinishedWeekPaysTheRankRewardOnceAndTheClaimClosesTheResults()
     {
         World.LeaveTutorial();
+        World.PastFtueGames();
         GameServerHost.Server.ExperimentConfig = "lb_mech:1:0:1:1:{0,0,1}";
         ExperimentWrapper.Instance.SyncToServer("none", true);
         Assert.True(Engine.RunUntil(() => Experiments.NewLbMechanic == 2, 300));

@@ -34,12 +34,13 @@ public class StartFromHomeTests
     static T Field<T>(object owner, string name) =>
         (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
 
-    // The tutorial's next game is the first of the tutorial's bot games, on its fixed board: the five rows of
-    // the first fixed grid (3, 4, 4, 5, 5 slots), plain squares; the board shows it.
+    // The tutorial's next game is the first of the tutorial's bot games (an FTUE game), on its fixed board: the five
+    // rows of the first fixed grid (3, 4, 4, 5, 5 slots), plain squares; the board shows it.
     [Fact]
     public void TutorialsNextBotGameStartsOnItsFixedBoard()
     {
         var game = LeaveTutorial();
+        Assert.True(game.IsFTUEGame);
         Assert.Equal(MultiPlayerGame.GameboardGridType.Gb1, game.GridType);
         Assert.Equal(new[] { 3, 4, 4, 5, 5 }, game.GridData.OrderBy(r => r.Key).Select(r => r.Value.Count));
         Assert.All(game.GridData.Values.SelectMany(r => r), m => Assert.Equal(ScoreMultiplier.NONE, m));
@@ -53,6 +54,7 @@ public class StartFromHomeTests
     public void QuickGameFromHomeShowsTheVersusScreenAndReachesTheBoard()
     {
         var tutorial = LeaveTutorial();
+        World.PastFtueGames();
         UIController.instance.ShowHomeScreen();
         Engine.Run(10);
         var home = Assert.IsType<HomeScreenV2>(FirstScene.Current);

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 public class StartTests
@@ -33,5 +34,9 @@ public class StartTests
         Assert.Contains("screen shown: HomeScreenV2", second.log);
         Assert.DoesNotContain("screen shown: LoginScreen", second.log);
         Assert.DoesNotContain("Issue in job read", second.log);
+        // The returning user's start creates the tutorial's other FTUE games, on the second and third fixed boards.
+        var started = second.log.Split('\n').Where(l => l.StartsWith("Sending request {\"a\":\"startV2\"") && l.Contains("ftueGame\\\":\\\"True"));
+        Assert.Contains(started, l => l.Contains("%BOT%^2") && l.Contains("Gb2"));
+        Assert.Contains(started, l => l.Contains("%BOT%^3") && l.Contains("Gb3"));
     }
 }

@@ -24,9 +24,10 @@ public static class World
         FirstScene.Start(Fresh());
     }
 
-    // The game against the tutorial's bot (%BOT%^1) that leaving the tutorial starts.
+    // The game against the tutorial's bot (%BOT%^1) that leaving the tutorial starts (in play, or since finished).
     public static bool FirstGameStarted() => MultiplayerGameDataManager.instance.CheckIfGameExistsInMpList(MultiplayerGameDataManager.MpListType.YOUR_MOVE, "%BOT%^1")
-        || MultiplayerGameDataManager.instance.CheckIfGameExistsInMpList(MultiplayerGameDataManager.MpListType.THIER_MOVE, "%BOT%^1");
+        || MultiplayerGameDataManager.instance.CheckIfGameExistsInMpList(MultiplayerGameDataManager.MpListType.THIER_MOVE, "%BOT%^1")
+        || MultiplayerGameDataManager.instance.CheckIfGameExistsInMpList(MultiplayerGameDataManager.MpListType.OPEN_GAMES, "%BOT%^1");
 
     // The started game's new player goes on as a guest and leaves the tutorial board by its skip button, as the
     // Player's new player does (the shared game may have been taken there already).
@@ -36,10 +37,29 @@ public static class World
         Engine.Run(30);
     }
 
+    // The tutorial's bot games (FTUE games, %BOT%^1..3) wait first in the player's turn list, and home's quick game
+    // button resumes them before it starts any other game: the player plays on into each and resigns it.
+    public static void PastFtueGames()
+    {
+        System.Collections.Generic.List<MultiPlayerGame> yourMove;
+        while ((yourMove = MultiplayerGameDataManager.instance.GetYourMoveMpGamesList()).Count > 0 && yourMove[0].IsFTUEGame)
+        {
+            var game = yourMove[0];
+            GameEvents.RaiseOnMultiplayerGameClicked(game);
+            Engine.Run(60);
+            // A game lasts longer than the second its id carries.
+            System.Threading.Thread.Sleep(1000);
+            game.Resign();
+            Engine.Run(120);
+            Assert.True(game.GameOver);
+        }
+    }
+
     // A quick game as the home screen's quick game button (GameModesSection) starts it.
     public static MultiPlayerGame QuickGame()
     {
         LeaveTutorial();
+        PastFtueGames();
         // The letter bag draws from the started game's own tile data, not from one a rules test put in the static.
         LetterBag.tileDrawScriptableObject = null;
         new GameObject("_gameModesSection").AddComponent<GameModesSection>().QuickGameButtonClicked();
