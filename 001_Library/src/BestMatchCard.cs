@@ -15,7 +15,6 @@ public class BestMatchCard : CarouselCard
     [SerializeField] private WELRERENText _titleTagText;
 
     protected ProfileData _oppProfileData;
-    protected BestMatchCardType _bestMatchCardType;
 
     public override CarouselCardDataModel CarouselCardDataModel { get; set; }
 
@@ -28,7 +27,6 @@ public class BestMatchCard : CarouselCard
         if (cardData != null)
         {
             _oppProfileData = cardData.ProfileData;
-            _bestMatchCardType = cardData.BestMatchCardType;
             if (_titleTagText != null)
             {
                 _titleTagText.text = cardData.TitleTag;

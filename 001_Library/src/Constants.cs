@@ -110,7 +110,6 @@ public class Constants
     /// </summary>
     public enum NetworkController
     {
-        none,
         user,
         game,
         mpGame,

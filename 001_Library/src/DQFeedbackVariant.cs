@@ -3,6 +3,5 @@
 /// </summary>
 public static class DQFeedbackVariant
 {
-    public const int Control = 0;
     public const int V1 = 1;
 }

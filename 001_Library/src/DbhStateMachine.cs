@@ -10,7 +10,7 @@ public class DbhStateMachine : MonoBehaviour
 {
     private static DbhStateMachine _instance;
 
-    private MonsterLove.StateMachine.StateMachine<States> _machine;
+    private StateMachine<States> _machine;
 
     public static DbhStateMachine Instance
     {
@@ -27,7 +27,7 @@ public class DbhStateMachine : MonoBehaviour
         }
     }
 
-    public MonsterLove.StateMachine.StateMachine<States> Machine
+    public StateMachine<States> Machine
     {
         get
         {
@@ -47,7 +47,7 @@ public class DbhStateMachine : MonoBehaviour
     void InitialiseStateMachine()
     {
         // reenter lets a change to the current state run its exit and enter methods again.
-        _machine = new MonsterLove.StateMachine.StateMachine<States>(this) { reenter = true };
+        _machine = new StateMachine<States>(this) { reenter = true };
     }
 
     /// <summary>

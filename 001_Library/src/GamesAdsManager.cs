@@ -972,7 +972,7 @@ public class GamesAdsManager : MonoBehaviour
         ResetRewardedVideoParams();
 
         // Always STATIC. GetInterstitialAdTypeToShowOnGameboard is not called here.
-        AdType adTypeToShow = AdType.StaticInterstitial;
+        AdType adTypeToShow = AdType.STATIC;
         bool showSuccessful = false;
         
         _baseAdMediation.ShowInterstitialAd(out showSuccessful, adTypeToShow);
@@ -1028,36 +1028,36 @@ public class GamesAdsManager : MonoBehaviour
         
         switch (_lastInterstitialShownAdTypeToCountKvp.Key)
         {
-            case AdType.None:
-                retVal = AdType.VideoInterstitial;
+            case AdType.NONE:
+                retVal = AdType.VIDEO;
                 break;
             
-            case AdType.VideoInterstitial:
+            case AdType.VIDEO:
                 int count = _lastInterstitialShownAdTypeToCountKvp.Value;
                 if (count < RuntimeWrapper.VideoInterstitialFrequency)
                 {
-                    retVal = AdType.VideoInterstitial;
+                    retVal = AdType.VIDEO;
                 }
                 else
                 {
-                    retVal = AdType.StaticInterstitial;
+                    retVal = AdType.STATIC;
                 }
                 break;
             
-            case AdType.StaticInterstitial:
+            case AdType.STATIC:
                 count = _lastInterstitialShownAdTypeToCountKvp.Value;
                 if (count < RuntimeWrapper.StaticInterstitialFrequency)
                 {
-                    retVal = AdType.StaticInterstitial;
+                    retVal = AdType.STATIC;
                 }
                 else
                 {
-                    retVal = AdType.VideoInterstitial;
+                    retVal = AdType.VIDEO;
                 }
                 break;
             
             default:
-                retVal = AdType.StaticInterstitial;
+                retVal = AdType.STATIC;
                 PSGameUtil.LoggerError("GamesAdsManager", "GetInterstitialAdTypeToShowOnGameboard", $"Wrong adtype passed. Please Check And Fix the error");
                 break;
         }

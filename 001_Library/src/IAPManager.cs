@@ -250,11 +250,6 @@ public class IAPManager : MonoBehaviour, IStoreListener
         PSGameUtil.LoggerError("IAPManager", "OnInitializeFailed", "Store initialisation failed: " + error);
     }
 
-    public void OnInitializeFailed(InitializationFailureReason error, string message)
-    {
-        PSGameUtil.LoggerError("IAPManager", "OnInitializeFailed", "Store initialisation failed: " + error + " " + message);
-    }
-
     /// <summary>
     /// Starts a purchase. False when the store is not ready or does not sell the product; the
     /// result of a started purchase arrives later through ProcessPurchase or OnPurchaseFailed.

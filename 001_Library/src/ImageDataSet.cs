@@ -11,7 +11,6 @@ public class ImageDataSet : BaseGameDataManager
 {
     public static ImageDataSet imageDataSet;
 
-    private const int IMAGE_DATA_INDEX = 0;
     private const int GAME_ICON_DATA_INDEX = 1;
     private const string GUEST_PROFILE_ATLAS = "GuestProfileAtlas";
 

@@ -74,6 +74,7 @@ public class LeaderboardProfilePopupPrompt : PopupScreen
     public void EditProfileClicked()
     {
         RaiseOnRemoveLbPlayerPanelCanvas();
+        EditProfileDummyPopup.SetPopupShownMetrics();
         Track.TrackCounter("dialog", o: "profile_lb_ftue", f: "edit_profile");
         PSScreenManager.ShowPopup<EditProfilePopupV2>();
         HardwareBackButtonPressed();

@@ -3,14 +3,14 @@ using ZallaVan;
 public class LeaderboardResultDummyPopup
 {
     /// <summary>
-    /// True only when a UI controller exists and it reports that the reward-state leaderboard popup
-    /// was handled; otherwise false, including when no controller is present.
-    /// </summary>
-    /// <summary>
     /// Set by a leaderboard notification tap: the next check passes once.
     /// </summary>
     public static bool ForceShowPopup;
 
+    /// <summary>
+    /// Apart from a forced check, true only when a UI controller exists and it reports that the
+    /// reward-state leaderboard popup was handled; otherwise false, including when no controller is present.
+    /// </summary>
     public static bool CheckPopupRequirements()
     {
         if (ForceShowPopup)

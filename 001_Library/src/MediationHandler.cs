@@ -86,18 +86,4 @@ public static class MediationHandler
             Debug.LogException(new Exception("Error in reading the cached mediation config " + e.Message));
         }
     }
-
-    /// <summary>
-    /// Keeps a downloaded config (see MediationConfigDownloader.OnFileDownloaded) for this and later
-    /// sessions.
-    /// </summary>
-    public static void OnMediationConfigDownloaded(bool success, MediationConfig mediationConfig)
-    {
-        if (!success || mediationConfig == null)
-        {
-            return;
-        }
-        Data.MediationConfig = mediationConfig;
-        AdUtils.WriteTextToFile(MediationConstants.MEDIATION_HANDLER_DATA_FILE_NAME, JsonConvert.SerializeObject(mediationConfig));
-    }
 }

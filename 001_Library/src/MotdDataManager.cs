@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 
 /// <summary>
-/// The "message of the day": one suggested opponent, saved in motd.dat. A real player from the
+/// The match of the day: one suggested opponent, saved in motd.dat. A real player from the
 /// best-match list is preferred over a bot; the suggestion is replaced once a game with it has
 /// started or after the refresh time (Runtime.MotdRefreshTime, minutes).
 /// </summary>

@@ -18,7 +18,6 @@ namespace Farm { }
 namespace FirestoreLeaderboard { }
 namespace Frenzy.Scripts.Settings { }
 namespace GameAnalyticsEnums { }
-namespace GameEnums { }
 namespace GameSDK.AsyncJob { }
 namespace GameServiceNameSpace { }
 namespace I18NEnums { }
@@ -43,7 +42,6 @@ namespace ObsaRioAPI.Admin { }
 namespace ObsaRioAnimation { }
 namespace ObsaRioCommonInfra { }
 namespace ObsaRioCommonInfra.Unity { }
-namespace ObsaRioCore { }
 namespace ObsaRioInRoomPurchaseUnity { }
 namespace ObsaRioMonetization { }
 namespace ObsaRioNotifications { }
@@ -75,7 +73,6 @@ namespace PS.PSRemoteConfig { }
 namespace PS.Util { }
 namespace PSAMP_Login { }
 namespace PSAds { }
-namespace PSCommon { }
 namespace PSCommon.Game { }
 namespace PSCommonServices { }
 namespace PSCustomAnalytics { }

@@ -3,8 +3,6 @@
 /// </summary>
 public static class OnboardingOptsVariants
 {
-    public const int CONTROL = 0;
-
     /// <summary>
     /// The first FTUE gameboard shows only the essential options.
     /// </summary>

@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 
 /// <summary>
@@ -32,11 +30,6 @@ public class PSAssetLoader : MonoBehaviour
     public const string MINI_STORE_OBJECT_NAME = "MiniStoreScriptableObject";
     public const string WOTD_CONTROL_OBJECT_NAME = "WotdControlScriptableObject";
     public const string WOTD_VARIANT_OBJECT_NAME = "WotdVariantScriptableObject";
-
-    /// <summary>
-    /// The bundle map shared with WordOnAssetLoader and ObsaRioAssetLoader, so a bundle is opened once.
-    /// </summary>
-    private static Dictionary<string, AssetBundle> _contentBundles => ZallaVan.ObsaRioAssetLoader.Instance._assetBundles ?? (ZallaVan.ObsaRioAssetLoader.Instance._assetBundles = new Dictionary<string, AssetBundle>());
 
     private DbhRackListScriptableObject _dbhRackListScriptableObject;
     private MiniStoreScriptableObject _miniStoreScriptableObject;
@@ -84,18 +77,11 @@ public class PSAssetLoader : MonoBehaviour
     }
 
     /// <summary>
-    /// Loads the named asset from the content bundle under StreamingAssets; null when the bundle
-    /// or the asset is not there.
+    /// Loads the named asset from the content bundle, as WordOnAssetLoader loads the game's other
+    /// content assets.
     /// </summary>
-    protected static T LoadContentAsset<T>(string assetName, string bundleName = PS_CONTENT_BUNDLE) where T : Object
+    protected static T LoadContentAsset<T>(string assetName) where T : Object
     {
-        if (!_contentBundles.TryGetValue(bundleName, out AssetBundle bundle) || bundle == null)
-        {
-            bundle = AssetBundle.LoadFromFile(Path.Combine(Application.streamingAssetsPath, bundleName));
-            _contentBundles[bundleName] = bundle;
-        }
-        if (bundle == null)
-            return null;
-        return bundle.LoadAsset<T>(assetName);
+        return WordOnAssetLoader.LoadAsset(null, AssetTypes.ASSET_TYPE_SCRIPTABLEOBJECT, assetName, PS_CONTENT_BUNDLE) as T;
     }
 }

@@ -4,8 +4,6 @@
 /// </summary>
 public enum QuestStatus
 {
-    NOT_STARTED = 0,
-    RUNNING = 1,
     COMPLETED = 2,
     CLAIMED = 3,
 }

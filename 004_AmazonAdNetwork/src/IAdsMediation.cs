@@ -101,8 +101,7 @@ public enum AdType
     StaticInterstitial,
     VideoInterstitial,
     Rewarded,
-    // Names used by the older ad managers (GameAdNetwork, and GamesAdsManager before it moved to the
-    // names above) for the same ad types.
+    // Names used by the older ad managers (GameAdNetwork, GamesAdsManager) for the same ad types.
     NONE = None,
     UNDEFINED = None,
     STATIC = StaticInterstitial,

@@ -1,5 +1,5 @@
 // Stand-in for the Adjust SDK for Unity (com.adjust.sdk, 4.x): the Adjust component, its config and events. It logs
-// what it is given; nothing is sent, so no Adjust device id is ever handed out.
+// the start and each event; nothing is sent, so no Adjust device id is ever handed out.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -8,18 +8,12 @@ namespace com.adjust.sdk
     public enum AdjustEnvironment
     {
         Sandbox,
-        Production,
     }
 
     public enum AdjustLogLevel
     {
-        Verbose = 1,
-        Debug,
-        Info,
-        Warn,
-        Error,
-        Assert,
-        Suppress,
+        Info = 3,
+        Suppress = 7,
     }
 
     public class AdjustConfig
@@ -34,39 +28,24 @@ namespace com.adjust.sdk
 
         public AdjustEnvironment Environment { get; }
 
-        public AdjustLogLevel LogLevel { get; private set; } = AdjustLogLevel.Info;
-
-        public bool SendInBackground { get; private set; }
-
-        public bool EventBuffering { get; private set; }
-
-        public bool LaunchDeferredDeeplink { get; private set; }
-
-        public bool HasAppSecret { get; private set; }
-
         public void setLogLevel(AdjustLogLevel logLevel)
         {
-            LogLevel = logLevel;
         }
 
         public void setSendInBackground(bool sendInBackground)
         {
-            SendInBackground = sendInBackground;
         }
 
         public void setEventBufferingEnabled(bool eventBufferingEnabled)
         {
-            EventBuffering = eventBufferingEnabled;
         }
 
         public void setLaunchDeferredDeeplink(bool launchDeferredDeeplink)
         {
-            LaunchDeferredDeeplink = launchDeferredDeeplink;
         }
 
         public void setAppSecret(long secretId, long info1, long info2, long info3, long info4)
         {
-            HasAppSecret = true;
         }
     }
 

@@ -7,23 +7,14 @@ namespace AmazonAds
 {
     public enum DTBAdNetwork
     {
-        GOOGLE_AD_MANAGER,
-        ADMOB,
-        AD_GENERATION,
         IRON_SOURCE,
-        MAX,
-        NIMBUS,
-        OTHER,
     }
 
     public class AdNetworkInfo
     {
         public AdNetworkInfo(DTBAdNetwork adNetwork)
         {
-            AdNetwork = adNetwork;
         }
-
-        public DTBAdNetwork AdNetwork { get; }
     }
 
     public class AdResponse
@@ -32,25 +23,6 @@ namespace AmazonAds
 
     public class AdError
     {
-        internal AdError(int code, string message)
-        {
-            Code = code;
-            Message = message;
-        }
-
-        public int Code { get; }
-
-        public string Message { get; }
-
-        public int GetCode()
-        {
-            return Code;
-        }
-
-        public string GetMessage()
-        {
-            return Message;
-        }
     }
 
     public static class Amazon
@@ -64,10 +36,7 @@ namespace AmazonAds
 
         public enum MRAIDPolicy
         {
-            AUTO,
-            DFP,
             CUSTOM,
-            NONE,
         }
 
         public static void Initialize(string appKey)
@@ -111,23 +80,14 @@ namespace AmazonAds
     {
         protected APSAdRequest(int width, int height, string slotId)
         {
-            Width = width;
-            Height = height;
-            SlotId = slotId;
         }
 
         public OnSuccessDelegate onSuccess;
         public OnFailedWithErrorDelegate onFailedWithError;
 
-        public int Width { get; }
-
-        public int Height { get; }
-
-        public string SlotId { get; }
-
         public void LoadAd()
         {
-            SdkLoop.Runner.After(IronSource.LoadSeconds, () => onFailedWithError?.Invoke(new AdError(204, "No ad fill for slot " + SlotId)));
+            SdkLoop.Runner.After(IronSource.LoadSeconds, () => onFailedWithError?.Invoke(new AdError()));
         }
     }
 

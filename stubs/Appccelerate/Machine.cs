@@ -1,5 +1,4 @@
 // Stand-in for Appccelerate.StateMachine (state machine library): the passive machine, its extensions and information.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Appccelerate.StateMachine.Extensions;
@@ -12,15 +11,11 @@ namespace Appccelerate.StateMachine.Machine
 {
     public interface IStateMachineInformation<TState, TEvent>
     {
-        IInitializable<TState> CurrentStateId { get; }
     }
 
     /// <summary>What a transition (or the entry into the initial state) was caused by.</summary>
     public interface ITransitionContext<TState, TEvent>
     {
-        IStateDefinition<TState, TEvent> StateDefinition { get; }
-
-        object EventArgument { get; }
     }
 }
 
@@ -49,7 +44,8 @@ namespace Appccelerate.StateMachine
     /// A state machine that runs events on the caller's thread. Events fired while an event is being
     /// handled (from an entry or exit action, or an extension) are queued and handled after it. The
     /// initial state is entered by Start (with its entry actions) unless a state was loaded before.
-    /// Events are only handled while the machine is started.
+    /// Events are only handled once the machine is started; an event with no transition from the
+    /// current state is dropped.
     /// </summary>
     public class PassiveStateMachine<TState, TEvent> : IStateMachineInformation<TState, TEvent>
     {
@@ -64,10 +60,6 @@ namespace Appccelerate.StateMachine
             this.definition = definition;
         }
 
-        public event EventHandler<TransitionEventArgs<TState, TEvent>> TransitionDeclined;
-
-        public IInitializable<TState> CurrentStateId => this.currentStateId;
-
         public bool IsRunning { get; private set; }
 
         public void AddExtension(ExtensionBase<TState, TEvent> extension)
@@ -77,23 +69,7 @@ namespace Appccelerate.StateMachine
 
         public void Fire(TEvent eventId)
         {
-            this.Fire(eventId, null);
-        }
-
-        public void Fire(TEvent eventId, object eventArgument)
-        {
-            this.queue.AddLast(new EventInformation<TEvent>(eventId, eventArgument));
-            this.Execute();
-        }
-
-        public void FirePriority(TEvent eventId)
-        {
-            this.FirePriority(eventId, null);
-        }
-
-        public void FirePriority(TEvent eventId, object eventArgument)
-        {
-            this.queue.AddFirst(new EventInformation<TEvent>(eventId, eventArgument));
+            this.queue.AddLast(new EventInformation<TEvent>(eventId));
             this.Execute();
         }
 
@@ -101,11 +77,6 @@ namespace Appccelerate.StateMachine
         {
             this.IsRunning = true;
             this.Execute();
-        }
-
-        public void Stop()
-        {
-            this.IsRunning = false;
         }
 
         /// <summary>
@@ -176,7 +147,7 @@ namespace Appccelerate.StateMachine
         private void EnterInitialState()
         {
             var initial = this.definition.States[this.definition.InitialState];
-            var context = new TransitionContext(initial, null);
+            var context = new TransitionContext();
             foreach (var action in initial.EntryActions)
             {
                 action();
@@ -194,7 +165,6 @@ namespace Appccelerate.StateMachine
             var source = this.definition.States[this.currentStateId.ExtractOrThrow()];
             if (!source.Transitions.TryGetValue(eventInformation.EventId, out var targetId))
             {
-                this.TransitionDeclined?.Invoke(this, new TransitionEventArgs<TState, TEvent>(source.Id, eventInformation.EventId, eventInformation.EventArgument));
                 return;
             }
 
@@ -223,31 +193,6 @@ namespace Appccelerate.StateMachine
 
         private class TransitionContext : ITransitionContext<TState, TEvent>
         {
-            public TransitionContext(IStateDefinition<TState, TEvent> stateDefinition, object eventArgument)
-            {
-                this.StateDefinition = stateDefinition;
-                this.EventArgument = eventArgument;
-            }
-
-            public IStateDefinition<TState, TEvent> StateDefinition { get; }
-
-            public object EventArgument { get; }
         }
-    }
-
-    public class TransitionEventArgs<TState, TEvent> : EventArgs
-    {
-        public TransitionEventArgs(TState stateId, TEvent eventId, object eventArgument)
-        {
-            this.StateId = stateId;
-            this.EventId = eventId;
-            this.EventArgument = eventArgument;
-        }
-
-        public TState StateId { get; }
-
-        public TEvent EventId { get; }
-
-        public object EventArgument { get; }
     }
 }

@@ -4,18 +4,15 @@ using Appccelerate.StateMachine.Infrastructure;
 
 namespace Appccelerate.StateMachine
 {
-    /// <summary>An event waiting in a machine's queue, with its argument.</summary>
+    /// <summary>An event waiting in a machine's queue.</summary>
     public class EventInformation<TEvent>
     {
-        public EventInformation(TEvent eventId, object eventArgument)
+        public EventInformation(TEvent eventId)
         {
             this.EventId = eventId;
-            this.EventArgument = eventArgument;
         }
 
         public TEvent EventId { get; }
-
-        public object EventArgument { get; }
     }
 }
 

@@ -16,16 +16,11 @@ namespace Facebook.Unity
     public enum HttpMethod
     {
         GET,
-        POST,
-        DELETE,
     }
 
     public enum ShareDialogMode
     {
         AUTOMATIC,
-        NATIVE,
-        WEB,
-        FEED,
     }
 
     public interface IResult
@@ -39,7 +34,6 @@ namespace Facebook.Unity
 
     public interface ILoginResult : IResult
     {
-        AccessToken AccessToken { get; }
     }
 
     public interface IGraphResult : IResult
@@ -48,12 +42,10 @@ namespace Facebook.Unity
 
     public interface IShareResult : IResult
     {
-        string PostId { get; }
     }
 
     public interface IAccessTokenRefreshResult : IResult
     {
-        AccessToken AccessToken { get; }
     }
 
     public class AccessToken
@@ -64,8 +56,6 @@ namespace Facebook.Unity
         public string TokenString { get; private set; }
 
         public DateTime ExpirationTime { get; private set; }
-
-        public string UserId { get; private set; }
     }
 
     internal sealed class Result : ILoginResult, IGraphResult, IShareResult, IAccessTokenRefreshResult
@@ -81,16 +71,6 @@ namespace Facebook.Unity
         public bool Cancelled { get; }
 
         public string RawResult
-        {
-            get { return null; }
-        }
-
-        public AccessToken AccessToken
-        {
-            get { return null; }
-        }
-
-        public string PostId
         {
             get { return null; }
         }

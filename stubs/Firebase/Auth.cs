@@ -5,25 +5,18 @@ namespace Firebase.Auth
 {
     public class Credential
     {
-        internal Credential(string provider)
-        {
-            Provider = provider;
-        }
-
-        public string Provider { get; }
     }
 
     public static class OAuthProvider
     {
         public static Credential GetCredential(string providerId, string idToken, string rawNonce, string accessToken)
         {
-            return new Credential(providerId);
+            return new Credential();
         }
     }
 
     public class FirebaseUser
     {
-        public string UserId { get; internal set; }
     }
 
     public sealed class FirebaseAuth
@@ -33,11 +26,6 @@ namespace Firebase.Auth
         public static FirebaseAuth DefaultInstance
         {
             get { return defaultInstance ?? (defaultInstance = new FirebaseAuth()); }
-        }
-
-        public FirebaseUser CurrentUser
-        {
-            get { return null; }
         }
 
         public Task<FirebaseUser> SignInWithCredentialAsync(Credential credential)

@@ -37,16 +37,13 @@ namespace Firebase.Database
 
     public sealed class ChildChangedEventArgs : EventArgs
     {
-        public ChildChangedEventArgs(DataSnapshot snapshot, string previousChildName, DatabaseError error)
+        public ChildChangedEventArgs(DataSnapshot snapshot, DatabaseError error)
         {
             Snapshot = snapshot;
-            PreviousChildName = previousChildName;
             DatabaseError = error;
         }
 
         public DataSnapshot Snapshot { get; }
-
-        public string PreviousChildName { get; }
 
         public DatabaseError DatabaseError { get; }
     }
@@ -302,7 +299,6 @@ namespace Firebase.Database
             Value,
             ChildAdded,
             ChildChanged,
-            ChildRemoved,
         }
 
         private sealed class Listener
@@ -342,24 +338,12 @@ namespace Firebase.Database
 
                 var old = Children(before);
                 var now = Children(after);
-                string previous = null;
                 foreach (var child in now)
                 {
                     bool existed = old.TryGetValue(child.Key, out JToken oldValue);
                     if ((Kind == ListenerKind.ChildAdded && !existed) || (Kind == ListenerKind.ChildChanged && existed && !JToken.DeepEquals(oldValue, child.Value)))
                     {
-                        var args = new ChildChangedEventArgs(new DataSnapshot(Query.Reference.Child(child.Key), child.Value), previous, null);
-                        runner.Post(() => ((EventHandler<ChildChangedEventArgs>)handler)(sender, args));
-                    }
-
-                    previous = child.Key;
-                }
-
-                if (Kind == ListenerKind.ChildRemoved)
-                {
-                    foreach (var child in old.Where(c => !now.ContainsKey(c.Key)))
-                    {
-                        var args = new ChildChangedEventArgs(new DataSnapshot(Query.Reference.Child(child.Key), child.Value), null, null);
+                        var args = new ChildChangedEventArgs(new DataSnapshot(Query.Reference.Child(child.Key), child.Value), null);
                         runner.Post(() => ((EventHandler<ChildChangedEventArgs>)handler)(sender, args));
                     }
                 }
@@ -381,16 +365,15 @@ namespace Firebase.Database
         }
     }
 
-    /// <summary>A path in the database, optionally ordered by a child and limited to a range of its values.</summary>
+    /// <summary>A path in the database, optionally ordered by a child and starting at one of its values.</summary>
     public class Query
     {
-        internal Query(FirebaseDatabase database, string[] path, string orderByChild, JToken startAt, JToken endAt)
+        internal Query(FirebaseDatabase database, string[] path, string orderByChild, JToken startAt)
         {
             Database = database;
             Path = path;
             OrderBy = orderByChild;
             Start = startAt;
-            End = endAt;
         }
 
         public DatabaseReference Reference
@@ -406,12 +389,10 @@ namespace Firebase.Database
 
         internal JToken Start { get; }
 
-        internal JToken End { get; }
-
         /// <summary>Identifies the path and filter: listeners are matched by it, not by the Query object.</summary>
         internal string Spec
         {
-            get { return string.Join("/", Path) + "|" + OrderBy + "|" + Start?.ToString(Formatting.None) + "|" + End?.ToString(Formatting.None); }
+            get { return string.Join("/", Path) + "|" + OrderBy + "|" + Start?.ToString(Formatting.None); }
         }
 
         public event EventHandler<ValueChangedEventArgs> ValueChanged
@@ -432,35 +413,14 @@ namespace Firebase.Database
             remove { Database.RemoveListener(this, FirebaseDatabase.ListenerKind.ChildChanged, value); }
         }
 
-        public event EventHandler<ChildChangedEventArgs> ChildRemoved
-        {
-            add { Database.AddListener(this, FirebaseDatabase.ListenerKind.ChildRemoved, value); }
-            remove { Database.RemoveListener(this, FirebaseDatabase.ListenerKind.ChildRemoved, value); }
-        }
-
         public Query OrderByChild(string path)
         {
-            return new Query(Database, Path, path, Start, End);
+            return new Query(Database, Path, path, Start);
         }
 
         public Query StartAt(double value)
         {
-            return new Query(Database, Path, OrderBy, new JValue(value), End);
-        }
-
-        public Query StartAt(string value)
-        {
-            return new Query(Database, Path, OrderBy, new JValue(value), End);
-        }
-
-        public Query EndAt(double value)
-        {
-            return new Query(Database, Path, OrderBy, Start, new JValue(value));
-        }
-
-        public Query EndAt(string value)
-        {
-            return new Query(Database, Path, OrderBy, Start, new JValue(value));
+            return new Query(Database, Path, OrderBy, new JValue(value));
         }
 
         public Task<DataSnapshot> GetValueAsync()
@@ -473,7 +433,7 @@ namespace Firebase.Database
         {
         }
 
-        /// <summary>The data this query covers: the node, or its children in order that pass the range.</summary>
+        /// <summary>The data this query covers: the node, or its children in order from the start value.</summary>
         internal JToken View()
         {
             JToken node = Database.Read(Path);
@@ -485,7 +445,7 @@ namespace Firebase.Database
             var result = new JObject();
             var children = obj.Properties()
                 .Select(p => new { p.Name, p.Value, Key = ChildValue(p.Value) })
-                .Where(c => (Start == null || Compare(c.Key, Start) >= 0) && (End == null || Compare(c.Key, End) <= 0))
+                .Where(c => Start == null || Compare(c.Key, Start) >= 0)
                 .OrderBy(c => c.Key, Comparer<JToken>.Create(Compare))
                 .ThenBy(c => c.Name, StringComparer.Ordinal);
             foreach (var child in children)
@@ -552,13 +512,8 @@ namespace Firebase.Database
     public sealed class DatabaseReference : Query
     {
         internal DatabaseReference(FirebaseDatabase database, string[] path)
-            : base(database, path, null, null, null)
+            : base(database, path, null, null)
         {
-        }
-
-        public string Key
-        {
-            get { return Path.Length == 0 ? null : Path[Path.Length - 1]; }
         }
 
         public DatabaseReference Child(string pathString)
@@ -570,11 +525,6 @@ namespace Firebase.Database
         public DatabaseReference Push()
         {
             return Child(Database.NewPushKey());
-        }
-
-        public Task SetValueAsync(object value)
-        {
-            return Database.Write(new[] { new KeyValuePair<string[], JToken>(Path, value == null ? null : JToken.FromObject(value)) });
         }
 
         public Task SetRawJsonValueAsync(string jsonValue)
@@ -590,14 +540,6 @@ namespace Firebase.Database
             }
 
             return Database.Write(new[] { new KeyValuePair<string[], JToken>(Path, value) });
-        }
-
-        /// <summary>Sets each given path (relative to this reference) at once.</summary>
-        public Task UpdateChildrenAsync(IDictionary<string, object> update)
-        {
-            return Database.Write(update.Select(kv => new KeyValuePair<string[], JToken>(
-                Path.Concat(FirebaseDatabase.SplitPath(kv.Key)).ToArray(),
-                kv.Value == null ? null : JToken.FromObject(kv.Value))).ToList());
         }
 
         public Task RemoveValueAsync()
@@ -618,26 +560,6 @@ namespace Firebase.Database
 
         public DatabaseReference Reference { get; }
 
-        public string Key
-        {
-            get { return Reference.Key; }
-        }
-
-        public bool Exists
-        {
-            get { return data != null; }
-        }
-
-        public long ChildrenCount
-        {
-            get { return (data as JObject)?.Count ?? 0; }
-        }
-
-        public bool HasChildren
-        {
-            get { return ChildrenCount > 0; }
-        }
-
         public IEnumerable<DataSnapshot> Children
         {
             get
@@ -657,11 +579,6 @@ namespace Firebase.Database
             get { return ToPlain(data); }
         }
 
-        public bool HasChild(string path)
-        {
-            return Child(path).Exists;
-        }
-
         public DataSnapshot Child(string path)
         {
             JToken node = data;
@@ -671,11 +588,6 @@ namespace Firebase.Database
             }
 
             return new DataSnapshot(Reference.Child(path), node);
-        }
-
-        public string GetRawJsonValue()
-        {
-            return data?.ToString(Formatting.None);
         }
 
         private static object ToPlain(JToken token)

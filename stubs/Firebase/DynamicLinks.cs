@@ -9,9 +9,7 @@ namespace Firebase.DynamicLinks
 {
     public enum DynamicLinkPathLength
     {
-        Default,
         Short,
-        Unguessable,
     }
 
     public sealed class DynamicLinkOptions

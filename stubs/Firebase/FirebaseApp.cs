@@ -8,12 +8,6 @@ namespace Firebase
     public enum DependencyStatus
     {
         Available,
-        UnavailableDisabled,
-        UnavailableInvalid,
-        UnavilableMissing,
-        UnavailablePermission,
-        UnavailableUpdaterequired,
-        UnavailableUpdating,
         UnavailableOther,
     }
 
@@ -53,14 +47,6 @@ namespace Firebase.Extensions
         /// Runs the continuation on the main thread, in the engine's first frame after the task has finished (the next
         /// frame for a task that has already finished).
         /// </summary>
-        public static Task ContinueWithOnMainThread(this Task task, Action<Task> continuation)
-        {
-            var runner = SdkLoop.Runner;
-            var done = new TaskCompletionSource<bool>();
-            task.ContinueWith(t => runner.Post(() => Run(() => continuation(t), done)), TaskContinuationOptions.ExecuteSynchronously);
-            return done.Task;
-        }
-
         public static Task ContinueWithOnMainThread<T>(this Task<T> task, Action<Task<T>> continuation)
         {
             var runner = SdkLoop.Runner;

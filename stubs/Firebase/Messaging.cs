@@ -34,7 +34,6 @@ namespace Firebase.Messaging
     public static class FirebaseMessaging
     {
         private static readonly string token = Guid.NewGuid().ToString("N");
-        private static EventHandler<TokenReceivedEventArgs> tokenReceived;
 
         public static event EventHandler<MessageReceivedEventArgs> MessageReceived;
 
@@ -43,14 +42,12 @@ namespace Firebase.Messaging
         {
             add
             {
-                tokenReceived += value;
                 var handler = value;
                 SdkLoop.Runner.Post(() => handler(null, new TokenReceivedEventArgs(token)));
             }
 
             remove
             {
-                tokenReceived -= value;
             }
         }
 

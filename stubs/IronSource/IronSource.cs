@@ -33,15 +33,11 @@ public enum IronSourceBannerPosition
 
 public class IronSourceBannerSize
 {
-    public static readonly IronSourceBannerSize BANNER = new IronSourceBannerSize("BANNER");
-    public static readonly IronSourceBannerSize SMART = new IronSourceBannerSize("SMART");
+    public static readonly IronSourceBannerSize SMART = new IronSourceBannerSize();
 
-    private IronSourceBannerSize(string description)
+    private IronSourceBannerSize()
     {
-        Description = description;
     }
-
-    public string Description { get; }
 }
 
 public class IronSourceSegment
@@ -70,13 +66,6 @@ public class IronSourceError
 
 public class IronSourceAdInfo
 {
-    internal IronSourceAdInfo(string adUnit)
-    {
-        this.adUnit = adUnit;
-    }
-
-    public string adUnit { get; }
-
     /// <summary>Revenue of the ad; unknown here.</summary>
     public double? revenue { get; }
 }
@@ -200,7 +189,6 @@ public class IronSource
         {
             initializedUnits.Clear();
             rewardedAvailable = rewardedLoading = interstitialReady = interstitialLoading = bannerLoading = false;
-            BannerLoaded = BannerVisible = false;
         };
     }
 
@@ -208,12 +196,6 @@ public class IronSource
     {
         get { return agent ?? (agent = new IronSource()); }
     }
-
-    /// <summary>True when a banner has loaded and not been destroyed.</summary>
-    public bool BannerLoaded { get; private set; }
-
-    /// <summary>True while a loaded banner is on screen.</summary>
-    public bool BannerVisible { get; private set; }
 
     public void init(string appKey, params string[] adUnits)
     {
@@ -274,12 +256,8 @@ public class IronSource
 
     public void showRewardedVideo()
     {
-        showRewardedVideo("DefaultRewardedVideo");
-    }
-
-    public void showRewardedVideo(string placementName)
-    {
-        var info = new IronSourceAdInfo(IronSourceAdUnits.REWARDED_VIDEO);
+        const string placementName = "DefaultRewardedVideo";
+        var info = new IronSourceAdInfo();
         var runner = SdkLoop.Runner;
         if (!rewardedAvailable)
         {
@@ -314,7 +292,7 @@ public class IronSource
         {
             interstitialLoading = false;
             interstitialReady = true;
-            IronSourceInterstitialEvents.Ready(new IronSourceAdInfo(IronSourceAdUnits.INTERSTITIAL));
+            IronSourceInterstitialEvents.Ready(new IronSourceAdInfo());
         });
     }
 
@@ -325,7 +303,7 @@ public class IronSource
 
     public void showInterstitial()
     {
-        var info = new IronSourceAdInfo(IronSourceAdUnits.INTERSTITIAL);
+        var info = new IronSourceAdInfo();
         var runner = SdkLoop.Runner;
         if (!interstitialReady)
         {
@@ -361,26 +339,22 @@ public class IronSource
             }
 
             bannerLoading = false;
-            BannerLoaded = BannerVisible = true;
-            IronSourceBannerEvents.Loaded(new IronSourceAdInfo(IronSourceAdUnits.BANNER));
+            IronSourceBannerEvents.Loaded(new IronSourceAdInfo());
         });
     }
 
     public void displayBanner()
     {
-        BannerVisible = BannerLoaded;
     }
 
     public void hideBanner()
     {
-        BannerVisible = false;
     }
 
     public void destroyBanner()
     {
         bannerRequest++;
         bannerLoading = false;
-        BannerLoaded = BannerVisible = false;
     }
 
     private void LoadRewardedVideo()
@@ -396,7 +370,7 @@ public class IronSource
         {
             rewardedLoading = false;
             rewardedAvailable = true;
-            IronSourceRewardedVideoEvents.Available(new IronSourceAdInfo(IronSourceAdUnits.REWARDED_VIDEO));
+            IronSourceRewardedVideoEvents.Available(new IronSourceAdInfo());
         });
     }
 }

@@ -148,16 +148,6 @@ public class JSONObject
         get { return type == Type.BOOL; }
     }
 
-    public bool IsArray
-    {
-        get { return type == Type.ARRAY; }
-    }
-
-    public bool IsObject
-    {
-        get { return type == Type.OBJECT; }
-    }
-
     /// <summary>Number of elements or fields; -1 for a value that holds none (string, number, null...).</summary>
     public int Count
     {
@@ -437,10 +427,11 @@ public class JSONObject
         return result;
     }
 
+    /// <summary>The compact JSON text (the game never asks for the pretty form).</summary>
     public string Print(bool pretty = false)
     {
         var builder = new StringBuilder();
-        Stringify(0, builder, pretty);
+        Stringify(builder);
         return builder.ToString();
     }
 
@@ -453,11 +444,6 @@ public class JSONObject
     public override string ToString()
     {
         return Print();
-    }
-
-    public string ToString(bool pretty)
-    {
-        return Print(pretty);
     }
 
     private string NumberText()
@@ -485,7 +471,7 @@ public class JSONObject
         return n.ToString("R", CultureInfo.InvariantCulture);
     }
 
-    private void Stringify(int depth, StringBuilder builder, bool pretty)
+    private void Stringify(StringBuilder builder)
     {
         switch (type)
         {
@@ -510,14 +496,8 @@ public class JSONObject
                         builder.Append(',');
                     }
 
-                    NewLine(builder, pretty, depth + 1);
                     builder.Append('"').Append(keys[index]).Append("\":");
-                    list[index].Stringify(depth + 1, builder, pretty);
-                }
-
-                if (list.Count > 0)
-                {
-                    NewLine(builder, pretty, depth);
+                    list[index].Stringify(builder);
                 }
 
                 builder.Append('}');
@@ -531,25 +511,11 @@ public class JSONObject
                         builder.Append(',');
                     }
 
-                    NewLine(builder, pretty, depth + 1);
-                    list[index].Stringify(depth + 1, builder, pretty);
-                }
-
-                if (list.Count > 0)
-                {
-                    NewLine(builder, pretty, depth);
+                    list[index].Stringify(builder);
                 }
 
                 builder.Append(']');
                 break;
-        }
-    }
-
-    private static void NewLine(StringBuilder builder, bool pretty, int depth)
-    {
-        if (pretty)
-        {
-            builder.Append('\n').Append('\t', depth);
         }
     }
 

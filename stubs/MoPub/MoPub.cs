@@ -10,44 +10,25 @@ public class MoPubBase
 {
     public enum LogLevel
     {
-        Debug = 20,
         Info = 30,
         None = 70,
     }
 
     public enum AdPosition
     {
-        TopLeft,
         TopCenter,
-        TopRight,
-        Centered,
-        BottomLeft,
         BottomCenter,
-        BottomRight,
     }
 
     public enum MaxAdSize
     {
-        Width300Height50,
-        Width300Height250,
         Width320Height50,
-        Width336Height280,
-        Width728Height90,
-        Width970Height90,
-        Width970Height250,
-        ScreenWidthHeight50,
-        ScreenWidthHeight90,
-        ScreenWidthHeight250,
-        ScreenWidthHeight280,
     }
 
     public class Consent
     {
         public enum Status
         {
-            Unknown,
-            Denied,
-            DoNotTrack,
             PotentialWhitelist,
             Consented,
         }

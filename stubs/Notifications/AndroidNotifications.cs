@@ -9,23 +9,12 @@ namespace Unity.Notifications.Android
     public enum Importance
     {
         None = 0,
-        Low = 2,
-        Default = 3,
         High = 4,
     }
 
     public enum NotificationStyle
     {
-        None = 0,
         BigTextStyle = 2,
-    }
-
-    public enum NotificationStatus
-    {
-        Unavailable = -1,
-        Unknown = 0,
-        Scheduled = 1,
-        Delivered = 2,
     }
 
     public struct AndroidNotificationChannel
@@ -89,7 +78,6 @@ namespace Unity.Notifications.Android
     {
         private static readonly List<AndroidNotificationChannel> channels = new List<AndroidNotificationChannel>();
         private static readonly Dictionary<int, ScheduledAndroidNotification> notifications = new Dictionary<int, ScheduledAndroidNotification>();
-        private static int nextId = 1;
 
         public static bool Initialize()
         {
@@ -113,32 +101,10 @@ namespace Unity.Notifications.Android
             return channels.ToArray();
         }
 
-        /// <summary>Schedules the notification and returns the id it was given.</summary>
-        public static int SendNotification(AndroidNotification notification, string channelId)
-        {
-            while (notifications.ContainsKey(nextId))
-            {
-                nextId++;
-            }
-
-            SendNotificationWithExplicitID(notification, channelId, nextId);
-            return nextId++;
-        }
-
         /// <summary>Schedules the notification under this id, replacing any notification that had it.</summary>
         public static void SendNotificationWithExplicitID(AndroidNotification notification, string channelId, int id)
         {
             notifications[id] = new ScheduledAndroidNotification(id, channelId, notification);
-        }
-
-        public static NotificationStatus CheckScheduledNotificationStatus(int id)
-        {
-            if (!notifications.TryGetValue(id, out ScheduledAndroidNotification scheduled))
-            {
-                return NotificationStatus.Unknown;
-            }
-
-            return scheduled.Delivered ? NotificationStatus.Delivered : NotificationStatus.Scheduled;
         }
 
         /// <summary>The notifications handed over and not cancelled (the stand-in's view of the device's schedule and tray).</summary>

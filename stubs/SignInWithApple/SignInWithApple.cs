@@ -6,7 +6,6 @@ namespace UnityEngine.SignInWithApple
 {
     public enum UserCredentialState
     {
-        Revoked,
         Authorized,
         NotFound,
     }
@@ -17,7 +16,6 @@ namespace UnityEngine.SignInWithApple
         public string email;
         public string displayName;
         public string idToken;
-        public string error;
     }
 
     public class SignInWithApple : MonoBehaviour

@@ -12,11 +12,7 @@ namespace TMPro
     /// <summary>Horizontal flags (low byte) combined with vertical flags (high byte: 256 top, 512 middle).</summary>
     public enum TextAlignmentOptions { TopLeft = 257, Left = 513, Center = 514, Right = 516 }
 
-    public abstract class TMP_Asset : ScriptableObject
-    {
-    }
-
-    public class TMP_FontAsset : TMP_Asset
+    public class TMP_FontAsset : ScriptableObject
     {
     }
 

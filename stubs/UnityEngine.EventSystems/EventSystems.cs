@@ -67,13 +67,6 @@ namespace UnityEngine.EventSystems
         /// <summary>The enabled event system of the scene (null when there is none).</summary>
         public static EventSystem current { get; set; }
 
-        public GameObject currentSelectedGameObject { get; private set; }
-
-        public void SetSelectedGameObject(GameObject selected)
-        {
-            currentSelectedGameObject = selected;
-        }
-
         protected override void OnEnable()
         {
             base.OnEnable();

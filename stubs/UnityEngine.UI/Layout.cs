@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.UI (Unity UI package): layout groups, LayoutElement, ContentSizeFitter and
 // LayoutRebuilder. The settings are kept; ForceRebuildLayoutImmediate lays the children of a layout group out in a row
-// or column from their sizes, padding, spacing and child alignment, and fits ContentSizeFitters to them.
+// or column from their sizes, padding, spacing and child alignment.
 using System;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
@@ -129,7 +129,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] private bool m_IgnoreLayout;
         [SerializeField] private float m_PreferredWidth = -1f;
-        [SerializeField] private float m_PreferredHeight = -1f;
         [SerializeField] private float m_FlexibleHeight = -1f;
 
         public bool ignoreLayout
@@ -144,12 +143,6 @@ namespace UnityEngine.UI
             set => m_PreferredWidth = value;
         }
 
-        public float preferredHeight
-        {
-            get => m_PreferredHeight;
-            set => m_PreferredHeight = value;
-        }
-
         public float flexibleHeight
         {
             get => m_FlexibleHeight;
@@ -157,62 +150,14 @@ namespace UnityEngine.UI
         }
     }
 
+    /// <summary>Sizes its rect to its content in Unity; no fit mode is set here, so it keeps the rect as it is.</summary>
     public class ContentSizeFitter : UIBehaviour
     {
-        public enum FitMode { Unconstrained, MinSize, PreferredSize }
-
-        [SerializeField] private FitMode m_HorizontalFit = FitMode.Unconstrained;
-        [SerializeField] private FitMode m_VerticalFit = FitMode.Unconstrained;
-
-        public FitMode horizontalFit
-        {
-            get => m_HorizontalFit;
-            set => m_HorizontalFit = value;
-        }
-
-        public FitMode verticalFit
-        {
-            get => m_VerticalFit;
-            set => m_VerticalFit = value;
-        }
-
-        /// <summary>Sizes the rect to hold its laid-out children.</summary>
-        internal void Fit()
-        {
-            RectTransform self = transform as RectTransform;
-            if (self == null) return;
-            LayoutGroup group = GetComponent<LayoutGroup>();
-            Vector2 size = self.sizeDelta;
-            if (group is HorizontalOrVerticalLayoutGroup hv)
-            {
-                bool vertical = hv is VerticalLayoutGroup;
-                float along = 0f, across = 0f;
-                int n = 0;
-                for (int i = 0; i < transform.childCount; i++)
-                {
-                    RectTransform child = transform.GetChild(i) as RectTransform;
-                    if (child == null || !child.gameObject.activeInHierarchy) continue;
-                    LayoutElement element = child.GetComponent<LayoutElement>();
-                    if (element != null && element.enabled && element.ignoreLayout) continue;
-                    Vector2 s = LayoutRebuilder.SizeOf(child);
-                    along += vertical ? s.y : s.x;
-                    across = Mathf.Max(across, vertical ? s.x : s.y);
-                    n++;
-                }
-                if (n > 1) along += hv.spacing * (n - 1);
-                RectOffset p = hv.padding;
-                float w = vertical ? across + p.left + p.right : along + p.left + p.right;
-                float h = vertical ? along + p.top + p.bottom : across + p.top + p.bottom;
-                if (m_HorizontalFit != FitMode.Unconstrained) size.x = w;
-                if (m_VerticalFit != FitMode.Unconstrained) size.y = h;
-            }
-            self.sizeDelta = size;
-        }
     }
 
     public static class LayoutRebuilder
     {
-        /// <summary>Lays out the layout groups under layoutRoot, innermost first, then fits their sizes.</summary>
+        /// <summary>Lays out the layout groups under layoutRoot, innermost first.</summary>
         public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
         {
             if (layoutRoot == null) return;
@@ -226,13 +171,11 @@ namespace UnityEngine.UI
                 Transform child = t.GetChild(i);
                 if (child.gameObject.activeInHierarchy) Rebuild(child);
             }
-            ContentSizeFitter fitter = t.GetComponent<ContentSizeFitter>();
-            if (fitter != null && fitter.enabled) fitter.Fit();
             LayoutGroup group = t.GetComponent<LayoutGroup>();
             if (group != null && group.enabled) group.Arrange();
         }
 
-        /// <summary>The size a child takes in a layout: its LayoutElement's preferred size, else its rect.</summary>
+        /// <summary>The size a child takes in a layout: its rect, with its LayoutElement's preferred width if set.</summary>
         internal static Vector2 SizeOf(RectTransform child)
         {
             Rect r = child.rect;
@@ -241,7 +184,6 @@ namespace UnityEngine.UI
             if (element != null && element.enabled)
             {
                 if (element.preferredWidth >= 0f) size.x = element.preferredWidth;
-                if (element.preferredHeight >= 0f) size.y = element.preferredHeight;
             }
             return size;
         }

@@ -40,10 +40,9 @@ namespace UnityEngine.UI
             return true;
         }
 
+        /// <summary>Gives this the input focus (nothing reads the focus headless).</summary>
         public virtual void Select()
         {
-            if (EventSystem.current == null) return;
-            EventSystem.current.SetSelectedGameObject(gameObject);
         }
     }
 

@@ -40,16 +40,12 @@ namespace UnityEngine
         }
 
         public static string version { get; set; } = "1.0.0";
-        public static string identifier { get; set; } = "com.example.game";
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
         public static bool isEditor => false;
-        public static bool isPlaying => true;
-        public static bool isFocused { get; internal set; } = true;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static int targetFrameRate { get; set; } = -1;
 
         public static event Action quitting;
-        internal static void SetFocus(bool focus) { isFocused = focus; }
 
         public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); DeviceLog.OpenUrl(url); }
         public static void Quit() => Quit(0);
@@ -73,7 +69,6 @@ namespace UnityEngine
         public static int width { get; set; } = 1080;
         public static int height { get; set; } = 1920;
         public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
-        public static Resolution[] resolutions => new[] { currentResolution };
     }
 
     public enum DeviceType { Unknown = 0, Handheld = 1, Console = 2, Desktop = 3 }

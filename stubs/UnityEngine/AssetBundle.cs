@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.AssetBundle / Resources / U2D.SpriteAtlas (Unity engine): bundles are folders of plain files (JSON .asset/.prefab, text), art is blank.
+// Stand-in for UnityEngine.AssetBundle / U2D.SpriteAtlas (Unity engine): bundles are folders of plain files (JSON .asset/.prefab, text), art is blank.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -184,7 +184,6 @@ namespace UnityEngine
 
 
         public static AssetBundle LoadFromFile(string path) => LoadFromFile(path, 0, 0);
-        public static AssetBundle LoadFromFile(string path, uint crc) => LoadFromFile(path, crc, 0);
         public static AssetBundle LoadFromFile(string path, uint crc, ulong offset)
         {
             if (string.IsNullOrEmpty(path) || !Directory.Exists(path)) { Debug.LogError("Unable to open archive file: " + path); return null; }
@@ -198,27 +197,10 @@ namespace UnityEngine
             s_loaded[full] = b;
             return b;
         }
-        public static AssetBundleCreateRequest LoadFromFileAsync(string path) => LoadFromFileAsync(path, 0, 0);
-        public static AssetBundleCreateRequest LoadFromFileAsync(string path, uint crc) => LoadFromFileAsync(path, crc, 0);
-        public static AssetBundleCreateRequest LoadFromFileAsync(string path, uint crc, ulong offset)
-        {
-            var req = new AssetBundleCreateRequest();
-            req.CompleteNextFrame(() => req.assetBundle = LoadFromFile(path, crc, offset));
-            return req;
-        }
 
         public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
         public T LoadAsset<T>(string name) where T : Object => (T)LoadAsset(name, typeof(T));
         public Object LoadAsset(string name, Type type) => m_folder.Load(name, type);
-        public AssetBundleRequest LoadAssetAsync(string name) => LoadAssetAsync(name, typeof(Object));
-        public AssetBundleRequest LoadAssetAsync<T>(string name) => LoadAssetAsync(name, typeof(T));
-        public AssetBundleRequest LoadAssetAsync(string name, Type type)
-        {
-            var req = new AssetBundleRequest();
-            req.CompleteNextFrame(() => req.asset = LoadAsset(name, type));
-            return req;
-        }
-        public bool Contains(string name) => m_folder.FindFile(name) != null;
         public void Unload(bool unloadAllLoadedObjects)
         {
             s_loaded.Remove(m_path);
@@ -227,42 +209,10 @@ namespace UnityEngine
         internal static void ResetAll() => s_loaded.Clear();
     }
 
-    public class AssetBundleCreateRequest : AsyncOperation { public AssetBundle assetBundle { get; internal set; } }
-    public class AssetBundleRequest : AsyncOperation
-    {
-        public Object asset { get; internal set; }
-    }
-
-    public static class Resources
-    {
-        static AssetFolder s_folder; static string s_dir;
-        static AssetFolder Folder
-        {
-            get
-            {
-                var dir = Path.Combine(Application.streamingAssetsPath, "Resources");
-                if (s_folder == null || s_dir != dir) { s_folder = new AssetFolder(dir); s_dir = dir; }
-                return s_folder;
-            }
-        }
-        public static Object Load(string path) => Load(path, typeof(Object));
-        public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
-        public static Object Load(string path, Type systemTypeInstance) => Folder.Load(path, systemTypeInstance);
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            var dir = Path.Combine(Application.streamingAssetsPath, "Resources", path);
-            if (!Directory.Exists(dir)) return new T[0];
-            var f = new AssetFolder(dir);
-            return f.Files().Select(x => f.Load(Path.GetFileNameWithoutExtension(x), typeof(T)) as T).Where(x => x != null).ToArray();
-        }
-        internal static void Reset() { s_folder = null; s_dir = null; }
-    }
-
     public static class JsonUtility
     {
         static readonly JsonSerializerSettings s_settings = new JsonSerializerSettings { ContractResolver = new AssetFolder.FieldResolver() };
         public static T FromJson<T>(string json) => JsonConvert.DeserializeObject<T>(json, s_settings);
-        public static object FromJson(string json, Type type) => JsonConvert.DeserializeObject(json, type, s_settings);
     }
 }
 
@@ -270,8 +220,6 @@ namespace UnityEngine.U2D
 {
     public class SpriteAtlas : Object
     {
-        public bool isVariant => false;
-        public string tag => name;
         // Art is not shipped: every sprite asked for is a blank placeholder of that name.
         public Sprite GetSprite(string name) => Sprite.Blank(name);
     }

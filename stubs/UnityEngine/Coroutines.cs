@@ -28,7 +28,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { m_Seconds = seconds; }
     }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -43,36 +42,12 @@ namespace UnityEngine
         public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
         public override bool keepWaiting => !m_Predicate();
     }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting => m_Predicate();
-    }
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        float m_until = -1;
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (m_until < 0) m_until = Time.realtimeSinceStartup + waitTime;
-                bool wait = Time.realtimeSinceStartup < m_until;
-                if (!wait) m_until = -1;
-                return wait;
-            }
-        }
-    }
 
     public class AsyncOperation : YieldInstruction
     {
         bool m_isDone;
         Action<AsyncOperation> m_completed;
         public bool isDone => m_isDone;
-        public float progress => m_isDone ? 1f : 0f;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed
         {
             add { if (m_isDone) value?.Invoke(this); else m_completed += value; }

@@ -33,14 +33,10 @@ namespace UnityEngine
         public static ILogger unityLogger { get; } = new ConsoleLogger();
 
         public static void Log(object message) => unityLogger.Log(LogType.Log, message);
-        public static void Log(object message, Object context) => Log(message);
         public static void LogWarning(object message) => unityLogger.Log(LogType.Warning, message);
         public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => unityLogger.Log(LogType.Error, message);
-        public static void LogError(object message, Object context) => LogError(message);
         public static void LogException(Exception exception) => unityLogger.LogException(exception);
-        public static void LogException(Exception exception, Object context) => LogException(exception);
-        public static void LogAssertion(object message) => unityLogger.Log(LogType.Assert, message);
     }
 
     public class UnityException : Exception

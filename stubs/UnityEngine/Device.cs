@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine device/media parts (Unity engine): Android bridge, Handheld, Input, audio, animation, particles, IMGUI; plain holders that log and return defaults.
+// Stand-in for UnityEngine device/media parts (Unity engine): Android bridge, Input, audio, animation, particles, IMGUI; plain holders that log and return defaults.
 using System;
 using System.Collections.Generic;
 
@@ -30,12 +30,9 @@ namespace UnityEngine
             Debug.Log("AndroidJavaClass: " + className + "." + methodName + "() -> default");
             return Ret<T>(methodName);
         }
-        public T Get<T>(string fieldName) => Ret<T>(fieldName);
-        public void Set<T>(string fieldName, T val) { }
         public T GetStatic<T>(string fieldName) { Debug.Log("AndroidJavaClass: " + className + "." + fieldName + " -> default"); return Ret<T>(fieldName); }
         // A Java object asked for is a blank one of that name (the device always has it); other values are defaults.
         T Ret<T>(string member) => typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(className + "." + member) : default;
-        public void SetStatic<T>(string fieldName, T val) { }
         public void Dispose() { }
     }
     public class AndroidJavaClass : AndroidJavaObject
@@ -46,19 +43,12 @@ namespace UnityEngine
     {
         public readonly string javaInterface;
         public AndroidJavaProxy(string javaInterface) { this.javaInterface = javaInterface; }
-        public virtual AndroidJavaObject Invoke(string methodName, object[] args) => null;
-    }
-
-    public static class Handheld
-    {
-        public static void Vibrate() => Debug.Log("Handheld.Vibrate");
     }
 
     public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
     public struct Touch
     {
         public Vector2 position { get; set; }
-        public float deltaTime { get; set; }
         public TouchPhase phase { get; set; }
     }
     public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, A = 97, D = 100, S = 115, W = 119, Mouse0 = 323, Mouse1 = 324 }
@@ -67,72 +57,40 @@ namespace UnityEngine
     public static class Input
     {
         public static int touchCount => 0;
-        public static Touch[] touches => new Touch[0];
         public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
         public static bool multiTouchEnabled { get; set; } = true;
         public static Vector3 mousePosition => Vector3.zero;
         public static bool anyKey => false;
         public static bool GetMouseButtonDown(int button) => false;
-        public static bool GetKey(KeyCode key) => false;
         public static bool GetKeyDown(KeyCode key) => false;
-        public static bool GetKeyDown(string name) => false;
     }
 
     public sealed class AudioSource : Behaviour
     {
-        public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1;
-        public bool loop { get; set; }
         public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
-        public bool isPlaying { get; private set; }
-        public float time { get; set; }
-        public void Play() { isPlaying = clip != null; }
         public void PlayOneShot(AudioClip clip) { }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
-        public void Stop() { isPlaying = false; }
-        public void Pause() { isPlaying = false; }
     }
 
     public sealed class AnimationClip : Object
     {
         public float length { get; set; }
-        public bool legacy { get; set; }
     }
 
     public class Animator : Behaviour
     {
         readonly Dictionary<int, float> m_floats = new Dictionary<int, float>();
-        readonly Dictionary<int, int> m_ints = new Dictionary<int, int>();
-        readonly Dictionary<int, bool> m_bools = new Dictionary<int, bool>();
-        public float speed { get; set; } = 1;
-        public bool isInitialized => true;
         public static int StringToHash(string name) => name == null ? 0 : StableHash(name);
         static int StableHash(string s) { unchecked { int h = (int)2166136261; foreach (char c in s) h = (h ^ c) * 16777619; return h; } }
         public void SetTrigger(string name) { }
         public void SetTrigger(int id) { }
-        public void SetFloat(string name, float value) => m_floats[StringToHash(name)] = value;
-        public void SetFloat(int id, float value) => m_floats[id] = value;
-        public float GetFloat(string name) => m_floats.TryGetValue(StringToHash(name), out var v) ? v : 0;
-        public void Play(string stateName) { }
-        public void Play(string stateName, int layer) { }
         public void Play(string stateName, int layer, float normalizedTime) { }
-        public void Play(int stateNameHash) { }
-        public void Play(int stateNameHash, int layer, float normalizedTime) { }
-        public void Update(float deltaTime) { }
     }
 
     public sealed class Animation : Behaviour, System.Collections.IEnumerable
     {
         readonly Dictionary<string, AnimationClip> m_clips = new Dictionary<string, AnimationClip>();
-        public AnimationClip clip { get; set; }
-        public bool isPlaying => false;
         public void AddClip(AnimationClip clip, string newName) { m_clips[newName] = clip; }
-        public bool Play() => clip != null;
         public bool Play(string animation) => m_clips.ContainsKey(animation);
-        public void Stop() { }
-        public void Stop(string name) { }
-        public bool IsPlaying(string name) => false;
         public System.Collections.IEnumerator GetEnumerator() => m_clips.Values.GetEnumerator();
     }
 
@@ -159,21 +117,15 @@ namespace UnityEngine
         public class MainModule
         {
             public MinMaxGradient startColor { get; set; } = new MinMaxGradient(Color.white);
-            public float duration { get; set; } = 5;
-            public bool loop { get; set; } = true;
             public bool playOnAwake { get; set; } = true;
             public float simulationSpeed { get; set; } = 1;
         }
         public class EmissionModule
         {
-            public bool enabled { get; set; } = true;
             public MinMaxCurve rateOverTime { get; set; } = 10;
         }
         public class ShapeModule
         {
-            public bool enabled { get; set; } = true;
-            public float radius { get; set; } = 1;
-            public float angle { get; set; } = 25;
             public float arc { get; set; } = 360;
             public Vector3 scale { get; set; } = Vector3.one;
             public Vector3 position { get; set; }
@@ -189,26 +141,11 @@ namespace UnityEngine
         public bool playOnAwake { get => m_main.playOnAwake; set => m_main.playOnAwake = value; }
         public void Play() => Play(true);
         public void Play(bool withChildren) { isPlaying = true; }
-        public void Stop() => Stop(true);
-        public void Stop(bool withChildren) { isPlaying = false; }
-        public void Pause() { isPlaying = false; }
         public void Clear() { }
-        public void Clear(bool withChildren) { }
-        public void Simulate(float t) { }
     }
 
     // IMGUI: nothing is drawn; buttons are never pressed.
     public sealed class GUILayoutOption { internal GUILayoutOption() { } }
-    public class GUIContent { public string text { get; set; } public GUIContent() { } public GUIContent(string text) { this.text = text; } }
-    public static class GUI
-    {
-        public static bool enabled { get; set; } = true;
-        public static Color color { get; set; } = Color.white;
-        public static int depth { get; set; }
-        public static void Label(Rect position, string text) { }
-        public static bool Button(Rect position, string text) => false;
-        public static void Box(Rect position, string text) { }
-    }
     public static class GUILayout
     {
         static readonly GUILayoutOption s_option = new GUILayoutOption();
@@ -217,7 +154,6 @@ namespace UnityEngine
         public static bool Button(string text, params GUILayoutOption[] options) => false;
         public static void Label(string text, params GUILayoutOption[] options) { }
         public static string TextArea(string text, params GUILayoutOption[] options) => text;
-        public static bool Toggle(bool value, string text, params GUILayoutOption[] options) => value;
         public static void Space(float pixels) { }
         public static void BeginHorizontal(params GUILayoutOption[] options) { }
         public static void EndHorizontal() { }
@@ -236,7 +172,6 @@ namespace UnityEngine.Android
     {
         public const string Camera = "android.permission.CAMERA";
         // Nothing is granted on a headless device; a request is denied at once.
-        public static void RequestUserPermission(string permission) => RequestUserPermission(permission, null);
         public static void RequestUserPermission(string permission, PermissionCallbacks callbacks)
         {
             Debug.Log("Permission.RequestUserPermission: " + permission + " (denied)");
@@ -264,14 +199,5 @@ namespace UnityEngine.CrashReportHandler
 
 namespace UnityEngine.Assertions
 {
-    public class AssertionException : Exception { public AssertionException(string message, string userMessage) : base(message + (userMessage == null ? "" : " " + userMessage)) { } }
-    public static class Assert
-    {
-        public static bool raiseExceptions = true;
-        static void Fail(string m, string u) { if (raiseExceptions) throw new AssertionException(m, u); Debug.LogAssertion(m + " " + u); }
-        public static void IsNull(object value, string message = null) { if (!(value == null || value is Object o && o == null)) Fail("Value was not Null", message); }
-        public static void AreEqual<T>(T expected, T actual, string message = null) { if (!EqualityComparer<T>.Default.Equals(expected, actual)) Fail("Values are not equal. Expected: " + expected + " == " + actual, message); }
-        public static void AreNotEqual<T>(T expected, T actual, string message = null) { if (EqualityComparer<T>.Default.Equals(expected, actual)) Fail("Values are equal. " + expected, message); }
-    }
+    public static class Assert { }
 }
-namespace UnityEngine.Assertions.Must { }

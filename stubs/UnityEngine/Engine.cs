@@ -14,10 +14,7 @@ namespace UnityEngine
         static readonly List<Transform> s_roots = new List<Transform>();
         static readonly List<Object> s_destroyQueue = new List<Object>();
         static readonly List<Func<bool>> s_pollers = new List<Func<bool>>();
-        static bool s_quit;
-
-        // True once Application.Quit was called; Run/RunUntil stop then.
-        public static bool QuitRequested => s_quit;
+        static bool s_quit;   // true once Application.Quit was called; Run/RunUntil stop then
 
         public static void Frame()
         {
@@ -71,18 +68,12 @@ namespace UnityEngine
             Time.Reset();
             PlayerPrefs.ResetCache();
             AssetBundle.ResetAll();
-            Resources.Reset();
             SystemInfo.Reset();
             s_quit = false;
         }
 
-        // OnApplicationPause(bool) / OnApplicationFocus(bool) to every live behaviour, as the device would send them.
+        // OnApplicationPause(bool) to every live behaviour, as the device would send it.
         public static void SendApplicationPause(bool paused) { foreach (var mb in AllBehaviours()) Messages.Call(mb, "OnApplicationPause", paused); }
-        public static void SendApplicationFocus(bool focus)
-        {
-            Application.SetFocus(focus);
-            foreach (var mb in AllBehaviours()) Messages.Call(mb, "OnApplicationFocus", focus);
-        }
 
         internal static void Quit()
         {

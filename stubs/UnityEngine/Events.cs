@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Events (Unity engine): UnityEvent (0-4 args) with runtime listeners, UnityAction delegates.
+// Stand-in for UnityEngine.Events (Unity engine): UnityEvent (0-2 args) with runtime listeners, UnityAction delegates.
 using System;
 using System.Collections.Generic;
 
@@ -7,8 +7,6 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-    public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
     [Serializable]
     public abstract class UnityEventBase
@@ -23,7 +21,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => AddDelegate(call);
-        public void RemoveListener(UnityAction call) => RemoveDelegate(call);
         public void Invoke() { foreach (UnityAction d in m_listeners.ToArray()) d(); }
     }
     [Serializable]
@@ -39,19 +36,5 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0, T1> call) => AddDelegate(call);
         public void RemoveListener(UnityAction<T0, T1> call) => RemoveDelegate(call);
         public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> d in m_listeners.ToArray()) d(arg0, arg1); }
-    }
-    [Serializable]
-    public class UnityEvent<T0, T1, T2> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1, T2> call) => AddDelegate(call);
-        public void RemoveListener(UnityAction<T0, T1, T2> call) => RemoveDelegate(call);
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2) { foreach (UnityAction<T0, T1, T2> d in m_listeners.ToArray()) d(arg0, arg1, arg2); }
-    }
-    [Serializable]
-    public class UnityEvent<T0, T1, T2, T3> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1, T2, T3> call) => AddDelegate(call);
-        public void RemoveListener(UnityAction<T0, T1, T2, T3> call) => RemoveDelegate(call);
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3) { foreach (UnityAction<T0, T1, T2, T3> d in m_listeners.ToArray()) d(arg0, arg1, arg2, arg3); }
     }
 }

@@ -78,7 +78,6 @@ namespace UnityEngine.Networking
         internal byte[] m_data;
         public byte[] data => m_data;
         public string contentType { get; set; }
-        public float progress => 1f;
         public void Dispose() { }
     }
     public sealed class UploadHandlerRaw : UploadHandler
@@ -90,7 +89,6 @@ namespace UnityEngine.Networking
     {
         byte[] m_data;
         public bool isDone { get; private set; }
-        public string error { get; internal set; }
         public byte[] data => GetData();
         public string text => GetText();
         protected virtual byte[] GetData() => m_data ?? new byte[0];
@@ -100,13 +98,11 @@ namespace UnityEngine.Networking
     }
     public sealed class DownloadHandlerBuffer : DownloadHandler
     {
-        public static string GetContent(UnityWebRequest www) => www.downloadHandler?.text;
     }
     public sealed class DownloadHandlerFile : DownloadHandler
     {
         readonly string m_path;
         public DownloadHandlerFile(string path) { m_path = path; }
-        public DownloadHandlerFile(string path, bool append) { m_path = path; }
         protected override byte[] GetData() => throw new NotSupportedException("Raw data access is not supported");
         protected override string GetText() => throw new NotSupportedException("String access is not supported");
         internal override void Receive(byte[] body)
@@ -121,7 +117,6 @@ namespace UnityEngine.Networking
     {
         Texture2D m_texture;
         readonly bool m_readable;
-        public DownloadHandlerTexture() : this(true) { }
         public DownloadHandlerTexture(bool readable) { m_readable = readable; }
         public Texture2D texture => m_texture;
         internal override void Receive(byte[] body)
@@ -130,7 +125,6 @@ namespace UnityEngine.Networking
             var t = new Texture2D(2, 2);
             m_texture = t.LoadImage(body) ? t : null;
         }
-        public static Texture2D GetContent(UnityWebRequest www) => (www.downloadHandler as DownloadHandlerTexture)?.texture;
     }
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
@@ -146,9 +140,7 @@ namespace UnityEngine.Networking
         readonly Dictionary<string, string> m_headers = new Dictionary<string, string>();
         UnityWebRequestAsyncOperation m_op;
 
-        public UnityWebRequest() : this((string)null, kHttpVerbGET) { }
         public UnityWebRequest(string url) : this(url, kHttpVerbGET) { }
-        public UnityWebRequest(Uri uri) : this(uri.AbsoluteUri, kHttpVerbGET) { }
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
         public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler) : this(url, method)
         {
@@ -156,7 +148,6 @@ namespace UnityEngine.Networking
         }
 
         public string url { get; set; }
-        public Uri uri { get => new Uri(url); set => url = value.AbsoluteUri; }
         public string method { get; set; }
         public int timeout { get; set; }
         public DownloadHandler downloadHandler { get; set; }
@@ -174,7 +165,6 @@ namespace UnityEngine.Networking
         public long responseCode { get; private set; } = -1;
         public ulong downloadedBytes { get; private set; }
         public ulong uploadedBytes { get; private set; }
-        public float uploadProgress => isDone ? 1f : (m_op == null ? -1f : 0f);
         Dictionary<string, string> m_responseHeaders;
 
         public void SetRequestHeader(string name, string value) => m_headers[name] = value;
@@ -264,35 +254,8 @@ namespace UnityEngine.Networking
         }
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
-        public static UnityWebRequest Delete(string uri) => new UnityWebRequest(uri, kHttpVerbDELETE);
-        public static UnityWebRequest Put(string uri, byte[] bodyData) => new UnityWebRequest(uri, kHttpVerbPUT, new DownloadHandlerBuffer(), new UploadHandlerRaw(bodyData));
-        public static UnityWebRequest Put(string uri, string bodyData) => Put(uri, Encoding.UTF8.GetBytes(bodyData ?? ""));
-        public static UnityWebRequest Post(string uri, string postData)
-        {
-            var r = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(Encoding.UTF8.GetBytes(EscapeForm(postData))) { contentType = "application/x-www-form-urlencoded" });
-            return r;
-        }
-        public static UnityWebRequest Post(string uri, WWWForm formData)
-        {
-            var r = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(formData.data));
-            foreach (var h in formData.headers) r.SetRequestHeader(h.Key, h.Value);
-            return r;
-        }
-        public static UnityWebRequest Post(string uri, Dictionary<string, string> formFields)
-        {
-            var f = new WWWForm(); foreach (var kv in formFields) f.AddField(kv.Key, kv.Value);
-            return Post(uri, f);
-        }
-        static string EscapeForm(string s) => s ?? "";
 
         public static string EscapeURL(string s) => s == null ? null : System.Net.WebUtility.UrlEncode(s);
-        public static string EscapeURL(string s, Encoding e) => EscapeURL(s);
-    }
-
-    public static class UnityWebRequestTexture
-    {
-        public static UnityWebRequest GetTexture(string uri) => GetTexture(uri, false);
-        public static UnityWebRequest GetTexture(string uri, bool nonReadable) => new UnityWebRequest(uri, UnityWebRequest.kHttpVerbGET, new DownloadHandlerTexture(!nonReadable), null);
     }
 }
 
@@ -307,10 +270,7 @@ namespace UnityEngine
         readonly string m_boundary = "----headless" + Guid.NewGuid().ToString("N").Substring(0, 16);
 
         public void AddField(string fieldName, string value) => m_fields.Add((fieldName, Encoding.UTF8.GetBytes(value ?? ""), null, null));
-        public void AddField(string fieldName, string value, Encoding e) => m_fields.Add((fieldName, e.GetBytes(value ?? ""), null, null));
-        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
         public void AddBinaryData(string fieldName, byte[] contents) => AddBinaryData(fieldName, contents, null, null);
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName) => AddBinaryData(fieldName, contents, fileName, null);
         public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
         {
             m_binary = true;
@@ -351,7 +311,6 @@ namespace UnityEngine
 
         public WWW(string url) : this(url, null, null) { }
         public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             m_req = new UnityWebRequest(url, postData == null ? "GET" : "POST", new DownloadHandlerBuffer(), postData == null ? null : new UploadHandlerRaw(postData));
@@ -363,15 +322,9 @@ namespace UnityEngine
         public override bool keepWaiting => !m_req.isDone;
         public bool isDone => m_req.isDone;
         public string error => m_req.isDone ? m_req.error : null;
-        public string url => m_req.url;
-        public float progress => m_req.isDone ? 1f : 0f;
         public float uploadProgress => m_req.isDone ? 1f : 0f;
-        public byte[] bytes => m_req.isDone ? m_req.downloadHandler.data : new byte[0];
-        public string text => m_req.isDone ? m_req.downloadHandler.text : "";
-        public Texture2D texture { get { var t = new Texture2D(2, 2); t.LoadImage(bytes); return t; } }
         public void Dispose() => m_req.Dispose();
 
         public static string EscapeURL(string s) => UnityWebRequest.EscapeURL(s);
-        public static string EscapeURL(string s, Encoding e) => UnityWebRequest.EscapeURL(s);
     }
 }

@@ -8,11 +8,7 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public static Camera main => Object.FindObjectOfType<Camera>();
-        public static Camera current => main;
-        public float aspect => (float)Screen.width / Screen.height;
-        public float depth { get; set; }
         public Vector3 ScreenToWorldPoint(Vector3 p) => p;
-        public void Render() { }
     }
 
     public sealed class Canvas : Behaviour
@@ -43,26 +39,19 @@ namespace UnityEngine
     {
         public static RenderTexture active { get; set; }
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
-        public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { }
-        public static RenderTexture GetTemporary(int width, int height) => new RenderTexture(width, height, 0);
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer) => new RenderTexture(width, height, depthBuffer);
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format) => new RenderTexture(width, height, depthBuffer);
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format, RenderTextureReadWrite readWrite) => new RenderTexture(width, height, depthBuffer);
         public static void ReleaseTemporary(RenderTexture temp) { }
-        public bool Create() => true;
     }
 
     public static class Graphics
     {
         public static void Blit(Texture source, RenderTexture dest) { }
-        public static void Blit(Texture source, RenderTexture dest, Material mat) { }
     }
 
     public static class QualitySettings
     {
         public static string[] names { get; } = { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
         static int s_level = 3;
-        public static void SetQualityLevel(int index) => s_level = index;
         public static void SetQualityLevel(int index, bool applyExpensiveChanges) => s_level = index;
         public static int vSyncCount { get; set; } = 1;
     }
@@ -99,34 +88,14 @@ namespace UnityEngine
         }
     }
 
-    public enum GradientMode { Blend = 0, Fixed = 1 }
-    public struct GradientColorKey { public Color color; public float time; public GradientColorKey(Color col, float time) { color = col; this.time = time; } }
-    public struct GradientAlphaKey { public float alpha; public float time; public GradientAlphaKey(float alpha, float time) { this.alpha = alpha; this.time = time; } }
-
     [Serializable]
     public class Gradient
     {
-        public GradientColorKey[] colorKeys { get; set; } = { new GradientColorKey(Color.white, 0), new GradientColorKey(Color.white, 1) };
-        public GradientAlphaKey[] alphaKeys { get; set; } = { new GradientAlphaKey(1, 0), new GradientAlphaKey(1, 1) };
-        public GradientMode mode { get; set; }
-        public Color Evaluate(float time)
-        {
-            Color c = colorKeys.Length > 0 ? colorKeys[0].color : Color.white;
-            for (int i = 0; i + 1 < colorKeys.Length; i++)
-                if (time >= colorKeys[i].time && time <= colorKeys[i + 1].time)
-                {
-                    float span = colorKeys[i + 1].time - colorKeys[i].time;
-                    c = Color.Lerp(colorKeys[i].color, colorKeys[i + 1].color, span <= 0 ? 0 : (time - colorKeys[i].time) / span);
-                }
-            return c;
-        }
     }
 
     public struct Keyframe
     {
         public float time, value, inTangent, outTangent;
-        public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0; }
-        public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
     }
 
     [Serializable]
@@ -134,10 +103,6 @@ namespace UnityEngine
     {
         public Keyframe[] keys { get; set; }
         public AnimationCurve() { keys = new Keyframe[0]; }
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
-        public int length => keys.Length;
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd) => new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value) => Linear(timeStart, value, timeEnd, value);
         // Linear between keys (tangents are not used).
         public float Evaluate(float time)
         {

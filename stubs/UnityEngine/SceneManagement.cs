@@ -1,13 +1,5 @@
-// Stand-in for UnityEngine.SceneManagement (Unity engine): the game only imports it; one scene, always active.
+// Stand-in for UnityEngine.SceneManagement (Unity engine): the game only imports it; a marker type so the `using` resolves.
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene
-    {
-        public string name { get; internal set; }
-    }
-
-    public static class SceneManager
-    {
-        public static Scene GetActiveScene() => new Scene { name = "Main" };
-    }
+    public struct Scene { }
 }

@@ -94,8 +94,6 @@ namespace UnityEngine
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => m_parent != null ? Vector3.Scale(m_parent.lossyScale, m_localScale) : m_localScale;
         public Vector3 up { get => rotation * Vector3.up; set => rotation = FromTo(Vector3.up, value); }
-        public Vector3 right { get => rotation * Vector3.right; set => rotation = FromTo(Vector3.right, value); }
-        public Vector3 forward => rotation * Vector3.forward;
         static Quaternion FromTo(Vector3 a, Vector3 b)
         {
             var axis = Vector3.Cross(a, b);
@@ -108,7 +106,6 @@ namespace UnityEngine
             var v = m_localRotation * Vector3.Scale(m_localScale, p) + localPosition;
             return m_parent != null ? m_parent.TransformPoint(v) : v;
         }
-        public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             if (m_parent != null) p = m_parent.InverseTransformPoint(p);
@@ -128,8 +125,6 @@ namespace UnityEngine
 
     public sealed class RectTransform : Transform
     {
-        public enum Axis { Horizontal = 0, Vertical = 1 }
-        public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
 
         internal Vector2 m_anchorMin = new Vector2(0.5f, 0.5f), m_anchorMax = new Vector2(0.5f, 0.5f), m_pivot = new Vector2(0.5f, 0.5f);
         internal Vector2 m_anchoredPosition, m_sizeDelta = new Vector2(100, 100);
@@ -140,11 +135,6 @@ namespace UnityEngine
         public Vector2 anchorMax { get => m_anchorMax; set => m_anchorMax = value; }
         public Vector2 pivot { get => m_pivot; set => m_pivot = value; }
         public Vector2 anchoredPosition { get => m_anchoredPosition; set => m_anchoredPosition = value; }
-        public Vector3 anchoredPosition3D
-        {
-            get => new Vector3(m_anchoredPosition.x, m_anchoredPosition.y, m_localPosition.z);
-            set { m_anchoredPosition = value; m_localPosition.z = value.z; }
-        }
         public Vector2 sizeDelta { get => m_sizeDelta; set => m_sizeDelta = value; }
 
         RectTransform ParentRect => m_parent as RectTransform;
@@ -189,18 +179,6 @@ namespace UnityEngine
             }
         }
 
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            int i = (int)axis; var sd = m_sizeDelta; sd[i] = size - ParentSize[i] * (m_anchorMax[i] - m_anchorMin[i]); m_sizeDelta = sd;
-        }
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-        {
-            int axis = edge == Edge.Top || edge == Edge.Bottom ? 1 : 0;
-            bool end = edge == Edge.Top || edge == Edge.Right;
-            var amin = m_anchorMin; var amax = m_anchorMax; amin[axis] = amax[axis] = end ? 1 : 0; m_anchorMin = amin; m_anchorMax = amax;
-            var sd = m_sizeDelta; sd[axis] = size; m_sizeDelta = sd;
-            var ap = m_anchoredPosition; ap[axis] = end ? -inset - size * (1 - m_pivot[axis]) : inset + size * m_pivot[axis]; m_anchoredPosition = ap;
-        }
         public void GetLocalCorners(Vector3[] corners)
         {
             var r = rect;

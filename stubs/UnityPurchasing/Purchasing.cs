@@ -11,63 +11,36 @@ namespace UnityEngine.Purchasing
     public enum ProductType
     {
         Consumable,
-        NonConsumable,
-        Subscription,
     }
 
     public enum PurchaseProcessingResult
     {
         Complete,
-        Pending,
     }
 
     public enum PurchaseFailureReason
     {
-        PurchasingUnavailable,
-        ExistingPurchasePending,
-        ProductUnavailable,
-        SignatureInvalid,
-        UserCancelled,
         PaymentDeclined,
-        DuplicateTransaction,
-        Unknown,
     }
 
     public enum InitializationFailureReason
     {
-        PurchasingUnavailable,
-        NoProductsAvailable,
-        AppNotKnown,
     }
 
     public class ProductDefinition
     {
-        public ProductDefinition(string id, ProductType type)
+        public ProductDefinition(string id)
         {
             this.id = id;
-            storeSpecificId = id;
-            this.type = type;
         }
 
         public string id { get; }
-
-        public string storeSpecificId { get; }
-
-        public ProductType type { get; }
     }
 
     /// <summary>The store's description of a product. The store has no price list, so prices are empty.</summary>
     public class ProductMetadata
     {
         public string localizedPriceString { get; } = string.Empty;
-
-        public string localizedTitle { get; } = string.Empty;
-
-        public string localizedDescription { get; } = string.Empty;
-
-        public string isoCurrencyCode { get; } = string.Empty;
-
-        public decimal localizedPrice { get; }
     }
 
     public class Product
@@ -85,15 +58,6 @@ namespace UnityEngine.Purchasing
         {
             get { return true; }
         }
-
-        public string transactionID { get; internal set; }
-
-        public string receipt { get; internal set; }
-
-        public bool hasReceipt
-        {
-            get { return !string.IsNullOrEmpty(receipt); }
-        }
     }
 
     public class ProductCollection
@@ -103,11 +67,6 @@ namespace UnityEngine.Purchasing
         internal ProductCollection(List<Product> products)
         {
             this.products = products;
-        }
-
-        public Product[] all
-        {
-            get { return products.ToArray(); }
         }
 
         public Product WithID(string id)
@@ -135,10 +94,6 @@ namespace UnityEngine.Purchasing
         ProductCollection products { get; }
 
         void InitiatePurchase(Product product);
-
-        void InitiatePurchase(string productId);
-
-        void ConfirmPendingPurchase(Product product);
     }
 
     public interface IStoreListener
@@ -181,7 +136,7 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            products.Add(new ProductDefinition(id, type));
+            products.Add(new ProductDefinition(id));
             return this;
         }
     }
@@ -198,7 +153,6 @@ namespace UnityEngine.Purchasing
         private sealed class StoreController : IStoreController, IExtensionProvider
         {
             private readonly IStoreListener listener;
-            private int transactions;
 
             public StoreController(IStoreListener listener, List<Product> products)
             {
@@ -208,27 +162,11 @@ namespace UnityEngine.Purchasing
 
             public ProductCollection products { get; }
 
-            public void InitiatePurchase(string productId)
-            {
-                Product product = products.WithID(productId);
-                if (product == null)
-                {
-                    var unknown = new Product(new ProductDefinition(productId, ProductType.Consumable));
-                    SdkLoop.Runner.Post(() => listener.OnPurchaseFailed(unknown, PurchaseFailureReason.ProductUnavailable));
-                    return;
-                }
-
-                InitiatePurchase(product);
-            }
-
             /// <summary>Fails as unpaid, unless a test approved this product's next purchase.</summary>
             public void InitiatePurchase(Product product)
             {
                 if (PurchasingTestHooks.TakeApproval(product.definition.id))
                 {
-                    transactions++;
-                    product.transactionID = "test-" + transactions;
-                    product.receipt = "{\"Store\":\"StandIn\",\"TransactionID\":\"" + product.transactionID + "\",\"Payload\":\"test-approved\"}";
                     SdkLoop.Runner.Post(() => listener.ProcessPurchase(new PurchaseEventArgs(product)));
                     return;
                 }
@@ -237,9 +175,6 @@ namespace UnityEngine.Purchasing
                 SdkLoop.Runner.Post(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined));
             }
 
-            public void ConfirmPendingPurchase(Product product)
-            {
-            }
         }
     }
 
@@ -254,11 +189,6 @@ namespace UnityEngine.Purchasing
             approvals.Add(productId);
         }
 
-        public static void Clear()
-        {
-            approvals.Clear();
-        }
-
         internal static bool TakeApproval(string productId)
         {
             return approvals.Remove(productId);
@@ -268,11 +198,8 @@ namespace UnityEngine.Purchasing
 
 namespace UnityEngine.Purchasing.Security
 {
-    /// <summary>Raised when a receipt cannot be validated.</summary>
+    /// <summary>The game only names this namespace (a `using`); it holds the receipt check's exception and nothing more.</summary>
     public class IAPSecurityException : Exception
     {
-        public IAPSecurityException(string message) : base(message)
-        {
-        }
     }
 }

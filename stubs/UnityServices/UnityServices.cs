@@ -5,13 +5,6 @@ using UnityEngine;
 
 namespace Unity.Services.Core
 {
-    public enum ServicesInitializationState
-    {
-        Uninitialized,
-        Initializing,
-        Initialized,
-    }
-
     public class InitializationOptions
     {
         internal Dictionary<string, object> Values { get; } = new Dictionary<string, object>();
@@ -25,8 +18,6 @@ namespace Unity.Services.Core
 
     public static class UnityServices
     {
-        public static ServicesInitializationState State { get; private set; }
-
         public static Task InitializeAsync(InitializationOptions options)
         {
             var values = new List<string>();
@@ -36,7 +27,6 @@ namespace Unity.Services.Core
             }
 
             Debug.Log("[UnityServices] InitializeAsync " + string.Join(", ", values));
-            State = ServicesInitializationState.Initialized;
             return Task.CompletedTask;
         }
     }

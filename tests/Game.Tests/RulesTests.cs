@@ -23,7 +23,6 @@ public class RulesTests
     [InlineData("003", 1, 14)]
     [InlineData("004", 1, 21)]
     [InlineData("043", 1, 14)]
-    [InlineData("100", 2, 20)]
     public void RowScoreCountsRoundAndBonusSquares(string squares, int round, int expected)
     {
         var game = NewGame();

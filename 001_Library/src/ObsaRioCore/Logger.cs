@@ -1,25 +1,9 @@
-using UnityEngine;
-
 namespace ObsaRioCore
 {
     /// <summary>
-    /// Tagged log lines written through the engine's log.
+    /// Named by aliases in the daily showdown panels; they take nothing from it.
     /// </summary>
     public static class Logger
     {
-        public static void Log(string tag, string message)
-        {
-            Debug.Log("[" + tag + "] " + message);
-        }
-
-        public static void LogWarning(string tag, string message)
-        {
-            Debug.LogWarning("[" + tag + "] " + message);
-        }
-
-        public static void LogError(string tag, string message)
-        {
-            Debug.LogError("[" + tag + "] " + message);
-        }
     }
 }

@@ -15,8 +15,6 @@ namespace common_infra.Unity
         private static int _mainThreadId = -1;
         private static readonly ConcurrentQueue<Action> _actions = new ConcurrentQueue<Action>();
 
-        public static ThreadHelper Instance => _instance;
-
         /// <summary>
         /// Creates the helper object once (kept across scene loads); the calling thread is taken as
         /// the Unity thread.

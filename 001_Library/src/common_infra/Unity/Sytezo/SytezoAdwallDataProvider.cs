@@ -32,14 +32,5 @@ namespace common_infra.Unity.Sytezo
         {
             _featureQuestData[featureName ?? ""] = featureQuestData ?? new Dictionary<int, AdwallQuestsData>();
         }
-
-        /// <summary>
-        /// The quests kept for the feature, or null when none came.
-        /// </summary>
-        public Dictionary<int, AdwallQuestsData> GetFeatureSpecificData(string featureName)
-        {
-            _featureQuestData.TryGetValue(featureName ?? "", out Dictionary<int, AdwallQuestsData> data);
-            return data;
-        }
     }
 }

@@ -7,9 +7,7 @@ namespace common_infra.Unity.Sytezo
     {
         public enum EnumValue
         {
-            Locked = 0,
             Running = 1,
-            Completed = 2,
             Claimed = 3,
         }
     }
