@@ -3,5 +3,6 @@
 /// </summary>
 public enum QAMenuItemsType
 {
-    BestMatch
+    BestMatch,
+    Game
 }
