@@ -61,14 +61,27 @@ public class BoardAndGameOverTests
         return over;
     }
 
-    // The played word stands as tiles on its row; leaving the board and continuing the game from its card on
-    // the home screen draws the player's and the bot's words again.
+    // The played word stands as tiles on its row; the profile opened from home shows the player's best word as
+    // tiles with its score, and the bingo count. Continuing the game from its card on the home screen draws the
+    // player's and the bot's words again.
     [Fact]
     public void PlayedWordShowsAsTilesAndAContinuedGameDrawsTheWordsAgain()
     {
         string word = GameWithAMoveEach(out var game);
         Assert.Equal(word, TilesOn("UserRow0"));
         var bot = game.OpponentPlayer.playerMoves.Single();
+
+        UIController.instance.ShowHomeScreen();
+        Engine.Run(30);
+        Object.FindObjectOfType<TopNavHud>(true).ProfilePictureClicked();
+        Engine.Run(30);
+        var profile = Assert.IsType<ProfileScreen>(PSScreenManager.GetTopMostBaseScreen());
+        Assert.True(Game.GameInstance.BestWordScore > 0);
+        Assert.Equal(WordListManager.GetWordForIndex(Game.GameInstance.BestWordId).ToUpper(),
+            string.Concat(profile.GetComponentsInChildren<LetterTile>().Select(t => t.GetComponentInChildren<TMP_Text>(true).text)));
+        var shown = profile.GetComponentsInChildren<TMP_Text>(true);
+        Assert.Equal(Game.GameInstance.BestWordScore.ToString(), shown.Single(t => t.name == "bubbleScoreText").text);
+        Assert.Equal(Game.GameInstance.BingoGames.ToString(), shown.Single(t => t.name == "numberOfBingos").text);
 
         UIController.instance.ShowHomeScreen();
         Engine.Run(30);

@@ -35,11 +35,13 @@ public class DailyModesTests
     // A new player taps the hunt: the server starts the game on the tutorial's rack, on rows of 5, 5, 5, 6
     // and 7 slots. Letters that make no word show on no row; the player recalls them, taps the letters of a
     // word, sees it on the free rows it fits, plays it on one, and the game keeps the move. The first hint
-    // is free: it shows the first letter of a word for the next empty row.
+    // is free: it shows the first letter of a word for the next empty row. A word on each other row, the
+    // last a 7-letter one, ends the hunt: the day counts for the streak and its reward is paid.
     [Fact]
     public void DailyBingoHuntWordTappedShowsOnTheGridAndIsPlayed()
     {
         SignedIn();
+        int progress = DbhDataManager.instance.GetCurrentProgress();
         new GameObject("dbh").AddComponent<DbhHomeScreenButton>().DailyBingoHuntButtonClicked();
         Assert.True(Engine.RunUntil(() => FirstScene.Current is DbhGameboardScreen, 600));
         var game = DbhDataManager.instance.DbhSpGame;
@@ -70,6 +72,38 @@ public class DailyModesTests
         Assert.Equal(game.CurrentHintWord.Substring(0, 1), RowShown(row + 1, 1));
         Assert.Equal(coins, Economy.Instance.TotalCoins);
         Assert.True(DbhDataManager.instance.DbhData.FreeHintUsed);
+
+        // The hinted letter is already on the rack: the player taps the rest of that word, then a word for
+        // each other free row.
+        string rest = game.CurrentHintWord.ToUpper().Substring(1);
+        foreach (var free in game.GridData.Where(r => !game.RowToWordMapping.ContainsKey(r.Key)).ToList())
+        {
+            word = game.HintDictionary[free.Value.Count].First(w => !game.RowToWordMapping.ContainsValue(w.ToUpper())).ToUpper();
+            TapLetters(rest ?? word);
+            rest = null;
+            GameObject.Find("row" + free.Key + "score").GetComponent<DbhScoreSlot>().PlayWord();
+            Assert.True(Engine.RunUntil(() => game.RowToWordMapping.ContainsKey(free.Key) && (game.GameOver || DbhTileRack.instance.GetActiveTileRackSlots().Count == 0), 300));
+        }
+        Assert.True(game.GameOver);
+        Assert.Equal(7, game.RowToWordMapping[4].Length);
+        Assert.Equal(progress + 1, DbhDataManager.instance.GetCurrentProgress());
+        Assert.True(DbhDataManager.instance.DbhData.IsDbhCompleted);
+        Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is DbhGameOverScreen, 300));
+        ((DbhGameOverScreen)PSScreenManager.GetTopMostBaseScreen()).HomeButtonClicked();
+        Engine.Run(60);
+
+        // The app comes to the foreground as at a launch; the player leaves it and comes back the next day: the
+        // finished day's reward is paid, and the streak holds.
+        Engine.SendApplicationPause(true);
+        Engine.SendApplicationPause(false);
+        Engine.SendApplicationPause(true);
+        PSUtil.TimeOffSet += 86400;
+        Engine.SendApplicationPause(false);
+        Engine.Run(60);
+        Assert.Equal(coins + Economy.Instance.GetValueForNewEconomy(RuntimeWrapper.GameCompleteReward.won), Economy.Instance.TotalCoins);
+        Assert.Equal(progress + 1, DbhDataManager.instance.GetCurrentProgress());
+        // Today again for the other tests of this process (the server's configs are dated by its own clock).
+        PSUtil.TimeOffSet -= 86400;
     }
 
     // Five words end the hunt's game (game over raised once, five rounds); each word on the hinted row

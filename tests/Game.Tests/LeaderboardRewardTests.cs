@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using LbStates = StateMachine.LeaderBoardStateMachineManager.LeaderBoardStates;
@@ -6,9 +7,13 @@ using Rank = LeaderboardPlayerRankHelper.Rank;
 [Collection(StartedGame.Name)]
 public class LeaderboardRewardTests
 {
-    // A week of the new leaderboard (lb_mech variant 2): the new player, unlocked by games won, plays a quick
-    // game from the home prompt, is allocated by the server and goes through the three-page FTUE popup; three
-    // rivals the server keeps in the same bucket come in with the next refresh, one of them ahead of the player.
+    static string Text(object owner, string field) =>
+        ((TMPro.TMP_Text)owner.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(owner)).text;
+
+    // A week of the new leaderboard (lb_mech variant 2): the new player first sees it locked, with its top rewards;
+    // then, unlocked by games won, plays a quick game from the home prompt, is allocated by the server and goes
+    // through the three-page FTUE popup; three rivals the server keeps in the same bucket come in with the next
+    // refresh, one of them ahead of the player.
     // On the week's rewards day, home shows the results popup with the rank-2 reward paid; its claim closes it,
     // and nothing is paid again.
     [Fact]
@@ -19,6 +24,16 @@ public class LeaderboardRewardTests
         GameServerHost.Server.ExperimentConfig = "lb_mech:1:0:1:1:{0,0,1}";
         ExperimentWrapper.Instance.SyncToServer("none", true);
         Assert.True(Engine.RunUntil(() => Experiments.NewLbMechanic == 2, 300));
+
+        // Before enough games, the footer's leaderboard is the new one, locked: the games still to play and the
+        // top three tiers' rewards.
+        Object.FindObjectOfType<BottomNavHud>(true).LeaderboardButtonClicked();
+        Engine.Run(30);
+        var locked = Assert.IsType<LeaderboardScreenV3>(FirstScene.Current).GetComponentInChildren<LeaderboardLockedAndFriendsSection>(false);
+        Assert.Contains((RuntimeWrapper.LeaderboardUnlockGamesCount - Game.GameInstance.TotalGamesPlayed) + " games to compete in Ticket Mania", Text(locked, "_titleText"));
+        var rewards = locked.GetComponentsInChildren<LeaderboardLockedRewardObj>();
+        var top = RuntimeWrapper.LeaderboardRewardsTopTier;
+        Assert.Equal(new[] { top.tier1, top.tier2, top.tier3 }.Select(c => c.ToString()), rewards.Select(r => Text(r, "_rewardText")));
 
         // The weeks run Monday 00:00 UTC to Monday, the last day for rewards: the week is played from next Monday 01:00.
         long day = PSUtil.GetCurrentTimestamp() / 86400;

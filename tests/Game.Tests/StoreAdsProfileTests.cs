@@ -280,13 +280,22 @@ public class StoreAdsProfileTests
         Object.Destroy(manager.gameObject);
     }
 
-    // QA menu: the debug console's menu opens the QA dashboard.
+    // QA menu: the debug console's menu opens the QA dashboard; its game menu lists the saved game data, and a coins
+    // value entered on the coins row and confirmed sets the wallet and reaches the server's save.
     [Fact]
-    public void DebugMenuOpensTheQaDashboard()
+    public void DebugMenuOpensTheQaDashboardWhoseCoinsRowSetsTheWallet()
     {
         IngameDebugConsole.DebugLogManager.ClickDebugMenu();
         Engine.Run(10);
-        Assert.IsType<QADashBoard>(Top);
+        var dashboard = Assert.IsType<QADashBoard>(Top);
+        dashboard.MenuItems.Single(m => m.type == QAMenuItemsType.Game).SubMenuEntry.onClick.Invoke();
+        Engine.Run(10);
+        var coinsRow = dashboard.GetComponentsInChildren<DebugGamePanel>().Single(p => p.GetComponentsInChildren<TMPro.TMP_Text>().Any(t => t.text == Economy.COINS));
+        coinsRow.InputField.text = "1234";
+        coinsRow.Action.onClick.Invoke();
+        Assert.Equal(1234, Economy.Instance.TotalCoins);
+        string syncId = UserWrapper.Instance.SyncId;
+        Assert.True(Engine.RunUntil(() => GameServerHost.Server.GameSaves.TryGetValue(syncId, out var save) && (string)save[Economy.COINS] == "1234", 300));
         ClosePopup();
     }
 
