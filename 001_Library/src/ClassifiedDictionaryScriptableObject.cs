@@ -10,6 +10,8 @@ using UnityEngine;
 public class ClassifiedDictionaryScriptableObject : ScriptableObject
 {
     private const int MIN_WORD_LENGTH = 3;
+    // A multiplayer board's row lengths (MultiPlayerGame.gridRowSlotsMap), plain slots.
+    private const string DEFAULT_GRID_LAYOUT = "000;0000;00000;000000;0000000";
 
     public List<ClassifiedDictionaryWord> words;
     public string[] easyTileRacks;
@@ -86,7 +88,7 @@ public class ClassifiedDictionaryScriptableObject : ScriptableObject
 
     private static int MaxFreeRowLength(List<int> usedRows)
     {
-        string[] rows = Constants.DEFAULT_GRID_LAYOUT.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+        string[] rows = DEFAULT_GRID_LAYOUT.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
         int maxLength = 0;
         for (int i = 0; i < rows.Length; i++)
         {

@@ -62,10 +62,10 @@ public class Constants
     public const int EXP_POPUP_INTERRUPTIONS_TEST = PSConstants.EXP_VAR_1;
 
     /// <summary>
-    /// Daily bingo hunt board: one row a round, 3 to 7 plain slots (each digit a ScoreMultiplier
-    /// value, rows split by SEMICOLON_STR).
+    /// Daily bingo hunt board (DbhSpGame): one row a round, the plain slots of
+    /// DbhDataManager.GAMEBOARD_GRID.
     /// </summary>
-    public const string DEFAULT_GRID_LAYOUT = "000;0000;00000;000000;0000000";
+    public const string DEFAULT_GRID_LAYOUT = DbhDataManager.GAMEBOARD_GRID;
     public const string SEMICOLON_STR = ";";
     public const string SINGLE_SPACE = " ";
     public const string ROUND = "Round";

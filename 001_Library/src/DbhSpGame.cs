@@ -146,7 +146,7 @@ public class DbhSpGame
         CreatedTs = 0;
         GameId = "";
         RowToWordMapping = new Dictionary<int, string>();
-        GridData = GetGrid(DbhDataManager.GAMEBOARD_GRID);
+        GridData = GetGrid(Constants.DEFAULT_GRID_LAYOUT);
         CurrentState = DbhStateMachine.States.NotSet;
         GameOver = false;
         _possibleMovesDictionary = new Dictionary<int, List<string>>();

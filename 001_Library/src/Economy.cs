@@ -13,6 +13,8 @@ public class Economy
 	private const string COINS_DECREMENT_TEMP = "cshdt";
 
 	public const int NEW_ECONOMY_MULTIPLIER = 10;
+	// The factor EconomyChangesPopup scales the coins held from before the change by.
+	public const int OLD_COINS = NEW_ECONOMY_MULTIPLIER;
 
 	// Tracking values for coins earned.
 	public const string EARN = "earn";

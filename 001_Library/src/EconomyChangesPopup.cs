@@ -5,7 +5,7 @@ using WELREREN;
 using UnityEngine;
 
 /// <summary>
-/// One-time popup that multiplies the player's existing coins by Economy.NEW_ECONOMY_MULTIPLIER, replays the
+/// One-time popup that multiplies the player's existing coins by Economy.OLD_COINS, replays the
 /// change as a looping animation and grants a fixed bonus on claim.
 /// </summary>
 public class EconomyChangesPopup : PopupScreen
@@ -70,13 +70,13 @@ public class EconomyChangesPopup : PopupScreen
     {
         trackScreen = PSScreenManager.IsTopTweenedScreenOfType(typeof(GameboardScreen)) ? "game" : "main";
         claimButtonText.text = CLAIM_BUTTON_TEXT.Replace("{COINS}",ECONOMY_CHANGE_COIN_GRANT.ToString());
-        multiplierText.text = MULTIPLIER_TEXT.Replace("{MULTIPLIER}",Economy.NEW_ECONOMY_MULTIPLIER.ToString());
+        multiplierText.text = MULTIPLIER_TEXT.Replace("{MULTIPLIER}",Economy.OLD_COINS.ToString());
         gameboardBGImage.sprite = gameboardBGSprite.GetAsset();
         coinsCounter.Init( -1, false);
         var coinsEarned = Economy.Instance.TotalCoins;
-        // Adds coins so the total becomes the old total times NEW_ECONOMY_MULTIPLIER; for example 40 coins with
-        // NEW_ECONOMY_MULTIPLIER 10 adds 40 * 9 = 360, giving 400. With NEW_ECONOMY_MULTIPLIER 1 nothing is added.
-        Economy.Instance.AddCoins(coinsEarned * (Economy.NEW_ECONOMY_MULTIPLIER -1) , "earn", "econ", trackScreen);
+        // Adds coins so the total becomes the old total times OLD_COINS; for example 40 coins with
+        // OLD_COINS 10 adds 40 * 9 = 360, giving 400. With OLD_COINS 1 nothing is added.
+        Economy.Instance.AddCoins(coinsEarned * (Economy.OLD_COINS -1) , "earn", "econ", trackScreen);
         CoinsCounter.RaiseOnRefreshEconomy(false, -1);
         // The flag is set right after the coins are scaled, so a later call to
         // CheckPopupRequirements returns false and the coins are not scaled again.
@@ -91,7 +91,7 @@ public class EconomyChangesPopup : PopupScreen
     {
         // Divides the already scaled total back down to the pre-change amount, so the counter
         // starts from the old value; integer division drops any remainder.
-        var totalCoins = Economy.Instance.TotalCoins/Economy.NEW_ECONOMY_MULTIPLIER;
+        var totalCoins = Economy.Instance.TotalCoins/Economy.OLD_COINS;
         multiplierAnimation = DOTween.Sequence();
         // The reset runs at the start of every loop, so each restart puts the counter, swap price,
         // rays and stars back to their starting state.

@@ -114,9 +114,9 @@ public class Experiment
 
     public static Experiment DecodeFromConfig(string expString)
     {
-        // A config string with fewer than six colon-separated fields, or whose sixth is not {...}, yields null.
+        // A config string with fewer than six colon-separated fields yields null.
         string[] parts = expString.Split(':');
-        if (parts.Length >= 6 && parts[5].Length >= 2 && parts[5][0] == '{' && parts[5][parts[5].Length - 1] == '}')
+        if (parts.Length >= 6)
         {
             Experiment exp = new Experiment();
             exp.expName = parts[0];

@@ -97,7 +97,7 @@ public class GameAdNetwork : MonoBehaviour
         // the null checks in the banner, consent and interstitial paths cover that window.
         GameEvents.OnExperimentsLoaded += InitSDK;
         PSScreenManager.OnScreenManagerScreenOpened += CheckAndShowBannerAd;
-        common_infra.Unity.PSPrivacyHelper.OnUserConsentUpdated += UserConsentUpdated;
+        GameEvents.OnUserConsentUpdated += UserConsentUpdated;
     }
 
 
@@ -768,9 +768,9 @@ public class GameAdNetwork : MonoBehaviour
     
     public void ShowRewardedVideoAd()
     {
-        // The network sets both flags through out, which marks whether a rewarded video or a
+        // The network sets both flags through ref, which marks whether a rewarded video or a
         // backfill interstitial is now in progress.
-        _baseAdNetwork.ShowRewardedVideoAd(out _rewardedVideoShown, out _rewardedBackFillUsed);
+        _baseAdNetwork.ShowRewardedVideoAd(ref _rewardedVideoShown, ref _rewardedBackFillUsed);
     }
 
     public void SaveContent(JSONObject gameData)
@@ -795,7 +795,7 @@ public class GameAdNetwork : MonoBehaviour
     private void OnDestroy()
     {
         PSScreenManager.OnScreenManagerScreenOpened -= CheckAndShowBannerAd;
-        common_infra.Unity.PSPrivacyHelper.OnUserConsentUpdated -= UserConsentUpdated;
+        GameEvents.OnUserConsentUpdated -= UserConsentUpdated;
     }
     
      public void ShowInterstitialAd()

@@ -24,13 +24,13 @@ public abstract class InGameNotifPanel : MonoBehaviour
     /// Target Y positions of the container. It goes lower when an ad banner is showing.
     /// </summary>
     private const float FINAL_NOTIF_POS =  -195f;
-    protected const float FINAL_NOTIF_POS_AD =  -345f;
+    private const float FINAL_NOTIF_POS_AD =  -345f;
     private const float STARTING_NOTIF_POS = 0f;
     private const float NOTIF_STAY_DURATION = 3f;
     private const float NOTIF_FORCE_CLOSE_DURATION = 0f;
     
-    protected Tween notifTween;
-    protected RectTransform notifContainerRectTransform;
+    private Tween notifTween;
+    private RectTransform notifContainerRectTransform;
     private UnityAction _onInGameNotifClicked;
     
     public static void RaiseToPerformTaskAfterInGameNotifClick()
@@ -83,16 +83,7 @@ public abstract class InGameNotifPanel : MonoBehaviour
         AssignOnClick();
         PlayInGameNotifAnimation();
         InitUI();
-        SendInGameNotifViewOrClickTracking("view", isInGameNotifForCurrGame);
-    }
-
-    /// <summary>
-    /// Tracks the banner being viewed ("view"); panels that track more override this.
-    /// </summary>
-    protected virtual void SendInGameNotifViewOrClickTracking(string trackP, bool isInGameNotifForCurrGame = false)
-    {
-        if (trackP == "view")
-            SendInGameNotifViewTracking(isInGameNotifForCurrGame);
+        SendInGameNotifViewTracking(isInGameNotifForCurrGame);
     }
 
     public abstract void InitUI();
@@ -165,7 +156,7 @@ public abstract class InGameNotifPanel : MonoBehaviour
         CloseInGameNotif();
     }
 
-    protected virtual void ShowInGameNotif()
+    private void ShowInGameNotif()
     {
         var isAdBannerDisplayed = UIController.instance.ADBanner.activeSelf || UIController.instance.ADBanner.activeInHierarchy;
         if (PSScreenManager.GetTopMostTweenedScreen() is BaseGameboardScreen)

@@ -3,8 +3,8 @@ using Google.Play.Common.Internal;
 namespace Google.Play.AppUpdate.Internal {
   public class AppUpdateAsyncOperation<TResult> : PlayAsyncOperationImpl<TResult, AppUpdateErrorCode> {
   /// <summary>
-  /// Successful once the operation is done without an error code.
+  /// Getter-only, so success is fixed once construction finishes.
   /// </summary>
-  public override bool IsSuccessful { get { return IsDone && Error == AppUpdateErrorCode.NoError; } }
+  public override bool IsSuccessful { get; }
 }
 }

@@ -88,10 +88,7 @@ public interface IBaseAdMediation
 
 public enum MediationType
 {
-    IronSource,
-    // Names used by the older GameAdNetwork.
-    IRON_SOURCE = IronSource,
-    MOPUB,
+    IronSource
 }
 
 public enum AdType
@@ -101,11 +98,8 @@ public enum AdType
     StaticInterstitial,
     VideoInterstitial,
     Rewarded,
-    // Names used by the older ad managers (GameAdNetwork, GamesAdsManager) for the same ad types.
+    // Names used by the older ad manager (GamesAdsManager) for the same ad types.
     NONE = None,
-    UNDEFINED = None,
     STATIC = StaticInterstitial,
-    INTERSTITIAL = StaticInterstitial,
     VIDEO = VideoInterstitial,
-    VIDEO_INTERSTITIAL = VideoInterstitial,
 }
