@@ -125,7 +125,7 @@ public class Experiment
             int.TryParse(parts[3], out exp.androidSwitch);
             int.TryParse(parts[4], out exp.iosSwitch);
             // To remove {}, since remote config returns input string along with {}
-            string[] variantParts = parts[5].Substring(1, parts[5].Length - 2).Split(',');
+            string[] variantParts = parts[5].Trim('{', '}').Split(',');
             for (int i = 0; i < variantParts.Length; i++)
             {
                 Variant vrn = Variant.DecodeFromConfig(i, variantParts[i]);

@@ -34,6 +34,7 @@ public static class FirstScene
     {
         Directory.CreateDirectory(dataPath);
         Application.persistentDataPath = dataPath;
+        Engine.UseMainThread();
         GameServerHost.Install();
         SytezoQuestCentre.Install();
         UnityUtilitiesPlugin.Install();

@@ -41,6 +41,9 @@ namespace UnityEngine
             Time.Advance(FrameStep);
         }
 
+        // The calling thread becomes the player's main thread (before a scene loads, as in Unity).
+        public static void UseMainThread() => MainThreadContext.Install();
+
         public static void Run(int frames)
         {
             for (int i = 0; i < frames && !s_quit; i++) Frame();

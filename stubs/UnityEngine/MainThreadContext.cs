@@ -12,10 +12,17 @@ namespace UnityEngine
 
         public override void Post(SendOrPostCallback d, object state) => _posted.Enqueue((d, state));
 
+        // Unity's context is the main thread's before the first scene loads, so work the scene's Awake
+        // methods post (an await's continuation) runs on a later frame, after every scene object woke.
+        internal static void Install()
+        {
+            if (Current != s_instance) SetSynchronizationContext(s_instance);
+        }
+
         // Called by each frame on the frames' thread: makes this the thread's context and runs what was posted.
         internal static void RunPosted()
         {
-            if (Current != s_instance) SetSynchronizationContext(s_instance);
+            Install();
             int count = s_instance._posted.Count;
             for (int i = 0; i < count && s_instance._posted.TryDequeue(out var work); i++)
             {

@@ -213,8 +213,6 @@ namespace StateMachine.GameStates
         /// </summary>
         public virtual void OnEntryFromStorage()
         {
-            // The states wake with the state manager, which can come before UIController's Awake.
-            if (UIManager == null) UIManager = UIController.instance;
             if (stateManager != null)
             {
                 gameManger = Game.GameInstance;
@@ -226,8 +224,6 @@ namespace StateMachine.GameStates
 
         public virtual void OnEntry()
         {
-            // The states wake with the state manager, which can come before UIController's Awake.
-            if (UIManager == null) UIManager = UIController.instance;
             if (stateManager != null)
             {
                 gameManger = Game.GameInstance;
