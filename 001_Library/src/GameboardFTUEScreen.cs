@@ -7,8 +7,6 @@ using UnityEngine;
 /// </summary>
 public class GameboardFTUEScreen : GameboardFtueScreenV2
 {
-    private const string FTUE_EXIT_SEQUENCE = "FTUE_Action_Sequence_1_Exit";
-
     [SerializeField] private GameObject skipButton;
 
     private static Action onShowSkipButton;
@@ -36,24 +34,5 @@ public class GameboardFTUEScreen : GameboardFtueScreenV2
         {
             skipButton.SetActive(true);
         }
-    }
-
-    /// <summary>
-    /// Stops the running tutorial sequence and plays its exit.
-    /// </summary>
-    public void SkipButtonClicked()
-    {
-        ActionSequenceManager actionSequenceManager = ActionSequenceManager.Instance;
-        if (actionSequenceManager == null)
-        {
-            return;
-        }
-        if (skipButton != null)
-        {
-            skipButton.SetActive(false);
-        }
-        actionSequenceManager.KillCurrentSequence();
-        actionSequenceManager.ExecuteSequence(FTUE_EXIT_SEQUENCE);
-        Track.TrackCounter("ftue", String.Empty, "skip", "", "", "", "", "", "");
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.IO.Compression;
 using System.Text;
 using System.Threading.Tasks;
 using UnityEngine;
@@ -398,49 +397,11 @@ public class PSUtil
 
     #endregion
 
-    #region Hashing and compression
+    #region Hashing
 
     public static string HashHMACHex(string message, long time)
     {
         return Util.HashHMACHex(message, time);
-    }
-
-    /// <summary>
-    /// GZip of the UTF-8 text, as base64.
-    /// </summary>
-    public static string compressText(string text)
-    {
-        if (string.IsNullOrEmpty(text))
-            return text;
-        byte[] input = Encoding.UTF8.GetBytes(text);
-        using (MemoryStream output = new MemoryStream())
-        {
-            using (GZipStream gzip = new GZipStream(output, CompressionMode.Compress))
-            {
-                gzip.Write(input, 0, input.Length);
-            }
-            return Convert.ToBase64String(output.ToArray());
-        }
-    }
-
-    public static string decompressText(string text)
-    {
-        if (string.IsNullOrEmpty(text))
-            return text;
-        byte[] input = Convert.FromBase64String(text);
-        using (MemoryStream source = new MemoryStream(input))
-        using (GZipStream gzip = new GZipStream(source, CompressionMode.Decompress))
-        using (StreamReader reader = new StreamReader(gzip, Encoding.UTF8))
-        {
-            return reader.ReadToEnd();
-        }
-    }
-
-    public static string SanitizeStringForRest(string text)
-    {
-        if (string.IsNullOrEmpty(text))
-            return text;
-        return Uri.EscapeDataString(text);
     }
 
     #endregion

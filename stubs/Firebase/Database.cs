@@ -423,11 +423,6 @@ namespace Firebase.Database
             return new Query(Database, Path, OrderBy, new JValue(value));
         }
 
-        public Task<DataSnapshot> GetValueAsync()
-        {
-            return Task.FromResult(new DataSnapshot(Reference, View()));
-        }
-
         /// <summary>Local copies are not kept apart from the tree, so there is nothing to keep in sync.</summary>
         public void KeepSynced(bool keepSynced)
         {
@@ -560,16 +555,6 @@ namespace Firebase.Database
 
         public DatabaseReference Reference { get; }
 
-        public IEnumerable<DataSnapshot> Children
-        {
-            get
-            {
-                return data is JObject obj
-                    ? obj.Properties().Select(p => new DataSnapshot(Reference.Child(p.Name), p.Value)).ToList()
-                    : new List<DataSnapshot>();
-            }
-        }
-
         /// <summary>
         /// The data as Dictionary&lt;string, object&gt; (or List&lt;object&gt; when the keys are 0..n), long, double,
         /// string or bool; null when there is none.
@@ -577,17 +562,6 @@ namespace Firebase.Database
         public object Value
         {
             get { return ToPlain(data); }
-        }
-
-        public DataSnapshot Child(string path)
-        {
-            JToken node = data;
-            foreach (string key in FirebaseDatabase.SplitPath(path))
-            {
-                node = (node as JObject)?[key];
-            }
-
-            return new DataSnapshot(Reference.Child(path), node);
         }
 
         private static object ToPlain(JToken token)

@@ -1,5 +1,5 @@
 // Stands in for the game's server: experiments, leaderboard, friends, profiles, search, chat, daily bingo hunt,
-// inventory, runtimes, quests, support mail and tracking, kept in memory for the run.
+// inventory, runtimes, support mail and tracking, kept in memory for the run.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -308,23 +308,6 @@ public partial class GameServer
     private JObject AnswerUserRuntime()
     {
         return Ok(new JObject { ["r"] = Compact(new JObject { ["lu"] = Now(), ["r"] = "" }) });
-    }
-
-    /// <summary>quests (login REST): versions, dollar value and progress; the game reads none of the answers.</summary>
-    private JObject AnswerQuests(string a)
-    {
-        switch (a)
-        {
-            case "checkVersion":
-            case "getDollar":
-            case "getInGameProgress":
-            case "updateInGameProgress":
-            case "getCrossGameProgress":
-            case "updateCrossGameProgress":
-            case "fetchRuntimes":
-                return Ok(new JObject());
-        }
-        return null;
     }
 
     /// <summary>track/sync: keeps the records (separated by '^') and acknowledges them by the request's tid.</summary>

@@ -139,8 +139,6 @@ public partial class GameServer
             case "inventory": answer = AnswerInventory(a, d); break;
             case "runtime": answer = a == "gur" ? AnswerUserRuntime() : null; break;
             case "support": answer = a == "SupportMailV1" ? Keep(SupportMails, d) : null; break;
-            case "quests": answer = AnswerQuests(a); break;
-            case "ipWorker": answer = a == "getLocationInfo" ? Ok(new JObject()) : null; break;
             case "track": answer = a == "sync" ? AnswerTrack(d) : null; break;
             case "dau_mapping": answer = a == "sync" ? Ok(new JObject()) : null; break;
         }

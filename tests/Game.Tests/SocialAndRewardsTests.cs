@@ -41,7 +41,7 @@ public class SocialAndRewardsTests
     static T Top<T>() where T : WellaLor.BaseScreen => Assert.IsType<T>(PSScreenManager.GetTopMostBaseScreen());
 
     [Fact]
-    public async System.Threading.Tasks.Task ChatMessageSentReachesTheDatabaseAndPushesToTheOpponent()
+    public void ChatMessageSentReachesTheDatabaseAndPushesToTheOpponent()
     {
         SignedIn();
         GameAgainst("opp-chat");
@@ -54,8 +54,12 @@ public class SocialAndRewardsTests
 
         var push = Assert.Single(GameServerHost.Server.ChatPushes, p => (string)p["oppSyncId"] == "opp-chat");
         Assert.EndsWith(": Good move", (string)push["message"]);
-        var stored = await FirebaseDatabase.DefaultInstance.GetReference("chats/chat_st/opp-chat").GetValueAsync();
-        Assert.Equal("Good move", (string)stored.Children.Single().Child("msg").Value);
+        // The opponent's device reads its chat node as ChatManager reads one: the messages added from a server time on.
+        var stored = new System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, object>>();
+        FirebaseDatabase.DefaultInstance.GetReference("chats/chat_st/opp-chat").OrderByChild("st").StartAt(1)
+            .ChildAdded += (sender, args) => stored.Add((System.Collections.Generic.Dictionary<string, object>)args.Snapshot.Value);
+        Engine.Run(5);
+        Assert.Equal("Good move", (string)Assert.Single(stored)["msg"]);
     }
 
     // One push an opponent within the interval; another opponent still gets theirs.
