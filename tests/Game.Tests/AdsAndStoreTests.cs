@@ -6,20 +6,20 @@ using Xunit;
 [Collection(StartedGame.Name)]
 public class AdsAndStoreTests
 {
-    // A coin pack bought as StoreIapPanel.BuyCoinsClicked buys it; returns the pack and the coins before.
+    // The first coin pack bought by its buy button in the store the footer's store button shows; returns the pack
+    // and the coins before.
     static IAPPackage BuyCoinPack(bool approve, out int coinsBefore)
     {
+        World.LeaveTutorial();
+        PSScreenManager.ShowScreen<HomeScreenV2>();
+        Engine.Run(30);
+        Object.FindObjectOfType<BottomNavHud>(true).StoreButtonClicked();
+        Engine.Run(30);
         var pack = IAPManager.CoinPackages.Values.First();
         coinsBefore = Economy.Instance.TotalCoins;
-        IAPManager.packagePurchaseSuccessful = null;
-        IAPManager.packagePurchaseSuccessful += id =>
-        {
-            Game.GameInstance.UpdateIapGameDataParams();
-            Economy.Instance.AddCoins(IAPManager.instance.GetCoinPackageFromId(id).totalGrantValue, "purchase");
-        };
         if (approve)
             PurchasingTestHooks.ApproveNextPurchase(pack.productId);
-        Assert.True(IAPManager.instance.BuyProductID(pack.productId));
+        StoreScreenV2.instance.GetComponentsInChildren<IapPanel>(true).First().BuyButtonClicked();
         Engine.Run(10);
         return pack;
     }

@@ -156,16 +156,17 @@ public class DailyModesTests
         Assert.IsType<GameboardScreen>(FirstScene.Current);
     }
 
-    // The match of the day card starts a game with the day's opponent on the server and marks the match
-    // started.
+    // The match of the day card home's carousel shows starts a game with the day's opponent on the server and
+    // marks the match started.
     [Fact]
     public void MatchOfTheDayStartsAGameWithTheDaysOpponent()
     {
         SignedIn();
         var motd = MotdDataManager.instance.GetMotd();
         Assert.NotNull(motd);
-        var card = Object.Instantiate((GameObject)WordOnAssetLoader.LoadAsset(null, PSAssetLoader.AssetTypes.ASSET_TYPE_GAMEOBJECT, "MotdCard", "prefabbundle", false)).GetComponent<MotdCard>();
-        card.Init(new CarouselCardDataModel { CarouselData = motd }, 0);
+        UIController.instance.ShowHomeScreen();
+        Engine.Run(10);
+        var card = Assert.Single(Assert.IsType<HomeScreenV2>(FirstScene.Current).GetComponentsInChildren<MotdCard>());
         Func<int> gamesWithOpponent = () => GameServerHost.Server.Games.Values.Count(g => (string)g["oid"] == motd.SyncId);
         int before = gamesWithOpponent();
 

@@ -95,13 +95,11 @@ public class RulesTests
         Assert.Equal(saveOffered ? WELRERENColorType.Green : WELRERENColorType.Neutrals, save.m_Color1_In_Palette.colorTyping);
     }
 
-    // After the free swaps a swap costs the new-economy price of the runtime "swap_pricing_new" (old:new), 350 when none was sent.
+    // After the free swaps a swap costs the runtime "swap_pricing_new" price (RuntimeConfigTests), 350 when none was sent.
     [Fact]
-    public void SwapPriceAfterTheFreeSwapsComesFromTheRuntime()
+    public void SwapPriceAfterTheFreeSwapsIs350WhenTheRuntimeSendsNone()
     {
         World.Fresh();
-        RuntimeWrapper.Instance.RestoreContent(new JSONObject("{\"runtime\":{\"swap_pricing_new\":\"20:200\"},\"lastUpdate\":\"1\"}"), 0);
-        Assert.Equal(200, MultiPlayerGame.MaximumCoinsForSwap);
         RuntimeWrapper.Instance.RestoreContent(new JSONObject("{\"runtime\":{},\"lastUpdate\":\"1\"}"), 0);
         Assert.Equal(350, MultiPlayerGame.MaximumCoinsForSwap);
     }
