@@ -37,6 +37,12 @@ public static class World
         Engine.Run(30);
     }
 
+    // The started game's new player goes on as a guest, as the Player's new player does, up to the tutorial's board.
+    public static void SignInToTutorial()
+    {
+        Assert.True(Engine.RunUntil(() => { if (!(PSScreenManager.GetTopMostBaseScreen() is GameboardFtueScreenV2)) NewPlayer.Act(); return FirstScene.Current is GameboardFtueScreenV2; }, 3000));
+    }
+
     // The tutorial's bot games (FTUE games, %BOT%^1..3) wait first in the player's turn list, and home's quick game
     // button resumes them before it starts any other game: the player plays on into each and resigns it.
     public static void PastFtueGames()

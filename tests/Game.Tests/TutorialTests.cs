@@ -1,0 +1,64 @@
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+[Collection(StartedGame.Name)]
+public class TutorialTests
+{
+    static GameboardFtueScreenV2 Board => (GameboardFtueScreenV2)FirstScene.Current;
+
+    // The tutorial's prompt with the given dialogue is up and the tiles answer taps again.
+    static void Prompted(string dialogue) => Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is OnboardingFtueInstructionsPopup popup
+        && popup.GetComponentsInChildren<FtueDialogue>().Last().name.StartsWith(dialogue) && FtueUiTile.AllowMovement, 900));
+
+    // The player taps the letters in the tile area, one after another.
+    static void Tap(string letters)
+    {
+        foreach (char c in letters)
+        {
+            Board.GetComponentsInChildren<FtueUiTile>().First(t => t.Ch == c.ToString() && t.TileRackSlot == null).OnPointerClick(new PointerEventData(EventSystem.current));
+            Engine.Run(20);
+        }
+    }
+
+    static string TilesOn(string row) => string.Concat(Board.GetComponentsInChildren<GridRow>(true).Single(r => r.name == row).GridBoardTile
+        .Select(t => t.GetComponentsInChildren<TMP_Text>(true).First(x => x.name == "letterText").text));
+
+    // A new player plays the tutorial as its prompts ask: WISE from the rack and its row's score, THIN, the swap
+    // that deals the K, THINK on its row, then a word of their own on the last row. The bot answers each round,
+    // the coins intro grants the coins, and the outro's next game button starts the first game against the
+    // tutorial's bot.
+    [Fact]
+    public void NewPlayerPlaysTheTutorialToTheFirstGame()
+    {
+        World.SignInToTutorial();
+        int coins = Economy.Instance.TotalCoins;
+        Prompted("step1Screen2");
+        Tap("WISE");
+        Prompted("step1Screen5");
+        Board.PlayWordTapped(1);
+        Prompted("step2Screen7");
+        Tap("THIN");
+        Prompted("step2Screen8");
+        Board.SwapButtonClicked();
+        Prompted("step2Screen9");
+        Tap("K");
+        Prompted("step2Screen10");
+        Board.PlayWordTapped(2);
+        Assert.True(Engine.RunUntil(() => OnboardingFtueManager.GetCurrentRoundNumber() == 3 && PSScreenManager.GetTopMostBaseScreen() is GameboardFtueScreenV2, 1200));
+        Tap("OWL");
+        Board.PlayWordTapped(0);
+        Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is FtueGameOverScreen, 900));
+
+        Assert.Equal(new[] { "OWL", "WISE", "THINK" }, new[] { "UserRow0", "UserRow1", "UserRow2" }.Select(TilesOn));
+        Assert.Equal(new[] { "LOT", "EASY", "GREAT" }, new[] { "OppRow0", "OppRow1", "OppRow2" }.Select(TilesOn));
+        Assert.Equal(coins + Economy.INITIAL_COIN_GRANT, Economy.Instance.TotalCoins);
+
+        ((FtueGameOverScreen)PSScreenManager.GetTopMostBaseScreen()).NextGameButtonClicked();
+        Assert.True(Engine.RunUntil(() => FirstScene.Current is GameboardScreen, 300));
+        Assert.True(FTUEManager.Instance.isFTUEPlayed(FTUEManager.ACTION_SEQ_NAME_ONBOARDING));
+        Assert.True(World.FirstGameStarted());
+    }
+}
