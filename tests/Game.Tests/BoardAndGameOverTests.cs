@@ -99,6 +99,33 @@ public class BoardAndGameOverTests
         Assert.Contains((string)definitions[word][0]["txt"], meaning);
     }
 
+    // With interstitials on (the server's interstitial_ads experiment) for a player past the turns that unlock
+    // them, a word played on the board runs the play-turn sequence, which shows an interstitial over the board.
+    [Fact]
+    public void PlayedWordShowsAnInterstitialOnceAdsAllowIt()
+    {
+        var game = World.QuickGame();
+        GameServerHost.Server.ExperimentConfig = "interstitial_ads:1:9:1:1:{0,1}";
+        ExperimentWrapper.Instance.SyncToServer("none", true);
+        Engine.Run(30);
+        try
+        {
+            Game.GameInstance.TotalTurnCount = RuntimeWrapper.InterstitialAdsUnlock;
+            // Fetched as the ad SDK's start fetches one for players in the experiment (it was off then).
+            GamesAdsManager.instance.RequestInterstitial();
+            Assert.True(Engine.RunUntil(() => GamesAdsManager.instance.CanShowInterstitialAd(), 900));
+            int shown = GamesAdsManager.instance.InterstitialShownToday;
+            PlayOnBoard(game, WordFrom(game.CurrentPlayer.Rack, 3), 0);
+            Assert.Equal(shown + 1, GamesAdsManager.instance.InterstitialShownToday);
+        }
+        finally
+        {
+            GameServerHost.Server.ExperimentConfig = "";
+            ExperimentWrapper.Instance.SyncToServer("none", true);
+            Engine.Run(30);
+        }
+    }
+
     // Game over's review board leaves the finished board in view with its words; its new match starts
     // another game on the board, kept by the server.
     [Fact]
