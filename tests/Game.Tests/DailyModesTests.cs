@@ -33,9 +33,10 @@ public class DailyModesTests
         string.Concat(GameObject.Find("row" + row).GetComponentsInChildren<DbhBoardSlot>(true).Take(slots).Select(s => s.GetComponentInChildren<TMPro.TMP_Text>(true).text));
 
     // A new player taps the hunt: the server starts the game on the tutorial's rack, on rows of 5, 5, 5, 6
-    // and 7 slots. Letters that make no word show on no row; the player recalls them, taps the letters of a
-    // word, sees it on the free rows it fits, plays it on one, and the game keeps the move. The first hint
-    // is free: it shows the first letter of a word for the next empty row.
+    // and 7 slots. The tutorial points to the letters of its word (the rack's first hint word): the player taps
+    // them, sees the word on the free rows it fits, plays it on the row it points to, and the game keeps the
+    // move. Then it points to the hint, free the first time: it shows the first letter of a word for the next
+    // empty row. Past the tutorial, letters that make no word show on no row; the player recalls them.
     [Fact]
     public void DailyBingoHuntWordTappedShowsOnTheGridAndIsPlayed()
     {
@@ -47,11 +48,7 @@ public class DailyModesTests
 
         string word = game.HintDictionary[5][0].ToUpper();
         int row = game.GridData.First(r => r.Value.Count == 5).Key;
-        TapLetters("TCHEA");
-        Assert.Equal("", RowShown(row, 5));
-        DbhGameboardScreen.RaiseOnRecallClicked();
-        Engine.Run(30);
-
+        Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is DBHFtueStep1Popup, 300));
         TapLetters(word);
         Assert.Equal(new[] { 5, 5, 5, 6, 7 }, game.GridData.Values.Select(r => r.Count));
         Assert.Equal(word, RowShown(row, 5));
@@ -63,6 +60,7 @@ public class DailyModesTests
 
         // The played tiles fly to the row, then the rack is dealt again.
         Assert.True(Engine.RunUntil(() => DbhTileRack.instance.GetActiveTileRackSlots().Count == 0, 300));
+        Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is DBHFtueStep3Popup, 300));
         int coins = Economy.Instance.TotalCoins;
         Object.FindObjectOfType<DbhHintButton>().HintButtonCLicked();
         Engine.Run(30);
@@ -70,6 +68,14 @@ public class DailyModesTests
         Assert.Equal(game.CurrentHintWord.Substring(0, 1), RowShown(row + 1, 1));
         Assert.Equal(coins, Economy.Instance.TotalCoins);
         Assert.True(DbhDataManager.instance.DbhData.FreeHintUsed);
+
+        Assert.True(Engine.RunUntil(() => FTUEManager.Instance.isFTUEPlayed(DbhDataManager.FTUE_DAILY_BINGO_HUNT), 300));
+        DbhGameboardScreen.RaiseOnRecallClicked();
+        Engine.Run(30);
+        TapLetters("TCHEA");
+        Assert.Equal("", RowShown(row + 2, 5));
+        DbhGameboardScreen.RaiseOnRecallClicked();
+        Engine.Run(30);
     }
 
     // Five words end the hunt's game (game over raised once, five rounds); each word on the hinted row
