@@ -22,7 +22,7 @@ public class StoreAdsProfileTests
         Engine.RunUntil(() =>
         {
             NewPlayer.Act();
-            return Top != null && !(Top is GameboardFtueScreenV2);
+            return FTUEManager.Instance.isFTUEPlayed(FTUEManager.ACTION_SEQ_NAME_ONBOARDING) && !(FirstScene.Current is GameboardFtueScreenV2);
         }, 600);
         if (Top == null)
             ShowHome();
