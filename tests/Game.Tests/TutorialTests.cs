@@ -26,10 +26,10 @@ public class TutorialTests
     static string TilesOn(string row) => string.Concat(Board.GetComponentsInChildren<GridRow>(true).Single(r => r.name == row).GridBoardTile
         .Select(t => t.GetComponentsInChildren<TMP_Text>(true).First(x => x.name == "letterText").text));
 
-    // A new player plays the tutorial as its prompts ask: WISE from the rack and its row's score, THIN, the swap
-    // that deals the K, THINK on its row, then a word of their own on the last row. The bot answers each round,
-    // the coins intro grants the coins, and the outro's next game button starts the first game against the
-    // tutorial's bot.
+    // A new player plays the tutorial as its prompts ask: WISE from the rack and its row's score button
+    // (PlayWordTapped), THIN, the swap button that deals the K, THINK on its row, then a word of their own on the
+    // last row. The bot answers each round, the coins intro grants the coins, and the outro's next game button
+    // starts the first game against the tutorial's bot.
     [Fact]
     public void NewPlayerPlaysTheTutorialToTheFirstGame()
     {
