@@ -109,7 +109,8 @@ public partial class GameServer
         return Compact(config);
     }
 
-    /// <summary>A word's definitions as DictionaryManager reads them: {s, d: {wordData: "{wd, dfn}"}}.</summary>
+    /// <summary>A word's definitions as DictionaryManager reads them: {s, d: {wordData: "{wd, dfn}"}}, for the word
+    /// as asked (the file's entries match in any case).</summary>
     private static string Definition(string word)
     {
         JObject definitions = ParseObject(ReadData("definitions.json") ?? "");
@@ -118,7 +119,7 @@ public partial class GameServer
             return null;
         }
         JProperty found = definitions.Properties().FirstOrDefault(p => string.Equals(p.Name, word, StringComparison.OrdinalIgnoreCase));
-        var wordData = new JObject { ["wd"] = found == null ? word : found.Name, ["dfn"] = found == null ? new JArray() : found.Value };
+        var wordData = new JObject { ["wd"] = word, ["dfn"] = found == null ? new JArray() : found.Value };
         return Compact(new JObject { ["s"] = found != null, ["d"] = new JObject { ["wordData"] = Compact(wordData) } });
     }
 }

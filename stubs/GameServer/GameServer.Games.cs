@@ -250,7 +250,8 @@ public partial class GameServer
 
     /// <summary>
     /// Keeps the game as sent. A started game's placeholder id (player_opponent_nogid_time) becomes its id
-    /// (player_opponent_time) and is kept as `tempid`, which the client matches its local game by.
+    /// (player_opponent_time) and is kept as `tempid`, which the client matches its local game by; the start
+    /// stamps the game's creation time (`gc`, server seconds), which the client takes from the answer.
     /// </summary>
     private void StoreGame(Dictionary<string, JObject> store, JObject game, bool start)
     {
@@ -265,6 +266,7 @@ public partial class GameServer
             }
             game["tempid"] = tempId;
             game["id"] = id;
+            game["gc"] = store.ContainsKey(id) ? store[id]["gc"] : Now().ToString();
         }
         else if (store.ContainsKey(id) && store[id]["tempid"] != null && game["tempid"] == null)
         {

@@ -11,8 +11,8 @@ public partial class GameServer
     public Dictionary<string, string> UserExperiments { get; } = new Dictionary<string, string>();
 
     /// <summary>The experiments running, in the config form ExperimentWrapper decodes
-    /// (name:version:dim:android:ios:{probs};...); none by default.</summary>
-    public string ExperimentConfig { get; set; } = "";
+    /// (name:version:dim:android:ios:{probs};...): those of Data/experiments.txt (one a line) unless a test sets its own.</summary>
+    public string ExperimentConfig { get; set; } = string.Concat((ReadData("experiments.txt") ?? "").Split('\n').Select(line => line.Trim()));
 
     /// <summary>Each user's leaderboard data (lbscore, lbBucketId, ...), by sync id.</summary>
     public Dictionary<string, JObject> LeaderboardData { get; } = new Dictionary<string, JObject>();
@@ -49,8 +49,8 @@ public partial class GameServer
                 return Ok(new JObject());
             case "fetch":
             {
-                // The experiments running (none unless ExperimentConfig is set, so the game keeps its defaults);
-                // the user's own record comes back in the Json format ExperimentWrapper reads.
+                // The experiments running (any other keeps the game's default); the user's own record comes back in
+                // the Json format ExperimentWrapper reads.
                 string userExp;
                 UserExperiments.TryGetValue(syncId, out userExp);
                 string record = string.IsNullOrEmpty(userExp) ? "" : Compact(new JObject { ["Experiment"] = userExp });
@@ -327,7 +327,8 @@ public partial class GameServer
         return null;
     }
 
-    /// <summary>track/sync: keeps the records (separated by '^') and acknowledges them by the request's tid.</summary>
+    /// <summary>track/sync: keeps the events the game sent in `tr` (records separated by '^') and acknowledges them
+    /// by the request's tid and their count.</summary>
     private JObject AnswerTrack(JObject d)
     {
         string[] records = Str(d, "tr").Split(new[] { '^' }, StringSplitOptions.RemoveEmptyEntries);

@@ -223,7 +223,10 @@ public partial class GameServer
         {
             using (var reader = new JsonTextReader(new StringReader(text)) { DateParseHandling = DateParseHandling.None })
             {
-                JToken token = JToken.ReadFrom(reader);
+                // A field the game wrote twice reads as its first value, as the game's JSONObject.GetField reads it:
+                // AddField appends, so the fields ConnectionWrapper adds to every request (pi, g, tr) come after the
+                // request's own (track/sync's events in `tr`).
+                JToken token = JToken.ReadFrom(reader, new JsonLoadSettings { DuplicatePropertyNameHandling = DuplicatePropertyNameHandling.Ignore });
                 return reader.Read() ? null : token;
             }
         }

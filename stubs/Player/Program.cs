@@ -3,6 +3,7 @@
 // a first-time player's taps (guest login, tutorial skip) make the next start a returning user's.
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 public static class Program
@@ -15,6 +16,12 @@ public static class Program
         FirstScene.Start(data);
         bool home = Engine.RunUntil(() => { NewPlayer.Act(); return FirstScene.Current is HomeScreenV2; }, maxFrames);
         Debug.Log(home ? "Player: home screen shown" : "Player: no home screen after " + maxFrames + " frames");
+        if (home)
+        {
+            // The games the home screen lists (a card each), once it has laid them out.
+            Engine.Run(30);
+            Debug.Log("Player: home lists games: " + string.Join(", ", FirstScene.Current.GetComponentsInChildren<MovePanelV2>(true).Select(p => p.MpGame.GameId)));
+        }
         return home ? 0 : 1;
     }
 }
@@ -25,7 +32,7 @@ public static class FirstScene
     public static readonly Type[] Objects =
     {
         typeof(WordOnAssetLoader), typeof(GameNativeCallbackHandler), typeof(PSAppLifecycleEvents), typeof(PSGameManager), typeof(GameManager),
-        typeof(TimeManager), typeof(UIController), typeof(ScreenManager)
+        typeof(TimeManager), typeof(UIController), typeof(ScreenManager), typeof(AndroidUpdateManager)
     };
 
     public static WellaLor.BaseScreen Current => PSScreenManager._instance == null ? null : PSScreenManager._instance.Focus;

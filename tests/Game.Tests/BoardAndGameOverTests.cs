@@ -81,8 +81,9 @@ public class BoardAndGameOverTests
         Assert.Equal(bot.Value.ToUpper(), TilesOn("OppRow" + bot.Key));
     }
 
-    // A played row tapped opens the dictionary popup with the word's meaning from the server. (A new player's
-    // first racks are the easy racks; the server's definitions hold a short word of each.)
+    // A played row tapped opens the dictionary popup with the word's meaning from the server; tapped again, the
+    // meaning comes from the game's cache (the server is asked once). (A new player's first racks are the easy
+    // racks; the server's definitions hold a short word of each.)
     [Fact]
     public void TappedRowShowsThePlayedWordsDefinition()
     {
@@ -90,13 +91,29 @@ public class BoardAndGameOverTests
         var game = World.QuickGame();
         string word = definitions.Properties().Select(p => p.Name).First(w => w.Length <= game.GridData[0].Count && CanMake(game.CurrentPlayer.Rack, w));
         PlayOnBoard(game, word, 0);
+        int asked = 0;
+        var server = UnityEngine.Networking.WebTransport.InProcess;
+        UnityEngine.Networking.WebTransport.InProcess = ex => { asked += ex.url.Contains("/dictionary/") ? 1 : 0; return server(ex); };
+        try
+        {
+            Row("UserRow0").OnRowTouched();
+            Engine.Run(60);
 
-        Row("UserRow0").OnRowTouched();
-        Engine.Run(60);
+            var popup = Assert.IsType<DictionaryPopup>(PSScreenManager.GetTopMostBaseScreen());
+            string meaning = popup.GetComponentsInChildren<TMP_Text>(true).Single(t => t.name == "_meaning").text;
+            Assert.Contains((string)definitions[word][0]["txt"], meaning);
 
-        var popup = Assert.IsType<DictionaryPopup>(PSScreenManager.GetTopMostBaseScreen());
-        string meaning = popup.GetComponentsInChildren<TMP_Text>(true).Single(t => t.name == "_meaning").text;
-        Assert.Contains((string)definitions[word][0]["txt"], meaning);
+            popup.CheckHide();
+            Engine.Run(30);
+            Row("UserRow0").OnRowTouched();
+            Engine.Run(60);
+            Assert.IsType<DictionaryPopup>(PSScreenManager.GetTopMostBaseScreen());
+        }
+        finally
+        {
+            UnityEngine.Networking.WebTransport.InProcess = server;
+        }
+        Assert.Equal(1, asked);
     }
 
     // Game over's review board leaves the finished board in view with its words; its new match starts

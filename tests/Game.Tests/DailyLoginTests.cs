@@ -6,8 +6,8 @@ public class DailyLoginTests
 {
     static bool s_signedIn;
 
-    // Signed in as the Player's new player (see SocialAndRewardsTests), home shown; the server runs the daily
-    // bonus experiment with its V2 popup, and the events start as they do after a turn.
+    // Signed in as the Player's new player (see SocialAndRewardsTests), home shown; the server's shipped experiments
+    // run the daily bonus with its V2 popup, and the events start as they do after a turn.
     static void SignedInWithDailyBonus()
     {
         if (!s_signedIn)
@@ -16,8 +16,6 @@ public class DailyLoginTests
         if (!(FirstScene.Current is HomeScreenV2))
             UIController.instance.ShowHomeScreen();
         Engine.Run(5);
-        GameServerHost.Server.ExperimentConfig = "daily_bonus:1:0:1:1:{0,1};dlr_opts:1:0:1:1:{0,1}";
-        ExperimentWrapper.Instance.SyncToServer("none", true);
         Assert.True(Engine.RunUntil(() => Experiments.DailyBonus == 1 && Experiments.DlrOpts == 1, 300));
         EventsManager.Instance.CheckEventRequirements();
         // Home again (back from another screen): past the first view of the install day, the daily login counts.

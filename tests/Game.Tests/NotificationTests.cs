@@ -27,6 +27,22 @@ public class NotificationTests
         Assert.InRange((sent.Notification.FireTime - DateTime.Now).TotalMinutes, 39, 40.1);
     }
 
+    // With the server's notif_opts on, leaving the app hands the batch the game computes (welcome bonus, your turn...)
+    // to the device, each at its time ahead; coming back cancels them.
+    [Fact]
+    public void LeavingTheAppSchedulesTheDaysNotificationsAndComingBackCancelsThem()
+    {
+        Assert.True(Engine.RunUntil(() => { NewPlayer.Act(); return UserWrapper.loginDone && Experiments.NotificationsOpts == 2; }, 3000));
+        // In the foreground, as at a launch; then away.
+        Engine.SendApplicationPause(false);
+        Engine.SendApplicationPause(true);
+        var scheduled = AndroidNotificationCenter.GetNotifications();
+        Assert.NotEmpty(scheduled);
+        Assert.All(scheduled, n => Assert.True(n.Notification.FireTime > DateTime.Now));
+        Engine.SendApplicationPause(false);
+        Assert.Empty(AndroidNotificationCenter.GetNotifications());
+    }
+
     // A notification whose time is not ahead of now is dropped.
     [Fact]
     public void NotificationDueNowIsNotScheduled()

@@ -77,8 +77,20 @@ public class StartFromHomeTests
         Assert.Equal(StateMachineManager.GameStates.PlayerTurnState, game.CurrentPlayer.GameStatus);
     }
 
+    // Tracking: the session's events go to the server in batches (every ten seconds); the server keeps each event it
+    // is sent and acknowledges them all, so the game's queue of events to send empties.
+    [Fact]
+    public void SessionsTrackingEventsAllReachTheServer()
+    {
+        LeaveTutorial();
+        var queue = typeof(Track).GetField("trackingData", BindingFlags.NonPublic | BindingFlags.Static);
+        Assert.True(Engine.RunUntil(() => ((System.Collections.IList)queue.GetValue(null)).Count == 0, 1200));
+        Assert.Contains(GameServerHost.Server.Tracked, r => r.Contains(":home:splash_screen:view:"));
+    }
+
     // The home screen's popup list: a leaderboard reminder tapped asks for the leaderboard's intro, and home shows
-    // it on the next visit (one popup of the list a visit: the player closes any shown before it and comes back).
+    // it on the next visit (one popup of the list a visit: the player closes any shown before it, or claims the
+    // day's login reward, and comes back).
     [Fact]
     public void APopupFromTheListShowsAtHome()
     {
@@ -86,7 +98,11 @@ public class StartFromHomeTests
         LeaderboardIntroDummyPopup.ForceShowPopup = true;
         for (int visit = 0; visit < 3 && !(PSScreenManager.GetTopMostBaseScreen() is LeaderBoardIntroPopupV2); visit++)
         {
-            (PSScreenManager.GetTopMostBaseScreen() as WellaLor.PopupScreen)?.CheckHide();
+            if (PSScreenManager.GetTopMostBaseScreen() is DailyLoginPopupV2 daily)
+                daily.ClaimButtonClicked();
+            else
+                (PSScreenManager.GetTopMostBaseScreen() as WellaLor.PopupScreen)?.CheckHide();
+            Engine.RunUntil(() => !(PSScreenManager.GetTopMostBaseScreen() is WellaLor.PopupScreen), 600);
             PSScreenManager.ShowScreen<SearchScreen>();
             UIController.instance.ShowHomeScreen();
             Engine.Run(30);

@@ -159,14 +159,13 @@ public class StoreAdsProfileTests
         }
     }
 
-    // Rewarded ads (watch to earn in the store), on for the player through the server's w2e_ads experiment:
+    // Rewarded ads (watch to earn in the store), on for the player through the server's shipped w2e_ads experiment:
     // each video watched pays the W2E reward up to the runtime's cap, then the store cools down and a click
     // pays nothing but tells the time left.
     [Fact]
     public void RewardedVideosInTheStorePayUntilTheCapThenCoolDown()
     {
         SetRuntime("w2e_cooldown,2#1#6:2#1#6");   // payer:non-payer, each videos#window hours#cooldown hours
-        RunExperiments("w2e_ads:1:9:1:1:{0,1}");  // all players in variant 1
         try
         {
             Assert.Equal(1, Experiments.W2EAds);
@@ -193,7 +192,6 @@ public class StoreAdsProfileTests
         }
         finally
         {
-            RunExperiments("");
             SetRuntime("w2e_cooldown,1#1#1:2#1#1");
             GamesAdsDataManager.Instance.LocalData.RewardedVideosShownBeforeCooldownResetCountControl = 0;
             GamesAdsDataManager.Instance.LocalData.RewardedVideoCooldownStartTimeControl = 0;
@@ -205,19 +203,26 @@ public class StoreAdsProfileTests
     [Fact]
     public void WithoutTheExperimentNoRewardedAdIsOffered()
     {
+        string shipped = GameServerHost.Server.ExperimentConfig;
         RunExperiments("");
-        Assert.Equal(0, Experiments.W2EAds);
-        Assert.False(GamesAdsManager.instance.CanShowRewardedVideoAd());
+        try
+        {
+            Assert.Equal(0, Experiments.W2EAds);
+            Assert.False(GamesAdsManager.instance.CanShowRewardedVideoAd());
+        }
+        finally
+        {
+            RunExperiments(shipped);
+        }
     }
 
-    // Interstitials on the game board, on through the server's interstitial_ads experiment (variant 1): one
+    // Interstitials on the game board, on through the server's shipped interstitial_ads experiment (variant 1): one
     // shows once the player has played the runtime's unlock turns; right after it the turn and time
     // cooldown holds the next one back.
     [Fact]
     public void InterstitialOnTheBoardShowsThenCoolsDown()
     {
         SetRuntime("ads_unlock,0:0");
-        RunExperiments("interstitial_ads:1:9:1:1:{0,1}");
         try
         {
             // The player's board: a game on their move continued as its panel's tap does, else a new quick game
@@ -231,8 +236,6 @@ public class StoreAdsProfileTests
             Engine.Run(60);
             Assert.IsAssignableFrom<BaseGameboardScreen>(Top);
             Assert.True(GamesAdsManager.CanShowInterstitialAdOnGameboard());
-            // Fetched as the ad SDK's start fetches one for players in the experiment (it was off then).
-            GamesAdsManager.instance.RequestInterstitial();
             Assert.True(Engine.RunUntil(() => GamesAdsManager.instance.CanShowInterstitialAd(), 900));
             int shown = GamesAdsManager.instance.InterstitialShownToday;
             GamesAdsManager.instance.ShowInterstitialAdOnGameboard();
@@ -242,7 +245,6 @@ public class StoreAdsProfileTests
         }
         finally
         {
-            RunExperiments("");
             SetRuntime("ads_unlock,15:15");
             ShowHome();
         }
@@ -271,13 +273,10 @@ public class StoreAdsProfileTests
     [Fact]
     public void ImmediateUpdateWithNoUpdateFallsBackToTheUpgradePopup()
     {
-        var manager = new GameObject("AndroidUpdateManager").AddComponent<AndroidUpdateManager>();
-        Engine.Run(10);
-        manager.ShowImmediateUpdate();
+        AndroidUpdateManager.Instance.ShowImmediateUpdate();
         Engine.Run(10);
         Assert.IsType<ForceUpgradePopupV2>(Top);
         ClosePopup();
-        Object.Destroy(manager.gameObject);
     }
 
     // QA menu: the debug console's menu opens the QA dashboard.
@@ -338,7 +337,8 @@ public class StoreAdsProfileTests
     [Fact]
     public void ProfileEditSavesTheNewNameToTheServer()
     {
-        RunExperiments("pop_up_ui:1:9:1:1:{0,1}");
+        string shipped = GameServerHost.Server.ExperimentConfig;
+        RunExperiments(shipped + ";pop_up_ui:1:9:1:1:{0,1}");
         try
         {
             ShowHome();
@@ -356,7 +356,7 @@ public class StoreAdsProfileTests
         }
         finally
         {
-            RunExperiments("");
+            RunExperiments(shipped);
             ShowHome();
         }
     }
