@@ -37,6 +37,12 @@ public class MotdDataManager : BaseGameDataManager
         PSGameUtil.MapComponentToContent(this, fileNames, type);
     }
 
+    // Nothing to fetch from the server: the login sync completes at once.
+    public override void FetchProgress()
+    {
+        base.HandleServerResponse(string.Empty);
+    }
+
     public override JSONObject SaveContent(int index)
     {
         JSONObject obj = base.SaveContent(index);

@@ -353,18 +353,16 @@ public class ProfileManager : BaseGameDataManager
         {
             var refId = ridArr.ElementAt(i);
             count++;
-            if(IsProfileRecentlySynced(refId)){
-                continue;
-            }
+            if(!IsProfileRecentlySynced(refId)){
+                if(refIds == null){
+                    refIds = refId;
+                }
+                else{
+                    refIds = string.Concat(refIds, ",", refId);
+                }
 
-            if(refIds == null){
-                refIds = refId;
+                profiles_requested_queue.Add(refId);
             }
-            else{
-                refIds = string.Concat(refIds, ",", refId);
-            }
-
-            profiles_requested_queue.Add(refId);
 
             //sync request
             if ((count+1) % 20 == 0 || i == ridArr.Count - 1)

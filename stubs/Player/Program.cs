@@ -43,6 +43,7 @@ public static class FirstScene
         Application.persistentDataPath = dataPath;
         GameServerHost.Install();
         SytezoQuestCentre.Install();
+        MatchmakingModule.Install(GameServerHost.Server.Users, GameServerHost.Server.GameSaves);
         UnityUtilitiesPlugin.Install();
         PSScreenManager.OnScreenManagerScreenOpened += (screen, a) => Debug.Log("Player: screen shown: " + screen.GetType().Name);
         // The scene's objects with their serialized fields: StreamingAssets/scene/<Type>.prefab.

@@ -93,16 +93,22 @@ public class InviteTests
         Assert.Single(notices, "Link Expired");
     }
 
-    // The create screen lists the best matches as cards; its challenge-a-friend shares the create screen's link.
+    // The create screen lists the best matches as cards, among them a player of the server the matchmaking module
+    // found for the game's next request (the periodic update's, five minutes on); its challenge-a-friend shares the
+    // create screen's link.
     [Fact]
     public void CreateScreenListsBestMatchesAndSharesItsInvite()
     {
         SignedIn();
+        // A player abroad: the staging build asks for the global buckets.
+        string other = World.OtherUser("Flo Gee", "IN");
+        PSUtil.TimeOffSet += 301;
+        Assert.True(Engine.RunUntil(() => ProfileManager.profileManager.profileMap.ContainsKey(other), 4000));
         PSScreenManager.ShowScreen<CreateScreen>("home");
         Engine.Run(5);
         var screen = Assert.IsType<CreateScreen>(FirstScene.Current);
         var matches = RandomPlayersDataManager.instance.GetLocalBestMatchList();
-        Assert.NotEmpty(matches);
+        Assert.Contains(matches, p => p.RefId == other);
         Assert.Equal(matches.Count, screen.GetComponentsInChildren<BestMatchCardSmall>().Length);
 
         int from = DeviceLog.Calls.Count;

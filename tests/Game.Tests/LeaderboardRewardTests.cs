@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using LbStates = StateMachine.LeaderBoardStateMachineManager.LeaderBoardStates;
@@ -8,7 +9,7 @@ public class LeaderboardRewardTests
 {
     // A week of the new leaderboard (lb_mech variant 2): the new player, unlocked by games won, plays a quick
     // game from the home prompt, is allocated by the server and goes through the three-page FTUE popup; three
-    // rivals the server keeps in the same bucket come in with the next refresh, one of them ahead of the player.
+    // rivals (other users of the server) in the same bucket come in with the next refresh, one of them ahead of the player.
     // On the week's rewards day, home shows the results popup with the rank-2 reward paid; its claim closes it,
     // and nothing is paid again.
     [Fact]
@@ -47,16 +48,17 @@ public class LeaderboardRewardTests
         // The first refresh (on entering the active state) is answered; rivals join the bucket after it.
         Assert.True(Engine.RunUntil(() => data.LastPlayersListUpdate > 0, 300));
         int[] rivalScores = { 20, 40, 150 };
+        string[] rivals = new string[rivalScores.Length];
         for (int i = 0; i < rivalScores.Length; i++)
         {
-            string id = "rival-" + (i + 1);
-            GameServerHost.Server.LeaderboardData[id] = new Newtonsoft.Json.Linq.JObject { ["lbBucketId"] = data.LeaderboardCurrentBucketId, ["lbscore"] = rivalScores[i].ToString() };
-            ProfileManager.profileManager.profileMap[id] = new ProfileData(id, "", "Rival " + (i + 1));
+            rivals[i] = World.OtherUser("Rival " + (i + 1), "US");
+            GameServerHost.Server.LeaderboardData[rivals[i]] = new Newtonsoft.Json.Linq.JObject { ["lbBucketId"] = data.LeaderboardCurrentBucketId, ["lbscore"] = rivalScores[i].ToString() };
         }
         data.LeaderboardScore = 100;
         PSUtil.TimeOffSet += 301;
-        Assert.True(Engine.RunUntil(() => data.LeaderBoardRealPlayers.Count == 3, 12000));
-        Assert.Equal(150, data.LeaderBoardRealPlayers["rival-3"]);
+        // The rivals are ranked once the game has their profiles from the server.
+        Assert.True(Engine.RunUntil(() => data.LeaderBoardRealPlayers.Count == 3 && rivals.All(ProfileManager.profileManager.CheckIfProfileExists), 12000));
+        Assert.Equal(150, data.LeaderBoardRealPlayers[rivals[2]]);
         Assert.Equal(2, data.GetPlayerPosInCurrentLeaderboard());
 
         PSUtil.TimeOffSet += lb.GetLeaderboardActivePeriodEndTime() + 60 - PSUtil.GetCurrentTimestamp();

@@ -1,11 +1,9 @@
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using StateMachine;
 using UnityEngine;
-using UnityEngine.Networking;
 using Xunit;
 using States = StateMachine.StateMachineManager.GameStates;
 using Player = MultiPlayerGame.PlayerType;
@@ -25,16 +23,7 @@ public class RealOpponentTests
     }
 
     // The other user's client sends a request to the server (plain form, as the dev server takes it); the reply.
-    static JObject OpponentSends(string c, string a, JObject d)
-    {
-        var request = new JObject { ["c"] = c, ["a"] = a, ["d"] = d }.ToString(Formatting.None);
-        var exchange = new WebExchange { method = "POST", url = "https://gameservice.example/rest", contentType = "application/x-www-form-urlencoded",
-            body = Encoding.UTF8.GetBytes("data=" + System.Net.WebUtility.UrlEncode(request)) };
-        Assert.True(GameServerHost.Server.Handle(exchange));
-        var reply = JObject.Parse(Encoding.UTF8.GetString(exchange.responseBody));
-        Assert.True((bool)reply["s"]);
-        return reply;
-    }
+    static JObject OpponentSends(string c, string a, JObject d) => World.OtherClientSends(c, a, d);
 
     // A second user logs in on the server and is on the player's device as a profile (as a friend's card has it).
     static ProfileData NewOpponent(string name)
@@ -208,11 +197,20 @@ public class RealOpponentTests
     }
 
     // Waiting on the friend's turn, the board's next-game button opens the more-games popup; a best match tapped
-    // there starts a game against that player on the board, which the server keeps.
+    // there starts a game against that player on the board, which the server keeps. (The popup offers best matches
+    // when no game waits on the player: they play out those home started for them first, resigning each.)
     [Fact]
     public void BestMatchFromTheBoardStartsAGameAgainstThem()
     {
         SignedIn();
+        foreach (var waiting in MultiplayerGameDataManager.instance.GetYourMoveMpGamesList().ToList())
+        {
+            GameEvents.RaiseOnMultiplayerGameClicked(waiting);
+            Engine.Run(60);
+            System.Threading.Thread.Sleep(1000);
+            waiting.Resign();
+            Engine.Run(120);
+        }
         var game = Challenge(NewOpponent("Ed Fox"));
         PlayFirstWord(game);
 

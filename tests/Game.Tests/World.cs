@@ -1,6 +1,10 @@
 using System;
 using System.IO;
+using System.Text;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
+using UnityEngine.Networking;
 using Xunit;
 
 // The game keeps singletons in statics, so tests run one at a time.
@@ -53,6 +57,31 @@ public static class World
             Engine.Run(120);
             Assert.True(game.GameOver);
         }
+    }
+
+    // Another user's client sends a request to the server (plain form, as the dev server takes it); the reply.
+    public static JObject OtherClientSends(string c, string a, JObject d)
+    {
+        var request = new JObject { ["c"] = c, ["a"] = a, ["d"] = d }.ToString(Formatting.None);
+        var exchange = new WebExchange { method = "POST", url = "https://gameservice.example/rest", contentType = "application/x-www-form-urlencoded",
+            body = Encoding.UTF8.GetBytes("data=" + System.Net.WebUtility.UrlEncode(request)) };
+        Assert.True(GameServerHost.Server.Handle(exchange));
+        var reply = JObject.Parse(Encoding.UTF8.GetString(exchange.responseBody));
+        Assert.True((bool)reply["s"]);
+        return reply;
+    }
+
+    // Another user of the server as their client makes them: a login, then their game's save (the player's own save
+    // under their ids, name and country). Their sync id.
+    public static string OtherUser(string name, string country)
+    {
+        string id = (string)OtherClientSends("user", "login2", new JObject { ["name"] = name })["d"]["xid"];
+        var save = (JObject)GameServerHost.Server.GameSaves[UserWrapper.Instance.SyncId].DeepClone();
+        save["refId"] = save["syncId"] = id;
+        save["nm"] = name;
+        save["co"] = country;
+        OtherClientSends("game", "save", new JObject { ["syncId"] = id, ["gameData"] = save.ToString(Formatting.None) });
+        return id;
     }
 
     // A quick game as the home screen's quick game button (GameModesSection) starts it.
