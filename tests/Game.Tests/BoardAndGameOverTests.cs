@@ -94,8 +94,9 @@ public class BoardAndGameOverTests
         Assert.Equal(bot.Value.ToUpper(), TilesOn("OppRow" + bot.Key));
     }
 
-    // A played row tapped opens the dictionary popup with the word's meaning from the server. (A new player's
-    // first racks are the easy racks; the server's definitions hold a short word of each.)
+    // A played row tapped opens the dictionary popup with the word's meaning from the server; tapped again, the
+    // meaning comes from the game's cache (the server is asked once). (A new player's first racks are the easy
+    // racks; the server's definitions hold a short word of each.)
     [Fact]
     public void TappedRowShowsThePlayedWordsDefinition()
     {
@@ -103,40 +104,42 @@ public class BoardAndGameOverTests
         var game = World.QuickGame();
         string word = definitions.Properties().Select(p => p.Name).First(w => w.Length <= game.GridData[0].Count && CanMake(game.CurrentPlayer.Rack, w));
         PlayOnBoard(game, word, 0);
+        int asked = 0;
+        var server = UnityEngine.Networking.WebTransport.InProcess;
+        UnityEngine.Networking.WebTransport.InProcess = ex => { asked += ex.url.Contains("/dictionary/") ? 1 : 0; return server(ex); };
+        try
+        {
+            Row("UserRow0").OnRowTouched();
+            Engine.Run(60);
 
-        Row("UserRow0").OnRowTouched();
-        Engine.Run(60);
+            var popup = Assert.IsType<DictionaryPopup>(PSScreenManager.GetTopMostBaseScreen());
+            string meaning = popup.GetComponentsInChildren<TMP_Text>(true).Single(t => t.name == "_meaning").text;
+            Assert.Contains((string)definitions[word][0]["txt"], meaning);
 
-        var popup = Assert.IsType<DictionaryPopup>(PSScreenManager.GetTopMostBaseScreen());
-        string meaning = popup.GetComponentsInChildren<TMP_Text>(true).Single(t => t.name == "_meaning").text;
-        Assert.Contains((string)definitions[word][0]["txt"], meaning);
+            popup.CheckHide();
+            Engine.Run(30);
+            Row("UserRow0").OnRowTouched();
+            Engine.Run(60);
+            Assert.IsType<DictionaryPopup>(PSScreenManager.GetTopMostBaseScreen());
+        }
+        finally
+        {
+            UnityEngine.Networking.WebTransport.InProcess = server;
+        }
+        Assert.Equal(1, asked);
     }
 
-    // With interstitials on (the server's interstitial_ads experiment) for a player past the turns that unlock
+    // With interstitials on (the shipped interstitial_ads experiment) for a player past the turns that unlock
     // them, a word played on the board runs the play-turn sequence, which shows an interstitial over the board.
     [Fact]
     public void PlayedWordShowsAnInterstitialOnceAdsAllowIt()
     {
         var game = World.QuickGame();
-        GameServerHost.Server.ExperimentConfig = "interstitial_ads:1:9:1:1:{0,1}";
-        ExperimentWrapper.Instance.SyncToServer("none", true);
-        Engine.Run(30);
-        try
-        {
-            Game.GameInstance.TotalTurnCount = RuntimeWrapper.InterstitialAdsUnlock;
-            // Fetched as the ad SDK's start fetches one for players in the experiment (it was off then).
-            GamesAdsManager.instance.RequestInterstitial();
-            Assert.True(Engine.RunUntil(() => GamesAdsManager.instance.CanShowInterstitialAd(), 900));
-            int shown = GamesAdsManager.instance.InterstitialShownToday;
-            PlayOnBoard(game, WordFrom(game.CurrentPlayer.Rack, 3), 0);
-            Assert.Equal(shown + 1, GamesAdsManager.instance.InterstitialShownToday);
-        }
-        finally
-        {
-            GameServerHost.Server.ExperimentConfig = "";
-            ExperimentWrapper.Instance.SyncToServer("none", true);
-            Engine.Run(30);
-        }
+        Game.GameInstance.TotalTurnCount = RuntimeWrapper.InterstitialAdsUnlock;
+        Assert.True(Engine.RunUntil(() => GamesAdsManager.instance.CanShowInterstitialAd(), 900));
+        int shown = GamesAdsManager.instance.InterstitialShownToday;
+        PlayOnBoard(game, WordFrom(game.CurrentPlayer.Rack, 3), 0);
+        Assert.Equal(shown + 1, GamesAdsManager.instance.InterstitialShownToday);
     }
 
     // Game over's review board leaves the finished board in view with its words; its new match starts
