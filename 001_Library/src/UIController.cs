@@ -107,6 +107,7 @@ public class UIController : MonoBehaviour
         PSAppLifecycleEvents.OnApplicationStarted += FireAppLaunchTracking;
         PSAppLifecycleEvents.SessionChangeEvent += FireSessionChangedTracking;
         FacebookWrappper.OnFbLoginError += ShowScreenPostFbLoginError;
+        GameAppleSignIn.OnAppleLoginError += ShowScreenPostFbLoginError;
         GameEvents.OnToggleEventSystem += ToggleEventSystem;
         PSAppLifecycleEvents.OnApplicationPaused += AdjustEventManager.FireRetentionEvents;
         PSAppLifecycleEvents.OnApplicationResumed += TimeManager.Instance.CheckForDayChange;
@@ -1181,6 +1182,7 @@ public class UIController : MonoBehaviour
         PSAppLifecycleEvents.OnApplicationStarted -= FireAppLaunchTracking;
         PSAppLifecycleEvents.SessionChangeEvent -= FireSessionChangedTracking;
         FacebookWrappper.OnFbLoginError -= ShowScreenPostFbLoginError;
+        GameAppleSignIn.OnAppleLoginError -= ShowScreenPostFbLoginError;
         GameEvents.OnToggleEventSystem -= ToggleEventSystem;
         PSAppLifecycleEvents.OnApplicationPaused -= AdjustEventManager.FireRetentionEvents;
         PSAppLifecycleEvents.OnApplicationResumed -= QuestEvents.RaiseOnAnyQuestTaskActionDone;

@@ -360,4 +360,31 @@ public class StoreAdsProfileTests
             ShowHome();
         }
     }
+
+    // A cancelled Apple sign-in from the profile popup takes the loading screen down: the popup is on top again,
+    // with the login error toaster.
+    [Fact]
+    public void CancelledAppleSignInReturnsToTheProfilePopup()
+    {
+        RunExperiments("pop_up_ui:1:9:1:1:{0,1}");
+        try
+        {
+            ShowHome();
+            Object.FindObjectOfType<TopNavHud>(true).ProfilePictureClicked();
+            Engine.Run(30);
+            Assert.IsType<ProfileScreen>(Top).EditProfileClicked();
+            Engine.Run(30);
+            var popup = Assert.IsType<EditProfilePopupV3>(Top);
+            popup.AppleLogin();
+            Assert.IsType<LoadingScreen>(Top);
+            Engine.Run(30);
+            Assert.Same(popup, Top);
+            Assert.Equal("Login Error! Please Try Again.", ToasterV2.instance.toasterText.text);
+        }
+        finally
+        {
+            RunExperiments("");
+            ShowHome();
+        }
+    }
 }
