@@ -354,11 +354,13 @@ public class PSUtil
     }
 
     /// <summary>
-    /// Reads the file as LoadTextFromFile does; the result is ready when returned.
+    /// Reads the file as LoadTextFromFile does; as a file read on the device, the text is ready
+    /// on a later frame, where the awaiting code goes on.
     /// </summary>
-    public static Task<string> LoadTextFromFileAsync(string filename, bool appendPath = true)
+    public static async Task<string> LoadTextFromFileAsync(string filename, bool appendPath = true)
     {
-        return Task.FromResult(LoadTextFromFile(filename, appendPath));
+        await Task.Yield();
+        return LoadTextFromFile(filename, appendPath);
     }
 
     public static void WriteTextToFile(string filename, string dataString)

@@ -18,6 +18,7 @@ namespace UnityEngine
 
         public static void Frame()
         {
+            MainThreadContext.Install();
             // Start before the first Update
             foreach (var mb in AllBehaviours())
                 if (!mb.m_started && mb.m_awoken && mb.isActiveAndEnabled)

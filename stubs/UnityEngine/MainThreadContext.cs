@@ -12,10 +12,16 @@ namespace UnityEngine
 
         public override void Post(SendOrPostCallback d, object state) => _posted.Enqueue((d, state));
 
-        // Called by each frame on the frames' thread: makes this the thread's context and runs what was posted.
-        internal static void RunPosted()
+        // Called first in each frame on the frames' thread: makes this the thread's context, as Unity's is
+        // from the start, so that what the frame's scripts await goes on here.
+        internal static void Install()
         {
             if (Current != s_instance) SetSynchronizationContext(s_instance);
+        }
+
+        // Called by each frame on the frames' thread: runs what was posted before this pass.
+        internal static void RunPosted()
+        {
             int count = s_instance._posted.Count;
             for (int i = 0; i < count && s_instance._posted.TryDequeue(out var work); i++)
             {

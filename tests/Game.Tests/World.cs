@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -22,6 +23,16 @@ public static class World
     public static void Start()
     {
         FirstScene.Start(Fresh());
+    }
+
+    // The Player as the README starts it, in a process of its own, on the given data folder.
+    public static void RunPlayer(string data)
+    {
+        var player = Path.Combine(AppContext.BaseDirectory, "Player.dll");
+        using var run = Process.Start(new ProcessStartInfo("dotnet", $"\"{player}\" \"{data}\" 3000") { RedirectStandardOutput = true, RedirectStandardError = true });
+        run.StandardOutput.ReadToEndAsync();
+        run.StandardError.ReadToEnd();
+        run.WaitForExit();
     }
 
     // The game against the tutorial's bot (%BOT%^1) that leaving the tutorial starts (in play, or since finished).
@@ -80,5 +91,21 @@ public class StartedGame : ICollectionFixture<StartedGame>
         World.Start();
         Assert.True(Engine.RunUntil(() => PSGameManager.gameManager.AllEntitiesRead, 600));
         Engine.Run(30);
+    }
+}
+
+// A returning player's game: the Player's first start (a new player's, in a process of its own) leaves its data
+// folder, and the game starts here again on it, as the app's next start.
+[CollectionDefinition(Name)]
+public class ReturningGame : ICollectionFixture<ReturningGame>
+{
+    public const string Name = "Returning game";
+
+    public ReturningGame()
+    {
+        string data = World.Fresh();
+        World.RunPlayer(data);
+        FirstScene.Start(data);
+        Assert.True(Engine.RunUntil(() => PSGameManager.gameManager.AllEntitiesRead, 600));
     }
 }
