@@ -102,9 +102,10 @@ public class DailyModesTests
     // A player with the moves that unlock the solo series taps Daily Showdown: the series screen shows the
     // day's first level, free; playing it starts a game against the day's solo bot on the server, kept as
     // the series' active game, and costs no coins. Resigning it loses the level: the level stays the one
-    // to play, the loss is counted, and the next play of the day is no longer free.
+    // to play, the loss is counted, and the next play of the day is no longer free. Past the game over
+    // screen, the paid play takes its price once and starts the level's game again.
     [Fact]
-    public void SoloSeriesFreePlayStartsTheFirstLevelAndALossKeepsIt()
+    public void SoloSeriesFreePlayStartsTheFirstLevelAndALossKeepsItForAPaidReplay()
     {
         SignedIn();
         Game.GameInstance.TotalTurnCount = 50;
@@ -133,6 +134,20 @@ public class DailyModesTests
         Assert.Equal(1, SoloSeriesManager.instance.GetActiveGameLevel());
         Assert.Equal(1, SoloSeriesManager.instance.GetConsecutiveGameLosses());
         Assert.DoesNotContain(SoloSeriesUIController.instance.GetSoloSeriesPlayButtonType(), new[] { SoloSeriesPlayButtonType.Free, SoloSeriesPlayButtonType.Play });
+
+        Assert.IsType<GameOverScreen>(PSScreenManager.GetTopMostBaseScreen()).CloseButtonClicked();
+        Economy.Instance.AddCoins(RuntimeWrapper.SoloSeriesRuntime.paidMatchCoinsCount, "test");
+        coins = Economy.Instance.TotalCoins;
+        new GameObject("modes").AddComponent<GameModesSection>().DailyShowdownButtonClicked();
+        Engine.Run(30);
+        Object.FindObjectOfType<SoloSeriesPlayButton>().GetComponentInChildren<UnityEngine.UI.Button>(true).onClick.Invoke();
+        Engine.Run(120);
+        string replay = SoloSeriesManager.instance.GetActiveSoloMpGameId();
+        Assert.NotEqual(id, replay);
+        Assert.True(GameServerHost.Server.SoloGames.ContainsKey(replay));
+        Assert.IsType<GameboardScreen>(FirstScene.Current);
+        Assert.Equal(1, SoloSeriesManager.instance.GetActiveGameLevel());
+        Assert.Equal(coins - RuntimeWrapper.SoloSeriesRuntime.paidMatchCoinsCount, Economy.Instance.TotalCoins);
     }
 
     // Today's word comes from the config the server sends, with every letter unused; the word of the day

@@ -38,7 +38,8 @@ public static class World
     // The game against the tutorial's bot (%BOT%^1) that leaving the tutorial starts (in play, or since finished).
     public static bool FirstGameStarted() => MultiplayerGameDataManager.instance.CheckIfGameExistsInMpList(MultiplayerGameDataManager.MpListType.YOUR_MOVE, "%BOT%^1")
         || MultiplayerGameDataManager.instance.CheckIfGameExistsInMpList(MultiplayerGameDataManager.MpListType.THIER_MOVE, "%BOT%^1")
-        || MultiplayerGameDataManager.instance.CheckIfGameExistsInMpList(MultiplayerGameDataManager.MpListType.OPEN_GAMES, "%BOT%^1");
+        || MultiplayerGameDataManager.instance.CheckIfGameExistsInMpList(MultiplayerGameDataManager.MpListType.OPEN_GAMES, "%BOT%^1")
+        || MultiplayerGameDataManager.instance.CheckIfGameExistsInMpList(MultiplayerGameDataManager.MpListType.COMPLETED_GAMES, "%BOT%^1");
 
     // The started game's new player goes on as a guest and leaves the tutorial board by its skip button, as the
     // Player's new player does (the shared game may have been taken there already).
