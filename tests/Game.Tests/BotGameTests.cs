@@ -75,6 +75,22 @@ public class BotGameTests
         Assert.Single(game.CurrentPlayer.playerMoves.Values, w => !string.IsNullOrEmpty(w));
     }
 
+    // Skip from the board's options sheet against an instant bot: the bot replies at once, and once the skip's popup
+    // has gone the board shows the rack the game dealt the player for the next round.
+    [Fact]
+    public void SkipFromTheOptionsAgainstAnInstantBotShowsTheNewRack()
+    {
+        var game = World.QuickGame();
+        Assert.Equal(MultiPlayerGame.BotGameType.BOT_INSTANT, game.GetBotGameType);
+        Assert.True(Engine.RunUntil(() => !ActionSequenceManager.Instance.IsAnySequenceInPlay(), 600));
+        Object.FindObjectOfType<GameboardBottomHud>().OptionsButtonClicked();
+        Engine.Run(30);
+        Assert.IsType<GameboardOptionsPopup>(PSScreenManager.GetTopMostBaseScreen()).SkipTurnButtonClicked();
+        Assert.True(BotReplied(game, 1));
+        Engine.Run(90);
+        Assert.Equal(game.CurrentPlayer.Rack.OrderBy(c => c), RackOnBoard().OrderBy(c => c));
+    }
+
     // Swap button: the first swaps of a round are free, the next costs the swap price in coins, and without
     // the coins the swap is refused (the rack stays).
     [Fact]
