@@ -128,6 +128,8 @@ public class DailyModesTests
         Assert.Equal(coins, Economy.Instance.TotalCoins);
         Assert.Equal(SoloSeriesPlayButtonType.Play, SoloSeriesUIController.instance.GetSoloSeriesPlayButtonType());
 
+        // A game lasts longer than the second its id carries.
+        System.Threading.Thread.Sleep(1000);
         MultiplayerGameDataManager.instance.GetSoloMpGames().First(g => g.GameId == id).Resign();
         Engine.Run(120);
         Assert.Equal("", SoloSeriesManager.instance.GetActiveSoloMpGameId());
