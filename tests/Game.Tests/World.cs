@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Text;
 using Newtonsoft.Json;
@@ -28,10 +29,21 @@ public static class World
         FirstScene.Start(Fresh());
     }
 
+    // The Player as the README starts it, in a process of its own, on the given data folder.
+    public static void RunPlayer(string data)
+    {
+        var player = Path.Combine(AppContext.BaseDirectory, "Player.dll");
+        using var run = Process.Start(new ProcessStartInfo("dotnet", $"\"{player}\" \"{data}\" 3000") { RedirectStandardOutput = true, RedirectStandardError = true });
+        run.StandardOutput.ReadToEndAsync();
+        run.StandardError.ReadToEnd();
+        run.WaitForExit();
+    }
+
     // The game against the tutorial's bot (%BOT%^1) that leaving the tutorial starts (in play, or since finished).
     public static bool FirstGameStarted() => MultiplayerGameDataManager.instance.CheckIfGameExistsInMpList(MultiplayerGameDataManager.MpListType.YOUR_MOVE, "%BOT%^1")
         || MultiplayerGameDataManager.instance.CheckIfGameExistsInMpList(MultiplayerGameDataManager.MpListType.THIER_MOVE, "%BOT%^1")
-        || MultiplayerGameDataManager.instance.CheckIfGameExistsInMpList(MultiplayerGameDataManager.MpListType.OPEN_GAMES, "%BOT%^1");
+        || MultiplayerGameDataManager.instance.CheckIfGameExistsInMpList(MultiplayerGameDataManager.MpListType.OPEN_GAMES, "%BOT%^1")
+        || MultiplayerGameDataManager.instance.CheckIfGameExistsInMpList(MultiplayerGameDataManager.MpListType.COMPLETED_GAMES, "%BOT%^1");
 
     // The started game's new player goes on as a guest and leaves the tutorial board by its skip button, as the
     // Player's new player does (the shared game may have been taken there already).
@@ -115,5 +127,21 @@ public class StartedGame : ICollectionFixture<StartedGame>
         World.Start();
         Assert.True(Engine.RunUntil(() => PSGameManager.gameManager.AllEntitiesRead, 600));
         Engine.Run(30);
+    }
+}
+
+// A returning player's game: the Player's first start (a new player's, in a process of its own) leaves its data
+// folder, and the game starts here again on it, as the app's next start.
+[CollectionDefinition(Name)]
+public class ReturningGame : ICollectionFixture<ReturningGame>
+{
+    public const string Name = "Returning game";
+
+    public ReturningGame()
+    {
+        string data = World.Fresh();
+        World.RunPlayer(data);
+        FirstScene.Start(data);
+        Assert.True(Engine.RunUntil(() => PSGameManager.gameManager.AllEntitiesRead, 600));
     }
 }
