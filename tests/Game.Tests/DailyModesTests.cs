@@ -144,7 +144,8 @@ public class DailyModesTests
     // day's first level, free; playing it starts a game against the day's solo bot on the server, kept as
     // the series' active game, and costs no coins. Resigning it loses the level: the level stays the one
     // to play, the loss is counted, and the next play of the day is no longer free. Past the game over
-    // screen, the paid play takes its price once and starts the level's game again.
+    // screen, a player with the rematch's coins (one with fewer is offered a rewarded video, as the shipped
+    // w2e_ads experiment allows) gets the paid play: it takes its price once and starts the level's game again.
     [Fact]
     public void SoloSeriesFreePlayStartsTheFirstLevelAndALossKeepsItForAPaidReplay()
     {
@@ -179,7 +180,8 @@ public class DailyModesTests
         Assert.DoesNotContain(SoloSeriesUIController.instance.GetSoloSeriesPlayButtonType(), new[] { SoloSeriesPlayButtonType.Free, SoloSeriesPlayButtonType.Play });
 
         Assert.IsType<GameOverScreen>(PSScreenManager.GetTopMostBaseScreen()).CloseButtonClicked();
-        Economy.Instance.AddCoins(RuntimeWrapper.SoloSeriesRuntime.paidMatchCoinsCount, "test");
+        Economy.Instance.AddCoins(RuntimeWrapper.SoloSeriesRuntime.rematchCoinCount, "test");
+        Assert.Equal(SoloSeriesPlayButtonType.Paid, SoloSeriesUIController.instance.GetSoloSeriesPlayButtonType());
         coins = Economy.Instance.TotalCoins;
         new GameObject("modes").AddComponent<GameModesSection>().DailyShowdownButtonClicked();
         Engine.Run(30);
@@ -228,6 +230,9 @@ public class DailyModesTests
         Func<int> gamesWithOpponent = () => GameServerHost.Server.Games.Values.Count(g => (string)g["oid"] == motd.SyncId);
         int before = gamesWithOpponent();
 
+        // Home's opening may start a game in the background against any bot, the day's one too: the player taps
+        // the card a second later, so its game's id (player, opponent, second) is not that game's.
+        System.Threading.Thread.Sleep(1000);
         card.MotdCardClicked();
         Engine.Run(120);
         Assert.True(motd.MpGameStarted);

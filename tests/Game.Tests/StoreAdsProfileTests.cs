@@ -225,6 +225,13 @@ public class StoreAdsProfileTests
         SetRuntime("ads_unlock,0:0");
         try
         {
+            // A daily login reward due (through the shipped daily_bonus experiment, once home has shown again today)
+            // comes before any interstitial: the player claims it from the popup home shows.
+            if (Top is DailyLoginPopupV2 dailyLogin)
+            {
+                dailyLogin.ClaimButtonClicked();
+                Assert.True(Engine.RunUntil(() => !(Top is DailyLoginPopupV2), 600));
+            }
             // The player's board: a game on their move continued as its panel's tap does, else a new quick game
             // (the letter bag draws from the started game's own tile data, not from one a rules test put in the static).
             LetterBag.tileDrawScriptableObject = null;
@@ -375,7 +382,8 @@ public class StoreAdsProfileTests
     [Fact]
     public void CancelledAppleSignInReturnsToTheProfilePopup()
     {
-        RunExperiments("pop_up_ui:1:9:1:1:{0,1}");
+        string shipped = GameServerHost.Server.ExperimentConfig;
+        RunExperiments(shipped + ";pop_up_ui:1:9:1:1:{0,1}");
         try
         {
             ShowHome();
@@ -392,7 +400,7 @@ public class StoreAdsProfileTests
         }
         finally
         {
-            RunExperiments("");
+            RunExperiments(shipped);
             ShowHome();
         }
     }
