@@ -213,6 +213,11 @@ public class RealOpponentTests
         }
         var game = Challenge(NewOpponent("Ed Fox"));
         PlayFirstWord(game);
+        // The move against a player who is not instant shows the popup by itself; closed, the board's bottom bar
+        // knows it gone.
+        Assert.IsType<GameboardMoreGamesPopup>(PSScreenManager.GetTopMostBaseScreen()).CloseMoreGamesPopup(false);
+        Engine.Run(30);
+        Assert.False(GameBoardBottomHudV2.Instance.isMoreGamesPopupShown);
 
         FirstScene.Current.GetComponentsInChildren<GameboardBottomHud>(true).Single().ExecuteMoreGamesButtonAction();
         Engine.Run(30);
