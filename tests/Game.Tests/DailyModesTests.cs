@@ -179,6 +179,8 @@ public class DailyModesTests
         Assert.DoesNotContain(SoloSeriesUIController.instance.GetSoloSeriesPlayButtonType(), new[] { SoloSeriesPlayButtonType.Free, SoloSeriesPlayButtonType.Play });
 
         Assert.IsType<GameOverScreen>(PSScreenManager.GetTopMostBaseScreen()).CloseButtonClicked();
+        // The solo game over screen was set up to its end (its view tracked).
+        Assert.True(World.Tracked(":game_over_solo:view:"));
         Economy.Instance.AddCoins(RuntimeWrapper.SoloSeriesRuntime.paidMatchCoinsCount, "test");
         coins = Economy.Instance.TotalCoins;
         new GameObject("modes").AddComponent<GameModesSection>().DailyShowdownButtonClicked();

@@ -77,6 +77,9 @@ public static class World
         }
     }
 
+    // The server has been sent a tracking event with these fields (the game sends its events in batches).
+    public static bool Tracked(string fields) => Engine.RunUntil(() => GameServerHost.Server.Tracked.Exists(r => r.Contains(fields)), 600);
+
     // Another user's client sends a request to the server (plain form, as the dev server takes it); the reply.
     public static JObject OtherClientSends(string c, string a, JObject d)
     {
