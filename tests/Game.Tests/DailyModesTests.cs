@@ -111,6 +111,8 @@ public class DailyModesTests
         Assert.Equal(progress + 1, DbhDataManager.instance.GetCurrentProgress());
         // Today again for the other tests of this process (the server's configs are dated by its own clock).
         PSUtil.TimeOffSet -= 86400;
+        // The hunt's game over screen was set up to its end (its view tracked).
+        Assert.True(World.Tracked(":game_over_dbh:view:"));
     }
 
     // Five words end the hunt's game (game over raised once, five rounds); each word on the hinted row
