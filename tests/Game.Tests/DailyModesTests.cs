@@ -111,6 +111,8 @@ public class DailyModesTests
         Assert.Equal(progress + 1, DbhDataManager.instance.GetCurrentProgress());
         // Today again for the other tests of this process (the server's configs are dated by its own clock).
         PSUtil.TimeOffSet -= 86400;
+        // The hunt's game over screen was set up to its end (its view tracked).
+        Assert.True(World.Tracked(":game_over_dbh:view:"));
     }
 
     // Five words end the hunt's game (game over raised once, five rounds); each word on the hinted row
@@ -180,6 +182,8 @@ public class DailyModesTests
         Assert.DoesNotContain(SoloSeriesUIController.instance.GetSoloSeriesPlayButtonType(), new[] { SoloSeriesPlayButtonType.Free, SoloSeriesPlayButtonType.Play });
 
         Assert.IsType<GameOverScreen>(PSScreenManager.GetTopMostBaseScreen()).CloseButtonClicked();
+        // The solo game over screen was set up to its end (its view tracked).
+        Assert.True(World.Tracked(":game_over_solo:view:"));
         Economy.Instance.AddCoins(RuntimeWrapper.SoloSeriesRuntime.rematchCoinCount, "test");
         Assert.Equal(SoloSeriesPlayButtonType.Paid, SoloSeriesUIController.instance.GetSoloSeriesPlayButtonType());
         coins = Economy.Instance.TotalCoins;
