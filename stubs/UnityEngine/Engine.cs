@@ -19,12 +19,13 @@ namespace UnityEngine
         public static void Frame()
         {
             MainThreadContext.Install();
-            // Start before the first Update
+            // Start before the first Update; then OnApplicationPause(false), which Unity sends each behaviour as it starts
             foreach (var mb in AllBehaviours())
                 if (!mb.m_started && mb.m_awoken && mb.isActiveAndEnabled)
                 {
                     mb.m_started = true;
                     if (Messages.Call(mb, "Start") is IEnumerator r) mb.StartCoroutine(r);
+                    Messages.Call(mb, "OnApplicationPause", false);
                 }
             foreach (var mb in AllBehaviours()) if (mb.m_started && mb.isActiveAndEnabled) Messages.Call(mb, "Update");
             MainThreadContext.RunPosted();
