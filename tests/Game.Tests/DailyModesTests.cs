@@ -99,10 +99,8 @@ public class DailyModesTests
         ((DbhGameOverScreen)PSScreenManager.GetTopMostBaseScreen()).HomeButtonClicked();
         Engine.Run(60);
 
-        // The app comes to the foreground as at a launch; the player leaves it and comes back the next day: the
-        // finished day's reward is paid, and the streak holds.
-        Engine.SendApplicationPause(true);
-        Engine.SendApplicationPause(false);
+        // The player leaves the app and comes back the next day: the finished day's reward is paid, and the streak
+        // holds.
         Engine.SendApplicationPause(true);
         PSUtil.TimeOffSet += 86400;
         Engine.SendApplicationPause(false);

@@ -17,15 +17,12 @@ public class HomePopupTests
     // What the first home view showed, and what the store opened from it showed.
     static object s_firstHomeTop, s_storeTop;
 
-    // The started game's new player goes on as a guest and leaves the tutorial (the app comes to the foreground as
-    // at a launch), in the server's pop_up_ui and dbh_streak_feedback experiments; then the first home view, and
-    // the store opened from it.
+    // The started game's new player goes on as a guest and leaves the tutorial, in the server's pop_up_ui and
+    // dbh_streak_feedback experiments; then the first home view, and the store opened from it.
     static void SignedIn()
     {
         if (s_firstHomeTop != null) return;
         World.LeaveTutorial();
-        Engine.SendApplicationPause(true);
-        Engine.SendApplicationPause(false);
         GameServerHost.Server.ExperimentConfig = "pop_up_ui:1:0:1:1:{0,1};dbh_streak_feedback:1:0:1:1:{0,1}";
         ExperimentWrapper.Instance.SyncToServer("none", true);
         Assert.True(Engine.RunUntil(() => Experiments.PopupUi == 1 && Experiments.DbhStreakFeedback == 1, 300));

@@ -33,8 +33,7 @@ public class NotificationTests
     public void LeavingTheAppSchedulesTheDaysNotificationsAndComingBackCancelsThem()
     {
         Assert.True(Engine.RunUntil(() => { NewPlayer.Act(); return UserWrapper.loginDone && Experiments.NotificationsOpts == 2; }, 3000));
-        // In the foreground, as at a launch; then away.
-        Engine.SendApplicationPause(false);
+        // Away.
         Engine.SendApplicationPause(true);
         var scheduled = AndroidNotificationCenter.GetNotifications();
         Assert.NotEmpty(scheduled);

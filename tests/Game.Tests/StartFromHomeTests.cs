@@ -86,6 +86,7 @@ public class StartFromHomeTests
         var queue = typeof(Track).GetField("trackingData", BindingFlags.NonPublic | BindingFlags.Static);
         Assert.True(Engine.RunUntil(() => ((System.Collections.IList)queue.GetValue(null)).Count == 0, 1200));
         Assert.Contains(GameServerHost.Server.Tracked, r => r.Contains(":home:splash_screen:view:"));
+        Assert.Contains(GameServerHost.Server.Tracked, r => r.Contains(":session:app_launch:"));
     }
 
     // The home screen's popup list: a leaderboard reminder tapped asks for the leaderboard's intro, and home shows
