@@ -140,9 +140,12 @@ public partial class GameServer
         return null;
     }
 
+    /// <summary>The profile's counts and versions, which the server keeps as numbers (a save sends them as text).</summary>
+    private static readonly string[] ProfileNumbers = { "nopg", "ls", "c", "pl", "tl", "tw", "ttu", "ags", "aws", "hs", "ttc", "bv", "bw", "bws", "mpgpnv" };
+
     /// <summary>
     /// profileData: a player's profile is their last game save; only its plain fields are sent, as the client
-    /// strips every backslash before reading a profile.
+    /// strips every backslash before reading a profile, its numbers as numbers.
     /// </summary>
     private JObject AnswerProfiles(string a, JObject d)
     {
@@ -151,7 +154,18 @@ public partial class GameServer
         {
             case "getProfilesFromRefIdSet":
             {
-                var profiles = ids.Select(id => Compact(PlainFields(GameSaves[id])));
+                var profiles = ids.Select(id =>
+                {
+                    JObject profile = PlainFields(GameSaves[id]);
+                    foreach (string key in ProfileNumbers)
+                    {
+                        if (long.TryParse(Str(profile, key), out long number))
+                        {
+                            profile[key] = number;
+                        }
+                    }
+                    return Compact(profile);
+                });
                 return Ok(new JObject { ["games"] = string.Join(";", profiles), ["lst"] = Now().ToString() });
             }
             case "getLastSyncFromRefIdSet":
