@@ -15,6 +15,18 @@ public class DailyModesTests
         Engine.Run(30);
     }
 
+    // Home's game modes button: the game modes screen, with its hunt and daily showdown cards.
+    static GameModesScreen GameModes()
+    {
+        World.HomeModes().GameModesButtonClicked();
+        Engine.Run(30);
+        return Assert.IsType<GameModesScreen>(FirstScene.Current);
+    }
+
+    // The daily showdown card's play button.
+    static UnityEngine.UI.Button PlayButton(GameModesScreen modes) =>
+        modes.GetComponentInChildren<SoloSeriesPlayButton>(false).GetComponentInChildren<UnityEngine.UI.Button>(true);
+
     // The player taps a tile of each letter in turn, which moves it onto the rack.
     static void TapLetters(string word)
     {
@@ -44,7 +56,7 @@ public class DailyModesTests
     {
         SignedIn();
         int progress = DbhDataManager.instance.GetCurrentProgress();
-        new GameObject("dbh").AddComponent<DbhHomeScreenButton>().DailyBingoHuntButtonClicked();
+        GameModes().GetComponentInChildren<GameModeCardDBH>(false).PlayButtonClicked();
         Assert.True(Engine.RunUntil(() => FirstScene.Current is DbhGameboardScreen, 600));
         var game = DbhDataManager.instance.DbhSpGame;
         Assert.Equal("CHEERAT", (string)GameServerHost.Server.DailyBingoHuntGames[game.GameId]["Rack"]);
@@ -156,13 +168,11 @@ public class DailyModesTests
         GameEvents.RaiseOnTurnPlayed();
         int coins = Economy.Instance.TotalCoins;
 
-        new GameObject("modes").AddComponent<GameModesSection>().DailyShowdownButtonClicked();
-        Engine.Run(30);
-        Assert.IsType<SoloSeriesScreen>(FirstScene.Current);
+        var modes = GameModes();
         Assert.Equal(1, SoloSeriesManager.instance.GetActiveGameLevel());
         Assert.Equal(SoloSeriesPlayButtonType.Free, SoloSeriesUIController.instance.GetSoloSeriesPlayButtonType());
 
-        Object.FindObjectOfType<SoloSeriesPlayButton>().GetComponentInChildren<UnityEngine.UI.Button>(true).onClick.Invoke();
+        PlayButton(modes).onClick.Invoke();
         Engine.Run(120);
 
         string id = SoloSeriesManager.instance.GetActiveSoloMpGameId();
@@ -187,9 +197,7 @@ public class DailyModesTests
         Economy.Instance.AddCoins(RuntimeWrapper.SoloSeriesRuntime.rematchCoinCount, "test");
         Assert.Equal(SoloSeriesPlayButtonType.Paid, SoloSeriesUIController.instance.GetSoloSeriesPlayButtonType());
         coins = Economy.Instance.TotalCoins;
-        new GameObject("modes").AddComponent<GameModesSection>().DailyShowdownButtonClicked();
-        Engine.Run(30);
-        Object.FindObjectOfType<SoloSeriesPlayButton>().GetComponentInChildren<UnityEngine.UI.Button>(true).onClick.Invoke();
+        PlayButton(GameModes()).onClick.Invoke();
         Engine.Run(120);
         string replay = SoloSeriesManager.instance.GetActiveSoloMpGameId();
         Assert.NotEqual(id, replay);

@@ -117,7 +117,7 @@ public class HomePopupTests
         World.PastFtueGames();
         AwayFor(1);
         LetterBag.tileDrawScriptableObject = null;
-        new GameObject("_gameModesSection").AddComponent<GameModesSection>().QuickGameButtonClicked();
+        World.HomeModes().QuickGameButtonClicked();
         Engine.Run(60);
         var game = StateMachineManager.Instance.CurrentlyPlayedGame;
         for (int row = 0; row < game.GridData.Count && !game.GameOver; row++)

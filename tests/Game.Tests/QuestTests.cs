@@ -7,11 +7,12 @@ using Xunit;
 [Collection(StartedGame.Name)]
 public class QuestTests
 {
-    // The started game taken on as the Player's new player takes it on (the quest centre starts when the login
-    // flow completes) until the quest list is in, then home.
+    // The started game's new player leaves the tutorial as the Player's does (the quest centre starts when the login
+    // flow completes); once the quest list is in, home.
     static void Home()
     {
-        Assert.True(Engine.RunUntil(() => { NewPlayer.Act(); return QuestCenterController.instance.QuestList.Count > 0; }, 3000));
+        World.LeaveTutorial();
+        Assert.True(Engine.RunUntil(() => QuestCenterController.instance.QuestList.Count > 0, 3000));
         if (!(FirstScene.Current is HomeScreenV2))
             UIController.instance.ShowHomeScreen();
         Engine.Run(5);
@@ -65,7 +66,7 @@ public class QuestTests
             Assert.False(quests.IsDailyQuestUnlocked());
             PSUtil.TimeOffSet += 86400;
             Assert.True(quests.IsDailyQuestUnlocked());
-            new GameObject("_gameModesSection").AddComponent<GameModesSection>().QuickGameButtonClicked();
+            World.HomeModes().QuickGameButtonClicked();
             Assert.True(Engine.RunUntil(() => FirstScene.Current is GameboardScreen && quests.DailyQuestList.Count == 3, 300));
 
             Game.GameInstance.SetTotalSwapUsed();

@@ -25,19 +25,8 @@ public class RealOpponentTests
     // The other user's client sends a request to the server (plain form, as the dev server takes it); the reply.
     static JObject OpponentSends(string c, string a, JObject d) => World.OtherClientSends(c, a, d);
 
-    // A second user logs in on the server and is on the player's device as a profile (as a friend's card has it).
-    static ProfileData NewOpponent(string name)
-    {
-        string id = (string)OpponentSends("user", "login2", new JObject { ["name"] = name })["d"]["xid"];
-        return new ProfileData(id, "", name);
-    }
-
-    // The opponent's client has moved a game: it tells the player's realtime-database node, as UpdateOpponentData does.
-    static void NotifyPlayer(string gameId, long lastPlayed)
-    {
-        Firebase.Database.FirebaseDatabase.DefaultInstance.GetReference("mpGames/" + UserWrapper.Instance.SyncId + "/" + gameId)
-            .SetRawJsonValueAsync(new JObject { ["gi"] = gameId, ["lp"] = lastPlayed, ["mpv"] = 3, ["st"] = new JObject { [".sv"] = "timestamp" } }.ToString());
-    }
+    // A second user of the server (their login and saved game). Their sync id.
+    static string NewOpponent(string name) => World.OtherUser(name, "US");
 
     // The opponent accepts the player's challenge and plays a word on a row: its side of the game as the server
     // keeps it gets the move, and it sends the game as its update.
@@ -62,38 +51,39 @@ public class RealOpponentTests
         game["lp"] = now.ToString();
         game["lpb"] = (string)game["oid"];
         OpponentSends("mpGame", "updateGameV2", new JObject { ["MpGameObj"] = game.ToString(Formatting.None) });
-        NotifyPlayer(gameId, now);
+        World.NotifyPlayer(gameId, now);
     }
 
     static string Append(string list, string entry) => string.IsNullOrEmpty(list) ? entry : list + "[*]" + entry;
 
-    // The opponent challenges the player: its client starts a game it created (built here by the game's own class,
-    // seen from the player's side) and tells the player. The game's id on the server.
-    static string OpponentChallenges(ProfileData opponent)
+    // Home's friends tab (the add-friends experiment's screen).
+    static FriendsScreenV2 FriendsTab()
     {
-        string me = UserWrapper.Instance.SyncId;
-        long now = GameServer.Now();
-        var game = new MultiPlayerGame { GameId = opponent.RefId + "_" + me + "_nogid_" + now, IsPlayingAsOpponent = true,
-            LastPlayed = now, LastPlayedBy = opponent.RefId, CreatedBy = opponent.RefId };
-        game.CurrentPlayer = new MultiPlayerGame.PlayerMetaData(me, Game.GameInstance.Name, "") { GameStatus = States.PlayerTurnState };
-        game.OpponentPlayer = new MultiPlayerGame.PlayerMetaData(opponent.RefId, opponent.Name, "") { AcceptedGame = true, GameStatus = States.PlayerTurnState };
-        game.InitGridAndLetterBag(false);
-        var reply = OpponentSends("mpGame", "startV2", new JObject { ["MpGameObj"] = game.GetMultiPlayerGameObject().ToString() });
-        string id = (string)JObject.Parse((string)JToken.Parse("\"" + (string)reply["d"]["mpGame"] + "\""))["id"];
-        NotifyPlayer(id, now);
-        return id;
+        UIController.instance.ShowHomeScreen();
+        Engine.Run(10);
+        Object.FindObjectsOfType<BottomNavHud>().Single(b => b.gameObject.activeInHierarchy).FriendsButtonClicked();
+        Engine.Run(10);
+        return Assert.IsType<FriendsScreenV2>(FirstScene.Current);
     }
 
-    // The friend card's challenge button, as the friends screen's card calls it: the new game, on its board.
-    static MultiPlayerGame Challenge(ProfileData friend)
+    // The player adds the user as a friend; the friends tab asks the server for their profile, and shows their card
+    // when the player opens it again: its challenge button starts the new game, on its board.
+    static MultiPlayerGame Challenge(string friend)
     {
-        var panel = new GameObject("friendPanel").AddComponent<FriendPanelV2>();
-        typeof(FriendPanelV2).GetField("_friendDataModel", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(panel,
-            new FriendDataModel { ProfileData = friend, SyncId = friend.RefId, FriendType = FriendType.InGameFriend });
-        panel.ChallengeButtonClicked();
+        if (Experiments.Friends != 1)
+        {
+            GameServerHost.Server.ExperimentConfig += "add_friends:1:0:1:1:{0,1};";
+            ExperimentWrapper.Instance.SyncToServer("none", true);
+            Assert.True(Engine.RunUntil(() => Experiments.Friends == 1, 300));
+        }
+        FriendsDataManager.FriendsDataManagerInstance.AddFriend(friend);
+        FriendsTab();
+        var card = FriendsTab().GetComponentsInChildren<FriendPanelV2>().Single(p =>
+            ((FriendDataModel)typeof(FriendPanelV2).GetField("_friendDataModel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(p)).SyncId == friend);
+        card.ChallengeButtonClicked();
         Engine.Run(60);
         var game = StateMachineManager.Instance.CurrentlyPlayedGame;
-        Assert.Equal(friend.RefId, game.OpponentPlayer.PlayerId);
+        Assert.Equal(friend, game.OpponentPlayer.PlayerId);
         Assert.IsType<GameboardScreen>(FirstScene.Current);
         return game;
     }
@@ -125,7 +115,7 @@ public class RealOpponentTests
         string word = PlayFirstWord(game);
 
         // The server lists the game among the open games of both users, with the player's word in it.
-        foreach (string user in new[] { UserWrapper.Instance.SyncId, friend.RefId })
+        foreach (string user in new[] { UserWrapper.Instance.SyncId, friend })
         {
             var open = (string)OpponentSends("mpGame", "openGamesV2", new JObject { ["rid"] = user })["d"]["mpGames"];
             Assert.Single(JArray.Parse((string)JToken.Parse("\"" + open + "\"")), g => (string)g["id"] == game.GameId);
@@ -160,7 +150,7 @@ public class RealOpponentTests
     {
         SignedIn();
         var challenger = NewOpponent("Bo Chen");
-        string id = OpponentChallenges(challenger);
+        string id = World.OtherUserChallenges(challenger, "Bo Chen");
         Assert.True(Engine.RunUntil(() => MultiplayerGameDataManager.instance.GetMpgameFromOpenGamesList(id) != null, 600));
         var game = MultiplayerGameDataManager.instance.GetMpgameFromOpenGamesList(id);
         Assert.False(game.CurrentPlayer.AcceptedGame);
@@ -192,17 +182,25 @@ public class RealOpponentTests
         hud.NudgeButtonClicked();
         Engine.Run(10);
 
-        var nudge = Assert.Single(GameServerHost.Server.Nudges, n => ((string)n["nudgeData"]).Contains(friend.RefId));
+        var nudge = Assert.Single(GameServerHost.Server.Nudges, n => ((string)n["nudgeData"]).Contains(friend));
         Assert.Contains(game.GameId, (string)nudge["nudgeData"]);
     }
 
     // Waiting on the friend's turn, the board's next-game button opens the more-games popup; a best match tapped
     // there starts a game against that player on the board, which the server keeps. (The popup offers best matches
-    // when no game waits on the player: they play out those home started for them first, resigning each.)
+    // when no game waits on the player: they play out those home started for them first, resigning each, and come
+    // back to the friend's game.)
     [Fact]
     public void BestMatchFromTheBoardStartsAGameAgainstThem()
     {
         SignedIn();
+        var game = Challenge(NewOpponent("Ed Fox"));
+        PlayFirstWord(game);
+        // The move against a player who is not instant shows the popup by itself; closed, the board's bottom bar
+        // knows it gone.
+        Assert.IsType<GameboardMoreGamesPopup>(PSScreenManager.GetTopMostBaseScreen()).CloseMoreGamesPopup(false);
+        Engine.Run(30);
+        Assert.False(GameBoardBottomHudV2.Instance.isMoreGamesPopupShown);
         foreach (var waiting in MultiplayerGameDataManager.instance.GetYourMoveMpGamesList().ToList())
         {
             GameEvents.RaiseOnMultiplayerGameClicked(waiting);
@@ -211,13 +209,8 @@ public class RealOpponentTests
             waiting.Resign();
             Engine.Run(120);
         }
-        var game = Challenge(NewOpponent("Ed Fox"));
-        PlayFirstWord(game);
-        // The move against a player who is not instant shows the popup by itself; closed, the board's bottom bar
-        // knows it gone.
-        Assert.IsType<GameboardMoreGamesPopup>(PSScreenManager.GetTopMostBaseScreen()).CloseMoreGamesPopup(false);
-        Engine.Run(30);
-        Assert.False(GameBoardBottomHudV2.Instance.isMoreGamesPopupShown);
+        GameEvents.RaiseOnMultiplayerGameClicked(game);
+        Engine.Run(60);
 
         FirstScene.Current.GetComponentsInChildren<GameboardBottomHud>(true).Single().ExecuteMoreGamesButtonAction();
         Engine.Run(30);
@@ -255,8 +248,8 @@ public class RealOpponentTests
 
         var rematch = StateMachineManager.Instance.CurrentlyPlayedGame;
         Assert.NotEqual(game.GameId, rematch.GameId);
-        Assert.Equal(friend.RefId, rematch.OpponentPlayer.PlayerId);
+        Assert.Equal(friend, rematch.OpponentPlayer.PlayerId);
         Assert.False(rematch.Bot);
-        Assert.Contains(GameServerHost.Server.Games.Values, g => (string)g["oid"] == friend.RefId && (string)g["id"] == rematch.GameId);
+        Assert.Contains(GameServerHost.Server.Games.Values, g => (string)g["oid"] == friend && (string)g["id"] == rematch.GameId);
     }
 }

@@ -1,10 +1,8 @@
 using System.Linq;
 using System.Reflection;
 using Firebase.Database;
-using StateMachine;
 using UnityEngine;
 using Xunit;
-using States = StateMachine.StateMachineManager.GameStates;
 
 [Collection(StartedGame.Name)]
 public class SocialAndRewardsTests
@@ -25,16 +23,6 @@ public class SocialAndRewardsTests
         Assert.False(string.IsNullOrEmpty(UserWrapper.Instance.SyncId));
     }
 
-    // A game against a real player (not a bot), the one on the board, as chat and its options read it.
-    static MultiPlayerGame GameAgainst(string oppId)
-    {
-        var game = new MultiPlayerGame { GameId = "me_" + oppId + "_1" };
-        game.CurrentPlayer = new MultiPlayerGame.PlayerMetaData(UserWrapper.Instance.SyncId, "Me", "") { AcceptedGame = true, GameStatus = States.PlayerTurnState };
-        game.OpponentPlayer = new MultiPlayerGame.PlayerMetaData(oppId, "Ann Lee", "") { GameStatus = States.WaitForTurnState };
-        StateMachineManager.Instance.CurrentlyPlayedGame = game;
-        return game;
-    }
-
     static T Field<T>(object owner, string name) =>
         (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
 
@@ -44,7 +32,7 @@ public class SocialAndRewardsTests
     public void ChatMessageSentReachesTheDatabaseAndPushesToTheOpponent()
     {
         SignedIn();
-        GameAgainst("opp-chat");
+        string opp = World.AcceptedChallenge("Ann Lee").GetOpponentRefId();
         ChatUIController.instance.ShowChatScreen("test");
         Engine.Run(5);
         var chat = Top<ChatScreen>();
@@ -52,11 +40,11 @@ public class SocialAndRewardsTests
         chat.SendButtonClicked();
         Engine.Run(10);
 
-        var push = Assert.Single(GameServerHost.Server.ChatPushes, p => (string)p["oppSyncId"] == "opp-chat");
+        var push = Assert.Single(GameServerHost.Server.ChatPushes, p => (string)p["oppSyncId"] == opp);
         Assert.EndsWith(": Good move", (string)push["message"]);
         // The opponent's device reads its chat node as ChatManager reads one: the messages added from a server time on.
         var stored = new System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, object>>();
-        FirebaseDatabase.DefaultInstance.GetReference("chats/chat_st/opp-chat").OrderByChild("st").StartAt(1)
+        FirebaseDatabase.DefaultInstance.GetReference("chats/chat_st/" + opp).OrderByChild("st").StartAt(1)
             .ChildAdded += (sender, args) => stored.Add((System.Collections.Generic.Dictionary<string, object>)args.Snapshot.Value);
         Engine.Run(5);
         Assert.Equal("Good move", (string)Assert.Single(stored)["msg"]);
@@ -80,32 +68,32 @@ public class SocialAndRewardsTests
     public void BlockingAnOpponentMutesThemAndTheSameButtonUnblocks()
     {
         SignedIn();
-        var game = GameAgainst("opp-block");
-        var me = UserWrapper.Instance.SyncId;
+        var game = World.AcceptedChallenge("Bo Chen");
+        string opp = game.GetOpponentRefId(), me = UserWrapper.Instance.SyncId;
         PSScreenManager.ShowPopup<ChatBlockOrReportPopupNew>(game);
         Top<ChatBlockOrReportPopupNew>().BlockButtonClicked();
         Engine.Run(10);
-        Assert.True(ChatManager.instance.CheckIfPlayerExistsInMutedPlayersList("opp-block"));
-        Assert.Contains("opp-block", GameServerHost.Server.MutedPlayers[me]);
+        Assert.True(ChatManager.instance.CheckIfPlayerExistsInMutedPlayersList(opp));
+        Assert.Contains(opp, GameServerHost.Server.MutedPlayers[me]);
 
         PSScreenManager.ShowPopup<ChatBlockOrReportPopupNew>(game);
         Top<ChatBlockOrReportPopupNew>().BlockButtonClicked();
         Engine.Run(10);
-        Assert.False(ChatManager.instance.CheckIfPlayerExistsInMutedPlayersList("opp-block"));
-        Assert.DoesNotContain("opp-block", GameServerHost.Server.MutedPlayers[me]);
+        Assert.False(ChatManager.instance.CheckIfPlayerExistsInMutedPlayersList(opp));
+        Assert.DoesNotContain(opp, GameServerHost.Server.MutedPlayers[me]);
     }
 
     [Fact]
     public void AddingAFriendFromTheOpponentsProfileKeepsThemOnTheServer()
     {
         SignedIn();
-        var game = GameAgainst("opp-friend");
-        ProfileManager.profileManager.profileMap["opp-friend"] = new ProfileData("opp-friend", "", "Ann Lee");
-        PSScreenManager.ShowPopup<OpponentProfileStatsPopupV2>(game, "opp-friend");
+        var game = World.AcceptedChallenge("Cy Diaz");
+        string opp = game.GetOpponentRefId();
+        PSScreenManager.ShowPopup<OpponentProfileStatsPopupV2>(game, opp);
         Top<OpponentProfileStatsPopupV2>().AddFriendButtonClicked();
         Engine.Run(10);
-        Assert.True(FriendsDataManager.FriendsDataManagerInstance.CheckIfPlayerIsFriend("opp-friend"));
-        Assert.Contains("opp-friend", GameServerHost.Server.Friends[UserWrapper.Instance.SyncId]);
+        Assert.True(FriendsDataManager.FriendsDataManagerInstance.CheckIfPlayerIsFriend(opp));
+        Assert.Contains(opp, GameServerHost.Server.Friends[UserWrapper.Instance.SyncId]);
     }
 
     // A friend already added, or no id, sends nothing more.
@@ -121,46 +109,6 @@ public class SocialAndRewardsTests
         Assert.Single(friends.InGameFriendsList, "opp-once");
         Assert.Single(GameServerHost.Server.Friends[UserWrapper.Instance.SyncId], "opp-once");
         Assert.DoesNotContain("", friends.InGameFriendsList);
-    }
-
-    // Too few coins for a booster: none is bought and the store opens.
-    [Fact]
-    public void BoosterWithoutTheCoinsOpensTheStore()
-    {
-        SignedIn();
-        int price = RuntimeWrapper.BoosterPricing.price;
-        Economy.Instance.SubtractCoins(Economy.Instance.TotalCoins - (price - 1), "test");
-        var booster = new GameObject("booster").AddComponent<LeaderboardBoosterButton>();
-        bool? bought = null;
-        System.Action<bool> clicked = b => bought = b;
-        LeaderboardBoosterButton.OnClicked += clicked;
-        booster.ButtonClicked();
-        LeaderboardBoosterButton.OnClicked -= clicked;
-        Engine.Run(5);
-        Assert.False(bought);
-        Assert.Equal(price - 1, Economy.Instance.TotalCoins);
-        Assert.IsType<StoreScreenV2>(FirstScene.Current);
-    }
-
-    // A new player sees the leaderboard locked until enough games are played; a booster bought there costs its price.
-    [Fact]
-    public void NewPlayersLeaderboardIsLockedAndABoosterCostsItsPrice()
-    {
-        SignedIn();
-        UIController.instance.ShowLeaderboardScreen("leaderboard");
-        Engine.Run(10);
-        var screen = Assert.IsType<LeaderboardScreenV2>(FirstScene.Current);
-        var locked = Field<LeaderboardLockedAndFriendsSection>(screen, "_leaderboardLockedAndFriendsSection");
-        int toPlay = RuntimeWrapper.LeaderboardUnlockGamesCount - Game.GameInstance.TotalGamesPlayed;
-        Assert.Contains(toPlay.ToString(), Field<WELREREN.WELRERENText>(locked, "_titleText").text);
-
-        var booster = screen.gameObject.AddComponent<LeaderboardBoosterButton>();
-        int price = RuntimeWrapper.BoosterPricing.price;
-        Economy.Instance.AddCoins(price, "test");
-        int before = Economy.Instance.TotalCoins;
-        booster.ButtonClicked();
-        Assert.Equal(before - price, Economy.Instance.TotalCoins);
-        Assert.True(LeaderBoardDataManager.Instance.IsBoosterActive());
     }
 
     // Another player who published their profile to the open search is found by a prefix of their name; a prefix

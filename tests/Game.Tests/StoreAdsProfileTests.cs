@@ -239,7 +239,7 @@ public class StoreAdsProfileTests
             if (game != null)
                 GameEvents.RaiseOnMultiplayerGameClicked(game);
             else
-                new GameObject("_gameModesSection").AddComponent<GameModesSection>().QuickGameButtonClicked();
+                World.HomeModes().QuickGameButtonClicked();
             Engine.Run(60);
             Assert.IsAssignableFrom<BaseGameboardScreen>(Top);
             Assert.True(GamesAdsManager.CanShowInterstitialAdOnGameboard());

@@ -1,9 +1,11 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using StateMachine;
 using UnityEngine;
 using UnityEngine.Networking;
 using Xunit;
@@ -105,6 +107,52 @@ public static class World
         return id;
     }
 
+    // Another user's client has moved a game: it tells the player's realtime-database node, as UpdateOpponentData does.
+    public static void NotifyPlayer(string gameId, long lastPlayed)
+    {
+        Firebase.Database.FirebaseDatabase.DefaultInstance.GetReference("mpGames/" + UserWrapper.Instance.SyncId + "/" + gameId)
+            .SetRawJsonValueAsync(new JObject { ["gi"] = gameId, ["lp"] = lastPlayed, ["mpv"] = 3, ["st"] = new JObject { [".sv"] = "timestamp" } }.ToString());
+    }
+
+    // Another user (their sync id and name) challenges the player: their client starts a game it created (built here
+    // by the game's own class, seen from the player's side) and tells the player. The game's id on the server.
+    public static string OtherUserChallenges(string other, string name)
+    {
+        string me = UserWrapper.Instance.SyncId;
+        long now = GameServer.Now();
+        var game = new MultiPlayerGame { GameId = other + "_" + me + "_nogid_" + now, IsPlayingAsOpponent = true,
+            LastPlayed = now, LastPlayedBy = other, CreatedBy = other };
+        game.CurrentPlayer = new MultiPlayerGame.PlayerMetaData(me, Game.GameInstance.Name, "") { GameStatus = StateMachineManager.GameStates.PlayerTurnState };
+        game.OpponentPlayer = new MultiPlayerGame.PlayerMetaData(other, name, "") { AcceptedGame = true, GameStatus = StateMachineManager.GameStates.PlayerTurnState };
+        game.InitGridAndLetterBag(false);
+        var reply = OtherClientSends("mpGame", "startV2", new JObject { ["MpGameObj"] = game.GetMultiPlayerGameObject().ToString() });
+        string id = (string)JObject.Parse((string)JToken.Parse("\"" + (string)reply["d"]["mpGame"] + "\""))["id"];
+        NotifyPlayer(id, now);
+        return id;
+    }
+
+    // A new user of the server challenges the player, who accepts from the challenge's card at home: the game, on its
+    // board.
+    public static MultiPlayerGame AcceptedChallenge(string name)
+    {
+        string id = OtherUserChallenges(OtherUser(name, "US"), name);
+        Assert.True(Engine.RunUntil(() => MultiplayerGameDataManager.instance.GetMpgameFromOpenGamesList(id) != null, 600));
+        UIController.instance.ShowHomeScreen();
+        Engine.Run(30);
+        FirstScene.Current.GetComponentsInChildren<AcceptDeclinePanelV2>().Single(p => p.MpGame.GameId == id).OnPanelButtonClicked();
+        Engine.Run(60);
+        Assert.IsType<GameboardScreen>(FirstScene.Current);
+        return StateMachineManager.Instance.CurrentlyPlayedGame;
+    }
+
+    // The player goes home; the game modes section home shows (its quick game and game modes buttons).
+    public static GameModesSection HomeModes()
+    {
+        UIController.instance.ShowHomeScreen();
+        Engine.Run(10);
+        return Assert.IsType<HomeScreenV2>(FirstScene.Current).GetComponentInChildren<GameModesSection>(false);
+    }
+
     // A quick game as the home screen's quick game button (GameModesSection) starts it.
     public static MultiPlayerGame QuickGame()
     {
@@ -112,7 +160,7 @@ public static class World
         PastFtueGames();
         // The letter bag draws from the started game's own tile data, not from one a rules test put in the static.
         LetterBag.tileDrawScriptableObject = null;
-        new GameObject("_gameModesSection").AddComponent<GameModesSection>().QuickGameButtonClicked();
+        HomeModes().QuickGameButtonClicked();
         Engine.Run(60);
         return StateMachine.StateMachineManager.Instance.CurrentlyPlayedGame;
     }
