@@ -72,7 +72,12 @@ public class AdsAndStoreTests
             UIController.instance.ShowHomeScreen();
             Engine.Run(60);
         }
-        Assert.IsType<LeaderBoardFTUEPopupV2>(PSScreenManager.GetTopMostBaseScreen()).CloseButtonClicked();
+        var ftue = Assert.IsType<LeaderBoardFTUEPopupV2>(PSScreenManager.GetTopMostBaseScreen());
+        for (int page = 0; page < 3; page++)
+        {
+            ftue.NextButtonClicked();
+            Engine.Run(30);
+        }
         Assert.True(data.IsLeaderBoardActive());
 
         Object.FindObjectOfType<BottomNavHud>(true).LeaderboardButtonClicked();
