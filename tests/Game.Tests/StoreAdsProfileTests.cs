@@ -348,10 +348,9 @@ public class StoreAdsProfileTests
         Assert.False(PSPrivacyHelper.Instance.BlockGameplay());
     }
 
-    // Profile: the header's picture opens the profile; its edit button opens the profile popup (EditProfilePopupV3 for
-    // players in the server's pop_up_ui experiment), and a new name saved there reaches the server's save.
-    [Fact]
-    public void ProfileEditSavesTheNewNameToTheServer()
+    // The header's picture opens the profile; its edit button opens the profile popup (EditProfilePopupV3 for
+    // players in the server's pop_up_ui experiment, added to the shipped ones for the player's act).
+    static void OnProfilePopup(System.Action<EditProfilePopupV3> act)
     {
         string shipped = GameServerHost.Server.ExperimentConfig;
         RunExperiments(shipped + ";pop_up_ui:1:9:1:1:{0,1}");
@@ -362,13 +361,7 @@ public class StoreAdsProfileTests
             Engine.Run(30);
             Assert.IsType<ProfileScreen>(Top).EditProfileClicked();
             Engine.Run(30);
-            var popup = Assert.IsType<EditProfilePopupV3>(Top);
-            Field<WELREREN.WELRERENInputField>(popup, "inputField").text = "Robin";
-            popup.OnInputValueChanged();
-            popup.UpdateProfileButtonClicked();
-            Assert.Equal("Robin", Game.GameInstance.Name);
-            string syncId = UserWrapper.Instance.SyncId;
-            Assert.True(Engine.RunUntil(() => GameServerHost.Server.GameSaves.TryGetValue(syncId, out var save) && (string)save["nm"] == "Robin", 300));
+            act(Assert.IsType<EditProfilePopupV3>(Top));
         }
         finally
         {
@@ -377,31 +370,27 @@ public class StoreAdsProfileTests
         }
     }
 
+    // Profile: a new name saved in the profile popup reaches the server's save.
+    [Fact]
+    public void ProfileEditSavesTheNewNameToTheServer() => OnProfilePopup(popup =>
+    {
+        Field<WELREREN.WELRERENInputField>(popup, "inputField").text = "Robin";
+        popup.OnInputValueChanged();
+        popup.UpdateProfileButtonClicked();
+        Assert.Equal("Robin", Game.GameInstance.Name);
+        string syncId = UserWrapper.Instance.SyncId;
+        Assert.True(Engine.RunUntil(() => GameServerHost.Server.GameSaves.TryGetValue(syncId, out var save) && (string)save["nm"] == "Robin", 300));
+    });
+
     // A cancelled Apple sign-in from the profile popup takes the loading screen down: the popup is on top again,
     // with the login error toaster.
     [Fact]
-    public void CancelledAppleSignInReturnsToTheProfilePopup()
+    public void CancelledAppleSignInReturnsToTheProfilePopup() => OnProfilePopup(popup =>
     {
-        string shipped = GameServerHost.Server.ExperimentConfig;
-        RunExperiments(shipped + ";pop_up_ui:1:9:1:1:{0,1}");
-        try
-        {
-            ShowHome();
-            Object.FindObjectOfType<TopNavHud>(true).ProfilePictureClicked();
-            Engine.Run(30);
-            Assert.IsType<ProfileScreen>(Top).EditProfileClicked();
-            Engine.Run(30);
-            var popup = Assert.IsType<EditProfilePopupV3>(Top);
-            popup.AppleLogin();
-            Assert.IsType<LoadingScreen>(Top);
-            Engine.Run(30);
-            Assert.Same(popup, Top);
-            Assert.Equal("Login Error! Please Try Again.", ToasterV2.instance.toasterText.text);
-        }
-        finally
-        {
-            RunExperiments(shipped);
-            ShowHome();
-        }
-    }
+        popup.AppleLogin();
+        Assert.IsType<LoadingScreen>(Top);
+        Engine.Run(30);
+        Assert.Same(popup, Top);
+        Assert.Equal("Login Error! Please Try Again.", ToasterV2.instance.toasterText.text);
+    });
 }
