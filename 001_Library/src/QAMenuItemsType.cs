@@ -3,6 +3,5 @@
 /// </summary>
 public enum QAMenuItemsType
 {
-    BestMatch,
-    Game
+    BestMatch
 }

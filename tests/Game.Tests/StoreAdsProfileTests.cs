@@ -286,22 +286,18 @@ public class StoreAdsProfileTests
         ClosePopup();
     }
 
-    // QA menu: the debug console's menu opens the QA dashboard; its game menu lists the saved game data, and a coins
-    // value entered on the coins row and confirmed sets the wallet and reaches the server's save.
+    // QA menu: the debug console's menu opens the QA dashboard; its best-match menu lists the matchmaking candidates.
     [Fact]
-    public void DebugMenuOpensTheQaDashboardWhoseCoinsRowSetsTheWallet()
+    public void DebugMenuOpensTheQaDashboardWhoseBestMatchMenuListsTheCandidates()
     {
         IngameDebugConsole.DebugLogManager.ClickDebugMenu();
         Engine.Run(10);
         var dashboard = Assert.IsType<QADashBoard>(Top);
-        dashboard.MenuItems.Single(m => m.type == QAMenuItemsType.Game).SubMenuEntry.onClick.Invoke();
+        dashboard.MenuItems.Single(m => m.type == QAMenuItemsType.BestMatch).SubMenuEntry.onClick.Invoke();
         Engine.Run(10);
-        var coinsRow = dashboard.GetComponentsInChildren<DebugGamePanel>().Single(p => p.GetComponentsInChildren<TMPro.TMP_Text>().Any(t => t.text == Economy.COINS));
-        coinsRow.InputField.text = "1234";
-        coinsRow.Action.onClick.Invoke();
-        Assert.Equal(1234, Economy.Instance.TotalCoins);
-        string syncId = UserWrapper.Instance.SyncId;
-        Assert.True(Engine.RunUntil(() => GameServerHost.Server.GameSaves.TryGetValue(syncId, out var save) && (string)save[Economy.COINS] == "1234", 300));
+        var matches = RandomPlayersDataManager.instance.GetLocalBestMatchList();
+        Assert.NotEmpty(matches);
+        Assert.Equal(matches.Select(p => p.Name).OrderBy(n => n), dashboard.GetComponentsInChildren<DebugBestMatchPanel>().Select(p => Field<WELREREN.WELRERENText>(p, "Name").text).OrderBy(n => n));
         ClosePopup();
     }
 
