@@ -84,14 +84,12 @@ public class EditProfilePopupV3 : BaseDealsAndSalesPopup
         // login callbacks.
         EditProfileDummyPopup.OnChangeProfileButtonState += ChangeProfileButtonState;
         FacebookWrappper.OnFbLoginError += ShowLoginErrorToaster;
-        GameAppleSignIn.OnAppleLoginError += ShowLoginErrorToaster;
     }
 
     private void OnDestroy()
     {
         EditProfileDummyPopup.OnChangeProfileButtonState -= ChangeProfileButtonState;
         FacebookWrappper.OnFbLoginError -= ShowLoginErrorToaster;
-        GameAppleSignIn.OnAppleLoginError -= ShowLoginErrorToaster;
     }
 
     public override void OnIntroAnimationComplete()

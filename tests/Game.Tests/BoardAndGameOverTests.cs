@@ -129,8 +129,9 @@ public class BoardAndGameOverTests
         Assert.Equal(1, asked);
     }
 
-    // With interstitials on (the shipped interstitial_ads experiment) for a player past the turns that unlock
-    // them, a word played on the board runs the play-turn sequence, which shows an interstitial over the board.
+    // With interstitials on (the interstitial_ads experiment the server stand-in chooses) for a player past the
+    // turns that unlock them, a word played on the board runs the play-turn sequence, which shows an interstitial
+    // over the board; right after it the turn and time cooldown holds the next one back.
     [Fact]
     public void PlayedWordShowsAnInterstitialOnceAdsAllowIt()
     {
@@ -140,6 +141,7 @@ public class BoardAndGameOverTests
         int shown = GamesAdsManager.instance.InterstitialShownToday;
         PlayOnBoard(game, WordFrom(game.CurrentPlayer.Rack, 3), 0);
         Assert.Equal(shown + 1, GamesAdsManager.instance.InterstitialShownToday);
+        Assert.False(GamesAdsManager.CanShowInterstitialAdOnGameboard());
     }
 
     // Game over's review board leaves the finished board in view with its words; its new match starts

@@ -6,7 +6,7 @@ public class DailyLoginTests
 {
     static bool s_signedIn;
 
-    // Signed in as the Player's new player (see SocialAndRewardsTests), home shown; the server's shipped experiments
+    // Signed in as the Player's new player (see SocialAndRewardsTests), home shown; the server stand-in's experiments
     // run the daily bonus with its V2 popup, and the events start as they do after a turn.
     static void SignedInWithDailyBonus()
     {

@@ -13,7 +13,7 @@ public class LeaderboardRewardTests
     // A week of the new leaderboard (lb_mech variant 2): the new player first sees it locked, with its top rewards;
     // then, unlocked by games won, plays a quick game from the home prompt, is allocated by the server and goes
     // through the three-page FTUE popup; three rivals (other users of the server) in the same bucket come in with the next
-    // refresh, one of them ahead of the player.
+    // refresh, one of them ahead of the player. The player's own row sells a booster.
     // On the week's rewards day, home shows the results popup with the rank-2 reward paid; its claim closes it,
     // and nothing is paid again.
     [Fact]
@@ -74,6 +74,22 @@ public class LeaderboardRewardTests
         Assert.True(Engine.RunUntil(() => data.LeaderBoardRealPlayers.Count == 3 && rivals.All(ProfileManager.profileManager.CheckIfProfileExists), 12000));
         Assert.Equal(150, data.LeaderBoardRealPlayers[rivals[2]]);
         Assert.Equal(2, data.GetPlayerPosInCurrentLeaderboard());
+
+        // The booster on the player's own row: with too few coins none is bought and the store opens; with the
+        // coins it costs its price.
+        Object.FindObjectOfType<BottomNavHud>(true).LeaderboardButtonClicked();
+        Engine.Run(30);
+        var row = FirstScene.Current.GetComponentsInChildren<LeaderboardPanelV3>().First(p => (bool)typeof(LeaderboardPanelV3).GetField("_isSelfPanel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(p));
+        int price = RuntimeWrapper.NewLeaderboardBoosterPricing.boosterPricingMap[1].price;
+        Economy.Instance.SubtractCoins(Economy.Instance.TotalCoins - (price - 1), "test");
+        row.BoosterButtonClicked();
+        Engine.Run(5);
+        Assert.False(data.IsBoosterActive());
+        Assert.IsType<StoreScreenV2>(FirstScene.Current);
+        Economy.Instance.AddCoins(1, "test");
+        row.BoosterButtonClicked();
+        Assert.Equal(0, Economy.Instance.TotalCoins);
+        Assert.True(data.IsBoosterActive());
 
         PSUtil.TimeOffSet += lb.GetLeaderboardActivePeriodEndTime() + 60 - PSUtil.GetCurrentTimestamp();
         Assert.True(Engine.RunUntil(() => lb.LeaderBoardStatus == LbStates.LeaderBoardRewardState, 4000));

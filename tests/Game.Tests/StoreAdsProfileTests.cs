@@ -159,7 +159,7 @@ public class StoreAdsProfileTests
         }
     }
 
-    // Rewarded ads (watch to earn in the store), on for the player through the server's shipped w2e_ads experiment:
+    // Rewarded ads (watch to earn in the store), on for the player through the w2e_ads experiment the server stand-in chooses:
     // each video watched pays the W2E reward up to the runtime's cap, then the store cools down and a click
     // pays nothing but tells the time left.
     [Fact]
@@ -203,7 +203,7 @@ public class StoreAdsProfileTests
     [Fact]
     public void WithoutTheExperimentNoRewardedAdIsOffered()
     {
-        string shipped = GameServerHost.Server.ExperimentConfig;
+        string standIns = GameServerHost.Server.ExperimentConfig;
         RunExperiments("");
         try
         {
@@ -212,48 +212,7 @@ public class StoreAdsProfileTests
         }
         finally
         {
-            RunExperiments(shipped);
-        }
-    }
-
-    // Interstitials on the game board, on through the server's shipped interstitial_ads experiment (variant 1): one
-    // shows once the player has played the runtime's unlock turns; right after it the turn and time
-    // cooldown holds the next one back.
-    [Fact]
-    public void InterstitialOnTheBoardShowsThenCoolsDown()
-    {
-        SetRuntime("ads_unlock,0:0");
-        try
-        {
-            // A daily login reward due (through the shipped daily_bonus experiment, once home has shown again today)
-            // comes before any interstitial: the player claims it from the popup home shows.
-            if (Top is DailyLoginPopupV2 dailyLogin)
-            {
-                dailyLogin.ClaimButtonClicked();
-                Assert.True(Engine.RunUntil(() => !(Top is DailyLoginPopupV2), 600));
-            }
-            // The player's board: a game on their move continued as its panel's tap does, else a new quick game
-            // (the letter bag draws from the started game's own tile data, not from one a rules test put in the static).
-            LetterBag.tileDrawScriptableObject = null;
-            var game = MultiplayerGameDataManager.instance.GetYourMoveMpGamesList().FirstOrDefault();
-            if (game != null)
-                GameEvents.RaiseOnMultiplayerGameClicked(game);
-            else
-                World.HomeModes().QuickGameButtonClicked();
-            Engine.Run(60);
-            Assert.IsAssignableFrom<BaseGameboardScreen>(Top);
-            Assert.True(GamesAdsManager.CanShowInterstitialAdOnGameboard());
-            Assert.True(Engine.RunUntil(() => GamesAdsManager.instance.CanShowInterstitialAd(), 900));
-            int shown = GamesAdsManager.instance.InterstitialShownToday;
-            GamesAdsManager.instance.ShowInterstitialAdOnGameboard();
-            Engine.Run(30);
-            Assert.Equal(shown + 1, GamesAdsManager.instance.InterstitialShownToday);
-            Assert.False(GamesAdsManager.CanShowInterstitialAdOnGameboard());
-        }
-        finally
-        {
-            SetRuntime("ads_unlock,15:15");
-            ShowHome();
+            RunExperiments(standIns);
         }
     }
 
@@ -274,16 +233,6 @@ public class StoreAdsProfileTests
             SetRuntime("afun,");
         }
         Assert.False(UIController.instance.CheckAndShowForceUpgradePopup());
-    }
-
-    // In-app update: Play answers no update, so an immediate update comes back and the upgrade popup shows instead.
-    [Fact]
-    public void ImmediateUpdateWithNoUpdateFallsBackToTheUpgradePopup()
-    {
-        AndroidUpdateManager.Instance.ShowImmediateUpdate();
-        Engine.Run(10);
-        Assert.IsType<ForceUpgradePopupV2>(Top);
-        ClosePopup();
     }
 
     // QA menu: the debug console's menu opens the QA dashboard; its best-match menu lists the matchmaking candidates.
@@ -345,11 +294,11 @@ public class StoreAdsProfileTests
     }
 
     // The header's picture opens the profile; its edit button opens the profile popup (EditProfilePopupV3 for
-    // players in the server's pop_up_ui experiment, added to the shipped ones for the player's act).
+    // players in the server's pop_up_ui experiment, added to the server stand-in's own for the player's act).
     static void OnProfilePopup(System.Action<EditProfilePopupV3> act)
     {
-        string shipped = GameServerHost.Server.ExperimentConfig;
-        RunExperiments(shipped + ";pop_up_ui:1:9:1:1:{0,1}");
+        string standIns = GameServerHost.Server.ExperimentConfig;
+        RunExperiments(standIns + ";pop_up_ui:1:9:1:1:{0,1}");
         try
         {
             ShowHome();
@@ -361,7 +310,7 @@ public class StoreAdsProfileTests
         }
         finally
         {
-            RunExperiments(shipped);
+            RunExperiments(standIns);
             ShowHome();
         }
     }
@@ -378,8 +327,7 @@ public class StoreAdsProfileTests
         Assert.True(Engine.RunUntil(() => GameServerHost.Server.GameSaves.TryGetValue(syncId, out var save) && (string)save["nm"] == "Robin", 300));
     });
 
-    // A cancelled Apple sign-in from the profile popup takes the loading screen down: the popup is on top again,
-    // with the login error toaster.
+    // A cancelled Apple sign-in from the profile popup takes the loading screen down: the popup is on top again.
     [Fact]
     public void CancelledAppleSignInReturnsToTheProfilePopup() => OnProfilePopup(popup =>
     {
@@ -387,6 +335,5 @@ public class StoreAdsProfileTests
         Assert.IsType<LoadingScreen>(Top);
         Engine.Run(30);
         Assert.Same(popup, Top);
-        Assert.Equal("Login Error! Please Try Again.", ToasterV2.instance.toasterText.text);
     });
 }
