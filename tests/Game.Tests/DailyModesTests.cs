@@ -157,7 +157,8 @@ public class DailyModesTests
     // the series' active game, and costs no coins. Resigning it loses the level: the level stays the one
     // to play, the loss is counted, and the next play of the day is no longer free. Past the game over
     // screen, a player with the rematch's coins (one with fewer is offered a rewarded video, as the server
-    // stand-in's w2e_ads experiment allows) gets the paid play: it takes its price once and starts the level's game again.
+    // stand-in's w2e_ads experiment allows) gets the paid play: it takes its price once and starts the level's
+    // game again.
     [Fact]
     public void SoloSeriesFreePlayStartsTheFirstLevelAndALossKeepsItForAPaidReplay()
     {

@@ -79,7 +79,8 @@ public class LeaderboardRewardTests
         // coins it costs its price.
         Object.FindObjectOfType<BottomNavHud>(true).LeaderboardButtonClicked();
         Engine.Run(30);
-        var row = FirstScene.Current.GetComponentsInChildren<LeaderboardPanelV3>().First(p => (bool)typeof(LeaderboardPanelV3).GetField("_isSelfPanel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(p));
+        var self = typeof(LeaderboardPanelV3).GetField("_isSelfPanel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+        var row = FirstScene.Current.GetComponentsInChildren<LeaderboardPanelV3>().First(p => (bool)self.GetValue(p));
         int price = RuntimeWrapper.NewLeaderboardBoosterPricing.boosterPricingMap[1].price;
         Economy.Instance.SubtractCoins(Economy.Instance.TotalCoins - (price - 1), "test");
         row.BoosterButtonClicked();

@@ -159,7 +159,7 @@ public class StoreAdsProfileTests
         }
     }
 
-    // Rewarded ads (watch to earn in the store), on for the player through the w2e_ads experiment the server stand-in chooses:
+    // Rewarded ads (watch to earn in the store), on for the player through the server stand-in's w2e_ads experiment:
     // each video watched pays the W2E reward up to the runtime's cap, then the store cools down and a click
     // pays nothing but tells the time left.
     [Fact]
@@ -246,7 +246,8 @@ public class StoreAdsProfileTests
         Engine.Run(10);
         var matches = RandomPlayersDataManager.instance.GetLocalBestMatchList();
         Assert.NotEmpty(matches);
-        Assert.Equal(matches.Select(p => p.Name).OrderBy(n => n), dashboard.GetComponentsInChildren<DebugBestMatchPanel>().Select(p => Field<WELREREN.WELRERENText>(p, "Name").text).OrderBy(n => n));
+        var rows = dashboard.GetComponentsInChildren<DebugBestMatchPanel>().Select(p => Field<WELREREN.WELRERENText>(p, "Name").text);
+        Assert.Equal(matches.Select(p => p.Name).OrderBy(n => n), rows.OrderBy(n => n));
         ClosePopup();
     }
 
