@@ -40,23 +40,33 @@ public class BotGameTests
         Assert.True(GameServerHost.Server.Games.ContainsKey(game.GameId));
     }
 
-    // A word from the rack on the first row is scored by the row rule, saved to the server, and the bot answers with its own move.
+    // Words from the rack played on the board's free rows, each tapped as soon as a tap lands, so the next one
+    // while the bot's word still flies in: each is scored by the row rule for its round (as its score slot shows
+    // it) and saved to the server, the bot answers each, and the board's rack and the rounds stay in step with
+    // the game's.
     [Fact]
-    public void PlayedWordIsScoredSavedAndTheBotReplies()
+    public void PlayedWordsAreScoredSavedAndTheBotRepliesToEach()
     {
         var game = World.QuickGame();
-        string word = WordFrom(game.CurrentPlayer.Rack, 3);
-        int expected = game.CalculateRowScore(word, 0, Player.PLAYER);
-        game.SyncLastPlayedMove(Player.PLAYER, MultiPlayerGame.MoveType.PLAY, word, 0);
-        game.PlayTurn();
+        for (int n = 1; n <= 4; n++)
+        {
+            string word = World.NextWord(game, out int row);
+            int expected = game.CalculateRowScore(word, row, Player.PLAYER, toShow: true);
+            World.PlayOnBoard(word, row);
 
-        Assert.True(BotReplied(game, 1));
-        Assert.Equal(expected.ToString(), game.CurrentPlayer.playerScores[0]);
-        Assert.True(expected > 0);
+            Assert.True(BotReplied(game, n));
+            // The bot's word flies in; the player goes for the next word meanwhile.
+            Assert.True(Engine.RunUntil(() => ((GameboardScreen)FirstScene.Current).IsWordFormedAnimationInProgress(), 60));
+            Assert.Equal(expected.ToString(), game.CurrentPlayer.playerScores[row]);
+            Assert.True(expected > 0);
+            Assert.True(Engine.RunUntil(() => (string)SavedPlayer(game)["lwp"] == word, 60));
+        }
+        Assert.True(Engine.RunUntil(() => !UIController.instance.IsEventSystemDisabled() && !ActionSequenceManager.Instance.IsAnySequenceInPlay(), 600));
         Engine.Run(30);
-        Assert.Equal(word, (string)SavedPlayer(game)["lwp"]);
         // Back on the player's turn, the board's rack is dealt again from the refilled rack.
         Assert.Equal(game.CurrentPlayer.Rack.OrderBy(c => c), RackOnBoard().OrderBy(c => c));
+        Assert.Equal(new[] { 4, 4, 4 }, new[] { game.CurrentPlayer.LastPlayedMove.PlayerRoundNo, game.OpponentPlayer.LastPlayedMove.PlayerRoundNo, game.RoundNo });
+        Assert.Equal("4", (string)SavedPlayer(game)["prn"]);
     }
 
     // A skipped turn (after a first move) counts as the player's round without a word, and the bot plays on.

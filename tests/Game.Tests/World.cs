@@ -145,6 +145,36 @@ public static class World
         return StateMachineManager.Instance.CurrentlyPlayedGame;
     }
 
+    // A player's tap: it lands once input is on (the event system enabled); taps before that are lost.
+    public static void Tap(Action handler)
+    {
+        Assert.True(Engine.RunUntil(() => !UIController.instance.IsEventSystemDisabled(), 600));
+        handler();
+    }
+
+    // A word the player's rack makes for the first free row of the game's board that one fits; its row.
+    public static string NextWord(MultiPlayerGame game, out int row)
+    {
+        string rack = game.CurrentPlayer.Rack, word = null;
+        row = Enumerable.Range(0, game.GridData.Count).First(r => !game.CurrentPlayer.playerMoves.ContainsKey(r)
+            && (word = WordListManager.ScoreDictMap.Keys.FirstOrDefault(w => w.Length == game.GetSlotsForRow(r) && WordListManager.CheckIfWordPlayable(w)
+                && w.ToUpper().GroupBy(c => c).All(g => rack.Count(x => x == g.Key) >= g.Count()))) != null);
+        return word.ToUpper();
+    }
+
+    // On the board, the player taps the word's letters on the rack, then the row's score slot, each as soon as a tap lands.
+    public static void PlayOnBoard(string word, int row)
+    {
+        var board = (GameboardScreen)FirstScene.Current;
+        foreach (char c in word)
+        {
+            Tap(() => board.GetComponentsInChildren<UITile>().First(t => t.name.StartsWith("RackTile") && t.Ch == c.ToString() && t.TileRackSlot == null)
+                .OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current)));
+            Engine.Run(10);
+        }
+        Tap(() => board.GetComponentsInChildren<GridRow>(true).Single(r => r.name == "UserRow" + row).ScoreSlot.PlayWord());
+    }
+
     // The player goes home; the game modes section home shows (its quick game and game modes buttons).
     public static GameModesSection HomeModes()
     {
