@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -24,6 +25,10 @@ public class DailyLoginTests
         Engine.Run(5);
     }
 
+    // The month's card points to the milestone it counts to.
+    static bool MonthCardShows(DailyLoginPopupV2 popup, string days) =>
+        popup.GetComponentInChildren<DLRSoftStreakLevelIndicatorProgressBar>(true).GetComponentsInChildren<WELREREN.WELRERENText>(true).Any(t => t.text == days);
+
     static DailyBonusEvent Daily => (DailyBonusEvent)EventsManager.Instance.GetActiveEvent("DailyBonusEvent");
 
     // The day's login: home shows the popup from its list; the popup's claim grants day 1's coins (the first daily bonus value), and the popup closes
@@ -48,6 +53,34 @@ public class DailyLoginTests
         Assert.IsType<DailyLoginPopupV2>(PSScreenManager.GetTopMostBaseScreen()).ClaimButtonClicked();
         Assert.Equal(claimed, Economy.Instance.TotalCoins);
         Assert.Equal(1, Daily.GetCurrentProgress());
+
+        // The next two days' logins, each claimed, reach the month's first milestone (its day 3): the claim's animation
+        // moves the month's card on to the next milestone, day 8, and the popup opened again shows it there.
+        var today = PSUtil.TimeOffSet;
+        try
+        {
+            for (int day = 2; day <= 3; day++)
+            {
+                Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is HomeScreenV2, 600));
+                Engine.SendApplicationPause(true);
+                PSUtil.TimeOffSet += 86400;
+                Engine.SendApplicationPause(false);
+                SignedInWithDailyBonus();
+                Assert.True(DailyLoginDummyPopup.CheckPopupRequirements());
+                Engine.Run(5);
+                popup = Assert.IsType<DailyLoginPopupV2>(PSScreenManager.GetTopMostBaseScreen());
+                popup.ClaimButtonClicked();
+                Assert.Equal(day, Daily.GetCurrentProgress());
+            }
+            Assert.True(Engine.RunUntil(() => MonthCardShows(popup, "8"), 1200));
+            PSScreenManager.ShowPopup<DailyLoginPopupV2>();
+            Engine.Run(5);
+            Assert.True(MonthCardShows(Assert.IsType<DailyLoginPopupV2>(PSScreenManager.GetTopMostBaseScreen()), "8"));
+        }
+        finally
+        {
+            PSUtil.TimeOffSet = today;
+        }
     }
 
     // The streak: the next day reopens the claim and keeps the streak; a missed day restarts it from day 1.

@@ -110,6 +110,13 @@ public class DailyModesTests
         Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is DbhGameOverScreen, 300));
         ((DbhGameOverScreen)PSScreenManager.GetTopMostBaseScreen()).HomeButtonClicked();
         Engine.Run(60);
+        // The finished hunt opened again from its card shows its game over screen as it ended, set up to its end.
+        GameModes().GetComponentInChildren<GameModeCardDBH>(false).PlayButtonClicked();
+        Engine.Run(30);
+        var over = Assert.IsType<DbhGameOverScreen>(PSScreenManager.GetTopMostBaseScreen());
+        Assert.Contains(over.GetComponentsInChildren<WELREREN.WELRERENText>(true), t => t.text == "Come back tomorrow to protect your streak!");
+        over.HomeButtonClicked();
+        Engine.Run(60);
 
         // The player leaves the app and comes back the next day: the finished day's reward is paid, and the streak
         // holds.

@@ -348,12 +348,13 @@ public class StoreAdsProfileTests
         Assert.False(PSPrivacyHelper.Instance.BlockGameplay());
     }
 
-    // The header's picture opens the profile; its edit button opens the profile popup (EditProfilePopupV3 for
-    // players in the server's pop_up_ui experiment, added to the shipped ones for the player's act).
-    static void OnProfilePopup(System.Action<EditProfilePopupV3> act)
+    // The header's picture opens the profile; its edit button opens the profile popup (EditProfilePopupV2, or
+    // EditProfilePopupV3 for players in the server's pop_up_ui experiment, added to the shipped ones for the player's act).
+    static void OnProfilePopup<T>(System.Action<T> act) where T : WellaLor.PopupScreen
     {
         string shipped = GameServerHost.Server.ExperimentConfig;
-        RunExperiments(shipped + ";pop_up_ui:1:9:1:1:{0,1}");
+        if (typeof(T) == typeof(EditProfilePopupV3))
+            RunExperiments(shipped + ";pop_up_ui:1:9:1:1:{0,1}");
         try
         {
             ShowHome();
@@ -361,7 +362,7 @@ public class StoreAdsProfileTests
             Engine.Run(30);
             Assert.IsType<ProfileScreen>(Top).EditProfileClicked();
             Engine.Run(30);
-            act(Assert.IsType<EditProfilePopupV3>(Top));
+            act(Assert.IsType<T>(Top));
         }
         finally
         {
@@ -370,14 +371,16 @@ public class StoreAdsProfileTests
         }
     }
 
-    // Profile: a new name saved in the profile popup reaches the server's save.
+    // Profile: a new name and a picture swiped to, saved in the profile popup, reach the server's save.
     [Fact]
-    public void ProfileEditSavesTheNewNameToTheServer() => OnProfilePopup(popup =>
+    public void ProfileEditSavesTheNewNameToTheServer() => OnProfilePopup<EditProfilePopupV2>(popup =>
     {
+        Field<ProfilesScroll>(popup, "profilesScroll").GetComponentInChildren<UnityEngine.UI.Extensions.HorizontalScrollSnap>(true).OnSelectionChangeEndEvent.Invoke(1);
         Field<WELREREN.WELRERENInputField>(popup, "inputField").text = "Robin";
         popup.OnInputValueChanged();
         popup.UpdateProfileButtonClicked();
         Assert.Equal("Robin", Game.GameInstance.Name);
+        Assert.Equal("Bean", Game.GameInstance.ProfilePicName);
         string syncId = UserWrapper.Instance.SyncId;
         Assert.True(Engine.RunUntil(() => GameServerHost.Server.GameSaves.TryGetValue(syncId, out var save) && (string)save["nm"] == "Robin", 300));
     });
@@ -385,7 +388,7 @@ public class StoreAdsProfileTests
     // A cancelled Apple sign-in from the profile popup takes the loading screen down: the popup is on top again,
     // with the login error toaster.
     [Fact]
-    public void CancelledAppleSignInReturnsToTheProfilePopup() => OnProfilePopup(popup =>
+    public void CancelledAppleSignInReturnsToTheProfilePopup() => OnProfilePopup<EditProfilePopupV3>(popup =>
     {
         popup.AppleLogin();
         Assert.IsType<LoadingScreen>(Top);
