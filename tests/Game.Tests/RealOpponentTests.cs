@@ -226,6 +226,79 @@ public class RealOpponentTests
         Assert.True(GameServerHost.Server.Games.ContainsKey(next.GameId));
     }
 
+    // The board's next-game button, for players in the server's pop_up_ui experiment, opens the new more-games popup;
+    // each of its cards opens its game on the board and closes the popup. With games on the player's move it lists
+    // them (a challenge from another user with its accept card), the match of the day and the quick game; with none,
+    // best matches.
+    [Fact]
+    public void NewMoreGamesPopupsCardsEachOpenTheirGameAndCloseThePopup()
+    {
+        SignedIn();
+        string shipped = GameServerHost.Server.ExperimentConfig;
+        GameServerHost.Server.ExperimentConfig = shipped + "pop_up_ui:1:9:1:1:{0,1};";
+        ExperimentWrapper.Instance.SyncToServer("none", true);
+        try
+        {
+            Assert.True(Engine.RunUntil(() => Experiments.PopupUi == 1, 300));
+            string challenge = World.OtherUserChallenges(NewOpponent("Gil Hart"), "Gil Hart");
+            Assert.True(Engine.RunUntil(() => MultiplayerGameDataManager.instance.GetMpgameFromOpenGamesList(challenge) != null, 600));
+            var game = Challenge(NewOpponent("Flo Gray"));
+            PlayFirstWord(game);
+
+            var yourMove = MoreGamesCard<MoreGamesYourMovePanelNew>(c => c.MpGame.GameId != challenge);
+            OpensItsGame(yourMove.OnPanelButtonClicked, g => g == yourMove.MpGame);
+            var accept = MoreGamesCard<MoreGamesAcceptDeclinePanelNew>(c => c.MpGame.GameId == challenge);
+            OpensItsGame(accept.OnPanelButtonClicked, g => g.GameId == challenge && g.CurrentPlayer.AcceptedGame);
+            // The match of the day's card, after those games, reports its place in the list with its tap.
+            var motd = MotdDataManager.instance.GetMotd();
+            var motdCard = MoreGamesCard<MoreGamesMotdPanelNew>(c => true);
+            int place = motdCard.transform.GetSiblingIndex() + 1;
+            OpensItsGame(motdCard.MotdCardClicked, g => g.OpponentPlayer.PlayerId == motd.SyncId);
+            Assert.True(place > 1 && World.Tracked(":next_game:motd:" + place + ":"));
+            var before = StateMachineManager.Instance.CurrentlyPlayedGame;
+            OpensItsGame(MoreGamesCard<MoreGamesQuickGamePanel>(c => true).PanelTapped, g => g != before && g.GetBotGameType == MultiPlayerGame.BotGameType.BOT_INSTANT);
+
+            // With no game on the player's move (they resign those left), the popup offers best matches.
+            foreach (var waiting in MultiplayerGameDataManager.instance.GetYourMoveMpGamesList().ToList())
+            {
+                GameEvents.RaiseOnMultiplayerGameClicked(waiting);
+                Engine.Run(60);
+                System.Threading.Thread.Sleep(1000);
+                waiting.Resign();
+                Engine.Run(120);
+            }
+            GameEvents.RaiseOnMultiplayerGameClicked(game);
+            Engine.Run(60);
+            var match = MoreGamesCard<MoreGamesBestMatchCardNew>(c => true);
+            var opponent = ((BestMatchCardDataStruct)match.CarouselCardDataModel.CarouselData).ProfileData;
+            OpensItsGame(match.BestMatchCardClicked, g => g.OpponentPlayer.PlayerId == opponent.RefId);
+        }
+        finally
+        {
+            GameServerHost.Server.ExperimentConfig = shipped;
+            ExperimentWrapper.Instance.SyncToServer("none", true);
+            Engine.Run(30);
+        }
+    }
+
+    // The board's next-game button; the popup's card of that kind that fits.
+    static T MoreGamesCard<T>(System.Func<T, bool> fits) where T : Component
+    {
+        FirstScene.Current.GetComponentsInChildren<GameboardBottomHud>(true).Single().MoreGamesButtonClicked();
+        Engine.Run(30);
+        return Assert.IsType<MoreGamesPopupNew>(PSScreenManager.GetTopMostBaseScreen()).GetComponentsInChildren<T>(true).First(fits);
+    }
+
+    // A card tapped: the popup closes and the board shows the card's game.
+    static void OpensItsGame(System.Action tap, System.Func<MultiPlayerGame, bool> isItsGame)
+    {
+        tap();
+        Engine.Run(60);
+        Assert.Null(Object.FindObjectOfType<MoreGamesPopupNew>());
+        Assert.IsType<GameboardScreen>(FirstScene.Current);
+        Assert.True(isItsGame(StateMachineManager.Instance.CurrentlyPlayedGame));
+    }
+
     // After a game with another user ends (here by the player's resign), the game over screen's rematch starts a
     // new game against the same user, which the server keeps.
     [Fact]
