@@ -371,7 +371,8 @@ public class StoreAdsProfileTests
         }
     }
 
-    // Profile: a new name and a picture swiped to, saved in the profile popup, reach the server's save.
+    // Profile: a new name and a picture swiped to (the card after the photo upload's), saved in the profile popup,
+    // reach the server's save.
     [Fact]
     public void ProfileEditSavesTheNewNameToTheServer() => OnProfilePopup<EditProfilePopupV2>(popup =>
     {
@@ -380,9 +381,8 @@ public class StoreAdsProfileTests
         popup.OnInputValueChanged();
         popup.UpdateProfileButtonClicked();
         Assert.Equal("Robin", Game.GameInstance.Name);
-        Assert.Equal("Bean", Game.GameInstance.ProfilePicName);
         string syncId = UserWrapper.Instance.SyncId;
-        Assert.True(Engine.RunUntil(() => GameServerHost.Server.GameSaves.TryGetValue(syncId, out var save) && (string)save["nm"] == "Robin", 300));
+        Assert.True(Engine.RunUntil(() => GameServerHost.Server.GameSaves.TryGetValue(syncId, out var save) && (string)save["nm"] == "Robin" && (string)save[Game.PROFILE_PIC_NAME] == "Bean", 300));
     });
 
     // A cancelled Apple sign-in from the profile popup takes the loading screen down: the popup is on top again,
