@@ -15,6 +15,12 @@ public partial class GameServer
     private readonly object _lock = new object();
 
     /// <summary>
+    /// The privacy law that applies where this device is, as the privacy request (ip/privacy) answers it: "" when
+    /// none does (the default), else the law's name (e.g. "gdpr"); a run sets it by WORDGAME_PRIVACY_LAW.
+    /// </summary>
+    public string PrivacyLaw { get; set; } = Environment.GetEnvironmentVariable("WORDGAME_PRIVACY_LAW") ?? "";
+
+    /// <summary>
     /// Answers a request to one of the game's placeholder hosts (*.example) and returns true; returns false
     /// for any other host.
     /// </summary>
@@ -126,7 +132,7 @@ public partial class GameServer
         switch (c)
         {
             case "user": answer = AnswerUser(a, d); break;
-            case "ip": answer = a == "privacy" ? Ok(new JObject { ["v"] = "1", ["p"] = "" }) : null; break;
+            case "ip": answer = a == "privacy" ? Ok(new JObject { ["v"] = "1", ["p"] = PrivacyLaw ?? "" }) : null; break;
             case "game": answer = AnswerGame(a, d); break;
             case "mpGame": answer = AnswerMpGame(a, d); break;
             case "exp": answer = AnswerExperiments(a, d); break;

@@ -7,6 +7,9 @@ public static class GameServerHost
     /// <summary>The server answering now (null until Install).</summary>
     public static GameServer Server { get; private set; }
 
+    /// <summary>Seconds of engine time from a request to its answer, as a device's network round trip takes.</summary>
+    public static float RoundTrip = 0.2f;
+
     /// <summary>
     /// Starts a fresh server (empty memory) and hands it every web request; it answers the game's
     /// hosts, and any other host is unreachable, as on a device with no route to it.
@@ -14,7 +17,7 @@ public static class GameServerHost
     public static void Install()
     {
         Server = new GameServer();
-        WebTransport.InProcess = exchange => Server.Handle(exchange) || Unreachable(exchange);
+        WebTransport.InProcess = exchange => { exchange.roundTrip = RoundTrip; return Server.Handle(exchange) || Unreachable(exchange); };
     }
 
     static bool Unreachable(WebExchange exchange)

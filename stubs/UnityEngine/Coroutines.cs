@@ -60,11 +60,12 @@ namespace UnityEngine
             var c = m_completed; m_completed = null;
             try { c?.Invoke(this); } catch (Exception e) { Debug.LogException(e); }
         }
-        // Completes on the next frame (as a device would), after `before` runs.
-        internal void CompleteNextFrame(Action before = null)
+        // Completes on the next frame (as a device would), or once `seconds` of engine time have passed, after `before` runs.
+        internal void CompleteNextFrame(Action before = null, float seconds = 0)
         {
             int frame = Time.frameCount;
-            Engine.AddPoller(() => { if (Time.frameCount == frame) return false; before?.Invoke(); Complete(); return true; });
+            float due = Time.realtimeSinceStartup + seconds;
+            Engine.AddPoller(() => { if (Time.frameCount == frame || Time.realtimeSinceStartup < due) return false; before?.Invoke(); Complete(); return true; });
         }
     }
 

@@ -19,6 +19,7 @@ namespace UnityEngine.Networking
         public long responseCode;
         public byte[] responseBody;
         public string error;
+        public float roundTrip;   // seconds of engine time an in-process answer takes to arrive (0: the next frame)
     }
 
     public static class WebTransport
@@ -199,7 +200,7 @@ namespace UnityEngine.Networking
                 try { answered = hook(ex); }
                 catch (Exception e) { Debug.LogException(e); ex.error = "Cannot connect to destination host"; answered = true; }
             }
-            if (answered) { m_op.CompleteNextFrame(() => Finish(ex)); return m_op; }
+            if (answered) { m_op.CompleteNextFrame(() => Finish(ex), ex.roundTrip); return m_op; }
 
             var task = WebTransport.SendHttp(ex, timeout, certificateHandler);
             Engine.AddPoller(() =>

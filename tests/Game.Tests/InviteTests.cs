@@ -4,15 +4,20 @@ using UnityEngine;
 using Xunit;
 using DynamicLinks = Firebase.DynamicLinks.DynamicLinks;
 
-[Collection(StartedGame.Name)]
-public class InviteTests
+// The Player's start and nothing more: its new player taps from the first frame, as the Player's does.
+public class PlayerStart
+{
+    public PlayerStart() => World.Start();
+}
+
+public class InviteTests : IClassFixture<PlayerStart>
 {
     const string InviteText = "Can you beat me in a game of Word Bingo?\nDownload now for free! ";
 
     static bool s_signedIn;
 
-    // The started game's new player goes on as a guest named "Guest" and leaves the tutorial, as the Player does (the
-    // invite links are made for a named player); then home.
+    // The started game's new player goes on as a guest named "Guest" and leaves the tutorial, tapping as soon as each
+    // screen waits, as the Player does (the invite links are made for a named player); then home.
     static void SignedIn()
     {
         if (!s_signedIn)
@@ -53,6 +58,7 @@ public class InviteTests
         int from = DeviceLog.Calls.Count;
         screen.InviteButtonClicked();
         string link = PlayerPrefs.GetString("friends_screen");
+        Assert.StartsWith("https://links.wordgame.example/", link);
         Assert.Equal(InviteText + "\n" + link, Shared(from));
         Assert.Contains(DeviceLog.Calls.Skip(from), c => c.Method == "startActivity");
         Assert.Equal("https://share.wordgame.example/misc_web_server/wordon/WebPages/wobi.html?data=" + UserWrapper.Instance.SyncId +

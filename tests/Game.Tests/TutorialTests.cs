@@ -29,10 +29,12 @@ public class TutorialTests
     // A new player plays the tutorial as its prompts ask: WISE from the rack and its row's score button
     // (PlayWordTapped), THIN, the swap button that deals the K, THINK on its row, then a word of their own on the
     // last row. The bot answers each round, the coins intro grants the coins, and the outro's next game button
-    // starts the first game against the tutorial's bot.
+    // starts the first game against the tutorial's bot. A privacy law applies where the device is: the policy popup is
+    // up over the first game and stays until the player accepts it, which records the accepted version.
     [Fact]
     public void NewPlayerPlaysTheTutorialToTheFirstGame()
     {
+        GameServerHost.Server.PrivacyLaw = "gdpr";
         World.SignInToTutorial();
         int coins = Economy.Instance.TotalCoins;
         Prompted("step1Screen2");
@@ -60,5 +62,14 @@ public class TutorialTests
         Assert.True(Engine.RunUntil(() => FirstScene.Current is GameboardScreen, 300));
         Assert.True(FTUEManager.Instance.isFTUEPlayed(FTUEManager.ACTION_SEQ_NAME_ONBOARDING));
         Assert.True(World.FirstGameStarted());
+
+        Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is PrivacyPolicyPopupNew, 300));
+        var policy = (PrivacyPolicyPopupNew)PSScreenManager.GetTopMostBaseScreen();
+        policy.HardwareBackButtonPressed();
+        Engine.Run(30);
+        Assert.Same(policy, PSScreenManager.GetTopMostBaseScreen());
+        policy.AcceptPrivacyPolicy();
+        Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is GameboardScreen, 300));
+        Assert.Contains("\"ppav\":\"1\"", System.IO.File.ReadAllText(System.IO.Path.Combine(Application.persistentDataPath, "ccpa_v3.json")));
     }
 }
