@@ -136,6 +136,10 @@ public class BoardAndGameOverTests
     {
         var game = World.QuickGame();
         Game.GameInstance.TotalTurnCount = RuntimeWrapper.InterstitialAdsUnlock;
+        // The new player tapped on before the experiments' answer came, so the ad SDK started before the interstitial
+        // experiment was known and asked for none; the game's first show finds none ready and asks for one.
+        if (!GamesAdsManager.instance.CanShowInterstitialAd())
+            GamesAdsManager.instance.ShowInterstitialAdOnGameboard();
         Assert.True(Engine.RunUntil(() => GamesAdsManager.instance.CanShowInterstitialAd(), 900));
         int shown = GamesAdsManager.instance.InterstitialShownToday;
         PlayOnBoard(game, WordFrom(game.CurrentPlayer.Rack, 3), 0);

@@ -46,7 +46,9 @@ public class LeaderboardRewardTests
         ((QuickGameButtonFtuePopup)PSScreenManager.GetTopMostBaseScreen()).QuickGameButtonClicked();
         Engine.Run(60);
         StateMachine.StateMachineManager.Instance.CurrentlyPlayedGame.Resign();
-        Assert.True(Engine.RunUntil(() => data.CurrentLeaderBoard?.LeaderBoardStatus == LbStates.LeaderBoardFTUEState, 3000));
+        // The resigned game's over screen comes once the server has answered.
+        Assert.True(Engine.RunUntil(() => data.CurrentLeaderBoard?.LeaderBoardStatus == LbStates.LeaderBoardFTUEState
+            && PSScreenManager.GetTopMostBaseScreen() is GameOverScreenV2, 3000));
         Assert.True(data.IsNewLeaderboardEnabled());
 
         UIController.instance.ShowHomeScreen();

@@ -243,6 +243,10 @@ public class StoreAdsProfileTests
             Engine.Run(60);
             Assert.IsAssignableFrom<BaseGameboardScreen>(Top);
             Assert.True(GamesAdsManager.CanShowInterstitialAdOnGameboard());
+            // The new player tapped on before the experiments' answer came, so the ad SDK started before the interstitial
+            // experiment was known and asked for none; the game's first show finds none ready and asks for one.
+            if (!GamesAdsManager.instance.CanShowInterstitialAd())
+                GamesAdsManager.instance.ShowInterstitialAdOnGameboard();
             Assert.True(Engine.RunUntil(() => GamesAdsManager.instance.CanShowInterstitialAd(), 900));
             int shown = GamesAdsManager.instance.InterstitialShownToday;
             GamesAdsManager.instance.ShowInterstitialAdOnGameboard();
