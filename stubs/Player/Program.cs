@@ -32,7 +32,7 @@ public static class FirstScene
     public static readonly Type[] Objects =
     {
         typeof(WordOnAssetLoader), typeof(GameNativeCallbackHandler), typeof(PSAppLifecycleEvents), typeof(PSGameManager), typeof(GameManager),
-        typeof(TimeManager), typeof(UIController), typeof(ScreenManager), typeof(AndroidUpdateManager)
+        typeof(TimeManager), typeof(UIController), typeof(ScreenManager), typeof(AndroidUpdateManager), typeof(InGameNotifController)
     };
 
     public static WellaLor.BaseScreen Current => PSScreenManager._instance == null ? null : PSScreenManager._instance.Focus;

@@ -66,31 +66,24 @@ public class InviteTests
     {
         SignedIn();
         FTUEManager.Instance.SetFTUEPlayed(FTUEManager.ACTION_SEQ_NAME_2);
-        var notices = new System.Collections.Generic.List<string>();
-        GameEvents.OnInGameNotifTrigger noticed = (type, text, clicked, pd, current) => notices.Add(text);
-        GameEvents.onInGameNotifTrigger += noticed;
-        try
-        {
-            string invite = "https://share.wordgame.example/misc_web_server/wordon/WebPages/wobi.html?data=opp-inviter::Ann:3&tracker=bt4yfly&campaign=friends_screen_staging";
-            DynamicLinks.OpenLink(invite);
-            Engine.Run(30);
-            var game = StateMachine.StateMachineManager.Instance.CurrentlySelectedGame;
-            Assert.Equal("opp-inviter", game.GetOpponentRefId());
-            Assert.Equal("Ann", game.GetOpponentName());
-            Assert.True(GameServerHost.Server.Games.ContainsKey(game.GameId));
-            Assert.IsType<GameboardScreen>(FirstScene.Current);
+        string invite = "https://share.wordgame.example/misc_web_server/wordon/WebPages/wobi.html?data=opp-inviter::Ann:3&tracker=bt4yfly&campaign=friends_screen_staging";
+        DynamicLinks.OpenLink(invite);
+        Engine.Run(30);
+        var game = StateMachine.StateMachineManager.Instance.CurrentlySelectedGame;
+        Assert.Equal("opp-inviter", game.GetOpponentRefId());
+        Assert.Equal("Ann", game.GetOpponentName());
+        Assert.True(GameServerHost.Server.Games.ContainsKey(game.GameId));
+        Assert.IsType<GameboardScreen>(FirstScene.Current);
 
-            int games = GameServerHost.Server.Games.Count;
-            DynamicLinks.OpenLink(invite);
-            DynamicLinks.OpenLink(PlayerPrefs.GetString("friends_screen"));
-            Engine.Run(30);
-            Assert.Equal(games, GameServerHost.Server.Games.Count);
-        }
-        finally
-        {
-            GameEvents.onInGameNotifTrigger -= noticed;
-        }
-        Assert.Single(notices, "Link Expired");
+        int games = GameServerHost.Server.Games.Count;
+        DynamicLinks.OpenLink(invite);
+        DynamicLinks.OpenLink(PlayerPrefs.GetString("friends_screen"));
+        Engine.Run(30);
+        Assert.Equal(games, GameServerHost.Server.Games.Count);
+        // The expired link's error banner shows.
+        var banner = UnityEngine.Object.FindObjectOfType<ErrorInGameNotif>(true);
+        Assert.True(banner.gameObject.activeInHierarchy);
+        Assert.Equal("Link Expired", banner.GetComponentInChildren<TMPro.TMP_Text>(true).text);
     }
 
     // The create screen lists the best matches as cards, among them a player of the server the matchmaking module
