@@ -38,6 +38,21 @@ public class BotGameTests
         // The game start sequence has dealt the rack's letters onto the board's tiles.
         Assert.Equal(game.CurrentPlayer.Rack.OrderBy(c => c), RackOnBoard().OrderBy(c => c));
         Assert.True(GameServerHost.Server.Games.ContainsKey(game.GameId));
+
+        // A swipe to the left on the board's scroll area shows the opponent's side; one to the right, the player's.
+        var scroll = FirstScene.Current.GetComponentInChildren<GameboardScroll>(true);
+        var area = scroll.GetComponent<UnityEngine.UI.ScrollRect>();
+        Swipe(scroll, 300, 100);
+        Assert.Equal(1f, area.horizontalNormalizedPosition);
+        Swipe(scroll, 100, 300);
+        Assert.Equal(0f, area.horizontalNormalizedPosition);
+    }
+
+    static void Swipe(GameboardScroll scroll, float fromX, float toX)
+    {
+        scroll.OnBeginDrag(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = new Vector2(fromX, 400) });
+        scroll.OnEndDrag(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = new Vector2(toX, 400) });
+        Engine.Run(15);
     }
 
     // A word from the rack on the first row is scored by the row rule, saved to the server, and the bot answers with its own move.

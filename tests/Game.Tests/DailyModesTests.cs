@@ -91,10 +91,16 @@ public class DailyModesTests
         Assert.Equal("", RowShown(row + 2, 5));
         DbhGameboardScreen.RaiseOnRecallClicked();
         Engine.Run(30);
+        // The board's back button leaves for the game modes screen; the hunt's card comes back to the game.
+        Object.FindObjectOfType<DbhGameboardTopHud>().BackButtonClicked();
+        Engine.Run(30);
+        Assert.IsType<GameModesScreen>(FirstScene.Current).GetComponentInChildren<GameModeCardDBH>(false).PlayButtonClicked();
+        Assert.True(Engine.RunUntil(() => FirstScene.Current is DbhGameboardScreen, 600));
+        Assert.Same(game, DbhDataManager.instance.DbhSpGame);
 
-        // The hinted letter is already on the rack: the player taps the rest of that word, then a word for
-        // each other free row.
-        string rest = game.CurrentHintWord.ToUpper().Substring(1);
+        // The board opened again shows the hinted letter on its row only: the player taps that word, then a word
+        // for each other free row.
+        string rest = game.CurrentHintWord.ToUpper();
         foreach (var free in game.GridData.Where(r => !game.RowToWordMapping.ContainsKey(r.Key)).ToList())
         {
             word = game.HintDictionary[free.Value.Count].First(w => !game.RowToWordMapping.ContainsValue(w.ToUpper())).ToUpper();
@@ -203,6 +209,21 @@ public class DailyModesTests
         Assert.IsType<GameboardScreen>(FirstScene.Current);
         Assert.Equal(1, SoloSeriesManager.instance.GetActiveGameLevel());
         Assert.Equal(coins - RuntimeWrapper.SoloSeriesRuntime.paidMatchCoinsCount, Economy.Instance.TotalCoins);
+
+        // From another game's board, the more-games popup's solo series panel takes the player back to the level
+        // (once the series' intro counts as seen: the game modes section marks it only with enough of the unlock
+        // day left, or on a later day).
+        FTUEManager.Instance.SetFTUEPlayed("FTUE_Solo_series_intro");
+        World.HomeModes().QuickGameButtonClicked();
+        Engine.Run(60);
+        Assert.NotEqual(replay, StateMachine.StateMachineManager.Instance.CurrentlyPlayedGame.GameId);
+        FirstScene.Current.GetComponentsInChildren<GameboardBottomHud>(true).Single().ExecuteMoreGamesButtonAction();
+        Engine.Run(30);
+        var popup = Assert.IsType<GameboardMoreGamesPopup>(PSScreenManager.GetTopMostBaseScreen());
+        popup.GetComponentInChildren<GameboardSoloSeriesPanel>(true).OnPanelButtonClicked();
+        Engine.Run(60);
+        Assert.Equal(replay, StateMachine.StateMachineManager.Instance.CurrentlyPlayedGame.GameId);
+        Assert.IsType<GameboardScreen>(FirstScene.Current);
     }
 
     // Today's word comes from the config the server sends, with every letter unused; the word of the day

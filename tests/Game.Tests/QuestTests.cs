@@ -42,6 +42,10 @@ public class QuestTests
 
         Game.GameInstance.UpdateTurnParameters(8, "WORD");
         Assert.True(Engine.RunUntil(() => Data(Panel("lq_first_word")).status == (int)QuestViewData.CompositeStatus.COMPLETED, 300));
+        // A banner tells the player the quest is done.
+        var banner = Object.FindObjectOfType<QuestCenterInGameNotif>(true);
+        Assert.True(banner.gameObject.activeInHierarchy);
+        Assert.Equal("Quest completed! Claim reward now!", banner.GetComponentInChildren<TMPro.TMP_Text>(true).text);
 
         int coins = Economy.Instance.TotalCoins;
         Panel("lq_first_word").ClaimButtonClicked();

@@ -48,6 +48,23 @@ public class SocialAndRewardsTests
             .ChildAdded += (sender, args) => stored.Add((System.Collections.Generic.Dictionary<string, object>)args.Snapshot.Value);
         Engine.Run(5);
         Assert.Equal("Good move", (string)Assert.Single(stored)["msg"]);
+
+        // At home, the opponent's reply (their client's push to the player's chat node) shows as a banner.
+        UIController.instance.ShowHomeScreen();
+        Engine.Run(10);
+        // The player claims the day's login reward that home shows first (its popup holds banners back while shown).
+        if (PSScreenManager.GetTopMostBaseScreen() is DailyLoginPopupV2 login)
+        {
+            login.ClaimButtonClicked();
+            Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is HomeScreenV2, 600));
+        }
+        string me = UserWrapper.Instance.SyncId;
+        FirebaseDatabase.DefaultInstance.GetReference("chats/chat_st/" + me).Push().SetRawJsonValueAsync(new Newtonsoft.Json.Linq.JObject { ["chatId"] = ChatManager.instance.GetChatId(opp),
+            ["senderSyncId"] = opp, ["msg"] = "Thanks", ["ts"] = PSUtil.GetCurrentTimestamp(), ["st"] = new Newtonsoft.Json.Linq.JObject { [".sv"] = "timestamp" } }.ToString());
+        Engine.Run(10);
+        var banner = Object.FindObjectOfType<CommonInGameNotif>(true);
+        Assert.True(banner.gameObject.activeInHierarchy);
+        Assert.Equal("Ann messaged you!", banner.GetComponentInChildren<TMPro.TMP_Text>(true).text);
     }
 
     // One push an opponent within the interval; another opponent still gets theirs.
