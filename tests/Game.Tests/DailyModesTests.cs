@@ -210,20 +210,41 @@ public class DailyModesTests
         Assert.Equal(1, SoloSeriesManager.instance.GetActiveGameLevel());
         Assert.Equal(coins - RuntimeWrapper.SoloSeriesRuntime.paidMatchCoinsCount, Economy.Instance.TotalCoins);
 
-        // From another game's board, the more-games popup's solo series panel takes the player back to the level
+        // From another game's board, the more-games popup's solo series card takes the player back to the level
         // (once the series' intro counts as seen: the game modes section marks it only with enough of the unlock
-        // day left, or on a later day).
+        // day left, or on a later day); with the solo options experiment the card shows the level, and its play
+        // button continues it.
         FTUEManager.Instance.SetFTUEPlayed("FTUE_Solo_series_intro");
-        World.HomeModes().QuickGameButtonClicked();
-        Engine.Run(60);
-        Assert.NotEqual(replay, StateMachine.StateMachineManager.Instance.CurrentlyPlayedGame.GameId);
-        FirstScene.Current.GetComponentsInChildren<GameboardBottomHud>(true).Single().ExecuteMoreGamesButtonAction();
+        string experiments = GameServerHost.Server.ExperimentConfig;
+        foreach (int soloOpts in new[] { 0, 1 })
+        {
+            if (soloOpts == 1)
+            {
+                GameServerHost.Server.ExperimentConfig += "solo_opts:1:0:1:1:{0,1};";
+                ExperimentWrapper.Instance.SyncToServer("none", true);
+                Assert.True(Engine.RunUntil(() => Experiments.SoloOpts == 1, 300));
+            }
+            World.HomeModes().QuickGameButtonClicked();
+            Engine.Run(60);
+            Assert.NotEqual(replay, StateMachine.StateMachineManager.Instance.CurrentlyPlayedGame.GameId);
+            FirstScene.Current.GetComponentsInChildren<GameboardBottomHud>(true).Single().ExecuteMoreGamesButtonAction();
+            Engine.Run(30);
+            var popup = Assert.IsType<GameboardMoreGamesPopup>(PSScreenManager.GetTopMostBaseScreen());
+            if (soloOpts == 0)
+                popup.GetComponentInChildren<GameboardSoloSeriesPanel>(true).OnPanelButtonClicked();
+            else
+            {
+                var card = popup.GetComponentInChildren<GameboardSoloOptsSoloPanel>(true);
+                Assert.Equal("LEVEL 1 OF " + SoloSeriesManager.instance.GetNoOfGamesToPlay(), card.GetComponentsInChildren<TMPro.TMP_Text>(true).First(t => t.name == "LevelText").text);
+                card.GetComponentInChildren<SoloSeriesPlayButtonV2>(true).GetComponentInChildren<UnityEngine.UI.Button>(true).onClick.Invoke();
+            }
+            Engine.Run(60);
+            Assert.Equal(replay, StateMachine.StateMachineManager.Instance.CurrentlyPlayedGame.GameId);
+            Assert.IsType<GameboardScreen>(FirstScene.Current);
+        }
+        GameServerHost.Server.ExperimentConfig = experiments;
+        ExperimentWrapper.Instance.SyncToServer("none", true);
         Engine.Run(30);
-        var popup = Assert.IsType<GameboardMoreGamesPopup>(PSScreenManager.GetTopMostBaseScreen());
-        popup.GetComponentInChildren<GameboardSoloSeriesPanel>(true).OnPanelButtonClicked();
-        Engine.Run(60);
-        Assert.Equal(replay, StateMachine.StateMachineManager.Instance.CurrentlyPlayedGame.GameId);
-        Assert.IsType<GameboardScreen>(FirstScene.Current);
     }
 
     // Today's word comes from the config the server sends, with every letter unused; the word of the day
