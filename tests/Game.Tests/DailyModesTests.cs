@@ -91,10 +91,16 @@ public class DailyModesTests
         Assert.Equal("", RowShown(row + 2, 5));
         DbhGameboardScreen.RaiseOnRecallClicked();
         Engine.Run(30);
+        // The board's back button leaves for the game modes screen; the hunt's card comes back to the game.
+        Object.FindObjectOfType<DbhGameboardTopHud>().BackButtonClicked();
+        Engine.Run(30);
+        Assert.IsType<GameModesScreen>(FirstScene.Current).GetComponentInChildren<GameModeCardDBH>(false).PlayButtonClicked();
+        Assert.True(Engine.RunUntil(() => FirstScene.Current is DbhGameboardScreen, 600));
+        Assert.Same(game, DbhDataManager.instance.DbhSpGame);
 
-        // The hinted letter is already on the rack: the player taps the rest of that word, then a word for
-        // each other free row.
-        string rest = game.CurrentHintWord.ToUpper().Substring(1);
+        // The board opened again shows the hinted letter on its row only: the player taps that word, then a word
+        // for each other free row.
+        string rest = game.CurrentHintWord.ToUpper();
         foreach (var free in game.GridData.Where(r => !game.RowToWordMapping.ContainsKey(r.Key)).ToList())
         {
             word = game.HintDictionary[free.Value.Count].First(w => !game.RowToWordMapping.ContainsValue(w.ToUpper())).ToUpper();
@@ -221,6 +227,42 @@ public class DailyModesTests
         Assert.IsType<GameboardScreen>(FirstScene.Current);
         Assert.Equal(1, SoloSeriesManager.instance.GetActiveGameLevel());
         Assert.Equal(coins - RuntimeWrapper.SoloSeriesRuntime.paidMatchCoinsCount, Economy.Instance.TotalCoins);
+
+        // From another game's board, the more-games popup's solo series card takes the player back to the level
+        // (once the series' intro counts as seen: the game modes section marks it only with enough of the unlock
+        // day left, or on a later day); with the solo options experiment the card shows the level, and its play
+        // button continues it.
+        FTUEManager.Instance.SetFTUEPlayed("FTUE_Solo_series_intro");
+        string experiments = GameServerHost.Server.ExperimentConfig;
+        foreach (int soloOpts in new[] { 0, 1 })
+        {
+            if (soloOpts == 1)
+            {
+                GameServerHost.Server.ExperimentConfig += "solo_opts:1:0:1:1:{0,1};";
+                ExperimentWrapper.Instance.SyncToServer("none", true);
+                Assert.True(Engine.RunUntil(() => Experiments.SoloOpts == 1, 300));
+            }
+            World.HomeModes().QuickGameButtonClicked();
+            Engine.Run(60);
+            Assert.NotEqual(replay, StateMachine.StateMachineManager.Instance.CurrentlyPlayedGame.GameId);
+            FirstScene.Current.GetComponentsInChildren<GameboardBottomHud>(true).Single().ExecuteMoreGamesButtonAction();
+            Engine.Run(30);
+            var popup = Assert.IsType<GameboardMoreGamesPopup>(PSScreenManager.GetTopMostBaseScreen());
+            if (soloOpts == 0)
+                popup.GetComponentInChildren<GameboardSoloSeriesPanel>(true).OnPanelButtonClicked();
+            else
+            {
+                var card = popup.GetComponentInChildren<GameboardSoloOptsSoloPanel>(true);
+                Assert.Equal("LEVEL 1 OF " + SoloSeriesManager.instance.GetNoOfGamesToPlay(), card.GetComponentsInChildren<TMPro.TMP_Text>(true).First(t => t.name == "LevelText").text);
+                card.GetComponentInChildren<SoloSeriesPlayButtonV2>(true).GetComponentInChildren<UnityEngine.UI.Button>(true).onClick.Invoke();
+            }
+            Engine.Run(60);
+            Assert.Equal(replay, StateMachine.StateMachineManager.Instance.CurrentlyPlayedGame.GameId);
+            Assert.IsType<GameboardScreen>(FirstScene.Current);
+        }
+        GameServerHost.Server.ExperimentConfig = experiments;
+        ExperimentWrapper.Instance.SyncToServer("none", true);
+        Engine.Run(30);
     }
 
     // Today's word comes from the config the server sends, with every letter unused; the word of the day
