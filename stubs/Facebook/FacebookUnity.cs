@@ -1,6 +1,8 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity): the SDK initializes, but nobody is logged in: a login
-// answers cancelled, and Graph API calls, token refreshes and shares answer an error. Callbacks come on the main
-// thread in the engine's next frame.
+// answers cancelled, and Graph API calls, token refreshes and shares answer an error. Only a test's own call to
+// FacebookTestHooks.LogInNextAs makes the next login succeed as that user; the Graph API then answers the user's
+// fields (/me) and the permissions asked at login (me/permissions). Callbacks come on the main thread in the
+// engine's next frame.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -50,44 +52,51 @@ namespace Facebook.Unity
 
     public class AccessToken
     {
-        /// <summary>Nobody is logged in, so there is no token.</summary>
-        public static AccessToken CurrentAccessToken { get; private set; }
+        /// <summary>The logged-in user's token; none while nobody is logged in.</summary>
+        public static AccessToken CurrentAccessToken { get; internal set; }
 
-        public string TokenString { get; private set; }
+        public string TokenString { get; internal set; }
 
-        public DateTime ExpirationTime { get; private set; }
+        public DateTime ExpirationTime { get; internal set; }
     }
 
     internal sealed class Result : ILoginResult, IGraphResult, IShareResult, IAccessTokenRefreshResult
     {
-        public Result(string error, bool cancelled)
+        public Result(string error, bool cancelled, string rawResult = null)
         {
             Error = error;
             Cancelled = cancelled;
+            RawResult = rawResult;
         }
 
         public string Error { get; }
 
         public bool Cancelled { get; }
 
-        public string RawResult
-        {
-            get { return null; }
-        }
+        public string RawResult { get; }
     }
 
     public static class FB
     {
         static FB()
         {
-            SdkLoop.Restarted += () => IsInitialized = false;
+            SdkLoop.Restarted += () =>
+            {
+                IsInitialized = false;
+                user = null;
+                AccessToken.CurrentAccessToken = null;
+            };
         }
+
+        /// <summary>The logged-in user (id, name, email) and the permissions granted at login; null while nobody is.</summary>
+        private static Dictionary<string, string> user;
+        private static List<string> granted;
 
         public static bool IsInitialized { get; private set; }
 
         public static bool IsLoggedIn
         {
-            get { return false; }
+            get { return user != null; }
         }
 
         public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
@@ -108,12 +117,48 @@ namespace Facebook.Unity
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
-            Answer(callback, new Result(null, true));
+            Dictionary<string, string> next = FacebookTestHooks.TakeNext();
+            if (next == null)
+            {
+                Answer(callback, new Result(null, true));
+                return;
+            }
+            user = next;
+            granted = new List<string>(permissions ?? new string[0]);
+            AccessToken.CurrentAccessToken = new AccessToken { TokenString = Guid.NewGuid().ToString("N"), ExpirationTime = DateTime.UtcNow.AddDays(60) };
+            Answer(callback, new Result(null, false));
         }
 
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
         {
-            Answer(callback, new Result("Facebook Graph API is not reachable: nobody is logged in (" + method + " " + query + ")", false));
+            if (user == null)
+            {
+                Answer(callback, new Result("Facebook Graph API is not reachable: nobody is logged in (" + method + " " + query + ")", false));
+                return;
+            }
+            string path = query.TrimStart('/');
+            var answer = new Dictionary<string, object>();
+            if (path == "me/permissions")
+            {
+                answer["data"] = granted.ConvertAll(p => (object)new Dictionary<string, object> { ["permission"] = p, ["status"] = "granted" });
+            }
+            else if (path.StartsWith("me?fields="))
+            {
+                // The fields asked for that the user has.
+                foreach (string field in path.Substring("me?fields=".Length).Split(','))
+                {
+                    if (user.ContainsKey(field))
+                    {
+                        answer[field] = user[field];
+                    }
+                }
+            }
+            else
+            {
+                Answer(callback, new Result("Facebook Graph API: unknown query " + query, false));
+                return;
+            }
+            Answer(callback, new Result(null, false, Newtonsoft.Json.JsonConvert.SerializeObject(answer)));
         }
 
         public static void ShareLink(Uri contentURL = null, string contentTitle = "", string contentDescription = "", Uri photoURL = null, FacebookDelegate<IShareResult> callback = null)
@@ -137,6 +182,25 @@ namespace Facebook.Unity
             {
                 Answer(callback, new Result("No access token to refresh: nobody is logged in", false));
             }
+        }
+    }
+
+    /// <summary>For tests only: the Facebook stand-in answers every login cancelled unless a test sets its user here.</summary>
+    public static class FacebookTestHooks
+    {
+        private static Dictionary<string, string> next;
+
+        /// <summary>Lets the next login succeed as this Facebook user (once).</summary>
+        public static void LogInNextAs(string id, string name, string email)
+        {
+            next = new Dictionary<string, string> { ["id"] = id, ["name"] = name, ["email"] = email };
+        }
+
+        internal static Dictionary<string, string> TakeNext()
+        {
+            Dictionary<string, string> user = next;
+            next = null;
+            return user;
         }
     }
 }

@@ -1,17 +1,20 @@
-// Stand-in for the Firebase Unity SDK (Google): Authentication. Nobody is signed in, and a sign-in answers canceled.
+// Stand-in for the Firebase Unity SDK (Google): Authentication. Nobody is signed in, and a sign-in answers canceled,
+// except with an Apple credential whose id token the Sign in with Apple stand-in issued on this device.
 using System.Threading.Tasks;
 
 namespace Firebase.Auth
 {
     public class Credential
     {
+        internal string ProviderId;
+        internal string IdToken;
     }
 
     public static class OAuthProvider
     {
         public static Credential GetCredential(string providerId, string idToken, string rawNonce, string accessToken)
         {
-            return new Credential();
+            return new Credential { ProviderId = providerId, IdToken = idToken };
         }
     }
 
@@ -31,7 +34,14 @@ namespace Firebase.Auth
         public Task<FirebaseUser> SignInWithCredentialAsync(Credential credential)
         {
             var source = new TaskCompletionSource<FirebaseUser>();
-            source.SetCanceled();
+            if (credential.ProviderId == "apple.com" && UnityEngine.SignInWithApple.SignInWithApple.Issued(credential.IdToken))
+            {
+                source.SetResult(new FirebaseUser());
+            }
+            else
+            {
+                source.SetCanceled();
+            }
             return source.Task;
         }
     }

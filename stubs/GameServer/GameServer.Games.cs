@@ -44,6 +44,20 @@ public partial class GameServer
                 return Ok(new JObject { ["user"] = UserString(user), ["gi"] = user["gi"], ["xh"] = user["xh"] });
             }
             case "updateSyncId":
+            {
+                // The multiple-logins choice: the Facebook and Apple ids kept on the user the client leaves (oldSyncId)
+                // go to the one it keeps (newSyncId).
+                JObject from, to;
+                if (Users.TryGetValue(Str(d, "oldSyncId"), out from) && Users.TryGetValue(Str(d, "newSyncId"), out to) && from != to)
+                {
+                    foreach (string social in new[] { "fbId", "appleid" }.Where(f => Str(from, f) != ""))
+                    {
+                        to[social] = from[social];
+                        from.Remove(social);
+                    }
+                }
+                return Ok(new JObject());
+            }
             case "ping":
                 return Ok(new JObject());
         }
@@ -58,6 +72,15 @@ public partial class GameServer
     {
         long now = Now();
         string syncId = Str(d, "syncId");
+        // A Facebook or Apple login (lt 1 or 3) logs in the user its id (fbId, appleid) is kept on; an id not kept yet
+        // is kept on the user that sent it.
+        string social = Str(d, "lt") == "1" ? "fbId" : Str(d, "lt") == "3" ? "appleid" : "";
+        string socialId = social == "" ? "" : Str(d, social);
+        JObject linked = socialId == "" ? null : Users.Values.FirstOrDefault(u => Str(u, social) == socialId);
+        if (linked != null)
+        {
+            syncId = (string)linked["syncId"];
+        }
         JObject user;
         if (syncId == "" || !Users.TryGetValue(syncId, out user))
         {
@@ -86,6 +109,10 @@ public partial class GameServer
         user["email"] = Str(d, "email");
         user["gender"] = Str(d, "gender");
         user["lt"] = Str(d, "lt") == "" ? "0" : Str(d, "lt");
+        if (socialId != "")
+        {
+            user[social] = socialId;
+        }
 
         string gpsid = Str(d, "gpsid") == "" ? (string)user["refId"] : Str(d, "gpsid");
         return Ok(new JObject
@@ -131,13 +158,21 @@ public partial class GameServer
         {
             case "save":
             {
-                // The client's save is the latest copy; the answer (a=sync) hands it back, stringified once
-                // more, as Game.HandleServerResponse de-stringifies it twice.
+                // The client's save is the latest copy, unless the copy held was saved since the one the client last
+                // got (its last sync "ls", which each save kept is stamped with): another session's, then handed back
+                // as ahead. The answer (a=sync) is stringified once more, as Game.HandleServerResponse de-stringifies
+                // it twice.
                 JObject data = ParseObject(Str(d, "gameData"));
                 if (data == null)
                 {
                     return Fail("no game data");
                 }
+                JObject held;
+                if (GameSaves.TryGetValue(syncId, out held) && Str(held, "ls") != Str(data, "ls"))
+                {
+                    return Ok(new JObject { ["game"] = Stringify(Compact(held)), ["syncAhead"] = "True" }, "sync");
+                }
+                data["ls"] = Now().ToString();
                 // The save carries the account's creation time ("c", from which the game counts days since install);
                 // a client that does not know it yet sends 0 and gets the one kept since the user's first login.
                 JObject user;
@@ -156,7 +191,7 @@ public partial class GameServer
                 {
                     return Ok(new JObject { ["userData"] = "", ["isEmpty"] = "True" });
                 }
-                string userData = string.Join(":", id, Str(save, "nm"), Str(save, "fbid"), "", "",
+                string userData = string.Join(":", id, Str(save, "nm"), Str(save, "fbid"), "", Str(save, "csh"),
                     Str(save, "ags"), Str(save, "ppts"), Str(save, "pname"));
                 return Ok(new JObject { ["userData"] = userData, ["isEmpty"] = "False" });
             }
