@@ -84,7 +84,7 @@ public class SignInTests
         popup = LoginFromProfile(p => { SignInWithAppleTestHooks.LogInNextAs("apple-ann", "Ann Lee", "ann@example.com"); p.AppleLogin(); }, 1234);
         Confirm(popup, popup.ChooseServer);
         Assert.Equal(ann, UserWrapper.Instance.SyncId);
-        Assert.Equal(1234, Economy.instance.Coins);
+        Assert.True(Engine.RunUntil(() => Economy.instance.Coins == 1234, 300), "coins " + Economy.instance.Coins);
         Assert.IsNotType<LoadingScreen>(Top);
         Assert.IsType<HomeScreenV2>(FirstScene.Current);
     }
