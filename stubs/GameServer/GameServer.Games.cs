@@ -29,6 +29,9 @@ public partial class GameServer
 
     private readonly Dictionary<string, string> _gameIdsByTempId = new Dictionary<string, string>();
 
+    /// <summary>The device (tracking id) each game save held was last synced from, by sync id.</summary>
+    private readonly Dictionary<string, string> _savedFrom = new Dictionary<string, string>();
+
     private JObject AnswerUser(string a, JObject d)
     {
         switch (a)
@@ -158,21 +161,23 @@ public partial class GameServer
         {
             case "save":
             {
-                // The client's save is the latest copy, unless the copy held was saved since the one the client last
-                // got (its last sync "ls", which each save kept is stamped with): another session's, then handed back
-                // as ahead. The answer (a=sync) is stringified once more, as Game.HandleServerResponse de-stringifies
-                // it twice.
+                // The client's save is the latest copy, unless the copy held was synced from another device (its
+                // tracking id, tr) since this one last synced: that copy is then handed back as ahead, and this device
+                // holds the latest from then on. The answer (a=sync) is stringified once more, as
+                // Game.HandleServerResponse de-stringifies it twice.
                 JObject data = ParseObject(Str(d, "gameData"));
                 if (data == null)
                 {
                     return Fail("no game data");
                 }
                 JObject held;
-                if (GameSaves.TryGetValue(syncId, out held) && Str(held, "ls") != Str(data, "ls"))
+                string heldBy;
+                bool ahead = GameSaves.TryGetValue(syncId, out held) && _savedFrom.TryGetValue(syncId, out heldBy) && heldBy != Str(d, "tr");
+                _savedFrom[syncId] = Str(d, "tr");
+                if (ahead)
                 {
                     return Ok(new JObject { ["game"] = Stringify(Compact(held)), ["syncAhead"] = "True" }, "sync");
                 }
-                data["ls"] = Now().ToString();
                 // The save carries the account's creation time ("c", from which the game counts days since install);
                 // a client that does not know it yet sends 0 and gets the one kept since the user's first login.
                 JObject user;

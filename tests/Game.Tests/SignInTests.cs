@@ -68,8 +68,6 @@ public class SignInTests
         Engine.Run(30);
         string device = UserWrapper.Instance.SyncId;
         int deviceCoins = Economy.instance.Coins;
-        // The other accounts' saves come a second after the device's last one.
-        System.Threading.Thread.Sleep(1000);
         ServerAccount("1", "fbId", "fb-sam", "Sam Reed", 4321);
         string ann = ServerAccount("3", "appleid", "apple-ann", "Ann Lee", 1234);
 
