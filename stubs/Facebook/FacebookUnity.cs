@@ -1,7 +1,7 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity): the SDK initializes, but nobody is logged in: a login
 // answers cancelled, and Graph API calls, token refreshes and shares answer an error. Only a test's own call to
 // FacebookTestHooks.LogInNextAs makes the next login succeed as that user; the Graph API then answers the user's
-// fields (/me) and the permissions asked at login (me/permissions). Callbacks come on the main thread in the
+// fields (/me) and the permissions asked at login (me/permissions), and the token refreshes. Callbacks come on the main thread in the
 // engine's next frame.
 using System;
 using System.Collections.Generic;
@@ -180,7 +180,7 @@ namespace Facebook.Unity
 
             public static void RefreshCurrentAccessToken(FacebookDelegate<IAccessTokenRefreshResult> callback = null)
             {
-                Answer(callback, new Result("No access token to refresh: nobody is logged in", false));
+                Answer(callback, new Result(user == null ? "No access token to refresh: nobody is logged in" : null, false));
             }
         }
     }
