@@ -29,6 +29,9 @@ public partial class GameServer
 
     private readonly Dictionary<string, string> _gameIdsByTempId = new Dictionary<string, string>();
 
+    /// <summary>The device (tracking id) each game save held was last synced from, by sync id.</summary>
+    private readonly Dictionary<string, string> _savedFrom = new Dictionary<string, string>();
+
     private JObject AnswerUser(string a, JObject d)
     {
         switch (a)
@@ -44,6 +47,20 @@ public partial class GameServer
                 return Ok(new JObject { ["user"] = UserString(user), ["gi"] = user["gi"], ["xh"] = user["xh"] });
             }
             case "updateSyncId":
+            {
+                // The multiple-logins choice: the Facebook and Apple ids kept on the user the client leaves (oldSyncId)
+                // go to the one it keeps (newSyncId).
+                JObject from, to;
+                if (Users.TryGetValue(Str(d, "oldSyncId"), out from) && Users.TryGetValue(Str(d, "newSyncId"), out to) && from != to)
+                {
+                    foreach (string social in new[] { "fbId", "appleid" }.Where(f => Str(from, f) != ""))
+                    {
+                        to[social] = from[social];
+                        from.Remove(social);
+                    }
+                }
+                return Ok(new JObject());
+            }
             case "ping":
                 return Ok(new JObject());
         }
@@ -58,6 +75,15 @@ public partial class GameServer
     {
         long now = Now();
         string syncId = Str(d, "syncId");
+        // A Facebook or Apple login (lt 1 or 3) logs in the user its id (fbId, appleid) is kept on; an id not kept yet
+        // is kept on the user that sent it.
+        string social = Str(d, "lt") == "1" ? "fbId" : Str(d, "lt") == "3" ? "appleid" : "";
+        string socialId = social == "" ? "" : Str(d, social);
+        JObject linked = socialId == "" ? null : Users.Values.FirstOrDefault(u => Str(u, social) == socialId);
+        if (linked != null)
+        {
+            syncId = (string)linked["syncId"];
+        }
         JObject user;
         if (syncId == "" || !Users.TryGetValue(syncId, out user))
         {
@@ -86,6 +112,10 @@ public partial class GameServer
         user["email"] = Str(d, "email");
         user["gender"] = Str(d, "gender");
         user["lt"] = Str(d, "lt") == "" ? "0" : Str(d, "lt");
+        if (socialId != "")
+        {
+            user[social] = socialId;
+        }
 
         string gpsid = Str(d, "gpsid") == "" ? (string)user["refId"] : Str(d, "gpsid");
         return Ok(new JObject
@@ -131,12 +161,22 @@ public partial class GameServer
         {
             case "save":
             {
-                // The client's save is the latest copy; the answer (a=sync) hands it back, stringified once
-                // more, as Game.HandleServerResponse de-stringifies it twice.
+                // The client's save is the latest copy, unless the copy held was synced from another device (its
+                // tracking id, tr) since this one last synced: that copy is then handed back as ahead, and this device
+                // holds the latest from then on. The answer (a=sync) is stringified once more, as
+                // Game.HandleServerResponse de-stringifies it twice.
                 JObject data = ParseObject(Str(d, "gameData"));
                 if (data == null)
                 {
                     return Fail("no game data");
+                }
+                JObject held;
+                string heldBy;
+                bool ahead = GameSaves.TryGetValue(syncId, out held) && _savedFrom.TryGetValue(syncId, out heldBy) && heldBy != Str(d, "tr");
+                _savedFrom[syncId] = Str(d, "tr");
+                if (ahead)
+                {
+                    return Ok(new JObject { ["game"] = Stringify(Compact(held)), ["syncAhead"] = "True" }, "sync");
                 }
                 // The save carries the account's creation time ("c", from which the game counts days since install);
                 // a client that does not know it yet sends 0 and gets the one kept since the user's first login.
@@ -156,7 +196,7 @@ public partial class GameServer
                 {
                     return Ok(new JObject { ["userData"] = "", ["isEmpty"] = "True" });
                 }
-                string userData = string.Join(":", id, Str(save, "nm"), Str(save, "fbid"), "", "",
+                string userData = string.Join(":", id, Str(save, "nm"), Str(save, "fbid"), "", Str(save, "csh"),
                     Str(save, "ags"), Str(save, "ppts"), Str(save, "pname"));
                 return Ok(new JObject { ["userData"] = userData, ["isEmpty"] = "False" });
             }
