@@ -21,8 +21,8 @@ public partial class GameServer
         {
             case "ping": text = ""; break;
             case "runtime.json": text = ReadData("runtime.json"); break;
-            case "wotdConfig.json": text = WithToday(ReadData("wotdConfig.json"), "_version", "_wordList", "dailyWords", true); break;
-            case "dailyBingoHuntConfig.json": text = WithToday(ReadData("dailyBingoHuntConfig.json"), "version", "rackList", "dailyRacks", false); break;
+            case "wotdConfig.json": text = WithDays(ReadData("wotdConfig.json"), "_version", "_wordList", "dailyWords", true); break;
+            case "dailyBingoHuntConfig.json": text = WithDays(ReadData("dailyBingoHuntConfig.json"), "version", "rackList", "dailyRacks", false); break;
             case "leaderboardConfig.json": text = WithWeeks(ReadData("leaderboardConfig.json")); break;
         }
         if (path.Contains("/dictionary/"))
@@ -46,12 +46,16 @@ public partial class GameServer
         return File.Exists(path) ? File.ReadAllText(path) : null;
     }
 
+    /// <summary>How many days after today the served dated configs (the hunt's racks, the words of the day) hold:
+    /// the server publishes them ahead, as the game downloads the hunt's config only while it keeps no racks.</summary>
+    public int ConfigDaysAhead { get; set; } = 365;
+
     /// <summary>
-    /// A dated config: today's entry (server time, by the UTC and the local date) is the file's daily list
-    /// taken in turn by day number, added where the file has none for today; the version then grows by the
-    /// day number, so each day's config is newer than the last one the game kept.
+    /// A dated config: the entries of today and of the ConfigDaysAhead days after it (server time, by the UTC and
+    /// the local date) are the file's daily list taken in turn by day number, added where the file has none for a
+    /// day; the version then grows by today's day number, so each day's config is newer than the last one the game kept.
     /// </summary>
-    private static string WithToday(string text, string versionKey, string datedKey, string dailyKey, bool dropDayZero)
+    private string WithDays(string text, string versionKey, string datedKey, string dailyKey, bool dropDayZero)
     {
         JObject config = text == null ? null : ParseObject(text);
         if (config == null)
@@ -62,7 +66,7 @@ public partial class GameServer
         JArray daily = config[dailyKey] as JArray;
         DateTimeOffset now = DateTimeOffset.FromUnixTimeSeconds(Now());
         bool added = false;
-        foreach (DateTime day in new[] { now.UtcDateTime, now.LocalDateTime })
+        foreach (DateTime day in new[] { now.UtcDateTime, now.LocalDateTime }.SelectMany(today => Enumerable.Range(0, ConfigDaysAhead + 1).Select(ahead => today.AddDays(ahead))))
         {
             string key = day.ToString("dd-MM-yyyy");
             if (dropDayZero && key[0] == '0')

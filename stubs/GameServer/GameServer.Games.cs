@@ -1,5 +1,5 @@
 // Stands in for the game's server: users (login, ids, daily ping), the game save and the multiplayer games,
-// kept in memory for the run.
+// kept in memory and in the data folder (GameServer.Store.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,5 @@
 // Stands in for the game's server: experiments, leaderboard, friends, profiles, search, chat, daily bingo hunt,
-// inventory, runtimes, support mail and tracking, kept in memory for the run.
+// inventory, runtimes, support mail and tracking, kept in memory and in the data folder (GameServer.Store.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,6 @@
 // Stands in for the game's server: reads each request as ConnectionWrapper sends it (form body `data=<json>`, or
 // `msg=<base64 AES-CBC>&ts=..&e=2` decrypted with the game's own EncryptionUtil), answers the envelope {c, a, d}
-// from what it has been sent this run, and replies {s, c, a, d, ts} the same way (encrypted with the same ts).
+// from what it has been sent (kept in the data folder), and replies {s, c, a, d, ts} the same way (encrypted with the same ts).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -31,6 +31,7 @@ public partial class GameServer
             if (string.Equals(exchange.method, "POST", StringComparison.OrdinalIgnoreCase))
             {
                 AnswerPost(exchange);
+                Store();
             }
             else
             {

@@ -1,5 +1,7 @@
 // Stands in for the game's server: plugs an in-process GameServer into the engine stand-in's web transport,
 // so every request to the game's placeholder hosts (*.example) is answered here and nothing goes over the network.
+using System.IO;
+using UnityEngine;
 using UnityEngine.Networking;
 
 public static class GameServerHost
@@ -8,12 +10,13 @@ public static class GameServerHost
     public static GameServer Server { get; private set; }
 
     /// <summary>
-    /// Starts a fresh server (empty memory) and hands it every web request; it answers the game's
-    /// hosts, and any other host is unreachable, as on a device with no route to it.
+    /// Starts the server on what it kept in the data folder (gameserver.json; empty on a new folder) and hands it
+    /// every web request; it answers the game's hosts, and any other host is unreachable, as on a device with no
+    /// route to it.
     /// </summary>
     public static void Install()
     {
-        Server = new GameServer();
+        Server = GameServer.Open(Path.Combine(Application.persistentDataPath, "gameserver.json"));
         WebTransport.InProcess = exchange => Server.Handle(exchange) || Unreachable(exchange);
     }
 

@@ -28,7 +28,7 @@ public class DailyModesTests
         modes.GetComponentInChildren<SoloSeriesPlayButton>(false).GetComponentInChildren<UnityEngine.UI.Button>(true);
 
     // The player taps a tile of each letter in turn, which moves it onto the rack.
-    static void TapLetters(string word)
+    internal static void TapLetters(string word)
     {
         var tiles = Object.FindObjectsOfType<DbhUITile>().ToList();
         foreach (char c in word)
