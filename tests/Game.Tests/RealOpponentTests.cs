@@ -201,16 +201,7 @@ public class RealOpponentTests
         Assert.IsType<GameboardMoreGamesPopup>(PSScreenManager.GetTopMostBaseScreen()).CloseMoreGamesPopup(false);
         Engine.Run(30);
         Assert.False(GameBoardBottomHudV2.Instance.isMoreGamesPopupShown);
-        foreach (var waiting in MultiplayerGameDataManager.instance.GetYourMoveMpGamesList().ToList())
-        {
-            GameEvents.RaiseOnMultiplayerGameClicked(waiting);
-            Engine.Run(60);
-            System.Threading.Thread.Sleep(1000);
-            waiting.Resign();
-            Engine.Run(120);
-        }
-        GameEvents.RaiseOnMultiplayerGameClicked(game);
-        Engine.Run(60);
+        ResignWaitingGamesAndGoBackTo(game);
 
         FirstScene.Current.GetComponentsInChildren<GameboardBottomHud>(true).Single().ExecuteMoreGamesButtonAction();
         Engine.Run(30);
@@ -259,16 +250,7 @@ public class RealOpponentTests
             OpensItsGame(MoreGamesCard<MoreGamesQuickGamePanel>(c => true).PanelTapped, g => g != before && g.GetBotGameType == MultiPlayerGame.BotGameType.BOT_INSTANT);
 
             // With no game on the player's move (they resign those left), the popup offers best matches.
-            foreach (var waiting in MultiplayerGameDataManager.instance.GetYourMoveMpGamesList().ToList())
-            {
-                GameEvents.RaiseOnMultiplayerGameClicked(waiting);
-                Engine.Run(60);
-                System.Threading.Thread.Sleep(1000);
-                waiting.Resign();
-                Engine.Run(120);
-            }
-            GameEvents.RaiseOnMultiplayerGameClicked(game);
-            Engine.Run(60);
+            ResignWaitingGamesAndGoBackTo(game);
             var match = MoreGamesCard<MoreGamesBestMatchCardNew>(c => true);
             var opponent = ((BestMatchCardDataStruct)match.CarouselCardDataModel.CarouselData).ProfileData;
             OpensItsGame(match.BestMatchCardClicked, g => g.OpponentPlayer.PlayerId == opponent.RefId);
@@ -324,5 +306,21 @@ public class RealOpponentTests
         Assert.Equal(friend, rematch.OpponentPlayer.PlayerId);
         Assert.False(rematch.Bot);
         Assert.Contains(GameServerHost.Server.Games.Values, g => (string)g["oid"] == friend && (string)g["id"] == rematch.GameId);
+    }
+
+    // The player resigns each game on their move (a game lasts longer than the second its id carries), then goes
+    // back to game's board.
+    static void ResignWaitingGamesAndGoBackTo(MultiPlayerGame game)
+    {
+        foreach (var waiting in MultiplayerGameDataManager.instance.GetYourMoveMpGamesList().ToList())
+        {
+            GameEvents.RaiseOnMultiplayerGameClicked(waiting);
+            Engine.Run(60);
+            System.Threading.Thread.Sleep(1000);
+            waiting.Resign();
+            Engine.Run(120);
+        }
+        GameEvents.RaiseOnMultiplayerGameClicked(game);
+        Engine.Run(60);
     }
 }
