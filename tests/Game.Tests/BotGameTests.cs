@@ -57,6 +57,14 @@ public class BotGameTests
         Assert.Equal(word, (string)SavedPlayer(game)["lwp"]);
         // Back on the player's turn, the board's rack is dealt again from the refilled rack.
         Assert.Equal(game.CurrentPlayer.Rack.OrderBy(c => c), RackOnBoard().OrderBy(c => c));
+
+        // The opponent's picture on the board opens their stats, with the bot's best word in tiles.
+        FirstScene.Current.GetComponentInChildren<GameboardTopHUD>(true).OpponentImageClicked();
+        Engine.Run(10);
+        var stats = Assert.IsType<OpponentProfileStatsPopup>(PSScreenManager.GetTopMostBaseScreen());
+        string best = WordListManager.GetWordForIndex(ProfileManager.profileManager.GetProfile(game.GetOpponentRefId(), false).BestWordId);
+        Assert.Equal(best.ToUpper(), string.Concat(stats.GetComponentsInChildren<LetterTile>(false).Select(t => t.GetComponentInChildren<WELREREN.WELRERENText>(true).text)));
+        stats.CloseButtonClicked();
     }
 
     // A skipped turn (after a first move) counts as the player's round without a word, and the bot plays on.
