@@ -85,6 +85,18 @@ public class DailyModesTests
         Assert.True(DbhDataManager.instance.DbhData.FreeHintUsed);
 
         Assert.True(Engine.RunUntil(() => FTUEManager.Instance.isFTUEPlayed(DbhDataManager.FTUE_DAILY_BINGO_HUNT), 300));
+        // The board's options hold the hunt's rules: four pages, the last page's button closes them.
+        Object.FindObjectOfType<DbhGameboardBottomHud>().OptionsButtonClicked();
+        Engine.Run(30);
+        Assert.IsType<DbhGameboardOptionsPopup>(PSScreenManager.GetTopMostBaseScreen()).HowToPlayButtonClicked();
+        Engine.Run(30);
+        var rules = Assert.IsType<DbhHowToPlayPopup>(PSScreenManager.GetTopMostBaseScreen());
+        for (int page = 0; page < 4; page++)
+        {
+            rules.NextButtonClicked();
+            Engine.Run(30);
+        }
+        Assert.IsType<DbhGameboardScreen>(PSScreenManager.GetTopMostBaseScreen());
         DbhGameboardScreen.RaiseOnRecallClicked();
         Engine.Run(30);
         TapLetters("TCHEA");
