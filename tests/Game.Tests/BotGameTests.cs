@@ -38,6 +38,12 @@ public class BotGameTests
         // The game start sequence has dealt the rack's letters onto the board's tiles.
         Assert.Equal(game.CurrentPlayer.Rack.OrderBy(c => c), RackOnBoard().OrderBy(c => c));
         Assert.True(GameServerHost.Server.Games.ContainsKey(game.GameId));
+
+        // A tap on an empty bonus square of the player's rows tells what the square does.
+        var bonus = FirstScene.Current.GetComponentsInChildren<BoardSlot>().First(s => s.ScoreMultiplier == ScoreMultiplier.DL && s.transform.parent.name.StartsWith("UserRow"));
+        bonus.BoardSlotClicked();
+        Engine.Run(10);
+        Assert.Equal("Double Letter Score", Object.FindObjectOfType<GameboardBonusSlotsPrompt>().GetComponentInChildren<WELREREN.WELRERENText>(true).text);
     }
 
     // A word from the rack on the first row is scored by the row rule, saved to the server, and the bot answers with its own move.
