@@ -39,6 +39,10 @@ public class QuestTests
         Assert.Equal("Play your first word", Data(Panel("lq_first_word")).description);
         // Daily quests open on the install day only where the runtime config says so; by default they wait.
         Assert.Empty(quests.DailyQuestList);
+        // The quest list's info button prompts what the tasks are for.
+        Object.FindObjectOfType<QuestPanelContainerV2>().InfoButtonClicked();
+        Engine.Run(10);
+        Assert.Equal("Complete tasks to claim rewards", Object.FindObjectOfType<QuestPromptV2>().GetComponentInChildren<WELREREN.WELRERENText>(true).text);
 
         Game.GameInstance.UpdateTurnParameters(8, "WORD");
         Assert.True(Engine.RunUntil(() => Data(Panel("lq_first_word")).status == (int)QuestViewData.CompositeStatus.COMPLETED, 300));
