@@ -40,6 +40,15 @@ public class InviteTests
         GameServerHost.Server.ExperimentConfig = "add_friends:1:0:1:1:{0,1}";
         ExperimentWrapper.Instance.SyncToServer("none", true);
         Assert.True(Engine.RunUntil(() => Experiments.Friends == 1, 300));
+        // The player's first friend, added from a recommended card on the tab, fades in on the friends list.
+        UnityEngine.Object.FindObjectsOfType<BottomNavHud>().Single(b => b.gameObject.activeInHierarchy).FriendsButtonClicked();
+        Engine.Run(10);
+        Assert.Empty(FriendsDataManager.FriendsDataManagerInstance.InGameFriendsList);
+        FirstScene.Current.GetComponentInChildren<RecommendedFriendCard>(false).AddFriendButtonClicked();
+        Engine.Run(120);
+        Assert.Equal(1f, FirstScene.Current.GetComponentInChildren<FriendPanelV2>(false).GetComponent<CanvasGroup>().alpha);
+        UIController.instance.ShowHomeScreen();
+        Engine.Run(5);
         ProfileManager.profileManager.profileMap["opp-invite-friend"] = new ProfileData("opp-invite-friend", "", "Ann Lee");
         FriendsDataManager.FriendsDataManagerInstance.AddFriend("opp-invite-friend");
         Engine.Run(10);
