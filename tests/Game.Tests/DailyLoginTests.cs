@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -32,6 +33,13 @@ public class DailyLoginTests
     public void ClaimGrantsTheDaysCoinsOncePerDay()
     {
         SignedInWithDailyBonus();
+        // Home's daily bonus card opens the week's popup, today's reward waiting for its claim.
+        FirstScene.Current.GetComponentInChildren<PromoCardRightDLR>(false).CardClicked();
+        Engine.Run(5);
+        var week = Assert.IsType<DailyLoginPopup>(PSScreenManager.GetTopMostBaseScreen());
+        Assert.Equal("Claim", week.GetComponentsInChildren<WELREREN.WELRERENText>(true).Single(t => t.name == "claimButtonText").text);
+        week.CheckHide();
+        Engine.Run(30);
         Assert.True(DailyLoginDummyPopup.CheckPopupRequirements());
         Engine.Run(5);
         var popup = Assert.IsType<DailyLoginPopupV2>(PSScreenManager.GetTopMostBaseScreen());
