@@ -145,7 +145,14 @@ public class BotGameTests
         Assert.Equal(States.GameLostState, StateMachineManager.Instance.currentStateExtension.CurrentGameState);
 
         Engine.Run(30);
-        Assert.IsType<GameOverScreenV2>(PSScreenManager.GetTopMostBaseScreen());
+        var over = Assert.IsType<GameOverScreenV2>(PSScreenManager.GetTopMostBaseScreen());
+
+        // Its watch-to-earn button plays a rewarded video, which pays its coins.
+        Assert.True(Engine.RunUntil(() => over.GetComponentsInChildren<Transform>(false).Any(t => t.name == "_w2eButton"), 900));
+        int coins = Economy.Instance.TotalCoins;
+        int reward = Economy.Instance.GetValueForNewEconomy(Game.GameInstance.IsPayer ? RuntimeWrapper.W2ERewardForPayer : RuntimeWrapper.W2ERewardForNonPayer);
+        over.W2EButtonClicked();
+        Assert.True(Engine.RunUntil(() => Economy.Instance.TotalCoins == coins + reward, 600));
     }
 
     // Tutorial: the onboarding sequence has run for the new guest, and leaving its board runs the exit sequence,
