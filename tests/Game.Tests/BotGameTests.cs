@@ -46,6 +46,11 @@ public class BotGameTests
         Assert.Equal(1f, area.horizontalNormalizedPosition);
         Swipe(scroll, 100, 300);
         Assert.Equal(0f, area.horizontalNormalizedPosition);
+        // A tap on an empty bonus square of the player's rows tells what the square does.
+        var bonus = FirstScene.Current.GetComponentsInChildren<BoardSlot>().First(s => s.ScoreMultiplier == ScoreMultiplier.DL && s.transform.parent.name.StartsWith("UserRow"));
+        bonus.BoardSlotClicked();
+        Engine.Run(10);
+        Assert.Equal("Double Letter Score", Object.FindObjectOfType<GameboardBonusSlotsPrompt>().GetComponentInChildren<WELREREN.WELRERENText>(true).text);
     }
 
     static void Swipe(GameboardScroll scroll, float fromX, float toX)
@@ -82,6 +87,14 @@ public class BotGameTests
         Assert.Equal(game.CurrentPlayer.Rack.OrderBy(c => c), RackOnBoard().OrderBy(c => c));
         Assert.Equal(new[] { 4, 4, 4 }, new[] { game.CurrentPlayer.LastPlayedMove.PlayerRoundNo, game.OpponentPlayer.LastPlayedMove.PlayerRoundNo, game.RoundNo });
         Assert.Equal("4", (string)SavedPlayer(game)["prn"]);
+
+        // The opponent's picture on the board opens their stats, with the bot's best word in tiles.
+        FirstScene.Current.GetComponentInChildren<GameboardTopHUD>(true).OpponentImageClicked();
+        Engine.Run(10);
+        var stats = Assert.IsType<OpponentProfileStatsPopup>(PSScreenManager.GetTopMostBaseScreen());
+        string best = WordListManager.GetWordForIndex(ProfileManager.profileManager.GetProfile(game.GetOpponentRefId(), false).BestWordId);
+        Assert.Equal(best.ToUpper(), string.Concat(stats.GetComponentsInChildren<LetterTile>(false).Select(t => t.GetComponentInChildren<WELREREN.WELRERENText>(true).text)));
+        stats.CloseButtonClicked();
     }
 
     // A skipped turn (after a first move) counts as the player's round without a word, and the bot plays on.
@@ -156,7 +169,14 @@ public class BotGameTests
         Assert.Equal(States.GameLostState, StateMachineManager.Instance.currentStateExtension.CurrentGameState);
 
         Engine.Run(30);
-        Assert.IsType<GameOverScreenV2>(PSScreenManager.GetTopMostBaseScreen());
+        var over = Assert.IsType<GameOverScreenV2>(PSScreenManager.GetTopMostBaseScreen());
+
+        // Its watch-to-earn button plays a rewarded video, which pays its coins.
+        Assert.True(Engine.RunUntil(() => over.GetComponentsInChildren<Transform>(false).Any(t => t.name == "_w2eButton"), 900));
+        int coins = Economy.Instance.TotalCoins;
+        int reward = Economy.Instance.GetValueForNewEconomy(Game.GameInstance.IsPayer ? RuntimeWrapper.W2ERewardForPayer : RuntimeWrapper.W2ERewardForNonPayer);
+        over.W2EButtonClicked();
+        Assert.True(Engine.RunUntil(() => Economy.Instance.TotalCoins == coins + reward, 600));
     }
 
     // Tutorial: the onboarding sequence has run for the new guest, and leaving its board runs the exit sequence,
