@@ -1,6 +1,8 @@
-// Stand-in for UnityEngine device/media parts (Unity engine): Android bridge, Input, audio, animation, particles, IMGUI; plain holders that log and return defaults.
+// Stand-in for UnityEngine device/media parts (Unity engine): Android bridge, Input, audio, animation, particles, IMGUI; plain holders that log and return defaults,
+// except that an enabled Animator plays its clip's events (the prefab's data) as Unity's animation events.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -76,9 +78,29 @@ namespace UnityEngine
         public float length { get; set; }
     }
 
+    // An event of a clip: at its time, SendMessage(functionName) to the components of the animated object.
+    [Serializable]
+    public sealed class AnimationEvent
+    {
+        public float time;
+        public string functionName;
+    }
+
     public class Animator : Behaviour
     {
         readonly Dictionary<int, float> m_floats = new Dictionary<int, float>();
+        // The events of the clip it plays (art aside, the clip is this data on the prefab's Animator); the clip plays once
+        // from its start while the Animator is enabled on an active object, and again from its start once re-enabled.
+        [SerializeField] AnimationEvent[] m_clipEvents = new AnimationEvent[0];
+        float m_clipTime = -1;
+        internal void Advance(float deltaTime)
+        {
+            if (!isActiveAndEnabled) { m_clipTime = -1; return; }
+            float from = m_clipTime;
+            m_clipTime = from < 0 ? 0 : from + deltaTime;
+            foreach (var e in m_clipEvents.Where(e => e.time > from && e.time <= m_clipTime).OrderBy(e => e.time).ToList())
+                if (isActiveAndEnabled) gameObject.SendMessage(e.functionName, null);
+        }
         public static int StringToHash(string name) => name == null ? 0 : StableHash(name);
         static int StableHash(string s) { unchecked { int h = (int)2166136261; foreach (char c in s) h = (h ^ c) * 16777619; return h; } }
         public void SetTrigger(string name) { }

@@ -28,6 +28,7 @@ namespace UnityEngine
                     Messages.Call(mb, "OnApplicationPause", false);
                 }
             foreach (var mb in AllBehaviours()) if (mb.m_started && mb.isActiveAndEnabled) Messages.Call(mb, "Update");
+            foreach (var a in AllGameObjects().SelectMany(g => g.m_components.OfType<Animator>()).ToList()) a.Advance(Time.deltaTime);
             MainThreadContext.RunPosted();
             Invokes.Run();
             for (int i = 0; i < s_pollers.Count; i++)

@@ -24,7 +24,7 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        internal bool m_enabled = true;
+        [SerializeField] internal bool m_enabled = true;   // a prefab's component may start disabled
         public bool enabled
         {
             get => m_enabled;

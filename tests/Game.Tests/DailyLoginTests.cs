@@ -55,7 +55,8 @@ public class DailyLoginTests
         Assert.Equal(1, Daily.GetCurrentProgress());
 
         // The next two days' logins, each claimed, reach the month's first milestone (its day 3): the claim's animation
-        // moves the month's card on to the next milestone, day 8, and the popup opened again shows it there.
+        // opens the gift box, whose clip's events bring the milestone's coins to the popup's counter and close the box, and
+        // the popup after it; the month's card moves on to the next milestone, day 8, and the popup opened again shows it.
         var today = PSUtil.TimeOffSet;
         try
         {
@@ -72,7 +73,11 @@ public class DailyLoginTests
                 popup.ClaimButtonClicked();
                 Assert.Equal(day, Daily.GetCurrentProgress());
             }
-            Assert.True(Engine.RunUntil(() => MonthCardShows(popup, "8"), 1200));
+            Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is DLRGiftBoxAnimPopup, 600));
+            var counter = popup.GetComponentInChildren<CoinsCounter>(true).GetComponentInChildren<WELREREN.WELRERENText>(true);
+            Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is HomeScreenV2, 600));
+            Assert.Equal(Economy.Instance.TotalCoins.ToString(), counter.text);
+            Assert.True(MonthCardShows(popup, "8"));
             PSScreenManager.ShowPopup<DailyLoginPopupV2>();
             Engine.Run(5);
             Assert.True(MonthCardShows(Assert.IsType<DailyLoginPopupV2>(PSScreenManager.GetTopMostBaseScreen()), "8"));
