@@ -113,7 +113,11 @@ public class DailyModesTests
         Assert.Equal(7, game.RowToWordMapping[4].Length);
         Assert.Equal(progress + 1, DbhDataManager.instance.GetCurrentProgress());
         Assert.True(DbhDataManager.instance.DbhData.IsDbhCompleted);
+        // The game over screen's animation (the day's chest opens on its frame, then the rope ticks the day) pays the
+        // day's reward there.
         Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is DbhGameOverScreen, 300));
+        int paid = coins + Economy.Instance.GetValueForNewEconomy(RuntimeWrapper.GameCompleteReward.won);
+        Assert.True(Engine.RunUntil(() => Economy.Instance.TotalCoins == paid, 300));
         ((DbhGameOverScreen)PSScreenManager.GetTopMostBaseScreen()).HomeButtonClicked();
         Engine.Run(60);
         // The finished hunt opened again from its card shows its game over screen as it ended, set up to its end.
@@ -124,13 +128,13 @@ public class DailyModesTests
         over.HomeButtonClicked();
         Engine.Run(60);
 
-        // The player leaves the app and comes back the next day: the finished day's reward is paid, and the streak
+        // The player leaves the app and comes back the next day: the day's reward is not paid again, and the streak
         // holds.
         Engine.SendApplicationPause(true);
         PSUtil.TimeOffSet += 86400;
         Engine.SendApplicationPause(false);
         Engine.Run(60);
-        Assert.Equal(coins + Economy.Instance.GetValueForNewEconomy(RuntimeWrapper.GameCompleteReward.won), Economy.Instance.TotalCoins);
+        Assert.Equal(paid, Economy.Instance.TotalCoins);
         Assert.Equal(progress + 1, DbhDataManager.instance.GetCurrentProgress());
         // Today again for the other tests of this process (the server's configs are dated by its own clock).
         PSUtil.TimeOffSet -= 86400;
