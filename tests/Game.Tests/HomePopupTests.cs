@@ -11,9 +11,6 @@ public class HomePopupTests
 {
     static WellaLor.BaseScreen Top => PSScreenManager.GetTopMostBaseScreen();
 
-    static T Field<T>(object owner, string name) =>
-        (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(owner);
-
     // What the first home view showed, and what the store opened from it showed.
     static object s_firstHomeTop, s_storeTop;
 
@@ -131,7 +128,7 @@ public class HomePopupTests
 
         var profile = HomeShows<EditProfilePopupV3>();
         int coins = Economy.Instance.TotalCoins;
-        Field<WELREREN.WELRERENInputField>(profile, "inputField").text = "Robin";
+        World.Field<WELREREN.WELRERENInputField>(profile, "inputField").text = "Robin";
         profile.OnInputValueChanged();
         profile.UpdateProfileButtonClicked();
         Assert.True(Economy.Instance.TotalCoins > coins);

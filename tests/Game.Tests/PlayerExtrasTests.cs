@@ -24,9 +24,6 @@ public class PlayerExtrasTests
         return Assert.IsType<T>(Top);
     }
 
-    static T Field<T>(object owner, string name) =>
-        (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(owner);
-
     // The device's calls since a point, by method name.
     static JavaCall[] CallsSince(int from, string method) => DeviceLog.Calls.Skip(from).Where(c => c.Method == method).ToArray();
 
@@ -78,8 +75,8 @@ public class PlayerExtrasTests
         // The home header's picture shows it.
         PSScreenManager.ShowScreen<HomeScreenV2>();
         Engine.Run(30);
-        var picture = Field<ProfileImage>(Object.FindObjectOfType<TopNavHud>(true), "_profileImage");
-        Assert.Equal(64, Field<WELREREN.WELRERENImage>(picture, "playerImage").sprite.texture.width);
+        var picture = World.Field<ProfileImage>(Object.FindObjectOfType<TopNavHud>(true), "_profileImage");
+        Assert.Equal(64, World.Field<WELREREN.WELRERENImage>(picture, "playerImage").sprite.texture.width);
     }
 
     // The push token reaches the server with the player's save; a push telling of a refused photo removes it.

@@ -7,8 +7,6 @@ using Object = UnityEngine.Object;
 [Collection(ReturningGame.Name)]
 public class ReturningPlayerTests
 {
-    static T Field<T>(object owner, string name) =>
-        (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
 
     // The hunt's card on the game modes screen, from home: its play button.
     static void PlayHunt()
@@ -29,10 +27,10 @@ public class ReturningPlayerTests
     {
         Assert.True(Engine.RunUntil(() => FirstScene.Current is HomeScreenV2, 600));
         Engine.Run(30);
-        var config = Field<DbhDataManager.DbhConfigData>(DbhDataManager.instance, "_dbhConfigData");
+        var config = World.Field<DbhDataManager.DbhConfigData>(DbhDataManager.instance, "_dbhConfigData");
         string today = PSUtil.ConvertTimestampToDateTime(PSUtil.GetCurrentTimestamp()).ToString("dd-MM-yyyy");
         Assert.True(config.version > 0);
-        Assert.Equal(config.rackList[today], Field<string>(DbhDataManager.instance, "_rackToPlay"));
+        Assert.Equal(config.rackList[today], World.Field<string>(DbhDataManager.instance, "_rackToPlay"));
 
         PlayHunt();
         var game = DbhDataManager.instance.DbhSpGame;

@@ -11,22 +11,6 @@ public class SignInTests
 {
     static WellaLor.BaseScreen Top => PSScreenManager.GetTopMostBaseScreen();
 
-    static T Field<T>(object owner, string name) =>
-        (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-
-    // Another device's client logs in to the server with this Facebook (lt 1, fbId) or Apple (lt 3, appleid) id and
-    // saves its own progress there (the player's save under its ids, name and coins). Its sync id.
-    static string ServerAccount(string lt, string idField, string id, string name, int coins)
-    {
-        string other = (string)World.OtherClientSends("user", "login2", new JObject { ["name"] = name, ["lt"] = lt, [idField] = id })["d"]["xid"];
-        var save = (JObject)GameServerHost.Server.GameSaves[UserWrapper.Instance.SyncId].DeepClone();
-        save["refId"] = save["syncId"] = other;
-        save["nm"] = name;
-        save["csh"] = coins.ToString();
-        World.OtherClientSends("game", "save", new JObject { ["syncId"] = other, ["gameData"] = save.ToString(Formatting.None) });
-        return other;
-    }
-
     // From home to the profile's edit popup (the home's profile picture, the profile's edit button), where the player
     // taps a login button: the multiple-logins popup the login ends on, with the server's account on its server card.
     static MultipleLoginsPopup LoginFromProfile(System.Action<EditProfilePopupV3> tap, int serverCoins)
@@ -40,8 +24,8 @@ public class SignInTests
         tap(Assert.IsType<EditProfilePopupV3>(Top));
         Assert.True(Engine.RunUntil(() => Top is MultipleLoginsPopup popup && popup.cachedServerData.Cash == serverCoins, 300), "top " + Top?.GetType().Name);
         var shown = (MultipleLoginsPopup)Top;
-        var serverCard = Field<UserAccountSelectUIModel>(Field<UserAccountSelectCard>(shown, "_serverCard"), "_accountSelectUICard");
-        Assert.Equal(serverCoins.ToString(), Field<WELREREN.WELRERENText>(serverCard._coinsCounter, "coinsCounterText").text);
+        var serverCard = World.Field<UserAccountSelectUIModel>(World.Field<UserAccountSelectCard>(shown, "_serverCard"), "_accountSelectUICard");
+        Assert.Equal(serverCoins.ToString(), World.Field<WELREREN.WELRERENText>(serverCard._coinsCounter, "coinsCounterText").text);
         return shown;
     }
 
@@ -50,7 +34,7 @@ public class SignInTests
     {
         chooseCard();
         Engine.Run(30);
-        Field<UnityEngine.UI.Button>(popup, "confirmYes").onClick.Invoke();
+        World.Field<UnityEngine.UI.Button>(popup, "confirmYes").onClick.Invoke();
         Engine.Run(60);
     }
 
@@ -68,8 +52,8 @@ public class SignInTests
         Engine.Run(30);
         string device = UserWrapper.Instance.SyncId;
         int deviceCoins = Economy.instance.Coins;
-        ServerAccount("1", "fbId", "fb-sam", "Sam Reed", 4321);
-        string ann = ServerAccount("3", "appleid", "apple-ann", "Ann Lee", 1234);
+        World.OtherUser("Sam Reed", "US", new JObject { ["lt"] = "1", ["fbId"] = "fb-sam" }, 4321);
+        string ann = World.OtherUser("Ann Lee", "US", new JObject { ["lt"] = "3", ["appleid"] = "apple-ann" }, 1234);
 
         var popup = LoginFromProfile(p => { FacebookTestHooks.LogInNextAs("fb-sam", "Sam Reed", "sam@example.com"); p.FacebookButtonClicked(); }, 4321);
         Confirm(popup, popup.ChooseDevice);

@@ -23,9 +23,6 @@ public class SocialAndRewardsTests
         Assert.False(string.IsNullOrEmpty(UserWrapper.Instance.SyncId));
     }
 
-    static T Field<T>(object owner, string name) =>
-        (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-
     static T Top<T>() where T : WellaLor.BaseScreen => Assert.IsType<T>(PSScreenManager.GetTopMostBaseScreen());
 
     [Fact]
@@ -36,7 +33,7 @@ public class SocialAndRewardsTests
         ChatUIController.instance.ShowChatScreen("test");
         Engine.Run(5);
         var chat = Top<ChatScreen>();
-        Field<WELREREN.WELRERENInputField>(chat, "_welrerenInputfield").text = " Good move ";
+        World.Field<WELREREN.WELRERENInputField>(chat, "_welrerenInputfield").text = " Good move ";
         chat.SendButtonClicked();
         Engine.Run(10);
 
@@ -140,18 +137,18 @@ public class SocialAndRewardsTests
         GameServerHost.Server.SearchProfiles["opp-search"] = other;
         PSScreenManager.ShowScreen<SearchScreen>();
         var screen = Assert.IsType<SearchScreen>(FirstScene.Current);
-        var input = Field<WELREREN.WELRERENInputField>(screen, "_searchInputfield");
+        var input = World.Field<WELREREN.WELRERENInputField>(screen, "_searchInputfield");
 
         input.text = "Zora";
         screen.SearchButtonClicked();
         Engine.Run(10);
         Assert.Equal("Zorabel", ProfileManager.profileManager.GetProfile("opp-search").Name);
-        Assert.True(Field<GameObject>(screen, "_showingResultLabelSection").activeSelf);
+        Assert.True(World.Field<GameObject>(screen, "_showingResultLabelSection").activeSelf);
 
         input.text = "Xqxq";
         screen.SearchButtonClicked();
         Engine.Run(10);
-        Assert.True(Field<WELREREN.WELRERENText>(screen, "_noResultText").gameObject.activeSelf);
+        Assert.True(World.Field<WELREREN.WELRERENText>(screen, "_noResultText").gameObject.activeSelf);
     }
 
     // A leaderboard is saved on every transition of its state machine (no history states or events are kept):

@@ -31,9 +31,6 @@ public class StartFromHomeTests
         return s_tutorialGame;
     }
 
-    static T Field<T>(object owner, string name) =>
-        (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-
     // The tutorial's next game is the first of the tutorial's bot games (an FTUE game), on its fixed board: the five
     // rows of the first fixed grid (3, 4, 4, 5, 5 slots), plain squares; the board shows it.
     [Fact]
@@ -62,17 +59,17 @@ public class StartFromHomeTests
         Assert.Equal(CarouselSectionScroll.CarouselCardModelsList.Count, home.GetComponentsInChildren<CarouselCard>().Length);
         Assert.Single(home.GetComponentsInChildren<InviteCarouselCard>());
         LetterBag.tileDrawScriptableObject = null;
-        Field<GameModesSection>(home, "_gameModesSection").QuickGameButtonClicked();
+        World.Field<GameModesSection>(home, "_gameModesSection").QuickGameButtonClicked();
         Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is GameStartScreen, 120));
         var versus = (GameStartScreen)PSScreenManager.GetTopMostBaseScreen();
         var game = StateMachineManager.Instance.CurrentlyPlayedGame;
         Assert.NotSame(tutorial, game);
         Assert.True(game.Bot && game.ShowRandomOpponentSelectAnimation);
-        Assert.Equal(10, Field<WELREREN.WELRERENImage[]>(versus, "_randomGuestImages").Length);
+        Assert.Equal(10, World.Field<WELREREN.WELRERENImage[]>(versus, "_randomGuestImages").Length);
 
         Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is GameboardScreen, 600));
         var opponent = ProfileManager.profileManager.GetProfile(game.GetOpponentRefId(), false);
-        Assert.Equal(Util.GetFirstName(opponent.Name), Field<WELREREN.WELRERENText>(versus, "_opponentNameText").text);
+        Assert.Equal(Util.GetFirstName(opponent.Name), World.Field<WELREREN.WELRERENText>(versus, "_opponentNameText").text);
         Assert.True(game.CurrentPlayer.IsGameStartScreenViewed);
         Assert.Equal(StateMachineManager.GameStates.PlayerTurnState, game.CurrentPlayer.GameStatus);
     }

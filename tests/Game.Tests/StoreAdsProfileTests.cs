@@ -42,9 +42,6 @@ public class StoreAdsProfileTests
         Engine.Run(30);
     }
 
-    static T Field<T>(object owner, string name) =>
-        (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-
     // The runtime config as the game downloads it ("key,value" under "r"), answered for this one sync.
     static void SetRuntime(string keyValue)
     {
@@ -246,7 +243,7 @@ public class StoreAdsProfileTests
         Engine.Run(10);
         var matches = RandomPlayersDataManager.instance.GetLocalBestMatchList();
         Assert.NotEmpty(matches);
-        var rows = dashboard.GetComponentsInChildren<DebugBestMatchPanel>().Select(p => Field<WELREREN.WELRERENText>(p, "Name").text);
+        var rows = dashboard.GetComponentsInChildren<DebugBestMatchPanel>().Select(p => World.Field<WELREREN.WELRERENText>(p, "Name").text);
         Assert.Equal(matches.Select(p => p.Name).OrderBy(n => n), rows.OrderBy(n => n));
         ClosePopup();
     }
@@ -322,8 +319,8 @@ public class StoreAdsProfileTests
     [Fact]
     public void ProfileEditSavesTheNewNameToTheServer() => OnProfilePopup<EditProfilePopupV2>(popup =>
     {
-        Field<ProfilesScroll>(popup, "profilesScroll").GetComponentInChildren<UnityEngine.UI.Extensions.HorizontalScrollSnap>(true).OnSelectionChangeEndEvent.Invoke(1);
-        Field<WELREREN.WELRERENInputField>(popup, "inputField").text = "Robin";
+        World.Field<ProfilesScroll>(popup, "profilesScroll").GetComponentInChildren<UnityEngine.UI.Extensions.HorizontalScrollSnap>(true).OnSelectionChangeEndEvent.Invoke(1);
+        World.Field<WELREREN.WELRERENInputField>(popup, "inputField").text = "Robin";
         popup.OnInputValueChanged();
         popup.UpdateProfileButtonClicked();
         Assert.Equal("Robin", Game.GameInstance.Name);

@@ -79,6 +79,10 @@ public static class World
         }
     }
 
+    // A private field of a game object, as its prefab wired it.
+    public static T Field<T>(object owner, string name) =>
+        (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(owner);
+
     // The server has been sent a tracking event with these fields (the game sends its events in batches).
     public static bool Tracked(string fields) => Engine.RunUntil(() => GameServerHost.Server.Tracked.Exists(r => r.Contains(fields)), 600);
 
@@ -94,15 +98,20 @@ public static class World
         return reply;
     }
 
-    // Another user of the server as their client makes them: a login, then their game's save (the player's own save
-    // under their ids, name and country). Their sync id.
-    public static string OtherUser(string name, string country)
+    // Another user of the server as their client makes them: a login (with the login's own fields, such as a Facebook
+    // or Apple id), then their game's save (the player's own save under their ids, name and country, and their coins
+    // where given). Their sync id.
+    public static string OtherUser(string name, string country, JObject login = null, int? coins = null)
     {
-        string id = (string)OtherClientSends("user", "login2", new JObject { ["name"] = name })["d"]["xid"];
+        login = login ?? new JObject();
+        login["name"] = name;
+        string id = (string)OtherClientSends("user", "login2", login)["d"]["xid"];
         var save = (JObject)GameServerHost.Server.GameSaves[UserWrapper.Instance.SyncId].DeepClone();
         save["refId"] = save["syncId"] = id;
         save["nm"] = name;
         save["co"] = country;
+        if (coins != null)
+            save["csh"] = coins.ToString();
         OtherClientSends("game", "save", new JObject { ["syncId"] = id, ["gameData"] = save.ToString(Formatting.None) });
         return id;
     }
