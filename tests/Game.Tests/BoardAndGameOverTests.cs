@@ -1,11 +1,9 @@
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Newtonsoft.Json.Linq;
 using StateMachine;
 using TMPro;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 using States = StateMachine.StateMachineManager.GameStates;
 
@@ -24,20 +22,13 @@ public class BoardAndGameOverTests
     static string TilesOn(string row) => string.Concat(Row(row).GridBoardTile.Where(t => t.gameObject.activeInHierarchy)
         .Select(t => t.GetComponentsInChildren<TMP_Text>(true).First(x => x.name == "letterText").text));
 
-    // The player taps the word's letters on the board onto the tile rack, then the row's score slot.
+    // The player plays the word on the row; the word forms on the row, then the bot replies and the turn is the
+    // player's again.
     static void PlayOnBoard(MultiPlayerGame game, string word, int row)
     {
-        var used = new System.Collections.Generic.List<UITile>();
-        foreach (char c in word.ToUpper())
-        {
-            var tile = FirstScene.Current.GetComponentsInChildren<UITile>().First(t => t.Ch == c.ToString() && !used.Contains(t));
-            used.Add(tile);
-            tile.OnPointerClick(new PointerEventData(null));
-            Engine.Run(10);
-        }
-        Row("UserRow" + row).ScoreSlot.PlayWord();
-        // The word forms on the row, then the bot replies and the turn is the player's again.
-        Assert.True(Engine.RunUntil(() => game.OpponentPlayer.playerMoves.Count == 1 && game.CurrentPlayer.GameStatus == States.PlayerTurnState, 2400));
+        int replies = game.OpponentPlayer.playerMoves.Count;
+        World.PlayOnBoard(word.ToUpper(), row);
+        Assert.True(Engine.RunUntil(() => game.OpponentPlayer.playerMoves.Count == replies + 1 && game.CurrentPlayer.GameStatus == States.PlayerTurnState, 2400));
         Engine.Run(60);
     }
 
@@ -57,7 +48,7 @@ public class BoardAndGameOverTests
         game.Resign();
         Engine.Run(120);
         var over = Assert.IsType<GameOverScreenV2>(PSScreenManager.GetTopMostBaseScreen());
-        Assert.True(Engine.RunUntil(() => !(bool)typeof(GameOverScreenV2).GetField("_isGameOverAnimInProgress", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(over), 900));
+        Assert.True(Engine.RunUntil(() => !World.Field<bool>(over, "_isGameOverAnimInProgress"), 900));
         return over;
     }
 
@@ -131,19 +122,19 @@ public class BoardAndGameOverTests
 
     // With interstitials on (the interstitial_ads experiment the server stand-in chooses) for a player past the
     // turns that unlock them, a word played on the board runs the play-turn sequence, which shows an interstitial
-    // over the board; right after it the turn and time cooldown holds the next one back.
+    // over the board; right after it the turn and time cooldown holds the next one back. (The new player tapped on
+    // before the experiments' answer came, so the ad SDK started before the interstitial experiment was known and
+    // asked for none: the first word's sequence finds none ready and asks for one, which a later word shows.)
     [Fact]
     public void PlayedWordShowsAnInterstitialOnceAdsAllowIt()
     {
         var game = World.QuickGame();
         Game.GameInstance.TotalTurnCount = RuntimeWrapper.InterstitialAdsUnlock;
-        // The new player tapped on before the experiments' answer came, so the ad SDK started before the interstitial
-        // experiment was known and asked for none; the game's first show finds none ready and asks for one.
-        if (!GamesAdsManager.instance.CanShowInterstitialAd())
-            GamesAdsManager.instance.ShowInterstitialAdOnGameboard();
-        Assert.True(Engine.RunUntil(() => GamesAdsManager.instance.CanShowInterstitialAd(), 900));
         int shown = GamesAdsManager.instance.InterstitialShownToday;
-        PlayOnBoard(game, WordFrom(game.CurrentPlayer.Rack, 3), 0);
+        PlayOnBoard(game, World.NextWord(game, out int row), row);
+        Assert.Equal(shown, GamesAdsManager.instance.InterstitialShownToday);
+        Assert.True(Engine.RunUntil(() => GamesAdsManager.instance.CanShowInterstitialAd(), 900));
+        PlayOnBoard(game, World.NextWord(game, out row), row);
         Assert.Equal(shown + 1, GamesAdsManager.instance.InterstitialShownToday);
         Assert.False(GamesAdsManager.CanShowInterstitialAdOnGameboard());
     }
