@@ -8,7 +8,7 @@ using Rank = LeaderboardPlayerRankHelper.Rank;
 public class LeaderboardRewardTests
 {
     static string Text(object owner, string field) =>
-        ((TMPro.TMP_Text)owner.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(owner)).text;
+        World.Field<TMPro.TMP_Text>(owner, field).text;
 
     // A week of the new leaderboard (lb_mech variant 2): the new player first sees it locked, with its top rewards;
     // then, unlocked by games won, plays a quick game from the home prompt, is allocated by the server and goes
@@ -81,8 +81,7 @@ public class LeaderboardRewardTests
         // coins it costs its price.
         Object.FindObjectOfType<BottomNavHud>(true).LeaderboardButtonClicked();
         Engine.Run(30);
-        var self = typeof(LeaderboardPanelV3).GetField("_isSelfPanel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-        var row = FirstScene.Current.GetComponentsInChildren<LeaderboardPanelV3>().First(p => (bool)self.GetValue(p));
+        var row = FirstScene.Current.GetComponentsInChildren<LeaderboardPanelV3>().First(p => World.Field<bool>(p, "_isSelfPanel"));
         int price = RuntimeWrapper.NewLeaderboardBoosterPricing.boosterPricingMap[1].price;
         Economy.Instance.SubtractCoins(Economy.Instance.TotalCoins - (price - 1), "test");
         row.BoosterButtonClicked();
