@@ -63,7 +63,7 @@ public class DailyLoginTests
 
         // The next two days' logins, each claimed, reach the month's first milestone (its day 3): the claim's animation
         // opens the gift box, whose clip's events bring the milestone's coins to the popup's counter and close the box, and
-        // the popup after it; the month's card moves on to the next milestone, day 8, and the popup opened again shows it.
+        // the popup after it; the month's card moves on to the next milestone, day 8, and the popup the next day's home opens shows it.
         var today = PSUtil.TimeOffSet;
         try
         {
@@ -85,7 +85,10 @@ public class DailyLoginTests
             Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is HomeScreenV2, 600));
             Assert.Equal(Economy.Instance.TotalCoins.ToString(), counter.text);
             Assert.True(MonthCardShows(popup, "8"));
-            PSScreenManager.ShowPopup<DailyLoginPopupV2>();
+            Engine.SendApplicationPause(true);
+            PSUtil.TimeOffSet += 86400;
+            Engine.SendApplicationPause(false);
+            SignedInWithDailyBonus();
             Engine.Run(5);
             Assert.True(MonthCardShows(Assert.IsType<DailyLoginPopupV2>(PSScreenManager.GetTopMostBaseScreen()), "8"));
         }
