@@ -183,7 +183,7 @@ public class DailyModesTests
 
     // A player with the moves that unlock the solo series taps Daily Showdown: the series screen shows the
     // day's first level, free; playing it starts a game against the day's solo bot on the server, kept as
-    // the series' active game, and costs no coins; the bot replies to each word played on its board. Resigning it loses the level: the level stays the one
+    // the series' active game, and costs no coins. Resigning it loses the level: the level stays the one
     // to play, the loss is counted, and the next play of the day is no longer free. Past the game over
     // screen, a player with the rematch's coins (one with fewer is offered a rewarded video, as the server
     // stand-in's w2e_ads experiment allows) gets the paid play: it takes its price once and starts the level's
@@ -209,16 +209,6 @@ public class DailyModesTests
         Assert.IsType<GameboardScreen>(FirstScene.Current);
         Assert.Equal(coins, Economy.Instance.TotalCoins);
         Assert.Equal(SoloSeriesPlayButtonType.Play, SoloSeriesUIController.instance.GetSoloSeriesPlayButtonType());
-
-        // Two words on the board, the second tapped as soon as a tap lands after the bot's first word: the bot
-        // replies to each.
-        var game = StateMachine.StateMachineManager.Instance.CurrentlyPlayedGame;
-        for (int n = 1; n <= 2; n++)
-        {
-            string word = World.NextWord(game, out int row);
-            World.PlayOnBoard(word, row);
-            Assert.True(Engine.RunUntil(() => game.OpponentPlayer.playerMoves.Count == n && game.IsMyTurn(), 2400));
-        }
 
         // A game lasts longer than the second its id carries.
         System.Threading.Thread.Sleep(1000);

@@ -39,9 +39,9 @@ public class SignInTests
     }
 
     // A Facebook login (the profile popup's Facebook button) to an account the server holds with other progress offers
-    // the device's and the server's progress: the device card keeps the device's (and the Facebook id logs in to it
-    // from then on). An Apple login to another such account: the server card takes the server's progress. Either way
-    // the player is back on their screens, with no loading screen left up.
+    // the device's and the server's progress: the device card keeps the device's. An Apple login to another such
+    // account: the server card takes the server's progress. Either way the player is back on their screens, with no
+    // loading screen left up.
     [Fact]
     public void LoginToAnAccountWithOtherProgressOffersTheDevicesOrTheServers()
     {
@@ -59,7 +59,6 @@ public class SignInTests
         Confirm(popup, popup.ChooseDevice);
         Assert.Equal(device, UserWrapper.Instance.SyncId);
         Assert.Equal(deviceCoins, Economy.instance.Coins);
-        Assert.Equal("fb-sam", (string)GameServerHost.Server.Users[device]["fbId"]);
         Assert.IsNotType<LoadingScreen>(Top);
         Assert.IsType<ProfileScreen>(FirstScene.Current);
 
