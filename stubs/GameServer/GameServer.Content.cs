@@ -48,7 +48,7 @@ public partial class GameServer
 
     /// <summary>How many days after today the served dated configs (the hunt's racks, the words of the day) hold:
     /// the server publishes them ahead, as the game downloads the hunt's config only while it keeps no racks.</summary>
-    public int ConfigDaysAhead { get; set; } = 365;
+    const int ConfigDaysAhead = 365;
 
     /// <summary>
     /// A dated config: the entries of today and of the ConfigDaysAhead days after it (server time, by the UTC and
