@@ -69,8 +69,8 @@ public static class FirstScene
 }
 
 // What a first-time player does on the screens that wait for a tap: goes on as a guest named
-// "Guest", skips the tutorial game and accepts the privacy policy where a law asks for it, through
-// the handlers those screens' buttons call.
+// "Guest", skips the tutorial game and accepts the privacy policy where a law asks for it (over the first
+// game, or on home), through the handlers those screens' buttons call.
 public static class NewPlayer
 {
     static object s_lastTapped;
@@ -94,6 +94,7 @@ public static class NewPlayer
                 Tap("skip tutorial", () => { ActionSequenceManager.Instance.KillCurrentSequence(); ActionSequenceManager.Instance.ExecuteSequence(FTUEManager.ACTION_SEQ_NAME_1_EXIT); });
                 break;
             case PrivacyPolicyPopupNew policy: Tap("accept privacy policy", policy.AcceptPrivacyPolicy); break;
+            case PrivacyPolicyPopup policy: Tap("accept privacy policy", policy.AcceptPrivacyPolicy); break;
             default: s_lastTapped = null; break;
         }
     }

@@ -30,7 +30,9 @@ public class TutorialTests
     // (PlayWordTapped), THIN, the swap button that deals the K, THINK on its row, then a word of their own on the
     // last row. The bot answers each round, the coins intro grants the coins, and the outro's next game button
     // starts the first game against the tutorial's bot. A privacy law applies where the device is: the policy popup is
-    // up over the first game and stays until the player accepts it, which records the accepted version.
+    // up over the first game, and the player closes the game with it unanswered. The next start's home asks through
+    // its popup list and the player (the Player's run) accepts, which records the accepted version; a later start
+    // asks no more.
     [Fact]
     public void NewPlayerPlaysTheTutorialToTheFirstGame()
     {
@@ -68,8 +70,10 @@ public class TutorialTests
         policy.HardwareBackButtonPressed();
         Engine.Run(30);
         Assert.Same(policy, PSScreenManager.GetTopMostBaseScreen());
-        policy.AcceptPrivacyPolicy();
-        Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is GameboardScreen, 300));
+
+        System.Environment.SetEnvironmentVariable("WORDGAME_PRIVACY_LAW", "gdpr");
+        Assert.Contains("taps accept privacy policy", World.RunPlayer(Application.persistentDataPath));
         Assert.Contains("\"ppav\":\"1\"", System.IO.File.ReadAllText(System.IO.Path.Combine(Application.persistentDataPath, "ccpa_v3.json")));
+        Assert.DoesNotContain("taps accept privacy policy", World.RunPlayer(Application.persistentDataPath));
     }
 }

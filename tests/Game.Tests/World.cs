@@ -31,14 +31,15 @@ public static class World
         FirstScene.Start(Fresh());
     }
 
-    // The Player as the README starts it, in a process of its own, on the given data folder.
-    public static void RunPlayer(string data)
+    // The Player as the README starts it, in a process of its own, on the given data folder; its log.
+    public static string RunPlayer(string data)
     {
         var player = Path.Combine(AppContext.BaseDirectory, "Player.dll");
         using var run = Process.Start(new ProcessStartInfo("dotnet", $"\"{player}\" \"{data}\" 3000") { RedirectStandardOutput = true, RedirectStandardError = true });
-        run.StandardOutput.ReadToEndAsync();
+        var log = run.StandardOutput.ReadToEndAsync();
         run.StandardError.ReadToEnd();
         run.WaitForExit();
+        return log.Result;
     }
 
     // The game against the tutorial's bot (%BOT%^1) that leaving the tutorial starts (in play, or since finished).
