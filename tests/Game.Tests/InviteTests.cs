@@ -36,12 +36,22 @@ public class InviteTests : IClassFixture<PlayerStart>
     static string DeepLink(string dynamicLink) =>
         Uri.UnescapeDataString(new Uri(dynamicLink).Query.TrimStart('?').Split('&').Single(p => p.StartsWith("link=")).Substring(5));
 
-    // The friends tab (the add-friends experiment's screen) lists the player's friends; its invite opens the share
-    // sheet with the invite text and the player's friends-screen link, which names the player as the inviter.
+    // The friends tab lists the player's friends: without the add-friends experiment (FriendScreen), a card for the
+    // friend who plays that the device's contacts module sends; with it (FriendsScreenV2), the player's friends. Its
+    // invite opens the share sheet with the invite text and the player's friends-screen link, which names the player as the inviter.
     [Fact]
     public void FriendsTabListsFriendsAndInviteSharesThePlayersLink()
     {
         SignedIn();
+        string ann = World.OtherUser("Ann Lee", "US");
+        GameObject.Find("GameNativeCallbackHandler").SendMessage("SaveContactsData", "{\"2\":[{\"2\":\"fb-ann\",\"3\":\"" + ann + "\",\"4\":\"Ann Lee\",\"6\":1}]}");
+        Assert.True(Engine.RunUntil(() => ProfileManager.profileManager.CheckIfProfileExists(ann), 600));
+        UnityEngine.Object.FindObjectsOfType<BottomNavHud>().Single(b => b.gameObject.activeInHierarchy).FriendsButtonClicked();
+        Engine.Run(10);
+        var card = Assert.Single(Assert.IsType<FriendScreen>(FirstScene.Current).GetComponentsInChildren<FriendPanel>());
+        Assert.Equal("Ann", World.Field<WELREREN.WELRERENText>(card, "name").text);
+        UIController.instance.ShowHomeScreen();
+        Engine.Run(5);
         GameServerHost.Server.ExperimentConfig = "add_friends:1:0:1:1:{0,1}";
         ExperimentWrapper.Instance.SyncToServer("none", true);
         Assert.True(Engine.RunUntil(() => Experiments.Friends == 1, 300));
