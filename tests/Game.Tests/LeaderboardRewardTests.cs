@@ -78,9 +78,11 @@ public class LeaderboardRewardTests
         Assert.Equal(2, data.GetPlayerPosInCurrentLeaderboard());
 
         // The booster on the player's own row: with too few coins none is bought and the store opens; with the
-        // coins it costs its price.
-        Object.FindObjectOfType<BottomNavHud>(true).LeaderboardButtonClicked();
+        // coins it costs its price. The footer's leaderboard tab is labelled as the new leaderboard.
+        var hud = Object.FindObjectOfType<BottomNavHud>(true);
+        hud.LeaderboardButtonClicked();
         Engine.Run(30);
+        Assert.Equal("Ticket Mania", World.Field<WELREREN.WELRERENText>(World.Field<BottomNavHudButton>(hud, "_leaderboardButton"), "_iconText").text);
         var self = typeof(LeaderboardPanelV3).GetField("_isSelfPanel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
         var row = FirstScene.Current.GetComponentsInChildren<LeaderboardPanelV3>().First(p => (bool)self.GetValue(p));
         int price = RuntimeWrapper.NewLeaderboardBoosterPricing.boosterPricingMap[1].price;
