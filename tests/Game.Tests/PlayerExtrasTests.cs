@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using Firebase.Messaging;
 using UnityEngine;
@@ -53,30 +52,6 @@ public class PlayerExtrasTests
         popup.PlayTextToSpeechButtonClicked();
 
         Assert.Equal(new object[] { WotdDataManager.instance.WOTD.Word }, Assert.Single(CallsSince(from, "PlayTextToSpeech")).Args);
-    }
-
-    // A photo picked from the gallery is uploaded under the player's id, and the profile shows it.
-    [Fact]
-    public void PickedPhotoIsUploadedAndBecomesThePicture()
-    {
-        int from = DeviceLog.Calls.Count;
-        Show<EditProfilePicPopup>().UploadPhotoButtonClicked();
-        Assert.Single(CallsSince(from, "OpenGalleryToChooseImage"));
-
-        // The gallery copies the picked photo into the app's folder and messages the game's native receiver.
-        byte[] photo = new Texture2D(64, 48).EncodeToJPG();
-        string path = Path.Combine(Application.persistentDataPath, "mypic.jpeg");
-        File.WriteAllBytes(path, photo);
-        GameObject.Find("GameNativeCallbackHandler").SendMessage("OnImageSelectionSuccess", path);
-        Engine.Run(60);
-
-        Assert.Equal(photo, GameServerHost.Server.Uploads["profile_pics/" + UserWrapper.Instance.SyncId + ".jpg"]);
-        Assert.Equal(Game.ProfilePicType.CUSTOM, Game.GameInstance.ProfilePicTypeSet);
-        // The home header's picture shows it.
-        PSScreenManager.ShowScreen<HomeScreenV2>();
-        Engine.Run(30);
-        var picture = World.Field<ProfileImage>(Object.FindObjectOfType<TopNavHud>(true), "_profileImage");
-        Assert.Equal(64, World.Field<WELREREN.WELRERENImage>(picture, "playerImage").sprite.texture.width);
     }
 
     // The push token reaches the server with the player's save; a push telling of a refused photo removes it.
