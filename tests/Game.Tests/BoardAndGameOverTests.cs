@@ -170,5 +170,15 @@ public class BoardAndGameOverTests
         Assert.False(next.GameOver);
         Assert.IsType<GameboardScreen>(FirstScene.Current);
         Assert.True(GameServerHost.Server.Games.ContainsKey(next.GameId));
+
+        // Past the day's instant bot games, the next random match is against a bot that takes its time: in its turn
+        // after the player's word, the board's top bar shows the thinking prompt's dots.
+        over = Resigned(next);
+        over.RandomMatchButtonClicked();
+        Engine.Run(60);
+        next = StateMachineManager.Instance.CurrentlyPlayedGame;
+        Assert.Equal(MultiPlayerGame.BotGameType.BOT_LONG, next.GetBotGameType);
+        World.PlayOnBoard(World.NextWord(next, out int row), row);
+        Assert.True(Engine.RunUntil(() => FirstScene.Current.GetComponentsInChildren<ThinkingPrompt>().SelectMany(p => p.GetComponentsInChildren<Transform>(false)).Count(t => t.name.StartsWith("Dot")) == 3, 600));
     }
 }

@@ -75,6 +75,8 @@ public class BotGameTests
             World.PlayOnBoard(word, row);
 
             Assert.True(BotReplied(game, n));
+            // The board's round progress bar shows the round just played.
+            Assert.Equal(n.ToString(), string.Concat(FirstScene.Current.GetComponentInChildren<MpGameProgressBar>(true).GetComponentsInChildren<WELREREN.WELRERENText>(false).Select(t => t.text)));
             // The bot's word flies in; the player goes for the next word meanwhile.
             Assert.True(Engine.RunUntil(() => ((GameboardScreen)FirstScene.Current).IsWordFormedAnimationInProgress(), 60));
             Assert.Equal(expected.ToString(), game.CurrentPlayer.playerScores[row]);
