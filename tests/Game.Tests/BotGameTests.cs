@@ -60,17 +60,17 @@ public class BotGameTests
         Engine.Run(15);
     }
 
-    // Words from the rack played on the board's free rows, each tapped as soon as a tap lands, so the next one
-    // while the bot's word still flies in: each is scored by the row rule for its round (as its score slot shows
-    // it) and saved to the server, the bot answers each, and the board's rack and the rounds stay in step with
-    // the game's.
+    // Words from the rack played on the board's free rows (the first one leaving its row unfilled, which hides the
+    // bingo bar), each tapped as soon as a tap lands, so the next one while the bot's word still flies in: each is
+    // scored by the row rule for its round (as its score slot shows it) and saved to the server, the bot answers
+    // each, and the board's rack and the rounds stay in step with the game's.
     [Fact]
     public void PlayedWordsAreScoredSavedAndTheBotRepliesToEach()
     {
         var game = World.QuickGame();
         for (int n = 1; n <= 4; n++)
         {
-            string word = World.NextWord(game, out int row);
+            string word = World.NextWord(game, out int row, fill: n > 1);
             int expected = game.CalculateRowScore(word, row, Player.PLAYER, toShow: true);
             World.PlayOnBoard(word, row);
 

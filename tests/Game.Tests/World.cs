@@ -161,12 +161,13 @@ public static class World
         handler();
     }
 
-    // A word the player's rack makes for the first free row of the game's board that one fits; its row.
-    public static string NextWord(MultiPlayerGame game, out int row)
+    // A word the player's rack makes for the first free row of the game's board that one fits (filling the row, or
+    // one letter short of it); its row.
+    public static string NextWord(MultiPlayerGame game, out int row, bool fill = true)
     {
         string rack = game.CurrentPlayer.Rack, word = null;
         row = Enumerable.Range(0, game.GridData.Count).First(r => !game.CurrentPlayer.playerMoves.ContainsKey(r)
-            && (word = WordListManager.ScoreDictMap.Keys.FirstOrDefault(w => w.Length == game.GetSlotsForRow(r) && WordListManager.CheckIfWordPlayable(w)
+            && (word = WordListManager.ScoreDictMap.Keys.FirstOrDefault(w => w.Length == game.GetSlotsForRow(r) - (fill ? 0 : 1) && WordListManager.CheckIfWordPlayable(w)
                 && w.ToUpper().GroupBy(c => c).All(g => rack.Count(x => x == g.Key) >= g.Count()))) != null);
         return word.ToUpper();
     }
