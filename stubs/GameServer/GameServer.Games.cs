@@ -201,7 +201,11 @@ public partial class GameServer
                 return Ok(new JObject { ["userData"] = userData, ["isEmpty"] = "False" });
             }
             case "nudge":
+            {
+                // The nudge's push to the player it names, as the game's push handler reads it (nudgeData).
+                Push(Str(ParseObject(Str(d, "nudgeData")), "receiverRefId"), new Dictionary<string, string> { ["nudgeData"] = Str(d, "nudgeData") });
                 return Keep(Nudges, d);
+            }
             case "addUserOpenSearch":
             {
                 JObject profile = ParseObject(Str(d, "miniProfile"));
@@ -239,6 +243,16 @@ public partial class GameServer
                     return Fail("no game");
                 }
                 StoreGame(Games, game, a.StartsWith("start"));
+                // A move asks for a push to the other player (sendPushNotif): the game's id as moveData, the game as
+                // it is kept, base64 (MpGame), as the game's push handler reads them.
+                if (Str(d, "sendPushNotif") == "True")
+                {
+                    Push(Str(game, "lpb") == Str(game, "pid") ? Str(game, "oid") : Str(game, "pid"), new Dictionary<string, string>
+                    {
+                        ["moveData"] = Compact(new JObject { ["id"] = game["id"] }),
+                        ["MpGame"] = Convert.ToBase64String(Encoding.UTF8.GetBytes(Compact(game))),
+                    });
+                }
                 return Ok(new JObject { ["mpGame"] = GameText(game, v2) });
             }
             case "fetchGame":

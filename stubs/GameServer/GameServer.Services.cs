@@ -224,6 +224,8 @@ public partial class GameServer
                 return Ok(new JObject { ["data"] = Compact(data) });
             }
             case "sendChatNotif":
+                // The chat push to the opponent: its tap opens the sender's game (showChatSenderGameboard).
+                Push(opponent, new Dictionary<string, string> { ["showChatSenderGameboard"] = Str(d, "senderSyncId"), ["message"] = Str(d, "message") });
                 return Keep(ChatPushes, d);
         }
         return null;

@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using Newtonsoft.Json;
@@ -182,6 +183,19 @@ public partial class GameServer
     {
         store.Add((JObject)d.DeepClone());
         return Ok(new JObject());
+    }
+
+    /// <summary>
+    /// A push to a user's device: the messaging service delivers it to the token their game save registered (`pushid`);
+    /// the user is named by sync id or ref id.
+    /// </summary>
+    private void Push(string user, Dictionary<string, string> data)
+    {
+        JObject save = GameSaves.FirstOrDefault(s => s.Key == user || Str(s.Value, "refId") == user).Value;
+        if (save != null)
+        {
+            Firebase.Messaging.FirebaseMessaging.Deliver(Str(save, "pushid"), data);
+        }
     }
 
     /// <summary>Server time in seconds since the Unix epoch; every reply carries it as `ts`.</summary>

@@ -9,7 +9,7 @@ using States = StateMachine.StateMachineManager.GameStates;
 using Player = MultiPlayerGame.PlayerType;
 
 // Games against another user of the server: the test plays that user's client through the server stand-in
-// (its requests, and its write to the player's realtime-database node, as the game's own client makes them).
+// (its requests, as the game's own client makes them; the server pushes the player what they ask it to).
 [Collection(StartedGame.Name)]
 public class RealOpponentTests
 {
@@ -29,7 +29,7 @@ public class RealOpponentTests
     static string NewOpponent(string name) => World.OtherUser(name, "US");
 
     // The opponent accepts the player's challenge and plays a word on a row: its side of the game as the server
-    // keeps it gets the move, and it sends the game as its update.
+    // keeps it gets the move, and it sends the game as its update, asking for the move's push to the player.
     static void OpponentPlays(string gameId, string word, int row, int score)
     {
         var game = (JObject)GameServerHost.Server.Games[gameId].DeepClone();
@@ -50,8 +50,7 @@ public class RealOpponentTests
         game["opm"] = opm.ToString(Formatting.None);
         game["lp"] = now.ToString();
         game["lpb"] = (string)game["oid"];
-        OpponentSends("mpGame", "updateGameV2", new JObject { ["MpGameObj"] = game.ToString(Formatting.None) });
-        World.NotifyPlayer(gameId, now);
+        OpponentSends("mpGame", "updateGameV2", new JObject { ["MpGameObj"] = game.ToString(Formatting.None), ["sendPushNotif"] = "True" });
     }
 
     static string Append(string list, string entry) => string.IsNullOrEmpty(list) ? entry : list + "[*]" + entry;
@@ -104,8 +103,12 @@ public class RealOpponentTests
 
     static JObject Meta(JObject serverGame, string key) => JObject.Parse((string)serverGame[key]);
 
+    // The text of the move, nudge or chat banner in view; null when none is.
+    static string Banner() => Object.FindObjectOfType<CommonInGameNotif>()?.GetComponentInChildren<TMPro.TMP_Text>(true).text;
+
     // A friend challenged from their card: the game is on the board and on the server for both users; the friend's
-    // reply reaches the player waiting at home, and the game's card continues it.
+    // reply reaches the player waiting at home (its card now one of the player's move), their next word a round ahead
+    // and their nudge each show a banner (the server's pushes), and the game's card continues it.
     [Fact]
     public void ChallengedFriendsGameIsKeptForBothAndTheirMoveReachesThePlayer()
     {
@@ -124,18 +127,36 @@ public class RealOpponentTests
         Assert.Equal(word, (string)Meta(stored, "pm")["lwp"]);
         Assert.Equal("False", (string)Meta(stored, "opm")["acceptedGame"]);
 
-        // The player waits at home; the opponent accepts and plays.
+        // The player waits at home (claiming the day's login reward, whose popup holds banners back); the opponent
+        // accepts and plays.
         UIController.instance.ShowHomeScreen();
         Engine.Run(30);
+        if (PSScreenManager.GetTopMostBaseScreen() is DailyLoginPopupV2 login)
+        {
+            login.ClaimButtonClicked();
+            Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is HomeScreenV2, 600));
+        }
         string reply = WordFrom((string)Meta(stored, "opm")["rack"], 3);
         OpponentPlays(game.GameId, reply, 0, 9);
         Engine.Run(60);
         Assert.Equal(reply, game.OpponentPlayer.LastPlayedMove.LastWordPlayed);
         Assert.True(game.OpponentPlayer.AcceptedGame);
         Assert.Equal("9", game.OpponentPlayer.playerScores[0]);
+        var card = FirstScene.Current.GetComponentsInChildren<MovePanelV2>(true).Single(p => p.MpGame == game);
+        Assert.IsType<YourMovePanelV2>(card);
+        // Their next word (one of the list for row 1), a round ahead of the player's.
+        OpponentPlays(game.GameId, WordListManager.ScoreDictMap.Keys.First(w => w.Length == 4 && WordListManager.CheckIfWordPlayable(w)), 1, 6);
+        Engine.Run(10);
+        Assert.Equal("Ann played their move.", Banner());
+        // Then they nudge the player (their client's request, as SendNudgeNotif makes it): once the move's banner is
+        // gone, the nudge's shows.
+        Assert.True(Engine.RunUntil(() => Banner() == null, 600));
+        OpponentSends("game", "nudge", new JObject { ["nudgeData"] = new JObject { ["gameId"] = game.GameId, ["senderRefId"] = friend, ["name"] = "Ann",
+            ["receiverRefId"] = UserWrapper.Instance.SyncId, ["message"] = "Ann nudged you! Play your turn" }.ToString(Formatting.None) });
+        Engine.Run(10);
+        Assert.Equal("Ann nudged you! Play your turn", Banner());
 
         // The game's card on the home screen continues it on the board, the player's turn again.
-        var card = FirstScene.Current.GetComponentsInChildren<MovePanelV2>(true).Single(p => p.MpGame == game);
         card.OnPanelButtonClicked();
         Engine.Run(60);
         Assert.IsType<GameboardScreen>(FirstScene.Current);

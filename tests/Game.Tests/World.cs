@@ -99,8 +99,8 @@ public static class World
     }
 
     // Another user of the server as their client makes them: a login (with the login's own fields, such as a Facebook
-    // or Apple id), then their game's save (the player's own save under their ids, name and country, and their coins
-    // where given). Their sync id.
+    // or Apple id), then their game's save (the player's own save under their ids, name, country and their device's
+    // push token, and their coins where given). Their sync id.
     public static string OtherUser(string name, string country, JObject login = null, int? coins = null)
     {
         login = login ?? new JObject();
@@ -110,6 +110,7 @@ public static class World
         save["refId"] = save["syncId"] = id;
         save["nm"] = name;
         save["co"] = country;
+        save["pushid"] = System.Guid.NewGuid().ToString("N");
         if (coins != null)
             save["csh"] = coins.ToString();
         OtherClientSends("game", "save", new JObject { ["syncId"] = id, ["gameData"] = save.ToString(Formatting.None) });
