@@ -243,11 +243,11 @@ public partial class GameServer
                     return Fail("no game");
                 }
                 StoreGame(Games, game, a.StartsWith("start"));
-                // A move asks for a push to the other player (sendPushNotif): the game's id as moveData, the game as
-                // it is kept, base64 (MpGame), as the game's push handler reads them.
+                // A move asks for a push to the sender's (syncId) opponent (sendPushNotif): the game's id as moveData,
+                // the game as it is kept, base64 (MpGame), as the game's push handler reads them.
                 if (Str(d, "sendPushNotif") == "True")
                 {
-                    Push(Str(game, "lpb") == Str(game, "pid") ? Str(game, "oid") : Str(game, "pid"), new Dictionary<string, string>
+                    Push(Str(d, "syncId") == Str(game, "pid") ? Str(game, "oid") : Str(game, "pid"), new Dictionary<string, string>
                     {
                         ["moveData"] = Compact(new JObject { ["id"] = game["id"] }),
                         ["MpGame"] = Convert.ToBase64String(Encoding.UTF8.GetBytes(Compact(game))),

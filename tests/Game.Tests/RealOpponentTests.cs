@@ -50,7 +50,8 @@ public class RealOpponentTests
         game["opm"] = opm.ToString(Formatting.None);
         game["lp"] = now.ToString();
         game["lpb"] = (string)game["oid"];
-        OpponentSends("mpGame", "updateGameV2", new JObject { ["MpGameObj"] = game.ToString(Formatting.None), ["sendPushNotif"] = "True" });
+        OpponentSends("mpGame", "updateGameV2", new JObject { ["MpGameObj"] = game.ToString(Formatting.None), ["sendPushNotif"] = "True",
+            ["syncId"] = game["oid"] });
     }
 
     static string Append(string list, string entry) => string.IsNullOrEmpty(list) ? entry : list + "[*]" + entry;
