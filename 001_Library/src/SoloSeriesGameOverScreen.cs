@@ -155,7 +155,7 @@ public class SoloSeriesGameOverScreen : PopupScreen
 
         // Marks completion only once, so reshowing the screen does not complete the game again.
         if (_mpGame.CurrentPlayer.GameStatus != StateMachineManager.GameStates.CompletedState)
-            _mpGame.SetCurrentGameAsCompleted();
+            _mpGame.SetCurrentGameAsCompleted(true);
 
         SetupReward();
         SetupCoinsCounter();
