@@ -40,6 +40,20 @@ public class DailyModesTests
         }
     }
 
+    // The player wins the solo level on its board: the rack's best word on each row in turn, each a moment after the
+    // bot's word.
+    static void WinLevel()
+    {
+        var game = StateMachine.StateMachineManager.Instance.CurrentlyPlayedGame;
+        for (int row = 0; row < game.GridData.Count; row++)
+        {
+            Engine.Run(150);
+            World.PlayOnBoard(World.BestWord(game, row).ToUpper(), row);
+            Assert.True(Engine.RunUntil(() => game.GameOver || game.OpponentPlayer.playerMoves.Count == row + 1 && game.IsMyTurn(), 2400));
+        }
+        Assert.Equal(MultiPlayerGame.GameCompletionType.WON, game.CurrentPlayer.GameCompletionStatus);
+    }
+
     // The letters the board shows on a row's first slots.
     static string RowShown(int row, int slots) =>
         string.Concat(GameObject.Find("row" + row).GetComponentsInChildren<DbhBoardSlot>(true).Take(slots).Select(s => s.GetComponentInChildren<TMPro.TMP_Text>(true).text));
@@ -276,9 +290,52 @@ public class DailyModesTests
             Assert.Equal(replay, StateMachine.StateMachineManager.Instance.CurrentlyPlayedGame.GameId);
             Assert.IsType<GameboardScreen>(FirstScene.Current);
         }
+
+        // Still with solo options, the level won: the series' game over screen ticks it on its progress bar, then shows
+        // its play and home buttons; home goes home, whose game modes card shows the level done, and its play starts
+        // the next level. That one won, the game over screen's play button starts the last level.
+        for (int level = 2; level <= 3; level++)
+        {
+            WinLevel();
+            Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is SoloSeriesGameOverScreen, 600));
+            var over = (SoloSeriesGameOverScreen)PSScreenManager.GetTopMostBaseScreen();
+            Assert.True(Engine.RunUntil(() => World.Field<CanvasGroup>(over, "_soloPlayButtonCanvasGroup").alpha == 1 && World.Field<CanvasGroup>(over, "_homeButtonCanvasGroup").alpha == 1, 600));
+            Assert.Equal(level, SoloSeriesManager.instance.GetActiveGameLevel());
+            Assert.Equal(33f * (level - 1), World.Field<ProgressBar>(over, "_progressBar").finalFillAmount);
+            if (level == 2)
+            {
+                over.HomeButtonClicked();
+                Engine.Run(30);
+                var card = GameModes().GetComponentInChildren<DailyShowdownGameModesCardSoloOptsVariantProgressBar>(false);
+                Assert.Equal(100f / 3, card.GetComponentInChildren<ProgressBar>(false).finalFillAmount, 3);
+                PlayButton((GameModesScreen)FirstScene.Current).onClick.Invoke();
+            }
+            else
+                over.GetComponentInChildren<SoloSeriesPlayButtonV2>(true).GetComponentInChildren<UnityEngine.UI.Button>(true).onClick.Invoke();
+            Engine.Run(120);
+            Assert.IsType<GameboardScreen>(FirstScene.Current);
+        }
         GameServerHost.Server.ExperimentConfig = experiments;
         ExperimentWrapper.Instance.SyncToServer("none", true);
         Engine.Run(30);
+
+        // The last level won ends the series: past the game over screen, the series screen opens its mystery box, whose
+        // box bursts the series' reward coins into its counter, up to the player's coins, then shows Continue, which
+        // goes home.
+        WinLevel();
+        Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is GameOverScreen, 600));
+        ((GameOverScreen)PSScreenManager.GetTopMostBaseScreen()).SoloSeriesContinueButtonClicked();
+        Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is SoloSeriesMysteryBox, 600));
+        var box = (SoloSeriesMysteryBox)PSScreenManager.GetTopMostBaseScreen();
+        var shown = World.Field<WELREREN.WELRERENText>(World.Field<CoinsCounter>(box, "_coinsCounter"), "coinsCounterText");
+        var next = World.Field<GameObject>(box, "_continueButton");
+        Assert.False(next.activeSelf);
+        Assert.True(Engine.RunUntil(() => next.activeSelf, 600));
+        Assert.Equal("+" + SoloSeriesManager.instance.GetRewardValue(), World.Field<WELREREN.WELRERENText>(box, "_coinRewardText").text);
+        Assert.True(Engine.RunUntil(() => shown.text == Economy.Instance.TotalCoins.ToString(), 60));
+        box.ContinueButtonClicked();
+        Engine.Run(30);
+        Assert.IsType<HomeScreenV2>(FirstScene.Current);
     }
 
     // Today's word comes from the config the server sends, with every letter unused; the word of the day

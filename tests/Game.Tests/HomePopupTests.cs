@@ -56,12 +56,6 @@ public class HomePopupTests
         return Assert.IsType<T>(Top);
     }
 
-    // The rack's best word of the row's length, if it makes one.
-    static string BestWord(MultiPlayerGame game, int row) => WordListManager.ScoreDictMap.Keys
-        .Where(w => w.Length == game.GridData[row].Count && WordListManager.CheckIfWordPlayable(w)
-            && w.ToUpper().GroupBy(c => c).All(g => game.CurrentPlayer.Rack.Count(r => r == g.Key) >= g.Count()))
-        .OrderByDescending(w => game.CalculateRowScore(w, row, MultiPlayerGame.PlayerType.PLAYER)).FirstOrDefault();
-
     // The first home view prompts the quick game over home; the store opened from it shows on its own (the prompt
     // goes with home), and home after that no longer prompts.
     [Fact]
@@ -117,7 +111,7 @@ public class HomePopupTests
         for (int row = 0; row < game.GridData.Count && !game.GameOver; row++)
         {
             Assert.True(Engine.RunUntil(() => game.GameOver || game.CurrentPlayer.GameStatus == States.PlayerTurnState, 2400));
-            string word = BestWord(game, row);
+            string word = World.BestWord(game, row);
             if (word == null) game.SkipCurrentTurn();
             else { game.SyncLastPlayedMove(MultiPlayerGame.PlayerType.PLAYER, MultiPlayerGame.MoveType.PLAY, word, row); game.PlayTurn(); }
             Engine.RunUntil(() => game.GameOver || game.OpponentPlayer.playerMoves.Count == row + 1 && game.CurrentPlayer.GameStatus == States.PlayerTurnState, 2400);

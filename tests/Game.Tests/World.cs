@@ -83,6 +83,12 @@ public static class World
     public static T Field<T>(object owner, string name) =>
         (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(owner);
 
+    // The rack's best-scoring word that fits the row (its length or shorter), if it makes one.
+    public static string BestWord(MultiPlayerGame game, int row) => WordListManager.ScoreDictMap.Keys
+        .Where(w => w.Length <= game.GridData[row].Count && WordListManager.CheckIfWordPlayable(w)
+            && w.ToUpper().GroupBy(c => c).All(g => game.CurrentPlayer.Rack.Count(r => r == g.Key) >= g.Count()))
+        .OrderByDescending(w => game.CalculateRowScore(w, row, MultiPlayerGame.PlayerType.PLAYER)).FirstOrDefault();
+
     // The server has been sent a tracking event with these fields (the game sends its events in batches).
     public static bool Tracked(string fields) => Engine.RunUntil(() => GameServerHost.Server.Tracked.Exists(r => r.Contains(fields)), 600);
 
