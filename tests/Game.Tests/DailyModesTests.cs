@@ -201,7 +201,7 @@ public class DailyModesTests
     // to play, the loss is counted, and the next play of the day is no longer free. Past the game over
     // screen, a player with the rematch's coins (one with fewer is offered a rewarded video, as the server
     // stand-in's w2e_ads experiment allows) gets the paid play: it takes its price once and starts the level's
-    // game again.
+    // game again. Won level by level, the series shows its progress and ends with its mystery box's reward.
     [Fact]
     public void SoloSeriesFreePlayStartsTheFirstLevelAndALossKeepsItForAPaidReplay()
     {
@@ -291,9 +291,9 @@ public class DailyModesTests
             Assert.IsType<GameboardScreen>(FirstScene.Current);
         }
 
-        // Still with solo options, the level won: the series' game over screen ticks it on its progress bar, then shows
-        // its play and home buttons; home goes home, whose game modes card shows the level done, and its play starts
-        // the next level. That one won, the game over screen's play button starts the last level.
+        // Still with solo options, level 1 won: the series' game over screen fills its progress bar to the level, then
+        // shows its play and home buttons; home goes home, whose game modes card shows the level done, and the card's
+        // play starts level 2. Level 2 won, the game over screen's play button starts level 3, the last.
         for (int level = 2; level <= 3; level++)
         {
             WinLevel();
