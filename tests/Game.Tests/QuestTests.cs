@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using common_infra.Unity.Sytezo.DataModels;
 using UnityEngine;
 using Xunit;
@@ -18,8 +17,7 @@ public class QuestTests
         Engine.Run(5);
     }
 
-    static QuestViewData Data(QuestCenterPanelV2 panel) =>
-        (QuestViewData)typeof(QuestCenterPanelV2).GetField("QuestData", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
+    static QuestViewData Data(QuestCenterPanelV2 panel) => World.Field<QuestViewData>(panel, "QuestData");
 
     static QuestCenterPanelV2 Panel(string questId) =>
         PSScreenManager.GetTopMostTweenedScreen().GetComponentsInChildren<QuestCenterPanelV2>().Single(p => Data(p).questId == questId);

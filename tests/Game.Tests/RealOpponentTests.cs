@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using StateMachine;
@@ -79,7 +78,7 @@ public class RealOpponentTests
         FriendsDataManager.FriendsDataManagerInstance.AddFriend(friend);
         FriendsTab();
         var card = FriendsTab().GetComponentsInChildren<FriendPanelV2>().Single(p =>
-            ((FriendDataModel)typeof(FriendPanelV2).GetField("_friendDataModel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(p)).SyncId == friend);
+            World.Field<FriendDataModel>(p, "_friendDataModel").SyncId == friend);
         card.ChallengeButtonClicked();
         Engine.Run(60);
         var game = StateMachineManager.Instance.CurrentlyPlayedGame;
@@ -318,7 +317,7 @@ public class RealOpponentTests
         Engine.Run(120);
         var over = Assert.IsType<GameOverScreenV2>(PSScreenManager.GetTopMostBaseScreen());
         // Its intro has played to the end (the choices shown, the back button working again).
-        Assert.True(Engine.RunUntil(() => !(bool)typeof(GameOverScreenV2).GetField("_isGameOverAnimInProgress", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(over), 900));
+        Assert.True(Engine.RunUntil(() => !World.Field<bool>(over, "_isGameOverAnimInProgress"), 900));
 
         over.RematchButtonClicked();
         Engine.Run(60);
