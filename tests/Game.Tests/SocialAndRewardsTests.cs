@@ -77,37 +77,85 @@ public class SocialAndRewardsTests
             GameServerHost.Server.ChatPushes.Select(p => (string)p["oppSyncId"]).Where(id => id.StartsWith("opp-push")));
     }
 
-    // Block from the chat options mutes the opponent here and on the server; the same button then unblocks.
+    // The player in one more of the server's experiments for the body (the stand-in's own config back after it).
+    static void InExperiment(string config, System.Func<bool> on, System.Action body)
+    {
+        string standIns = GameServerHost.Server.ExperimentConfig;
+        GameServerHost.Server.ExperimentConfig = standIns + config;
+        ExperimentWrapper.Instance.SyncToServer("none", true);
+        try
+        {
+            Assert.True(Engine.RunUntil(on, 300));
+            body();
+        }
+        finally
+        {
+            GameServerHost.Server.ExperimentConfig = standIns;
+            ExperimentWrapper.Instance.SyncToServer("none", true);
+            Engine.Run(30);
+        }
+    }
+
+    // Block from the chat options (for players in the pop_up_ui experiment; the chat the game's card at home opens once
+    // the player has played a word) mutes the opponent here and on the server; the same button then unblocks.
     [Fact]
     public void BlockingAnOpponentMutesThemAndTheSameButtonUnblocks()
     {
         SignedIn();
         var game = World.AcceptedChallenge("Bo Chen");
         string opp = game.GetOpponentRefId(), me = UserWrapper.Instance.SyncId;
-        PSScreenManager.ShowPopup<ChatBlockOrReportPopupNew>(game);
-        Top<ChatBlockOrReportPopupNew>().BlockButtonClicked();
-        Engine.Run(10);
-        Assert.True(ChatManager.instance.CheckIfPlayerExistsInMutedPlayersList(opp));
-        Assert.Contains(opp, GameServerHost.Server.MutedPlayers[me]);
+        InExperiment("pop_up_ui:1:0:1:1:{0,1};", () => Experiments.PopupUi == 1, () =>
+        {
+            string word = World.NextWord(game, out int row);
+            World.PlayOnBoard(word, row);
+            // Waiting for the opponent, the board first offers the next games (the first time, until the player takes
+            // one): the player takes the quick game, then goes home.
+            Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is MoreGamesPopupNew, 600));
+            World.Tap(Top<MoreGamesPopupNew>().GetComponentInChildren<MoreGamesQuickGamePanel>(true).PanelTapped);
+            Engine.Run(60);
+            UIController.instance.ShowHomeScreen();
+            Engine.Run(30);
+            // The player closes the popup home may show first, and taps the game's chat button on its card.
+            (PSScreenManager.GetTopMostBaseScreen() as WellaLor.PopupScreen)?.CheckHide();
+            Engine.Run(30);
+            World.Tap(FirstScene.Current.GetComponentsInChildren<TheirMovePanelV2>().Single(p => p.MpGame.GameId == game.GameId).ChatButtonClicked);
+            // The board opens on the chat, and offers the next games over it: the player taps them away.
+            Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is MoreGamesPopupNew, 600));
+            World.Tap(Top<MoreGamesPopupNew>().DismissPopup);
+            Engine.Run(10);
+            var chat = Top<ChatScreen>();
 
-        PSScreenManager.ShowPopup<ChatBlockOrReportPopupNew>(game);
-        Top<ChatBlockOrReportPopupNew>().BlockButtonClicked();
-        Engine.Run(10);
-        Assert.False(ChatManager.instance.CheckIfPlayerExistsInMutedPlayersList(opp));
-        Assert.DoesNotContain(opp, GameServerHost.Server.MutedPlayers[me]);
+            World.Tap(chat.OptionsButtonClicked);
+            World.Tap(Top<ChatBlockOrReportPopupNew>().BlockButtonClicked);
+            Engine.Run(10);
+            Assert.True(ChatManager.instance.CheckIfPlayerExistsInMutedPlayersList(opp));
+            Assert.Contains(opp, GameServerHost.Server.MutedPlayers[me]);
+
+            World.Tap(chat.OptionsButtonClicked);
+            World.Tap(Top<ChatBlockOrReportPopupNew>().BlockButtonClicked);
+            Engine.Run(10);
+            Assert.False(ChatManager.instance.CheckIfPlayerExistsInMutedPlayersList(opp));
+            Assert.DoesNotContain(opp, GameServerHost.Server.MutedPlayers[me]);
+        });
     }
 
+    // The opponent's picture on the board (for players in the profile_revamp experiment) opens their profile, whose
+    // add friend button keeps them as a friend here and on the server.
     [Fact]
     public void AddingAFriendFromTheOpponentsProfileKeepsThemOnTheServer()
     {
         SignedIn();
         var game = World.AcceptedChallenge("Cy Diaz");
         string opp = game.GetOpponentRefId();
-        PSScreenManager.ShowPopup<OpponentProfileStatsPopupV2>(game, opp);
-        Top<OpponentProfileStatsPopupV2>().AddFriendButtonClicked();
-        Engine.Run(10);
-        Assert.True(FriendsDataManager.FriendsDataManagerInstance.CheckIfPlayerIsFriend(opp));
-        Assert.Contains(opp, GameServerHost.Server.Friends[UserWrapper.Instance.SyncId]);
+        InExperiment("profile_revamp:1:0:1:1:{0,1};", () => Experiments.ProfileRevamp == 1, () =>
+        {
+            World.Tap(FirstScene.Current.GetComponentInChildren<GameboardTopHUD>(true).OpponentImageClicked);
+            Engine.Run(10);
+            World.Tap(Top<OpponentProfileStatsPopupV2>().AddFriendButtonClicked);
+            Engine.Run(10);
+            Assert.True(FriendsDataManager.FriendsDataManagerInstance.CheckIfPlayerIsFriend(opp));
+            Assert.Contains(opp, GameServerHost.Server.Friends[UserWrapper.Instance.SyncId]);
+        });
     }
 
     // A friend already added, or no id, sends nothing more.
