@@ -32,7 +32,7 @@ public class DailyLoginTests
     static DailyBonusEvent Daily => (DailyBonusEvent)EventsManager.Instance.GetActiveEvent("DailyBonusEvent");
 
     // The day's login: home shows the popup from its list; the popup's claim grants day 1's coins (the first daily bonus value), and the popup closes
-    // after its animation; opened again the same day, its button grants nothing more.
+    // after its animation; home again the same day shows it no more, and nothing more is granted.
     [Fact]
     public void ClaimGrantsTheDaysCoinsOncePerDay()
     {
@@ -55,9 +55,8 @@ public class DailyLoginTests
         Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is HomeScreenV2, 600));
         Assert.False(DailyBonusEvent.CanClaimDailyLoginReward());
 
-        PSScreenManager.ShowPopup<DailyLoginPopupV2>();
-        Engine.Run(5);
-        Assert.IsType<DailyLoginPopupV2>(PSScreenManager.GetTopMostBaseScreen()).ClaimButtonClicked();
+        SignedInWithDailyBonus();
+        Assert.False(PSScreenManager.GetTopMostBaseScreen() is DailyLoginPopupV2);
         Assert.Equal(claimed, Economy.Instance.TotalCoins);
         Assert.Equal(1, Daily.GetCurrentProgress());
 
