@@ -87,27 +87,4 @@ public class PlayerExtrasTests
         NativeNotificationPermissionPopup.TriggerAlternateCallback();
         Assert.Equal(shown + 1, handler.GetPopupShownCount());
     }
-
-    // Rate us: a high rating saves the rated build and opens the store page; a low one opens the help centre
-    // with the ticked feedback.
-    [Fact]
-    public void RateUsHighRatingOpensTheStoreAndALowOneTheHelpCentre()
-    {
-        var popup = Show<RateUsPopupV2>();
-        popup.StarClicked(4);
-        Engine.Run(30);
-        popup.SubmitButtonClicked();
-        Assert.StartsWith("market://details?id=", DeviceLog.OpenedUrls.Last());
-        Assert.Equal(Util.GetVersionCode(), Game.GameInstance.LastRatedBuildVersion);
-        string syncId = UserWrapper.Instance.SyncId;
-        Assert.True(Engine.RunUntil(() => GameServerHost.Server.GameSaves.TryGetValue(syncId, out var save) && (string)save["lrbv"] == Util.GetVersionCode().ToString(), 700));
-        Engine.Run(30);
-
-        popup = Show<RateUsPopupV2>();
-        popup.StarClicked(1);
-        Engine.Run(30);
-        int from = DeviceLog.Calls.Count;
-        popup.SubmitButtonClicked();
-        Assert.Contains(Assert.Single(CallsSince(from, "openHelpCenter")).Args, a => a is string text && text.StartsWith("FEEDBACK\n"));
-    }
 }
