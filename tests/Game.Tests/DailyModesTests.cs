@@ -328,10 +328,10 @@ public class DailyModesTests
         Assert.IsType<HomeScreenV2>(FirstScene.Current);
     }
 
-    // Today's word comes from the config the server sends, with every letter unused; the word of the day
-    // popup's Play Now takes the player to a game board.
+    // Today's word comes from the config the server sends, with every letter unused; home's word of the day card
+    // opens its popup, whose speaker reads the word aloud and whose challenge shares it.
     [Fact]
-    public void WordOfTheDayIsTodaysConfigWordAndPlayNowOpensAGame()
+    public void WordOfTheDayIsTodaysConfigWordAndHomesCardOpensItsPopup()
     {
         SignedIn();
         WotdDataManager.instance.SetTodaysWOTD();
@@ -342,11 +342,19 @@ public class DailyModesTests
         Assert.Equal(wotd.Word.Length, WotdDataManager.instance.WotdData.LetterToTileStatusMap.Count);
         Assert.All(WotdDataManager.instance.WotdData.LetterToTileStatusMap, l => Assert.Equal(WotdTileStatus.Unused, l.Value));
 
-        PSScreenManager.ShowPopup<WOTDPopupV2>();
-        Engine.Run(30);
-        ((WOTDPopupV2)PSScreenManager.GetTopMostBaseScreen()).PlayNowButtonClicked();
-        Engine.Run(120);
-        Assert.IsType<GameboardScreen>(FirstScene.Current);
+        // Home's carousel holds the card in the word of the day experiment.
+        GameServerHost.Server.ExperimentConfig += "wotd:1:0:1:1:{0,1};";
+        ExperimentWrapper.Instance.SyncToServer("none", true);
+        Assert.True(Engine.RunUntil(() => Experiments.Wotd == 1, 300));
+        UIController.instance.ShowHomeScreen();
+        Engine.Run(10);
+        World.Tap(Assert.Single(Assert.IsType<HomeScreenV2>(FirstScene.Current).GetComponentsInChildren<WOTDCarouselCard>()).CardClicked);
+        var popup = Assert.IsType<WOTDPopup>(PSScreenManager.GetTopMostBaseScreen());
+        int from = DeviceLog.Calls.Count;
+        World.Tap(popup.PlayTTSButtonClicked);
+        Assert.Equal(new object[] { wotd.Word }, Assert.Single(DeviceLog.Calls.Skip(from), c => c.Method == "PlayTextToSpeech").Args);
+        World.Tap(popup.ChallengeButtonClicked);
+        Assert.Contains(DeviceLog.Calls.Skip(from), c => c.Method == "putExtra" && c.Args[1] is string text && text.Contains(wotd.Word));
     }
 
     // The match of the day card home's carousel shows starts a game with the day's opponent on the server and

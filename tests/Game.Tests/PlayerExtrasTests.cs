@@ -41,19 +41,6 @@ public class PlayerExtrasTests
         Assert.Single(CallsSince(from, "startActivity"));
     }
 
-    // The word of the day popup's speaker reads today's word aloud.
-    [Fact]
-    public void WordOfTheDaySpeakerSaysTodaysWord()
-    {
-        WotdDataManager.instance.SetTodaysWOTD();
-        Engine.Run(120);
-        var popup = Show<WOTDPopupV2>();
-        int from = DeviceLog.Calls.Count;
-        popup.PlayTextToSpeechButtonClicked();
-
-        Assert.Equal(new object[] { WotdDataManager.instance.WOTD.Word }, Assert.Single(CallsSince(from, "PlayTextToSpeech")).Args);
-    }
-
     // The push token reaches the server with the player's save; a push telling of a refused photo removes it.
     [Fact]
     public void PushTokenReachesTheServerAndARefusedPhotoPushRemovesThePicture()
