@@ -153,6 +153,28 @@ public class DailyModesTests
         Assert.Contains(over.GetComponentsInChildren<WELREREN.WELRERENText>(true), t => t.text == "Come back tomorrow to protect your streak!");
         over.HomeButtonClicked();
         Engine.Run(60);
+        // In the streak feedback and popup UI experiments the card opens the second game over screen, whose share button's
+        // popup shares the streak: it uploads the cropped screenshot under the player's id, then opens the share sheet
+        // with the frame's text.
+        string experiments = GameServerHost.Server.ExperimentConfig;
+        GameServerHost.Server.ExperimentConfig += "dbh_streak_feedback:1:0:1:1:{0,1};pop_up_ui:1:0:1:1:{0,1};";
+        ExperimentWrapper.Instance.SyncToServer("none", true);
+        Assert.True(Engine.RunUntil(() => Experiments.DbhStreakFeedback == 1 && Experiments.PopupUi == 1, 300));
+        GameModes().GetComponentInChildren<GameModeCardDBH>(false).PlayButtonClicked();
+        Engine.Run(30);
+        var overV2 = Assert.IsType<DbhGameOverScreenV2>(PSScreenManager.GetTopMostBaseScreen());
+        World.Tap(overV2.ShareButtonClicked);
+        Engine.Run(30);
+        int from = DeviceLog.Calls.Count;
+        World.Tap(Assert.IsType<DbhSharePopupV2>(PSScreenManager.GetTopMostBaseScreen()).ShareButtonClicked);
+        Engine.Run(60);
+        Assert.True(GameServerHost.Server.Uploads.ContainsKey("dbh_screenshots/" + UserWrapper.Instance.SyncId + ".jpg"));
+        Assert.Contains(DeviceLog.Calls.Skip(from), c => c.Method == "putExtra" && c.Args[1] is string text && text.StartsWith("Hey I’m a " + DbhDataManager.instance.GetCurrentFrameName() + " now!"));
+        Assert.Single(DeviceLog.Calls.Skip(from), c => c.Method == "startActivity");
+        GameServerHost.Server.ExperimentConfig = experiments;
+        ExperimentWrapper.Instance.SyncToServer("none", true);
+        overV2.HomeButtonClicked();
+        Engine.Run(60);
 
         // The player leaves the app and comes back the next day: the day's reward is not paid again, and the streak
         // holds.

@@ -1,44 +1,15 @@
-using System.Linq;
 using Firebase.Messaging;
 using UnityEngine;
 using Xunit;
-using Object = UnityEngine.Object;
 
 [Collection(StartedGame.Name)]
 public class PlayerExtrasTests
 {
-    static WellaLor.BaseScreen Top => PSScreenManager.GetTopMostBaseScreen();
-
     // The started game's new player goes on as a guest and leaves the tutorial, as the Player does.
     public PlayerExtrasTests()
     {
         Assert.True(Engine.RunUntil(() => { NewPlayer.Act(); return !string.IsNullOrEmpty(Game.GameInstance.RefId) && FTUEManager.Instance.isFTUEPlayed(FTUEManager.ACTION_SEQ_NAME_ONBOARDING); }, 3000));
         Engine.Run(30);
-    }
-
-    static T Show<T>() where T : WellaLor.PopupScreen
-    {
-        PSScreenManager.ShowPopup<T>();
-        Engine.Run(30);
-        return Assert.IsType<T>(Top);
-    }
-
-    // The device's calls since a point, by method name.
-    static JavaCall[] CallsSince(int from, string method) => DeviceLog.Calls.Skip(from).Where(c => c.Method == method).ToArray();
-
-    // Sharing the hunt's streak uploads the cropped screenshot under the player's id, then opens the share
-    // sheet with the frame's text.
-    [Fact]
-    public void DailyBingoHuntShareUploadsTheScreenshotThenOpensTheShareSheet()
-    {
-        var popup = Show<DbhSharePopupV2>();
-        int from = DeviceLog.Calls.Count;
-        popup.ShareButtonClicked();
-        Engine.Run(60);
-
-        Assert.True(GameServerHost.Server.Uploads.ContainsKey("dbh_screenshots/" + UserWrapper.Instance.SyncId + ".jpg"));
-        Assert.Contains(CallsSince(from, "putExtra"), c => c.Args[1] is string text && text.StartsWith("Hey I’m a " + DbhDataManager.instance.GetCurrentFrameName() + " now!"));
-        Assert.Single(CallsSince(from, "startActivity"));
     }
 
     // The push token reaches the server with the player's save; a push telling of a refused photo removes it.
