@@ -351,7 +351,7 @@ public class DailyModesTests
     }
 
     // Today's word comes from the config the server sends, with every letter unused; home's word of the day card
-    // opens its popup, whose speaker reads the word aloud and whose challenge shares it.
+    // shows its letters and opens its popup, whose speaker reads the word aloud and whose challenge shares it.
     [Fact]
     public void WordOfTheDayIsTodaysConfigWordAndHomesCardOpensItsPopup()
     {
@@ -370,7 +370,9 @@ public class DailyModesTests
         Assert.True(Engine.RunUntil(() => Experiments.Wotd == 1, 300));
         UIController.instance.ShowHomeScreen();
         Engine.Run(10);
-        World.Tap(Assert.Single(Assert.IsType<HomeScreenV2>(FirstScene.Current).GetComponentsInChildren<WOTDCarouselCard>()).CardClicked);
+        var card = Assert.Single(Assert.IsType<HomeScreenV2>(FirstScene.Current).GetComponentsInChildren<WOTDCarouselCard>());
+        Assert.Equal(wotd.Word.Length, card.GetComponentsInChildren<LetterTile>().Length);
+        World.Tap(card.CardClicked);
         var popup = Assert.IsType<WOTDPopup>(PSScreenManager.GetTopMostBaseScreen());
         int from = DeviceLog.Calls.Count;
         World.Tap(popup.PlayTTSButtonClicked);
