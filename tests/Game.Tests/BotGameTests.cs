@@ -119,11 +119,10 @@ public class BotGameTests
     public void SkippedTurnPassesToTheBot()
     {
         var game = World.QuickGame();
-        game.SyncLastPlayedMove(Player.PLAYER, MultiPlayerGame.MoveType.PLAY, WordFrom(game.CurrentPlayer.Rack, 3), 0);
-        game.PlayTurn();
+        World.PlayOnBoard(WordFrom(game.CurrentPlayer.Rack, 3).ToUpper(), 0);
         Assert.True(BotReplied(game, 1));
 
-        game.SkipCurrentTurn();
+        World.Tap(World.BoardOptions().SkipTurnButtonClicked);
 
         Assert.True(BotReplied(game, 2));
         Assert.Equal(2, game.CurrentPlayer.LastPlayedMove.PlayerRoundNo);
@@ -137,10 +136,7 @@ public class BotGameTests
     {
         var game = World.QuickGame();
         Assert.Equal(MultiPlayerGame.BotGameType.BOT_INSTANT, game.GetBotGameType);
-        Assert.True(Engine.RunUntil(() => !ActionSequenceManager.Instance.IsAnySequenceInPlay(), 600));
-        Object.FindObjectOfType<GameboardBottomHud>().OptionsButtonClicked();
-        Engine.Run(30);
-        Assert.IsType<GameboardOptionsPopup>(PSScreenManager.GetTopMostBaseScreen()).SkipTurnButtonClicked();
+        World.Tap(World.BoardOptions().SkipTurnButtonClicked);
         Assert.True(BotReplied(game, 1));
         Engine.Run(90);
         Assert.Equal(game.CurrentPlayer.Rack.OrderBy(c => c), RackOnBoard().OrderBy(c => c));
@@ -180,7 +176,7 @@ public class BotGameTests
     public void ResignedGameIsLostAndShowsTheGameOverScreen()
     {
         var game = World.QuickGame();
-        game.Resign();
+        World.Tap(World.BoardOptions().ResignButtonClicked);
         Assert.True(game.GameOver);
         Assert.Equal(MultiPlayerGame.GameCompletionType.LOSS_BY_RESIGN, game.CurrentPlayer.GameCompletionStatus);
         Assert.Equal(States.GameLostState, StateMachineManager.Instance.currentStateExtension.CurrentGameState);

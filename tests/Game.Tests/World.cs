@@ -74,7 +74,7 @@ public static class World
             Engine.Run(60);
             // A game lasts longer than the second its id carries.
             System.Threading.Thread.Sleep(1000);
-            game.Resign();
+            Tap(BoardOptions().ResignButtonClicked);
             Engine.Run(120);
             Assert.True(game.GameOver);
         }
@@ -191,6 +191,16 @@ public static class World
             Engine.Run(10);
         }
         Tap(() => board.GetComponentsInChildren<GridRow>(true).Single(r => r.name == "UserRow" + row).ScoreSlot.PlayWord());
+    }
+
+    // On the board, the player taps its options button (the bottom HUD's, which does nothing while a sequence plays):
+    // the options sheet it shows (skip turn, resign).
+    public static GameboardOptionsPopup BoardOptions()
+    {
+        Assert.True(Engine.RunUntil(() => !ActionSequenceManager.Instance.IsAnySequenceInPlay(), 600));
+        Tap(FirstScene.Current.GetComponentInChildren<GameboardBottomHud>(false).OptionsButtonClicked);
+        Engine.Run(30);
+        return Assert.IsType<GameboardOptionsPopup>(PSScreenManager.GetTopMostBaseScreen());
     }
 
     // The player goes home; the game modes section home shows (its quick game and game modes buttons).
