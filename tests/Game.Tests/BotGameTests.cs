@@ -122,7 +122,7 @@ public class BotGameTests
         World.PlayOnBoard(WordFrom(game.CurrentPlayer.Rack, 3).ToUpper(), 0);
         Assert.True(BotReplied(game, 1));
 
-        World.Tap(World.BoardOptions().SkipTurnButtonClicked);
+        World.ResignOnBoard(skip: true);
 
         Assert.True(BotReplied(game, 2));
         Assert.Equal(2, game.CurrentPlayer.LastPlayedMove.PlayerRoundNo);
@@ -136,7 +136,7 @@ public class BotGameTests
     {
         var game = World.QuickGame();
         Assert.Equal(MultiPlayerGame.BotGameType.BOT_INSTANT, game.GetBotGameType);
-        World.Tap(World.BoardOptions().SkipTurnButtonClicked);
+        World.ResignOnBoard(skip: true);
         Assert.True(BotReplied(game, 1));
         Engine.Run(90);
         Assert.Equal(game.CurrentPlayer.Rack.OrderBy(c => c), RackOnBoard().OrderBy(c => c));
@@ -176,7 +176,7 @@ public class BotGameTests
     public void ResignedGameIsLostAndShowsTheGameOverScreen()
     {
         var game = World.QuickGame();
-        World.Tap(World.BoardOptions().ResignButtonClicked);
+        World.ResignOnBoard();
         Assert.True(game.GameOver);
         Assert.Equal(MultiPlayerGame.GameCompletionType.LOSS_BY_RESIGN, game.CurrentPlayer.GameCompletionStatus);
         Assert.Equal(States.GameLostState, StateMachineManager.Instance.currentStateExtension.CurrentGameState);

@@ -5,7 +5,6 @@ using StateMachine;
 using UnityEngine;
 using Xunit;
 using States = StateMachine.StateMachineManager.GameStates;
-using Player = MultiPlayerGame.PlayerType;
 
 // Games against another user of the server: the test plays that user's client through the server stand-in
 // (its requests, as the game's own client makes them; the server pushes the player what they ask it to).
@@ -93,11 +92,10 @@ public class RealOpponentTests
 
     static string PlayFirstWord(MultiPlayerGame game)
     {
-        string word = WordFrom(game.CurrentPlayer.Rack, 3);
-        game.SyncLastPlayedMove(Player.PLAYER, MultiPlayerGame.MoveType.PLAY, word, 0);
-        game.PlayTurn();
+        string word = WordFrom(game.CurrentPlayer.Rack, 3).ToUpper();
+        World.PlayOnBoard(word, 0);
+        Assert.True(Engine.RunUntil(() => game.CurrentPlayer.GameStatus == States.WaitForTurnState, 600));
         Engine.Run(60);
-        Assert.Equal(States.WaitForTurnState, game.CurrentPlayer.GameStatus);
         return word;
     }
 
@@ -313,7 +311,7 @@ public class RealOpponentTests
         PlayFirstWord(game);
         // A game lasts longer than the second its id carries.
         System.Threading.Thread.Sleep(1000);
-        game.Resign();
+        World.ResignOnBoard();
         Engine.Run(120);
         var over = Assert.IsType<GameOverScreenV2>(PSScreenManager.GetTopMostBaseScreen());
         // Its intro has played to the end (the choices shown, the back button working again).
@@ -338,7 +336,7 @@ public class RealOpponentTests
             GameEvents.RaiseOnMultiplayerGameClicked(waiting);
             Engine.Run(60);
             System.Threading.Thread.Sleep(1000);
-            waiting.Resign();
+            World.ResignOnBoard();
             Engine.Run(120);
         }
         GameEvents.RaiseOnMultiplayerGameClicked(game);

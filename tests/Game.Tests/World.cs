@@ -74,7 +74,7 @@ public static class World
             Engine.Run(60);
             // A game lasts longer than the second its id carries.
             System.Threading.Thread.Sleep(1000);
-            Tap(BoardOptions().ResignButtonClicked);
+            ResignOnBoard();
             Engine.Run(120);
             Assert.True(game.GameOver);
         }
@@ -193,14 +193,20 @@ public static class World
         Tap(() => board.GetComponentsInChildren<GridRow>(true).Single(r => r.name == "UserRow" + row).ScoreSlot.PlayWord());
     }
 
-    // On the board, the player taps its options button (the bottom HUD's, which does nothing while a sequence plays):
-    // the options sheet it shows (skip turn, resign).
-    public static GameboardOptionsPopup BoardOptions()
+    // On the board, the player taps its options button (the bottom HUD's, which does nothing while a sequence plays),
+    // then the options sheet's resign button (or its skip turn button), on the sheet of either pop_up_ui variant.
+    public static void ResignOnBoard(bool skip = false)
     {
         Assert.True(Engine.RunUntil(() => !ActionSequenceManager.Instance.IsAnySequenceInPlay(), 600));
         Tap(FirstScene.Current.GetComponentInChildren<GameboardBottomHud>(false).OptionsButtonClicked);
         Engine.Run(30);
-        return Assert.IsType<GameboardOptionsPopup>(PSScreenManager.GetTopMostBaseScreen());
+        if (PSScreenManager.GetTopMostBaseScreen() is GameBoardOptionsPopupNew sheet)
+            Tap(skip ? sheet.SkipTurnButtonClicked : sheet.ResignButtonClicked);
+        else
+        {
+            var old = Assert.IsType<GameboardOptionsPopup>(PSScreenManager.GetTopMostBaseScreen());
+            Tap(skip ? old.SkipTurnButtonClicked : old.ResignButtonClicked);
+        }
     }
 
     // The player goes home; the game modes section home shows (its quick game and game modes buttons).
