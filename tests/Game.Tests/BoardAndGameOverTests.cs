@@ -45,7 +45,7 @@ public class BoardAndGameOverTests
     {
         // A game lasts longer than the second its id carries.
         System.Threading.Thread.Sleep(1000);
-        game.Resign();
+        World.ResignOnBoard();
         Engine.Run(120);
         var over = Assert.IsType<GameOverScreenV2>(PSScreenManager.GetTopMostBaseScreen());
         Assert.True(Engine.RunUntil(() => !World.Field<bool>(over, "_isGameOverAnimInProgress"), 900));

@@ -226,7 +226,7 @@ public class DailyModesTests
 
         // A game lasts longer than the second its id carries.
         System.Threading.Thread.Sleep(1000);
-        World.Tap(() => MultiplayerGameDataManager.instance.GetSoloMpGames().First(g => g.GameId == id).Resign());
+        World.ResignOnBoard();
         Engine.Run(120);
         Assert.Equal("", SoloSeriesManager.instance.GetActiveSoloMpGameId());
         Assert.Equal(1, SoloSeriesManager.instance.GetActiveGameLevel());

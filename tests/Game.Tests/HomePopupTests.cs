@@ -112,8 +112,8 @@ public class HomePopupTests
         {
             Assert.True(Engine.RunUntil(() => game.GameOver || game.CurrentPlayer.GameStatus == States.PlayerTurnState, 2400));
             string word = World.BestWord(game, row);
-            if (word == null) game.SkipCurrentTurn();
-            else { game.SyncLastPlayedMove(MultiPlayerGame.PlayerType.PLAYER, MultiPlayerGame.MoveType.PLAY, word, row); game.PlayTurn(); }
+            if (word == null) World.ResignOnBoard(skip: true);
+            else World.PlayOnBoard(word.ToUpper(), row);
             Engine.RunUntil(() => game.GameOver || game.OpponentPlayer.playerMoves.Count == row + 1 && game.CurrentPlayer.GameStatus == States.PlayerTurnState, 2400);
         }
         Assert.True(Engine.RunUntil(() => game.GameOver, 600));

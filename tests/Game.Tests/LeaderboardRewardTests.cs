@@ -45,7 +45,7 @@ public class LeaderboardRewardTests
         Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is QuickGameButtonFtuePopup, 300));
         ((QuickGameButtonFtuePopup)PSScreenManager.GetTopMostBaseScreen()).QuickGameButtonClicked();
         Engine.Run(60);
-        StateMachine.StateMachineManager.Instance.CurrentlyPlayedGame.Resign();
+        World.ResignOnBoard();
         // The resigned game's over screen comes once the server has answered.
         Assert.True(Engine.RunUntil(() => data.CurrentLeaderBoard?.LeaderBoardStatus == LbStates.LeaderBoardFTUEState
             && PSScreenManager.GetTopMostBaseScreen() is GameOverScreenV2, 3000));

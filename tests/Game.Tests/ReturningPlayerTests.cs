@@ -66,7 +66,7 @@ public class ReturningPlayerTests
         var game = MultiplayerGameDataManager.instance.GetYourMoveMpGamesList().Single(g => g.GameId.Contains("%BOT%^1_"));
         GameEvents.RaiseOnMultiplayerGameClicked(game);
         Engine.Run(60);
-        game.Resign();
+        World.ResignOnBoard();
         Engine.Run(120);
         Assert.Equal("True", (string)GameServerHost.Server.Games[game.GameId]["go"]);
         Assert.False(game.IsSyncInProgress);

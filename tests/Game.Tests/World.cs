@@ -74,7 +74,11 @@ public static class World
             Engine.Run(60);
             // A game lasts longer than the second its id carries.
             System.Threading.Thread.Sleep(1000);
-            ResignOnBoard();
+            // A game timed out while the player was away (days on) does not open its board: it is resigned unopened.
+            if (FirstScene.Current is GameboardScreen)
+                ResignOnBoard();
+            else
+                game.Resign();
             Engine.Run(120);
             Assert.True(game.GameOver);
         }
