@@ -25,13 +25,32 @@ public class SocialAndRewardsTests
 
     static T Top<T>() where T : WellaLor.BaseScreen => Assert.IsType<T>(PSScreenManager.GetTopMostBaseScreen());
 
+    // The player goes home, closes the popup home may show first, and taps the chat button on the card of the game
+    // (waiting on the opponent).
+    static void ChatFromItsCard(MultiPlayerGame game)
+    {
+        UIController.instance.ShowHomeScreen();
+        Engine.Run(30);
+        (PSScreenManager.GetTopMostBaseScreen() as WellaLor.PopupScreen)?.CheckHide();
+        Engine.Run(30);
+        World.Tap(FirstScene.Current.GetComponentsInChildren<TheirMovePanelV2>().Single(p => p.MpGame.GameId == game.GameId).ChatButtonClicked);
+    }
+
     [Fact]
     public void ChatMessageSentReachesTheDatabaseAndPushesToTheOpponent()
     {
         SignedIn();
-        string opp = World.AcceptedChallenge("Ann Lee").GetOpponentRefId();
-        ChatUIController.instance.ShowChatScreen("test");
-        Engine.Run(5);
+        var game = World.AcceptedChallenge("Ann Lee");
+        string opp = game.GetOpponentRefId();
+        // The chat opens once the player has played a word: from the chat button on the game's card at home.
+        string word = World.NextWord(game, out int row);
+        World.PlayOnBoard(word, row);
+        Assert.True(Engine.RunUntil(() => game.CurrentPlayer.GameStatus == StateMachine.StateMachineManager.GameStates.WaitForTurnState, 600));
+        ChatFromItsCard(game);
+        // The board opens on the chat, and offers the next games over it: the player closes them.
+        Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is GameboardMoreGamesPopup, 600));
+        World.Tap(() => Top<GameboardMoreGamesPopup>().CloseMoreGamesPopup(false));
+        Engine.Run(10);
         var chat = Top<ChatScreen>();
         World.Field<WELREREN.WELRERENInputField>(chat, "_welrerenInputfield").text = " Good move ";
         chat.SendButtonClicked();
@@ -113,12 +132,7 @@ public class SocialAndRewardsTests
             Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is MoreGamesPopupNew, 600));
             World.Tap(Top<MoreGamesPopupNew>().GetComponentInChildren<MoreGamesQuickGamePanel>(true).PanelTapped);
             Engine.Run(60);
-            UIController.instance.ShowHomeScreen();
-            Engine.Run(30);
-            // The player closes the popup home may show first, and taps the game's chat button on its card.
-            (PSScreenManager.GetTopMostBaseScreen() as WellaLor.PopupScreen)?.CheckHide();
-            Engine.Run(30);
-            World.Tap(FirstScene.Current.GetComponentsInChildren<TheirMovePanelV2>().Single(p => p.MpGame.GameId == game.GameId).ChatButtonClicked);
+            ChatFromItsCard(game);
             // The board opens on the chat, and offers the next games over it: the player taps them away.
             Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is MoreGamesPopupNew, 600));
             World.Tap(Top<MoreGamesPopupNew>().DismissPopup);
