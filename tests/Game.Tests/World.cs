@@ -74,7 +74,11 @@ public static class World
             Engine.Run(60);
             // A game lasts longer than the second its id carries.
             System.Threading.Thread.Sleep(1000);
-            game.Resign();
+            // A game timed out while the player was away (days on) does not open its board: it is resigned unopened.
+            if (FirstScene.Current is GameboardScreen)
+                ResignOnBoard();
+            else
+                game.Resign();
             Engine.Run(120);
             Assert.True(game.GameOver);
         }
@@ -191,6 +195,22 @@ public static class World
             Engine.Run(10);
         }
         Tap(() => board.GetComponentsInChildren<GridRow>(true).Single(r => r.name == "UserRow" + row).ScoreSlot.PlayWord());
+    }
+
+    // On the board, the player taps its options button (the bottom HUD's, which does nothing while a sequence plays),
+    // then the options sheet's resign button (or its skip turn button), on the sheet of either pop_up_ui variant.
+    public static void ResignOnBoard(bool skip = false)
+    {
+        Assert.True(Engine.RunUntil(() => !ActionSequenceManager.Instance.IsAnySequenceInPlay(), 600));
+        Tap(FirstScene.Current.GetComponentInChildren<GameboardBottomHud>(false).OptionsButtonClicked);
+        Engine.Run(30);
+        if (PSScreenManager.GetTopMostBaseScreen() is GameBoardOptionsPopupNew sheet)
+            Tap(skip ? sheet.SkipTurnButtonClicked : sheet.ResignButtonClicked);
+        else
+        {
+            var old = Assert.IsType<GameboardOptionsPopup>(PSScreenManager.GetTopMostBaseScreen());
+            Tap(skip ? old.SkipTurnButtonClicked : old.ResignButtonClicked);
+        }
     }
 
     // The player goes home; the game modes section home shows (its quick game and game modes buttons).
