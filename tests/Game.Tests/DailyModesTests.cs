@@ -41,7 +41,7 @@ public class DailyModesTests
     }
 
     // The player wins the solo level on its board: the rack's best word on each row in turn, each a moment after the
-    // bot's word.
+    // bot's word. The bot's racks may still outscore them: a lost level is played again, paid, from the game modes card.
     static void WinLevel()
     {
         var game = StateMachine.StateMachineManager.Instance.CurrentlyPlayedGame;
@@ -51,7 +51,17 @@ public class DailyModesTests
             World.PlayOnBoard(World.BestWord(game, row).ToUpper(), row);
             Assert.True(Engine.RunUntil(() => game.GameOver || game.OpponentPlayer.playerMoves.Count == row + 1 && game.IsMyTurn(), 2400));
         }
-        Assert.Equal(MultiPlayerGame.GameCompletionType.WON, game.CurrentPlayer.GameCompletionStatus);
+        if (game.CurrentPlayer.GameCompletionStatus == MultiPlayerGame.GameCompletionType.WON)
+            return;
+        Engine.Run(300);
+        System.Threading.Thread.Sleep(1000); // a new game's id carries the second it starts
+        UIController.instance.ShowHomeScreen();
+        Engine.Run(30);
+        Economy.Instance.AddCoins(RuntimeWrapper.SoloSeriesRuntime.rematchCoinCount, "test");
+        PlayButton(GameModes()).onClick.Invoke();
+        Engine.Run(120);
+        Assert.IsType<GameboardScreen>(FirstScene.Current);
+        WinLevel();
     }
 
     // The letters the board shows on a row's first slots.
