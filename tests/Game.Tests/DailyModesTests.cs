@@ -166,25 +166,22 @@ public class DailyModesTests
         // In the streak feedback and popup UI experiments the card opens the second game over screen, whose share button's
         // popup shares the streak: it uploads the cropped screenshot under the player's id, then opens the share sheet
         // with the frame's text.
-        string experiments = GameServerHost.Server.ExperimentConfig;
-        GameServerHost.Server.ExperimentConfig += "dbh_streak_feedback:1:0:1:1:{0,1};pop_up_ui:1:0:1:1:{0,1};";
-        ExperimentWrapper.Instance.SyncToServer("none", true);
-        Assert.True(Engine.RunUntil(() => Experiments.DbhStreakFeedback == 1 && Experiments.PopupUi == 1, 300));
-        GameModes().GetComponentInChildren<GameModeCardDBH>(false).PlayButtonClicked();
-        Engine.Run(30);
-        var overV2 = Assert.IsType<DbhGameOverScreenV2>(PSScreenManager.GetTopMostBaseScreen());
-        World.Tap(overV2.ShareButtonClicked);
-        Engine.Run(30);
-        int from = DeviceLog.Calls.Count;
-        World.Tap(Assert.IsType<DbhSharePopupV2>(PSScreenManager.GetTopMostBaseScreen()).ShareButtonClicked);
-        Engine.Run(60);
-        Assert.True(GameServerHost.Server.Uploads.ContainsKey("dbh_screenshots/" + UserWrapper.Instance.SyncId + ".jpg"));
-        Assert.Contains(DeviceLog.Calls.Skip(from), c => c.Method == "putExtra" && c.Args[1] is string text && text.StartsWith("Hey I’m a " + DbhDataManager.instance.GetCurrentFrameName() + " now!"));
-        Assert.Single(DeviceLog.Calls.Skip(from), c => c.Method == "startActivity");
-        GameServerHost.Server.ExperimentConfig = experiments;
-        ExperimentWrapper.Instance.SyncToServer("none", true);
-        overV2.HomeButtonClicked();
-        Engine.Run(60);
+        World.InExperiment("dbh_streak_feedback:1:0:1:1:{0,1};pop_up_ui:1:0:1:1:{0,1};", () => Experiments.DbhStreakFeedback == 1 && Experiments.PopupUi == 1, () =>
+        {
+            GameModes().GetComponentInChildren<GameModeCardDBH>(false).PlayButtonClicked();
+            Engine.Run(30);
+            var overV2 = Assert.IsType<DbhGameOverScreenV2>(PSScreenManager.GetTopMostBaseScreen());
+            World.Tap(overV2.ShareButtonClicked);
+            Engine.Run(30);
+            int from = DeviceLog.Calls.Count;
+            World.Tap(Assert.IsType<DbhSharePopupV2>(PSScreenManager.GetTopMostBaseScreen()).ShareButtonClicked);
+            Engine.Run(60);
+            Assert.True(GameServerHost.Server.Uploads.ContainsKey("dbh_screenshots/" + UserWrapper.Instance.SyncId + ".jpg"));
+            Assert.Contains(DeviceLog.Calls.Skip(from), c => c.Method == "putExtra" && c.Args[1] is string text && text.StartsWith("Hey I’m a " + DbhDataManager.instance.GetCurrentFrameName() + " now!"));
+            Assert.Single(DeviceLog.Calls.Skip(from), c => c.Method == "startActivity");
+            overV2.HomeButtonClicked();
+            Engine.Run(60);
+        });
 
         // The player leaves the app and comes back the next day: the day's reward is not paid again, and the streak
         // holds.
@@ -375,20 +372,20 @@ public class DailyModesTests
         Assert.All(WotdDataManager.instance.WotdData.LetterToTileStatusMap, l => Assert.Equal(WotdTileStatus.Unused, l.Value));
 
         // Home's carousel holds the card in the word of the day experiment.
-        GameServerHost.Server.ExperimentConfig += "wotd:1:0:1:1:{0,1};";
-        ExperimentWrapper.Instance.SyncToServer("none", true);
-        Assert.True(Engine.RunUntil(() => Experiments.Wotd == 1, 300));
-        UIController.instance.ShowHomeScreen();
-        Engine.Run(10);
-        var card = Assert.Single(Assert.IsType<HomeScreenV2>(FirstScene.Current).GetComponentsInChildren<WOTDCarouselCard>());
-        Assert.Equal(wotd.Word.Length, card.GetComponentsInChildren<LetterTile>().Length);
-        World.Tap(card.CardClicked);
-        var popup = Assert.IsType<WOTDPopup>(PSScreenManager.GetTopMostBaseScreen());
-        int from = DeviceLog.Calls.Count;
-        World.Tap(popup.PlayTTSButtonClicked);
-        Assert.Equal(new object[] { wotd.Word }, Assert.Single(DeviceLog.Calls.Skip(from), c => c.Method == "PlayTextToSpeech").Args);
-        World.Tap(popup.ChallengeButtonClicked);
-        Assert.Contains(DeviceLog.Calls.Skip(from), c => c.Method == "putExtra" && c.Args[1] is string text && text.Contains(wotd.Word));
+        World.InExperiment("wotd:1:0:1:1:{0,1};", () => Experiments.Wotd == 1, () =>
+        {
+            UIController.instance.ShowHomeScreen();
+            Engine.Run(10);
+            var card = Assert.Single(Assert.IsType<HomeScreenV2>(FirstScene.Current).GetComponentsInChildren<WOTDCarouselCard>());
+            Assert.Equal(wotd.Word.Length, card.GetComponentsInChildren<LetterTile>().Length);
+            World.Tap(card.CardClicked);
+            var popup = Assert.IsType<WOTDPopup>(PSScreenManager.GetTopMostBaseScreen());
+            int from = DeviceLog.Calls.Count;
+            World.Tap(popup.PlayTTSButtonClicked);
+            Assert.Equal(new object[] { wotd.Word }, Assert.Single(DeviceLog.Calls.Skip(from), c => c.Method == "PlayTextToSpeech").Args);
+            World.Tap(popup.ChallengeButtonClicked);
+            Assert.Contains(DeviceLog.Calls.Skip(from), c => c.Method == "putExtra" && c.Args[1] is string text && text.Contains(wotd.Word));
+        });
     }
 
     // The match of the day card home's carousel shows starts a game with the day's opponent on the server and

@@ -96,25 +96,6 @@ public class SocialAndRewardsTests
             GameServerHost.Server.ChatPushes.Select(p => (string)p["oppSyncId"]).Where(id => id.StartsWith("opp-push")));
     }
 
-    // The player in one more of the server's experiments for the body (the stand-in's own config back after it).
-    static void InExperiment(string config, System.Func<bool> on, System.Action body)
-    {
-        string standIns = GameServerHost.Server.ExperimentConfig;
-        GameServerHost.Server.ExperimentConfig = standIns + config;
-        ExperimentWrapper.Instance.SyncToServer("none", true);
-        try
-        {
-            Assert.True(Engine.RunUntil(on, 300));
-            body();
-        }
-        finally
-        {
-            GameServerHost.Server.ExperimentConfig = standIns;
-            ExperimentWrapper.Instance.SyncToServer("none", true);
-            Engine.Run(30);
-        }
-    }
-
     // Block from the chat options (for players in the pop_up_ui experiment; the chat the game's card at home opens once
     // the player has played a word) mutes the opponent here and on the server; the same button then unblocks.
     [Fact]
@@ -123,7 +104,7 @@ public class SocialAndRewardsTests
         SignedIn();
         var game = World.AcceptedChallenge("Bo Chen");
         string opp = game.GetOpponentRefId(), me = UserWrapper.Instance.SyncId;
-        InExperiment("pop_up_ui:1:0:1:1:{0,1};", () => Experiments.PopupUi == 1, () =>
+        World.InExperiment("pop_up_ui:1:0:1:1:{0,1};", () => Experiments.PopupUi == 1, () =>
         {
             string word = World.NextWord(game, out int row);
             World.PlayOnBoard(word, row);
@@ -161,7 +142,7 @@ public class SocialAndRewardsTests
         SignedIn();
         var game = World.AcceptedChallenge("Cy Diaz");
         string opp = game.GetOpponentRefId();
-        InExperiment("profile_revamp:1:0:1:1:{0,1};", () => Experiments.ProfileRevamp == 1, () =>
+        World.InExperiment("profile_revamp:1:0:1:1:{0,1};", () => Experiments.ProfileRevamp == 1, () =>
         {
             World.Tap(FirstScene.Current.GetComponentInChildren<GameboardTopHUD>(true).OpponentImageClicked);
             Engine.Run(10);

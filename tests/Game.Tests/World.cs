@@ -74,7 +74,8 @@ public static class World
             Engine.Run(60);
             // A game lasts longer than the second its id carries.
             System.Threading.Thread.Sleep(1000);
-            // A game timed out while the player was away (days on) does not open its board: it is resigned unopened.
+            // A game that timed out while the player was away (days on) opens no board: the game completes it as lost off
+            // the board, but its load then saves the turn state back over it, so it stays listed; it is resigned unopened.
             if (FirstScene.Current is GameboardScreen)
                 ResignOnBoard();
             else
@@ -93,6 +94,25 @@ public static class World
         .Where(w => w.Length <= game.GridData[row].Count && WordListManager.CheckIfWordPlayable(w)
             && w.ToUpper().GroupBy(c => c).All(g => game.CurrentPlayer.Rack.Count(r => r == g.Key) >= g.Count()))
         .OrderByDescending(w => game.CalculateRowScore(w, row, MultiPlayerGame.PlayerType.PLAYER)).FirstOrDefault();
+
+    // The player in one more of the server's experiments for the body (the stand-in's own config back after it).
+    public static void InExperiment(string config, System.Func<bool> on, System.Action body)
+    {
+        string standIns = GameServerHost.Server.ExperimentConfig;
+        GameServerHost.Server.ExperimentConfig = standIns + config;
+        ExperimentWrapper.Instance.SyncToServer("none", true);
+        try
+        {
+            Assert.True(Engine.RunUntil(on, 300));
+            body();
+        }
+        finally
+        {
+            GameServerHost.Server.ExperimentConfig = standIns;
+            ExperimentWrapper.Instance.SyncToServer("none", true);
+            Engine.Run(30);
+        }
+    }
 
     // The server has been sent a tracking event with these fields (the game sends its events in batches).
     public static bool Tracked(string fields) => Engine.RunUntil(() => GameServerHost.Server.Tracked.Exists(r => r.Contains(fields)), 600);
