@@ -11,7 +11,7 @@ public class BotGameTests
 {
     // The longest word of the list, of 3 letters up to the given length, that the rack can make.
     static string WordFrom(string rack, int length) => WordListManager.ScoreDictMap.Keys.Where(w => w.Length >= 3 && w.Length <= length && WordListManager.CheckIfWordPlayable(w)
-        && w.ToUpper().GroupBy(c => c).All(g => rack.Count(r => r == g.Key) >= g.Count())).OrderByDescending(w => w.Length).First();
+        && w.ToUpper().GroupBy(c => c).All(g => rack.Count(r => r == g.Key) >= g.Count())).OrderByDescending(w => w.Length).FirstOrDefault();
 
     // The bot has played its n-th move and the turn is the player's again, within the minute after which the
     // games' periodic check (every 60 s) plays a bot move the turn's own entry left waiting.
@@ -100,15 +100,22 @@ public class BotGameTests
     }
 
     // A quick game played by taps through its five rows in turn, each word tapped as soon as a tap lands: the longest
-    // word the rack makes for the row, but three letters on the fourth, which leave that row unfilled (its bingo bar
-    // hides) while the bot's word flies in as the last word's taps land. The bot answers each word and the game ends
-    // on the game over screen.
+    // word the rack makes for the row, but three (or four) letters on the fourth, which leave that row unfilled (its
+    // bingo bar hides) while the bot's word flies in as the last word's taps land. The bot answers each word and the
+    // game ends on the game over screen.
     [Fact]
     public void QuickGamePlayedByTapsThroughItsFiveRowsEndsOnTheGameOverScreen()
     {
         var game = World.QuickGame();
         for (int row = 0; row < 5; row++)
-            World.PlayOnBoard(WordFrom(game.CurrentPlayer.Rack, row == 3 ? 3 : game.GetSlotsForRow(row)).ToUpper(), row);
+        {
+            string word = row == 3 ? WordFrom(game.CurrentPlayer.Rack, 3) ?? WordFrom(game.CurrentPlayer.Rack, 4) : WordFrom(game.CurrentPlayer.Rack, game.GetSlotsForRow(row));
+            // A rack that makes no word skips the round.
+            if (word == null)
+                World.ResignOnBoard(skip: true);
+            else
+                World.PlayOnBoard(word.ToUpper(), row);
+        }
 
         Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is GameOverScreenV2, 2400));
         Assert.Equal(5, game.OpponentPlayer.playerMoves.Count);
