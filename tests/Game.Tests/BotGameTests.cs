@@ -108,14 +108,8 @@ public class BotGameTests
     {
         var game = World.QuickGame();
         for (int row = 0; row < 5; row++)
-        {
-            string word = row == 3 ? WordFrom(game.CurrentPlayer.Rack, 3) ?? WordFrom(game.CurrentPlayer.Rack, 4) : WordFrom(game.CurrentPlayer.Rack, game.GetSlotsForRow(row));
-            // A rack that makes no word skips the round.
-            if (word == null)
-                World.ResignOnBoard(skip: true);
-            else
-                World.PlayOnBoard(word.ToUpper(), row);
-        }
+            World.PlayOnBoard((row == 3 ? WordFrom(game.CurrentPlayer.Rack, 3) ?? WordFrom(game.CurrentPlayer.Rack, 4)
+                : WordFrom(game.CurrentPlayer.Rack, game.GetSlotsForRow(row))).ToUpper(), row);
 
         Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is GameOverScreenV2, 2400));
         Assert.Equal(5, game.OpponentPlayer.playerMoves.Count);
