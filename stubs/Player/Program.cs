@@ -46,6 +46,7 @@ public static class FirstScene
         SytezoQuestCentre.Install();
         MatchmakingModule.Install(GameServerHost.Server.Users, GameServerHost.Server.GameSaves);
         UnityUtilitiesPlugin.Install();
+        GalleryPicker.Install();
         PSScreenManager.OnScreenManagerScreenOpened += (screen, a) => Debug.Log("Player: screen shown: " + screen.GetType().Name);
         // The scene's objects with their serialized fields: StreamingAssets/scene/<Type>.prefab.
         var scene = AssetBundle.LoadFromFile(Path.Combine(Application.streamingAssetsPath, "scene"));

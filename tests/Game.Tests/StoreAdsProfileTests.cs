@@ -314,21 +314,20 @@ public class StoreAdsProfileTests
         }
     }
 
-    // Profile: the photo upload card's tap opens the device's gallery, and the photo picked there is uploaded under the
-    // player's id; a new name and a picture swiped to (the card after the photo upload's), saved in the profile popup,
-    // reach the server's save.
+    // Profile: the photo upload card's tap opens the device's gallery, and the photo picked there (the file
+    // WORDGAME_GALLERY_IMAGE names) is uploaded under the player's id; a new name and a picture swiped to (the card
+    // after the photo upload's), saved in the profile popup, reach the server's save.
     [Fact]
     public void ProfileEditSavesTheNewNameToTheServer() => OnProfilePopup<EditProfilePopupV2>(popup =>
     {
-        int from = DeviceLog.Calls.Count;
-        var upload = popup.GetComponentsInChildren<UnityEngine.UI.Button>().Single(b => b.enabled && b.GetComponent<EditProfilePopupProfileImage>() != null);
-        World.Tap(() => upload.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current)));
-        Assert.Contains(DeviceLog.Calls.Skip(from), c => c.Method == "OpenGalleryToChooseImage");
         byte[] photo = new Texture2D(64, 48).EncodeToJPG();
         string path = System.IO.Path.Combine(Application.persistentDataPath, "mypic.jpeg");
         System.IO.File.WriteAllBytes(path, photo);
-        GameObject.Find("GameNativeCallbackHandler").SendMessage("OnImageSelectionSuccess", path);
+        System.Environment.SetEnvironmentVariable("WORDGAME_GALLERY_IMAGE", path);
+        var upload = popup.GetComponentsInChildren<UnityEngine.UI.Button>().Single(b => b.enabled && b.GetComponent<EditProfilePopupProfileImage>() != null);
+        World.Tap(() => upload.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current)));
         Assert.True(Engine.RunUntil(() => GameServerHost.Server.Uploads.TryGetValue("profile_pics/" + UserWrapper.Instance.SyncId + ".jpg", out var up) && up.SequenceEqual(photo), 120));
+        System.Environment.SetEnvironmentVariable("WORDGAME_GALLERY_IMAGE", null);
 
         World.Field<ProfilesScroll>(popup, "profilesScroll").GetComponentInChildren<UnityEngine.UI.Extensions.HorizontalScrollSnap>(true).OnSelectionChangeEndEvent.Invoke(1);
         World.Field<WELREREN.WELRERENInputField>(popup, "inputField").text = "Robin";

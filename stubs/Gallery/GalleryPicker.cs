@@ -1,0 +1,37 @@
+// Stand-in for the device's photo gallery, which the game opens through its Android plugin's
+// unityutilities.ImagePickService (static call OpenGalleryToChooseImage): the photo the player picks there is the
+// image file named by the environment variable WORDGAME_GALLERY_IMAGE, read at each opening. When it names a file,
+// the gallery answers on a later frame with OnImageSelectionSuccess(that path) on the game's
+// "GameNativeCallbackHandler" object, as the native side does; when it is not set (or names no file), nothing was
+// picked and the answer is OnImageSelectionFailure.
+using System;
+using System.IO;
+using UnityEngine;
+
+public static class GalleryPicker
+{
+    const string JavaClass = "unityutilities.ImagePickService";
+    const string Receiver = "GameNativeCallbackHandler";
+
+    // The gallery answers the Java class from now on.
+    public static void Install()
+    {
+        AndroidJavaObject.UnregisterStaticHandler(JavaClass, OnStaticCall);
+        AndroidJavaObject.RegisterStaticHandler(JavaClass, OnStaticCall);
+    }
+
+    static void OnStaticCall(string method, object[] args)
+    {
+        if (method != "OpenGalleryToChooseImage") return;
+        string picked = Environment.GetEnvironmentVariable("WORDGAME_GALLERY_IMAGE");
+        bool chosen = !string.IsNullOrEmpty(picked) && File.Exists(picked);
+        Engine.AddPoller(() =>
+        {
+            var bridge = GameObject.Find(Receiver);
+            if (bridge == null) Debug.Log("GalleryPicker: no " + Receiver + " object");
+            else if (chosen) bridge.SendMessage("OnImageSelectionSuccess", picked);
+            else bridge.SendMessage("OnImageSelectionFailure", "");
+            return true;
+        });
+    }
+}
