@@ -38,7 +38,11 @@ public class Constants
     /// <summary>
     /// Lower-case words a player name may not contain.
     /// </summary>
-    public static readonly HashSet<string> SWEAR_WORDS = new HashSet<string>();
+    public static readonly HashSet<string> SWEAR_WORDS = new HashSet<string>
+    {
+        "arse", "ass", "asshole", "bastard", "bitch", "bollocks", "crap", "cunt", "damn", "dick", "fuck", "fucker",
+        "fucking", "motherfucker", "piss", "prick", "shit", "slut", "twat", "wanker", "whore",
+    };
 
     public static readonly Vector3 VECTOR3_ZERO = Vector3.zero;
     public static readonly Vector3 VECTOR3_ONE = Vector3.one;

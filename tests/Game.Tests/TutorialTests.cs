@@ -26,9 +26,10 @@ public class TutorialTests
     static string TilesOn(string row) => string.Concat(Board.GetComponentsInChildren<GridRow>(true).Single(r => r.name == row).GridBoardTile
         .Select(t => t.GetComponentsInChildren<TMP_Text>(true).First(x => x.name == "letterText").text));
 
-    // A new player plays the tutorial as its prompts ask: WISE from the rack and its row's score button
-    // (PlayWordTapped), THIN, the swap button that deals the K, THINK on its row, then a word of their own on the
-    // last row. The bot answers each round, the coins intro grants the coins, and the outro's next game button
+    // A new player's guest name made of a swear word and another word is refused (the popup stays up, nobody is logged
+    // in); the player goes on as "Guest" and plays the tutorial as its prompts ask: WISE from the rack and its row's
+    // score button (PlayWordTapped), THIN, the swap button that deals the K, THINK on its row, then a word of their own
+    // on the last row. The bot answers each round, the coins intro grants the coins, and the outro's next game button
     // starts the first game against the tutorial's bot. A privacy law applies where the device is: the policy popup is
     // up over the first game, and the player closes the game with it unanswered. The next start's home asks through
     // its popup list and the player (the Player's run) accepts, which records the accepted version; a later start
@@ -37,6 +38,14 @@ public class TutorialTests
     public void NewPlayerPlaysTheTutorialToTheFirstGame()
     {
         GameServerHost.Server.PrivacyLaw = "gdpr";
+        Assert.True(Engine.RunUntil(() => { if (!(PSScreenManager.GetTopMostBaseScreen() is AnonymousLogin)) NewPlayer.Act(); return PSScreenManager.GetTopMostBaseScreen() is AnonymousLogin; }, 3000));
+        var guest = (AnonymousLogin)PSScreenManager.GetTopMostBaseScreen();
+        World.Field<WELREREN.WELRERENInputField>(guest, "inputField").text = "Damn Fool";
+        guest.InputValueChanged();
+        guest.Login();
+        Engine.Run(30);
+        Assert.False(UserWrapper.loginDone);
+        Assert.Same(guest, PSScreenManager.GetTopMostBaseScreen());
         World.SignInToTutorial();
         int coins = Economy.Instance.TotalCoins;
         Prompted("step1Screen2");
