@@ -1,7 +1,8 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity): the SDK initializes, but nobody is logged in: a login
 // answers cancelled, and Graph API calls, token refreshes and shares answer an error. Only a test's own call to
 // FacebookTestHooks.LogInNextAs makes the next login succeed as that user; the Graph API then answers the user's
-// fields (/me) and the permissions asked at login (me/permissions), and the token refreshes. Callbacks come on the main thread in the
+// fields (/me), the permissions asked at login (me/permissions) and the user's friends that FacebookTestHooks.SetFriends
+// gave them (me/friends), and the token refreshes. Callbacks come on the main thread in the
 // engine's next frame.
 using System;
 using System.Collections.Generic;
@@ -142,6 +143,10 @@ namespace Facebook.Unity
             {
                 answer["data"] = granted.ConvertAll(p => (object)new Dictionary<string, object> { ["permission"] = p, ["status"] = "granted" });
             }
+            else if (path == "me/friends")
+            {
+                answer["data"] = FacebookTestHooks.FriendsOf(user["id"]).ConvertAll(id => (object)new Dictionary<string, object> { ["id"] = id });
+            }
             else if (path.StartsWith("me?fields="))
             {
                 // The fields asked for that the user has.
@@ -185,7 +190,7 @@ namespace Facebook.Unity
         }
     }
 
-    /// <summary>For tests only: the Facebook stand-in answers every login cancelled unless a test sets its user here.</summary>
+    /// <summary>For tests only: the Facebook stand-in answers every login cancelled unless a test sets its user here; a test sets the users' friends here too.</summary>
     public static class FacebookTestHooks
     {
         private static Dictionary<string, string> next;
@@ -194,6 +199,19 @@ namespace Facebook.Unity
         public static void LogInNextAs(string id, string name, string email)
         {
             next = new Dictionary<string, string> { ["id"] = id, ["name"] = name, ["email"] = email };
+        }
+
+        private static readonly Dictionary<string, List<string>> friends = new Dictionary<string, List<string>>();
+
+        /// <summary>Makes these Facebook users (by id) the friends of the user with this id; none has any friends until then.</summary>
+        public static void SetFriends(string id, params string[] friendIds)
+        {
+            friends[id] = new List<string>(friendIds);
+        }
+
+        internal static List<string> FriendsOf(string id)
+        {
+            return friends.TryGetValue(id, out List<string> ids) ? ids : new List<string>();
         }
 
         internal static Dictionary<string, string> TakeNext()

@@ -45,6 +45,7 @@ public static class FirstScene
         GameServerHost.Install();
         SytezoQuestCentre.Install();
         MatchmakingModule.Install(GameServerHost.Server.Users, GameServerHost.Server.GameSaves);
+        ContactsModule.Install(GameServerHost.Server.Users);
         UnityUtilitiesPlugin.Install();
         PSScreenManager.OnScreenManagerScreenOpened += (screen, a) => Debug.Log("Player: screen shown: " + screen.GetType().Name);
         // The scene's objects with their serialized fields: StreamingAssets/scene/<Type>.prefab.

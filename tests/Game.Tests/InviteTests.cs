@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using Facebook.Unity;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 using DynamicLinks = Firebase.DynamicLinks.DynamicLinks;
@@ -36,16 +38,24 @@ public class InviteTests : IClassFixture<PlayerStart>
     static string DeepLink(string dynamicLink) =>
         Uri.UnescapeDataString(new Uri(dynamicLink).Query.TrimStart('?').Split('&').Single(p => p.StartsWith("link=")).Substring(5));
 
-    // The friends tab lists the player's friends: without the add-friends experiment (FriendScreen), a card for the
-    // friend who plays that the device's contacts module sends; with it (FriendsScreenV2), the player's friends. Its
-    // invite opens the share sheet with the invite text and the player's friends-screen link, which names the player as the inviter.
+    // The friends tab lists the player's friends: without the add-friends experiment (FriendScreen), once the player
+    // connects Facebook there, a card for the Facebook friend who plays, whom the device's contacts module finds on the
+    // server; with it (FriendsScreenV2), the player's friends. Its invite opens the share sheet with the invite text and
+    // the player's friends-screen link, which names the player as the inviter.
     [Fact]
     public void FriendsTabListsFriendsAndInviteSharesThePlayersLink()
     {
         SignedIn();
-        string ann = World.OtherUser("Ann Lee", "US");
-        GameObject.Find("GameNativeCallbackHandler").SendMessage("SaveContactsData", "{\"2\":[{\"2\":\"fb-ann\",\"3\":\"" + ann + "\",\"4\":\"Ann Lee\",\"6\":1}]}");
-        Assert.True(Engine.RunUntil(() => ProfileManager.profileManager.CheckIfProfileExists(ann), 600));
+        string ann = World.OtherUser("Ann Lee", "US", new JObject { ["lt"] = "1", ["fbId"] = "fb-ann" });
+        World.OtherUser("Bo Kay", "US", new JObject { ["lt"] = "1", ["fbId"] = "fb-bo" });
+        FacebookTestHooks.SetFriends("fb-guest", "fb-ann", "fb-cy");
+        FacebookTestHooks.LogInNextAs("fb-guest", "Guest", "guest@example.com");
+        UnityEngine.Object.FindObjectsOfType<BottomNavHud>().Single(b => b.gameObject.activeInHierarchy).FriendsButtonClicked();
+        Engine.Run(10);
+        Assert.IsType<FriendScreen>(FirstScene.Current).ConnectFaceBookClicked();
+        Assert.True(Engine.RunUntil(() => ProfileManager.profileManager.CheckIfProfileExists(ann), 1200));
+        UIController.instance.ShowHomeScreen();
+        Engine.Run(5);
         UnityEngine.Object.FindObjectsOfType<BottomNavHud>().Single(b => b.gameObject.activeInHierarchy).FriendsButtonClicked();
         Engine.Run(10);
         var card = Assert.Single(Assert.IsType<FriendScreen>(FirstScene.Current).GetComponentsInChildren<FriendPanel>());
@@ -81,7 +91,7 @@ public class InviteTests : IClassFixture<PlayerStart>
         Assert.Equal(InviteText + "\n" + link, Shared(from));
         Assert.Contains(DeviceLog.Calls.Skip(from), c => c.Method == "startActivity");
         Assert.Equal("https://share.wordgame.example/misc_web_server/wordon/WebPages/wobi.html?data=" + UserWrapper.Instance.SyncId +
-            "::Guest:3&tracker=bt4yfly&campaign=friends_screen_staging", DeepLink(link));
+            ":fb-guest:Guest:3&tracker=bt4yfly&campaign=friends_screen_staging", DeepLink(link));
     }
 
     // A player who has played the tutorial games opens an invite: a game against the inviter starts (kept on the
