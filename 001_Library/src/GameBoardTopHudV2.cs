@@ -18,7 +18,7 @@ using static StateMachine.StateMachineManager;
 public class GameBoardTopHudV2 : MonoBehaviour
 {
     /// <summary>
-    /// Only the first instance is kept. A later instance still subscribes to every event, so two
+    /// The bar that woke last, the board in play's. Every bar subscribes to every event, so two
     /// live bars both react to each raise.
     /// </summary>
     public static GameBoardTopHudV2 Instance { get; private set; }
@@ -127,12 +127,9 @@ public class GameBoardTopHudV2 : MonoBehaviour
 
     private void Awake()
     {
-        // A second bar never replaces the first, and Instance is never cleared, so after the first
-        // is destroyed it stays pointing at that destroyed object.
-        if(Instance == null)
-        {
-            Instance = this;
-        }
+        // A board opened from another (game over's random match) wakes before the earlier one is
+        // destroyed at the frame's end.
+        Instance = this;
 
         // Every handler except the click methods reads _mpGame, so nothing here works until the
         // screen raises this event with a MultiPlayerGame.

@@ -162,14 +162,18 @@ public class BoardAndGameOverTests
         Assert.IsType<GameboardScreen>(FirstScene.Current);
         Assert.True(GameServerHost.Server.Games.ContainsKey(next.GameId));
 
-        // Past the day's instant bot games, the next random match is against a bot that takes its time: in its turn
-        // after the player's word, the board's top bar shows the thinking prompt's dots.
-        over = Resigned(next);
-        over.RandomMatchButtonClicked();
-        Engine.Run(60);
-        next = StateMachineManager.Instance.CurrentlyPlayedGame;
-        Assert.Equal(MultiPlayerGame.BotGameType.BOT_LONG, next.GetBotGameType);
-        World.PlayOnBoard(World.NextWord(next, out int row), row);
-        Assert.True(Engine.RunUntil(() => FirstScene.Current.GetComponentsInChildren<ThinkingPrompt>().SelectMany(p => p.GetComponentsInChildren<Transform>(false)).Count(t => t.name.StartsWith("Dot")) == 3, 600));
+        // Past the day's instant bot games, the next random matches are against a bot that takes its time: in its turn
+        // after the player's word, the top bar of the board in play shows the thinking prompt's dots, on each new board
+        // opened from the game over screen over the one before.
+        for (int i = 0; i < 2; i++)
+        {
+            over = Resigned(next);
+            over.RandomMatchButtonClicked();
+            Engine.Run(60);
+            next = StateMachineManager.Instance.CurrentlyPlayedGame;
+            Assert.Equal(MultiPlayerGame.BotGameType.BOT_LONG, next.GetBotGameType);
+            World.PlayOnBoard(World.NextWord(next, out int row), row);
+            Assert.True(Engine.RunUntil(() => FirstScene.Current.GetComponentsInChildren<ThinkingPrompt>().SelectMany(p => p.GetComponentsInChildren<Transform>(false)).Count(t => t.name.StartsWith("Dot")) == 3, 600));
+        }
     }
 }
