@@ -13,7 +13,8 @@ public class LeaderboardRewardTests
     // A week of the new leaderboard (lb_mech variant 2): the new player first sees it locked, with its top rewards;
     // then, unlocked by games won, plays a quick game from the home prompt, is allocated by the server and goes
     // through the three-page FTUE popup; three rivals (other users of the server) in the same bucket come in with the next
-    // refresh, one of them ahead of the player. The player's own row sells a booster.
+    // refresh, one of them ahead of the player. The player's own row sells a booster. A quick game played to its end
+    // shows the bucket on its game over screen, then goes on to its buttons.
     // On the week's rewards day, home shows the results popup with the rank-2 reward paid; its claim closes it,
     // and nothing is paid again.
     [Fact]
@@ -94,6 +95,28 @@ public class LeaderboardRewardTests
         row.BoosterButtonClicked();
         Assert.Equal(0, Economy.Instance.TotalCoins);
         Assert.True(data.IsBoosterActive());
+
+        // A quick game played to its end: its game over screen shows the bucket's rows, each with its rank, and the
+        // panel opens out (booster panel, Continue); Continue brings the best word and the play-again and home buttons.
+        var game = World.QuickGame();
+        for (int i = 0; i < game.GridData.Count && !game.GameOver; i++)
+        {
+            string word = World.BestWord(game, i);
+            if (word == null) World.ResignOnBoard(skip: true);
+            else World.PlayOnBoard(word.ToUpper(), i);
+            Engine.RunUntil(() => game.GameOver || game.OpponentPlayer.playerMoves.Count == i + 1 && game.IsMyTurn(), 2400);
+        }
+        Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is GameOverScreenV2, 2400));
+        var over = (GameOverScreenV2)PSScreenManager.GetTopMostBaseScreen();
+        var popup = World.Field<GameOverLeaderboardPopupV2>(over, "_gameOverLeaderboardPopupV2");
+        Assert.True(Engine.RunUntil(() => World.Field<GameObject>(popup, "_boosterPanel").activeInHierarchy, 1200));
+        var rows = popup.GetComponentsInChildren<LeaderboardPlayerPanel>();
+        Assert.Equal(Enumerable.Range(1, rows.Length).Select(n => n.ToString()), rows.Select(r => Text(World.Field<LeaderboardPlayerRank>(r, "_playerRank"), "rankText")));
+        Assert.Subset(rows.Select(r => r.CurrentPlayerModel.RefId).ToHashSet(), rivals.Append(UserWrapper.Instance.SyncId).ToHashSet());
+        World.Tap(popup.ContinueButtonClicked);
+        Assert.True(Engine.RunUntil(() => World.Field<GameObject>(over, "_homeButton").activeInHierarchy, 600));
+        Assert.True(World.Field<GameOverBestWordSection>(over, "_gameOverBestWordSection").gameObject.activeInHierarchy);
+        Assert.Contains(new[] { "_nextGameButton", "_randomMatchButton" }, f => World.Field<GameObject>(over, f).activeInHierarchy);
 
         PSUtil.TimeOffSet += lb.GetLeaderboardActivePeriodEndTime() + 60 - PSUtil.GetCurrentTimestamp();
         Assert.True(Engine.RunUntil(() => lb.LeaderBoardStatus == LbStates.LeaderBoardRewardState, 4000));
