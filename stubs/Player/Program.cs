@@ -1,6 +1,6 @@
 // The start: stands in for the Unity player. It loads the first scene's objects (StreamingAssets/scene),
 // hands the game's server hosts to the in-process server stand-in and runs frames of the stand-in engine;
-// a first-time player's taps (guest login, tutorial skip) make the next start a returning user's.
+// a first-time player's taps (guest login) and its leaving the tutorial make the next start a returning user's.
 using System;
 using System.IO;
 using System.Linq;
@@ -69,8 +69,8 @@ public static class FirstScene
 }
 
 // What a first-time player does on the screens that wait for a tap: goes on as a guest named
-// "Guest", skips the tutorial game and accepts the privacy policy where a law asks for it (over the first
-// game, or on home), through the handlers those screens' buttons call.
+// "Guest" and accepts the privacy policy where a law asks for it (over the first game, or on home), through
+// the handlers those screens' buttons call; it leaves the tutorial game, whose board has no skip control, itself.
 public static class NewPlayer
 {
     static object s_lastTapped;
@@ -90,8 +90,10 @@ public static class NewPlayer
                 Tap("done", guest.Login);
                 break;
             case GameboardFtueScreenV2 _:
-                // The tutorial board's skip button: stop the running sequence, run the exit sequence.
-                Tap("skip tutorial", () => { ActionSequenceManager.Instance.KillCurrentSequence(); ActionSequenceManager.Instance.ExecuteSequence(FTUEManager.ACTION_SEQ_NAME_1_EXIT); });
+                // The built tutorial board has no skip control to tap: the Player stops its running sequence and runs
+                // the tutorial's exit sequence itself.
+                Debug.Log("Player: new player leaves the tutorial (its sequence stopped, its exit sequence run by the Player)");
+                ActionSequenceManager.Instance.KillCurrentSequence(); ActionSequenceManager.Instance.ExecuteSequence(FTUEManager.ACTION_SEQ_NAME_1_EXIT);
                 break;
             case PrivacyPolicyPopupNew policy: Tap("accept privacy policy", policy.AcceptPrivacyPolicy); break;
             case PrivacyPolicyPopup policy: Tap("accept privacy policy", policy.AcceptPrivacyPolicy); break;
