@@ -108,8 +108,17 @@ public class BotGameTests
     {
         var game = World.QuickGame();
         for (int row = 0; row < 5; row++)
-            World.PlayOnBoard((row == 3 ? WordFrom(game.CurrentPlayer.Rack, 3) ?? WordFrom(game.CurrentPlayer.Rack, 4)
-                : WordFrom(game.CurrentPlayer.Rack, game.GetSlotsForRow(row))).ToUpper(), row);
+        {
+            string word = row == 3 ? WordFrom(game.CurrentPlayer.Rack, 3) ?? WordFrom(game.CurrentPlayer.Rack, 4) : WordFrom(game.CurrentPlayer.Rack, game.GetSlotsForRow(row));
+            // A rack that makes no word skips the round from the options sheet, once the bot's word is in.
+            if (word == null)
+            {
+                Assert.True(BotReplied(game, row));
+                World.ResignOnBoard(skip: true);
+            }
+            else
+                World.PlayOnBoard(word.ToUpper(), row);
+        }
 
         Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is GameOverScreenV2, 2400));
         Assert.Equal(5, game.OpponentPlayer.playerMoves.Count);
@@ -130,8 +139,8 @@ public class BotGameTests
         Assert.Single(game.CurrentPlayer.playerMoves.Values, w => !string.IsNullOrEmpty(w));
     }
 
-    // Skip from the board's options sheet against an instant bot: the bot replies at once, and once the skip's popup
-    // has gone the board shows the rack the game dealt the player for the next round.
+    // Skip from the board's options sheet against an instant bot: the bot replies at once, and the first tap that lands
+    // after the skip (none does while the skip's popup shows) finds on the board the rack dealt for the next round.
     [Fact]
     public void SkipFromTheOptionsAgainstAnInstantBotShowsTheNewRack()
     {
@@ -139,7 +148,7 @@ public class BotGameTests
         Assert.Equal(MultiPlayerGame.BotGameType.BOT_INSTANT, game.GetBotGameType);
         World.ResignOnBoard(skip: true);
         Assert.True(BotReplied(game, 1));
-        Engine.Run(90);
+        Assert.True(Engine.RunUntil(() => !UIController.instance.IsEventSystemDisabled(), 600));
         Assert.Equal(game.CurrentPlayer.Rack.OrderBy(c => c), RackOnBoard().OrderBy(c => c));
     }
 

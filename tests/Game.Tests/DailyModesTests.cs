@@ -48,7 +48,9 @@ public class DailyModesTests
         for (int row = 0; row < game.GridData.Count; row++)
         {
             Engine.Run(150);
-            World.PlayOnBoard(World.BestWord(game, row).ToUpper(), row);
+            string word = World.BestWord(game, row);
+            if (word == null) World.ResignOnBoard(skip: true);
+            else World.PlayOnBoard(word.ToUpper(), row);
             Assert.True(Engine.RunUntil(() => game.GameOver || game.OpponentPlayer.playerMoves.Count == row + 1 && game.IsMyTurn(), 2400));
         }
         if (game.CurrentPlayer.GameCompletionStatus == MultiPlayerGame.GameCompletionType.WON)
