@@ -145,6 +145,21 @@ public class BoardAndGameOverTests
     public void GameOversReviewBoardShowsTheBoardAndRandomMatchStartsANewGame()
     {
         string word = GameWithAMoveEach(out var game);
+        // The board's options sheet shows the sound switch's state: tapped, its knob takes the other state's colour.
+        Assert.True(Engine.RunUntil(() => !ActionSequenceManager.Instance.IsAnySequenceInPlay(), 600));
+        World.Tap(FirstScene.Current.GetComponentInChildren<GameboardBottomHud>(false).OptionsButtonClicked);
+        Engine.Run(30);
+        var sheet = Assert.IsType<GameboardOptionsPopup>(PSScreenManager.GetTopMostBaseScreen());
+        var sound = World.Field<WELRERENToggleSwitch>(sheet, "soundToggle");
+        bool on = SoundController.instance.GetSoundsState();
+        World.Tap(sheet.SoundButtonClicked);
+        Engine.Run(30);
+        Assert.Equal((on ? sound.disabledColor : sound.enabledColor).ToString(), sound.knob.GetComponent<UnityEngine.UI.Image>().color.ToString());
+        World.Tap(sheet.SoundButtonClicked);
+        Engine.Run(30);
+        Assert.Equal((on ? sound.enabledColor : sound.disabledColor).ToString(), sound.knob.GetComponent<UnityEngine.UI.Image>().color.ToString());
+        sheet.CloseButtonClicked();
+        Engine.Run(30);
         var over = Resigned(game);
 
         over.ReviewBoardButtonClicked();

@@ -110,9 +110,18 @@ public class DailyModesTests
 
         Assert.True(Engine.RunUntil(() => FTUEManager.Instance.isFTUEPlayed(DbhDataManager.FTUE_DAILY_BINGO_HUNT), 300));
         // The board's options hold the hunt's rules: four pages, the last page's button closes them.
+        // Its sound switch, tapped, shows the other state's colour on its knob.
         Object.FindObjectOfType<DbhGameboardBottomHud>().OptionsButtonClicked();
         Engine.Run(30);
-        Assert.IsType<DbhGameboardOptionsPopup>(PSScreenManager.GetTopMostBaseScreen()).HowToPlayButtonClicked();
+        var sheet = Assert.IsType<DbhGameboardOptionsPopup>(PSScreenManager.GetTopMostBaseScreen());
+        var knob = World.Field<WELRERENToggleSwitch>(sheet, "soundToggle").knob.GetComponent<UnityEngine.UI.Image>();
+        var shown = knob.color;
+        sheet.SoundButtonClicked();
+        Engine.Run(30);
+        Assert.NotEqual(shown, knob.color);
+        sheet.SoundButtonClicked();
+        Engine.Run(30);
+        sheet.HowToPlayButtonClicked();
         Engine.Run(30);
         var rules = Assert.IsType<DbhHowToPlayPopup>(PSScreenManager.GetTopMostBaseScreen());
         for (int page = 0; page < 4; page++)
@@ -235,11 +244,27 @@ public class DailyModesTests
     public void SoloSeriesFreePlayStartsTheFirstLevelAndALossKeepsItForAPaidReplay()
     {
         SignedIn();
+        // Unlocked late in the day (less of it left than the unlock asks), the series' card says when it starts and its
+        // lock lies over it; the next day it is open, with only the experiment's progress bar.
+        var clock = PSUtil.ConvertTimestampToDateTime(PSUtil.GetCurrentTimestamp());
+        long late = Math.Max(0, (long)(clock.Date.AddHours(22) - clock).TotalSeconds);
+        PSUtil.TimeOffSet += late;
         Game.GameInstance.TotalTurnCount = 50;
         GameEvents.RaiseOnTurnPlayed();
+        var solo = GameModes().GetComponentInChildren<GameModeCardDailyShowdown>(false);
+        Assert.StartsWith("Starts in", World.Field<WELREREN.WELRERENText>(solo, "_footerText").text);
+        Assert.True(World.Field<GameObject>(solo, "_lockedState").activeSelf);
+        Engine.SendApplicationPause(true);
+        PSUtil.TimeOffSet += 86400;
+        Engine.SendApplicationPause(false);
+        Engine.Run(60);
         int coins = Economy.Instance.TotalCoins;
 
         var modes = GameModes();
+        solo = modes.GetComponentInChildren<GameModeCardDailyShowdown>(false);
+        Assert.StartsWith("Ends in", World.Field<WELREREN.WELRERENText>(solo, "_footerText").text);
+        Assert.False(World.Field<GameObject>(solo, "_lockedState").activeSelf);
+        Assert.Null(solo.GetComponentInChildren<DailyShowdownGameModesCardSoloOptsVariantProgressBar>(false));
         Assert.Equal(1, SoloSeriesManager.instance.GetActiveGameLevel());
         Assert.Equal(SoloSeriesPlayButtonType.Free, SoloSeriesUIController.instance.GetSoloSeriesPlayButtonType());
 
@@ -319,6 +344,7 @@ public class DailyModesTests
             Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is SoloSeriesGameOverScreen, 600));
             var over = (SoloSeriesGameOverScreen)PSScreenManager.GetTopMostBaseScreen();
             Assert.True(Engine.RunUntil(() => World.Field<CanvasGroup>(over, "_soloPlayButtonCanvasGroup").alpha == 1 && World.Field<CanvasGroup>(over, "_homeButtonCanvasGroup").alpha == 1, 600));
+            Assert.Equal(0, World.Field<WELREREN.WELRERENText>(over, "_coinRewardText").alpha);
             Assert.Equal(level, SoloSeriesManager.instance.GetActiveGameLevel());
             Assert.Equal(33f * (level - 1), World.Field<ProgressBar>(over, "_progressBar").finalFillAmount);
             if (level == 2)
@@ -331,7 +357,11 @@ public class DailyModesTests
             }
             else
                 over.GetComponentInChildren<SoloSeriesPlayButtonV2>(true).GetComponentInChildren<UnityEngine.UI.Button>(true).onClick.Invoke();
-            Engine.Run(120);
+            // The level's start screen plays its intro to its end: the level's name shows, then leaves.
+            Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is SoloSeriesGameStartScreen, 120));
+            var start = PSScreenManager.GetTopMostBaseScreen();
+            Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() != start, 300));
+            Assert.Equal(0, World.Field<WELREREN.WELRERENText>(start, "_levelText").alpha);
             Assert.IsType<GameboardScreen>(FirstScene.Current);
         }
         GameServerHost.Server.ExperimentConfig = experiments;
@@ -355,6 +385,8 @@ public class DailyModesTests
         box.ContinueButtonClicked();
         Engine.Run(30);
         Assert.IsType<HomeScreenV2>(FirstScene.Current);
+        // Today again for the other tests of this process.
+        PSUtil.TimeOffSet -= late + 86400;
     }
 
     // Today's word comes from the config the server sends, with every letter unused; home's word of the day card
