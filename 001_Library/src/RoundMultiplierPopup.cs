@@ -192,11 +192,13 @@ public class RoundMultiplierPopup : PopupScreen
     }
 
     /// <summary>
-    /// Records when the intro was last shown, on every hide path.
+    /// Records when the intro was last shown, on every hide path, and brings the board's round bar
+    /// (held one round back while the intro was due) to the round shown.
     /// </summary>
     public override bool CheckHide()
     {
         _mpGame.SetLastShownTimeStamp(MultiPlayerGame.TimeStamps.LastRoundMultiplierAnimationShownTs, PSUtil.GetCurrentTimestamp());
+        (StateMachine.StateMachineManager.Instance.MainGameBoard as GameboardScreen)?.UpdateMpProgressBar(true);
         return base.CheckHide();
     }
     #endregion

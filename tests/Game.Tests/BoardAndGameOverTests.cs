@@ -95,6 +95,8 @@ public class BoardAndGameOverTests
         var game = World.QuickGame();
         string word = definitions.Properties().Select(p => p.Name).First(w => w.Length <= game.GridData[0].Count && CanMake(game.CurrentPlayer.Rack, w));
         PlayOnBoard(game, word, 0);
+        // The new round's multiplier popup covers the board until the continue sequence ends.
+        Assert.True(Engine.RunUntil(() => !ActionSequenceManager.Instance.IsAnySequenceInPlay(), 300));
         int asked = 0;
         var server = UnityEngine.Networking.WebTransport.InProcess;
         UnityEngine.Networking.WebTransport.InProcess = ex => { asked += ex.url.Contains("/dictionary/") ? 1 : 0; return server(ex); };

@@ -61,9 +61,9 @@ public class BotGameTests
     }
 
     // Words from the rack played on the board's free rows (the first one leaving its row unfilled, which hides the
-    // bingo bar), each tapped as soon as a tap lands, so the next one while the bot's word still flies in: each is
-    // scored by the row rule for its round (as its score slot shows it) and saved to the server, the bot answers
-    // each, and the board's rack and the rounds stay in step with the game's.
+    // bingo bar), each tapped as soon as a tap lands: each is scored by the row rule for its round (as its score slot
+    // shows it) and saved to the server, the bot answers each, each new round's multiplier popup announces it, and the
+    // board's round bar, header, rack and the rounds stay in step with the game's.
     [Fact]
     public void PlayedWordsAreScoredSavedAndTheBotRepliesToEach()
     {
@@ -75,13 +75,21 @@ public class BotGameTests
             World.PlayOnBoard(word, row);
 
             Assert.True(BotReplied(game, n));
-            // The board's round progress bar shows the round just played.
-            Assert.Equal(n.ToString(), string.Concat(FirstScene.Current.GetComponentInChildren<MpGameProgressBar>(true).GetComponentsInChildren<WELREREN.WELRERENText>(false).Select(t => t.text)));
-            // The bot's word flies in; the player goes for the next word meanwhile.
+            // The bot's word flies in.
             Assert.True(Engine.RunUntil(() => ((GameboardScreen)FirstScene.Current).IsWordFormedAnimationInProgress(), 60));
             Assert.Equal(expected.ToString(), game.CurrentPlayer.playerScores[row]);
             Assert.True(expected > 0);
             Assert.True(Engine.RunUntil(() => (string)SavedPlayer(game)["lwp"] == word, 60));
+            // Then the new round's multiplier popup covers the board, with the round's multiplier tile; once it has gone,
+            // the round progress bar's current round is the one the header names.
+            Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is RoundMultiplierPopup, 300));
+            var popup = PSScreenManager.GetTopMostBaseScreen();
+            Assert.Equal($"ROUND <size=128>{n + 1}</size>", World.Field<WELREREN.WELRERENText>(popup, "_roundNoText").text);
+            var tile = World.Field<RoundMultiplierAnimUITile[]>(popup, "_roundMultiplierAnimUITiles")[n];
+            Assert.Equal($"<size=65>x</size><size=98>{n + 1}</size>", World.Field<WELREREN.WELRERENText>(tile, "_multiplierText").text);
+            Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is GameboardScreen, 300));
+            Assert.Equal($"ROUND {n + 1} OF 5", World.Field<WELREREN.WELRERENText>(FirstScene.Current, "roundInfoHeaderText").text);
+            Assert.Equal((n + 1).ToString(), string.Concat(FirstScene.Current.GetComponentInChildren<MpGameProgressBar>(true).GetComponentsInChildren<WELREREN.WELRERENText>(false).Select(t => t.text)));
         }
         Assert.True(Engine.RunUntil(() => !UIController.instance.IsEventSystemDisabled() && !ActionSequenceManager.Instance.IsAnySequenceInPlay(), 600));
         Engine.Run(30);
