@@ -14,30 +14,34 @@ public class BoardAndGameOverTests
 {
     static bool CanMake(string rack, string word) => word.ToUpper().GroupBy(c => c).All(g => rack.Count(r => r == g.Key) >= g.Count());
 
-    static string WordFrom(string rack, int length) => WordListManager.ScoreDictMap.Keys.First(w => w.Length == length && WordListManager.CheckIfWordPlayable(w) && CanMake(rack, w));
-
     static GridRow Row(string name) => FirstScene.Current.GetComponentsInChildren<GridRow>(true).Single(r => r.name == name);
 
     // The letters the tiles on a row of the board show.
     static string TilesOn(string row) => string.Concat(Row(row).GridBoardTile.Where(t => t.gameObject.activeInHierarchy)
         .Select(t => t.GetComponentsInChildren<TMP_Text>(true).First(x => x.name == "letterText").text));
 
-    // The player plays the word on the row; the word forms on the row, then the bot replies and the turn is the
-    // player's again.
+    // The player plays the word on the row (with no word, skips the round from the board's options); the word forms
+    // on the row, then the bot replies and the turn is the player's again.
     static void PlayOnBoard(MultiPlayerGame game, string word, int row)
     {
         int replies = game.OpponentPlayer.playerMoves.Count;
-        World.PlayOnBoard(word.ToUpper(), row);
+        if (word == null)
+            World.ResignOnBoard(skip: true);
+        else
+            World.PlayOnBoard(word.ToUpper(), row);
         Assert.True(Engine.RunUntil(() => game.OpponentPlayer.playerMoves.Count == replies + 1 && game.CurrentPlayer.GameStatus == States.PlayerTurnState, 2400));
         Engine.Run(60);
     }
 
-    // A game with the player's word on row 0 and the bot's reply; the word played.
-    static string GameWithAMoveEach(out MultiPlayerGame game)
+    // A game with the player's best word on the first row their rack makes one for (skipping the rounds before) and
+    // the bot's replies; the word played and its row.
+    static string GameWithAMoveEach(out MultiPlayerGame game, out int row)
     {
         game = World.QuickGame();
-        string word = WordFrom(game.CurrentPlayer.Rack, 3);
-        PlayOnBoard(game, word, 0);
+        string word;
+        for (row = 0; (word = World.BestWord(game, row)) == null; row++)
+            PlayOnBoard(game, null, row);
+        PlayOnBoard(game, word, row);
         return word.ToUpper();
     }
 
@@ -58,9 +62,9 @@ public class BoardAndGameOverTests
     [Fact]
     public void PlayedWordShowsAsTilesAndAContinuedGameDrawsTheWordsAgain()
     {
-        string word = GameWithAMoveEach(out var game);
-        Assert.Equal(word, TilesOn("UserRow0"));
-        var bot = game.OpponentPlayer.playerMoves.Single();
+        string word = GameWithAMoveEach(out var game, out int wordRow);
+        Assert.Equal(word, TilesOn("UserRow" + wordRow));
+        var bot = game.OpponentPlayer.playerMoves.Last();
 
         UIController.instance.ShowHomeScreen();
         Engine.Run(30);
@@ -81,7 +85,7 @@ public class BoardAndGameOverTests
         Engine.Run(120);
 
         Assert.IsType<GameboardScreen>(FirstScene.Current);
-        Assert.Equal(word, TilesOn("UserRow0"));
+        Assert.Equal(word, TilesOn("UserRow" + wordRow));
         Assert.Equal(bot.Value.ToUpper(), TilesOn("OppRow" + bot.Key));
     }
 
@@ -144,7 +148,7 @@ public class BoardAndGameOverTests
     [Fact]
     public void GameOversReviewBoardShowsTheBoardAndRandomMatchStartsANewGame()
     {
-        string word = GameWithAMoveEach(out var game);
+        string word = GameWithAMoveEach(out var game, out int wordRow);
         // The board's options sheet shows the sound switch's state: tapped, its knob takes the other state's colour.
         Assert.True(Engine.RunUntil(() => !ActionSequenceManager.Instance.IsAnySequenceInPlay(), 600));
         World.Tap(FirstScene.Current.GetComponentInChildren<GameboardBottomHud>(false).OptionsButtonClicked);
@@ -165,7 +169,7 @@ public class BoardAndGameOverTests
         over.ReviewBoardButtonClicked();
         Engine.Run(60);
         Assert.IsType<GameboardScreen>(PSScreenManager.GetTopMostBaseScreen());
-        Assert.Equal(word, TilesOn("UserRow0"));
+        Assert.Equal(word, TilesOn("UserRow" + wordRow));
 
         game = World.QuickGame();
         over = Resigned(game);

@@ -129,13 +129,21 @@ public class BotGameTests
     public void SkippedTurnPassesToTheBot()
     {
         var game = World.QuickGame();
-        World.PlayOnBoard(WordFrom(game.CurrentPlayer.Rack, 3).ToUpper(), 0);
-        Assert.True(BotReplied(game, 1));
+        // A rack that makes no word for the row skips its round first; the next row takes the best word that fits.
+        int row = 0;
+        string word;
+        for (; (word = World.BestWord(game, row)) == null; row++)
+        {
+            World.ResignOnBoard(skip: true);
+            Assert.True(BotReplied(game, row + 1));
+        }
+        World.PlayOnBoard(word.ToUpper(), row);
+        Assert.True(BotReplied(game, row + 1));
 
         World.ResignOnBoard(skip: true);
 
-        Assert.True(BotReplied(game, 2));
-        Assert.Equal(2, game.CurrentPlayer.LastPlayedMove.PlayerRoundNo);
+        Assert.True(BotReplied(game, row + 2));
+        Assert.Equal(row + 2, game.CurrentPlayer.LastPlayedMove.PlayerRoundNo);
         Assert.Single(game.CurrentPlayer.playerMoves.Values, w => !string.IsNullOrEmpty(w));
     }
 

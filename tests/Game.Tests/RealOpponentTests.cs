@@ -86,14 +86,19 @@ public class RealOpponentTests
         return game;
     }
 
-    // A word of the list of the row's length that the rack can make.
-    static string WordFrom(string rack, int length) => WordListManager.ScoreDictMap.Keys.First(w => w.Length == length && WordListManager.CheckIfWordPlayable(w)
+    // A word of the list of the row's length that the rack can make, if it makes one.
+    static string WordFrom(string rack, int length) => WordListManager.ScoreDictMap.Keys.FirstOrDefault(w => w.Length == length && WordListManager.CheckIfWordPlayable(w)
         && w.ToUpper().GroupBy(c => c).All(g => rack.Count(r => r == g.Key) >= g.Count()));
 
+    // The player's first word: the rack's best for the first row it makes one for (a longer row when none fits row 0).
     static string PlayFirstWord(MultiPlayerGame game)
     {
-        string word = WordFrom(game.CurrentPlayer.Rack, 3).ToUpper();
-        World.PlayOnBoard(word, 0);
+        string word;
+        int row = 0;
+        while ((word = World.BestWord(game, row)) == null)
+            row++;
+        word = word.ToUpper();
+        World.PlayOnBoard(word, row);
         Assert.True(Engine.RunUntil(() => game.CurrentPlayer.GameStatus == States.WaitForTurnState, 600));
         Engine.Run(60);
         return word;
@@ -134,16 +139,20 @@ public class RealOpponentTests
             login.ClaimButtonClicked();
             Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is HomeScreenV2, 600));
         }
-        string reply = WordFrom((string)Meta(stored, "opm")["rack"], 3);
-        OpponentPlays(game.GameId, reply, 0, 9);
+        // Their word fills the first row their rack fills.
+        string reply, rack = (string)Meta(stored, "opm")["rack"];
+        int row = 0;
+        while ((reply = WordFrom(rack, game.GetSlotsForRow(row))) == null)
+            row++;
+        OpponentPlays(game.GameId, reply, row, 9);
         Engine.Run(60);
         Assert.Equal(reply, game.OpponentPlayer.LastPlayedMove.LastWordPlayed);
         Assert.True(game.OpponentPlayer.AcceptedGame);
-        Assert.Equal("9", game.OpponentPlayer.playerScores[0]);
+        Assert.Equal("9", game.OpponentPlayer.playerScores[row]);
         var card = FirstScene.Current.GetComponentsInChildren<MovePanelV2>(true).Single(p => p.MpGame == game);
         Assert.IsType<YourMovePanelV2>(card);
-        // Their next word (one of the list for row 1), a round ahead of the player's.
-        OpponentPlays(game.GameId, WordListManager.ScoreDictMap.Keys.First(w => w.Length == 4 && WordListManager.CheckIfWordPlayable(w)), 1, 6);
+        // Their next word (one of the list for the next row), a round ahead of the player's.
+        OpponentPlays(game.GameId, WordListManager.ScoreDictMap.Keys.First(w => w.Length == game.GetSlotsForRow(row + 1) && WordListManager.CheckIfWordPlayable(w)), row + 1, 6);
         Engine.Run(10);
         Assert.Equal("Ann played their move.", Banner());
         // Then they nudge the player (their client's request, as SendNudgeNotif makes it): once the move's banner is
