@@ -100,16 +100,17 @@ public class BotGameTests
     }
 
     // A quick game played by taps through its five rows in turn, each word tapped as soon as a tap lands: the longest
-    // word the rack makes for the row, but three (or four) letters on the fourth, which leave that row unfilled (its
-    // bingo bar hides) while the bot's word flies in as the last word's taps land. The bot answers each word and the
-    // game ends on the game over screen.
+    // word the rack makes for the row, but up to five letters on the fourth, which leave that row unfilled (its bingo
+    // bar hides; five letters that score well also earn the gratification popup, which can close while the bot's word
+    // flies in), and three on the last, whose taps land while the bot's word would still fly in if input came back
+    // early. The bot answers each word and the game ends on the game over screen.
     [Fact]
     public void QuickGamePlayedByTapsThroughItsFiveRowsEndsOnTheGameOverScreen()
     {
         var game = World.QuickGame();
         for (int row = 0; row < 5; row++)
-            World.PlayOnBoard((row == 3 ? WordFrom(game.CurrentPlayer.Rack, 3) ?? WordFrom(game.CurrentPlayer.Rack, 4)
-                : WordFrom(game.CurrentPlayer.Rack, game.GetSlotsForRow(row))).ToUpper(), row);
+            World.PlayOnBoard((WordFrom(game.CurrentPlayer.Rack, row == 3 ? 5 : row == 4 ? 3 : game.GetSlotsForRow(row))
+                ?? WordFrom(game.CurrentPlayer.Rack, game.GetSlotsForRow(row))).ToUpper(), row);
 
         Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is GameOverScreenV2, 2400));
         Assert.Equal(5, game.OpponentPlayer.playerMoves.Count);
