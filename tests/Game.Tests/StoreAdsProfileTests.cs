@@ -248,8 +248,8 @@ public class StoreAdsProfileTests
         ClosePopup();
     }
 
-    // Settings: the header's settings button opens settings; the sound switch turns sound off and on;
-    // how to play opens its slides.
+    // Settings: the header's settings button opens settings; the sound switch turns sound off and on (its knob takes
+    // the state's colour); how to play opens its slides.
     [Fact]
     public void SettingsSwitchSoundAndShowHowToPlay()
     {
@@ -258,8 +258,11 @@ public class StoreAdsProfileTests
         Engine.Run(30);
         var settings = Assert.IsType<SettingsScreen>(Top);
         bool on = SoundController.instance.GetSoundsState();
+        var toggle = World.Field<WELRERENToggleSwitch>(settings, "soundToggle");
         settings.SoundToggleClicked();
+        Engine.Run(30);
         Assert.Equal(!on, SoundController.instance.GetSoundsState());
+        Assert.Equal((on ? toggle.disabledColor : toggle.enabledColor).ToString(), toggle.knob.GetComponent<UnityEngine.UI.Image>().color.ToString());
         settings.SoundToggleClicked();
         Assert.Equal(on, SoundController.instance.GetSoundsState());
         settings.HowToPlayClicked();
