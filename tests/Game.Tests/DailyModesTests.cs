@@ -41,7 +41,8 @@ public class DailyModesTests
     }
 
     // The player wins the solo level on its board: the rack's best word on each row in turn, each a moment after the
-    // bot's word. The bot's racks may still outscore them: a lost level is played again, paid, from the game modes card.
+    // bot's word. The bot's racks may still outscore them: a lost level is played again, paid, from the game modes card
+    // (a tie passes the level, as a win does).
     static void WinLevel()
     {
         var game = StateMachine.StateMachineManager.Instance.CurrentlyPlayedGame;
@@ -53,7 +54,7 @@ public class DailyModesTests
             else World.PlayOnBoard(word.ToUpper(), row);
             Assert.True(Engine.RunUntil(() => game.GameOver || game.OpponentPlayer.playerMoves.Count == row + 1 && game.IsMyTurn(), 2400));
         }
-        if (game.CurrentPlayer.GameCompletionStatus == MultiPlayerGame.GameCompletionType.WON)
+        if (game.CurrentPlayer.GameCompletionStatus is MultiPlayerGame.GameCompletionType.WON or MultiPlayerGame.GameCompletionType.DRAW)
             return;
         Engine.Run(300);
         System.Threading.Thread.Sleep(1000); // a new game's id carries the second it starts
