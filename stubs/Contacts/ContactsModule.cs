@@ -15,10 +15,6 @@ using UnityEngine;
 
 public sealed class ContactsModule
 {
-    const string JavaClass = "in.obsario.common.flutter.FlutterBridge";
-    const string JavaMethod = "sendDataToFlutterModule";
-    const string Receiver = "GameNativeCallbackHandler";
-
     static ContactsModule s_current;
 
     // The server's users by sync id (refId, syncId, name, fbId).
@@ -29,18 +25,15 @@ public sealed class ContactsModule
     // A fresh module answers the Java class from now on, from this server's users (a second install replaces the first).
     public static void Install(IDictionary<string, JObject> users)
     {
-        if (s_current != null) AndroidJavaObject.UnregisterStaticHandler(JavaClass, s_current.OnStaticCall);
+        if (s_current != null) AndroidJavaObject.UnregisterStaticHandler(FlutterBridgeCall.JavaClass, s_current.OnStaticCall);
         s_current = new ContactsModule(users);
-        AndroidJavaObject.RegisterStaticHandler(JavaClass, s_current.OnStaticCall);
+        AndroidJavaObject.RegisterStaticHandler(FlutterBridgeCall.JavaClass, s_current.OnStaticCall);
     }
 
     void OnStaticCall(string method, object[] args)
     {
-        if (method != JavaMethod || args == null || args.Length == 0 || !(args[0] is string text)) return;
-        JObject msg;
-        try { msg = JObject.Parse(text); } catch (JsonException) { return; }
-        // Other modules behind the same Java class (quests, matchmaking) and the contacts module's other actions are not answered here.
-        if ((string)msg["route"] != "contacts" || (string)msg["controller"] != "contacts" || (string)msg["action"] != "s") return;
+        // The contacts module's other actions are not answered here.
+        if (FlutterBridgeCall.Read(method, args, "contacts", "s") == null) return;
         FB.API("me/friends", HttpMethod.GET, result =>
         {
             if (result.Error != null)
@@ -52,10 +45,7 @@ public sealed class ContactsModule
             var friends = new JArray(_users.Values.Where(u => ids.Contains((string)u["fbId"]))
                 .Select(u => new JObject { { "2", u["refId"] }, { "3", u["syncId"] }, { "4", u["name"] }, { "6", 1 } }));
             Debug.Log("ContactsModule: " + friends.Count + " of " + ids.Count + " Facebook friends play");
-            string payload = new JObject { { "handle", "SaveContactsData" }, { "data", new JObject { { "2", friends } }.ToString(Formatting.None) } }.ToString(Formatting.None);
-            var bridge = GameObject.Find(Receiver);
-            if (bridge == null) Debug.Log("ContactsModule: no " + Receiver + " object");
-            else bridge.SendMessage("HandleBridgeCall", payload);
+            FlutterBridgeCall.Answer("ContactsModule", "SaveContactsData", new JObject { { "2", friends } }.ToString(Formatting.None));
         });
     }
 }

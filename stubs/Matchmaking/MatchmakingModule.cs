@@ -17,10 +17,6 @@ using UnityEngine;
 
 public sealed class MatchmakingModule
 {
-    const string JavaClass = "in.obsario.common.flutter.FlutterBridge";
-    const string JavaMethod = "sendDataToFlutterModule";
-    const string Receiver = "GameNativeCallbackHandler";
-
     static MatchmakingModule s_current;
 
     // The server's users (by sync id: created, lastUpdate) and their last game saves (ags, co).
@@ -35,18 +31,15 @@ public sealed class MatchmakingModule
     // A fresh module answers the Java class from now on, from this server's users (a second install replaces the first).
     public static void Install(IDictionary<string, JObject> users, IDictionary<string, JObject> saves)
     {
-        if (s_current != null) AndroidJavaObject.UnregisterStaticHandler(JavaClass, s_current.OnStaticCall);
+        if (s_current != null) AndroidJavaObject.UnregisterStaticHandler(FlutterBridgeCall.JavaClass, s_current.OnStaticCall);
         s_current = new MatchmakingModule(users, saves);
-        AndroidJavaObject.RegisterStaticHandler(JavaClass, s_current.OnStaticCall);
+        AndroidJavaObject.RegisterStaticHandler(FlutterBridgeCall.JavaClass, s_current.OnStaticCall);
     }
 
     void OnStaticCall(string method, object[] args)
     {
-        if (method != JavaMethod || args == null || args.Length == 0 || !(args[0] is string text)) return;
-        JObject msg;
-        try { msg = JObject.Parse(text); } catch (JsonException) { return; }
-        // Other modules behind the same Java class (quests, contacts) are not the matchmaking module's.
-        if ((string)msg["route"] != "matchmaking" || (string)msg["controller"] != "matchmaking" || (string)msg["action"] != "smi") return;
+        var msg = FlutterBridgeCall.Read(method, args, "matchmaking", "smi");
+        if (msg == null) return;
         var config = (JObject)JArray.Parse((string)msg["matchmakingConfig"])[0];
         var keys = config["keys"].Select(k => (string)k).ToList();
         var fallback = config["fallbackKeysSequence"].Select(k => (string)k).ToList();
@@ -60,12 +53,9 @@ public sealed class MatchmakingModule
         }
         Debug.Log("MatchmakingModule: " + matches.Count + " matches for " + string.Join(",", keys.Concat(fallback)));
         var answer = new JObject { { "matchlists", new JArray(new JObject { { "matches", matches } }) } }.ToString(Formatting.None);
-        string payload = new JObject { { "handle", "SaveMatchMakingData" }, { "data", answer } }.ToString(Formatting.None);
         Engine.AddPoller(() =>
         {
-            var bridge = GameObject.Find(Receiver);
-            if (bridge == null) Debug.Log("MatchmakingModule: no " + Receiver + " object");
-            else bridge.SendMessage("HandleBridgeCall", payload);
+            FlutterBridgeCall.Answer("MatchmakingModule", "SaveMatchMakingData", answer);
             return true;
         });
     }
