@@ -192,12 +192,12 @@ public class RoundMultiplierPopup : PopupScreen
     }
 
     /// <summary>
-    /// Records when the intro was last shown, on every hide path, and brings the board's round bar
-    /// (held one round back while the intro was due) to the round shown.
+    /// Records when the intro was last shown, on every hide path.
     /// </summary>
     public override bool CheckHide()
     {
         _mpGame.SetLastShownTimeStamp(MultiPlayerGame.TimeStamps.LastRoundMultiplierAnimationShownTs, PSUtil.GetCurrentTimestamp());
+        // The board's round bar, held one round back while the intro was due, comes to the round shown.
         (StateMachine.StateMachineManager.Instance.MainGameBoard as GameboardScreen)?.UpdateMpProgressBar(true);
         return base.CheckHide();
     }
