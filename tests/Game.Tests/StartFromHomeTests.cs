@@ -17,7 +17,8 @@ public class StartFromHomeTests
     static MultiPlayerGame s_tutorialGame, s_playedAfterTutorial;
     static object s_screenAfterTutorial;
 
-    // The started game's new player goes on as a guest and leaves the tutorial by its skip button, as the Player does.
+    // The started game's new player goes on as a guest and leaves the tutorial as the Player does: the board has no skip
+    // control, so its sequence is stopped and its exit sequence run.
     static MultiPlayerGame LeaveTutorial()
     {
         if (s_playedAfterTutorial == null)

@@ -48,8 +48,8 @@ public static class World
         || MultiplayerGameDataManager.instance.CheckIfGameExistsInMpList(MultiplayerGameDataManager.MpListType.OPEN_GAMES, "%BOT%^1")
         || MultiplayerGameDataManager.instance.CheckIfGameExistsInMpList(MultiplayerGameDataManager.MpListType.COMPLETED_GAMES, "%BOT%^1");
 
-    // The started game's new player goes on as a guest and leaves the tutorial board by its skip button, as the
-    // Player's new player does (the shared game may have been taken there already).
+    // The started game's new player goes on as a guest and leaves the tutorial board, which has no skip control, as the
+    // Player's new player does: its sequence stopped, its exit sequence run (the shared game may have been taken there already).
     public static void LeaveTutorial()
     {
         Assert.True(Engine.RunUntil(() => { NewPlayer.Act(); return UserWrapper.loginDone && FTUEManager.Instance.isFTUEPlayed(FTUEManager.ACTION_SEQ_NAME_ONBOARDING) && FirstGameStarted(); }, 3000));
