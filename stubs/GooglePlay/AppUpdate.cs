@@ -1,6 +1,7 @@
 // Stand-in for Google Play In-App Updates (Google Play Unity plugins, com.google.play.appupdate). The store answers
 // that no update is available: the info request succeeds with no update under way (status Unknown), and starting or
-// completing an update fails.
+// completing an update fails. Only a test's own call to AppUpdateTestHooks.SetUpdateStatus sets the status the info
+// request answers; with Downloaded, completing the update succeeds.
 using Google.Play.Common;
 using Google.Play.Common.Internal;
 using UnityEngine;
@@ -66,7 +67,7 @@ namespace Google.Play.AppUpdate
         public PlayAsyncOperation<AppUpdateInfo, AppUpdateErrorCode> GetAppUpdateInfo()
         {
             var operation = new StoreOperation<AppUpdateInfo>();
-            operation.SetResult(new AppUpdateInfo(AppUpdateStatus.Unknown));
+            operation.SetResult(new AppUpdateInfo(AppUpdateTestHooks.Status));
             return operation;
         }
 
@@ -76,12 +77,27 @@ namespace Google.Play.AppUpdate
             return new AppUpdateRequest { IsDone = true, Error = AppUpdateErrorCode.ErrorUpdateUnavailable };
         }
 
-        /// <summary>No update was downloaded, so there is nothing to install: fails with ErrorDownloadNotPresent.</summary>
+        /// <summary>Installs a downloaded update (succeeds); with none downloaded, fails with ErrorDownloadNotPresent.</summary>
         public PlayAsyncOperation<VoidResult, AppUpdateErrorCode> CompleteUpdate()
         {
             var operation = new StoreOperation<VoidResult>();
-            operation.SetError(AppUpdateErrorCode.ErrorDownloadNotPresent);
+            if (AppUpdateTestHooks.Status == AppUpdateStatus.Downloaded)
+                operation.SetResult(new VoidResult());
+            else
+                operation.SetError(AppUpdateErrorCode.ErrorDownloadNotPresent);
             return operation;
+        }
+    }
+
+    /// <summary>For tests only: the app-update stand-in answers no update unless a test sets its status here.</summary>
+    public static class AppUpdateTestHooks
+    {
+        internal static AppUpdateStatus Status { get; private set; }
+
+        /// <summary>Sets the update status the store answers from now on (Unknown: no update).</summary>
+        public static void SetUpdateStatus(AppUpdateStatus status)
+        {
+            Status = status;
         }
     }
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Google.Play.AppUpdate;
 using Xunit;
 
 public class StartTests
@@ -41,5 +42,22 @@ public class StartTests
     {
         var listed = s_twoStarts.Value.second.Split('\n').Single(l => l.StartsWith("Player: home lists games:"));
         Assert.Contains("%BOT%^1_", listed);
+    }
+
+    // An update downloaded in an earlier session: the game's start asks the store to install it (the install's
+    // dialog is tracked).
+    [Fact]
+    public void DownloadedUpdateIsInstalledAtStart()
+    {
+        AppUpdateTestHooks.SetUpdateStatus(AppUpdateStatus.Downloaded);
+        try
+        {
+            World.Start();
+            Assert.True(World.Tracked(":native_immediate_update:view:"));
+        }
+        finally
+        {
+            AppUpdateTestHooks.SetUpdateStatus(AppUpdateStatus.Unknown);
+        }
     }
 }
