@@ -96,27 +96,10 @@ public class LeaderboardRewardTests
         Assert.Equal(0, Economy.Instance.TotalCoins);
         Assert.True(data.IsBoosterActive());
 
-        // A quick game played to its end: its game over screen shows the bucket's rows, each with its rank, and the
-        // panel opens out (booster panel, Continue); Continue brings the best word and the play-again and home buttons.
-        var game = World.QuickGame();
-        for (int i = 0; i < game.GridData.Count && !game.GameOver; i++)
-        {
-            string word = World.BestWord(game, i);
-            if (word == null) World.ResignOnBoard(skip: true);
-            else World.PlayOnBoard(word.ToUpper(), i);
-            Engine.RunUntil(() => game.GameOver || game.OpponentPlayer.playerMoves.Count == i + 1 && game.IsMyTurn(), 2400);
-        }
-        Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is GameOverScreenV2, 2400));
-        var over = (GameOverScreenV2)PSScreenManager.GetTopMostBaseScreen();
-        var popup = World.Field<GameOverLeaderboardPopupV2>(over, "_gameOverLeaderboardPopupV2");
-        Assert.True(Engine.RunUntil(() => World.Field<GameObject>(popup, "_boosterPanel").activeInHierarchy, 1200));
-        var rows = popup.GetComponentsInChildren<LeaderboardPlayerPanel>();
-        Assert.Equal(Enumerable.Range(1, rows.Length).Select(n => n.ToString()), rows.Select(r => Text(World.Field<LeaderboardPlayerRank>(r, "_playerRank"), "rankText")));
+        // A quick game played to its end shows the bucket (the player and the rivals among its rows) on its game over
+        // screen, then goes on to its buttons.
+        var rows = GameOverGoesOnToItsButtons<GameOverLeaderboardPopupV2>(popup => popup.ContinueButtonClicked);
         Assert.Subset(rows.Select(r => r.CurrentPlayerModel.RefId).ToHashSet(), rivals.Append(UserWrapper.Instance.SyncId).ToHashSet());
-        World.Tap(popup.ContinueButtonClicked);
-        Assert.True(Engine.RunUntil(() => World.Field<GameObject>(over, "_homeButton").activeInHierarchy, 600));
-        Assert.True(World.Field<GameOverBestWordSection>(over, "_gameOverBestWordSection").gameObject.activeInHierarchy);
-        Assert.Contains(new[] { "_nextGameButton", "_randomMatchButton" }, f => World.Field<GameObject>(over, f).activeInHierarchy);
 
         PSUtil.TimeOffSet += lb.GetLeaderboardActivePeriodEndTime() + 60 - PSUtil.GetCurrentTimestamp();
         Assert.True(Engine.RunUntil(() => lb.LeaderBoardStatus == LbStates.LeaderBoardRewardState, 4000));
@@ -135,6 +118,32 @@ public class LeaderboardRewardTests
         Engine.Run(4000);
         Assert.False(PSScreenManager.GetTopMostBaseScreen() is LeaderboardResultsPopupV3);
         Assert.Equal(paid, Economy.Instance.TotalCoins);
+    }
+
+    // A quick game played to its end: its game over screen's leaderboard popup (of type T) shows the bucket's rows,
+    // each with its rank, and opens out (booster panel, Continue); its Continue brings the best word and the
+    // play-again and home buttons. The rows.
+    internal static LeaderboardPlayerPanel[] GameOverGoesOnToItsButtons<T>(System.Func<T, System.Action> continueButton) where T : MonoBehaviour
+    {
+        var game = World.QuickGame();
+        for (int i = 0; i < game.GridData.Count && !game.GameOver; i++)
+        {
+            string word = World.BestWord(game, i);
+            if (word == null) World.ResignOnBoard(skip: true);
+            else World.PlayOnBoard(word.ToUpper(), i);
+            Engine.RunUntil(() => game.GameOver || game.OpponentPlayer.playerMoves.Count == i + 1 && game.IsMyTurn(), 2400);
+        }
+        Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is GameOverScreenV2, 2400));
+        var over = (GameOverScreenV2)PSScreenManager.GetTopMostBaseScreen();
+        var popup = over.GetComponentInChildren<T>(true);
+        Assert.True(Engine.RunUntil(() => World.Field<GameObject>(popup, "_boosterPanel").activeInHierarchy, 1200));
+        var rows = popup.GetComponentsInChildren<LeaderboardPlayerPanel>();
+        Assert.Equal(Enumerable.Range(1, rows.Length).Select(n => n.ToString()), rows.Select(r => Text(World.Field<LeaderboardPlayerRank>(r, "_playerRank"), "rankText")));
+        World.Tap(continueButton(popup));
+        Assert.True(Engine.RunUntil(() => World.Field<GameObject>(over, "_homeButton").activeInHierarchy, 600));
+        Assert.True(World.Field<GameOverBestWordSection>(over, "_gameOverBestWordSection").gameObject.activeInHierarchy);
+        Assert.Contains(new[] { "_nextGameButton", "_randomMatchButton" }, f => World.Field<GameObject>(over, f).activeInHierarchy);
+        return rows;
     }
 
     // Rank -> reward: positions 1, 2, 3 take the top tiers; 4-5, 6-10, 11-15 and 16-20 share the bottom tiers;
