@@ -385,7 +385,7 @@ public class PSUtil
 
     public static Texture2D LoadImageFromFile(string filename, bool appendPath = true)
     {
-        string path = appendPath ? Path.Combine(GetDataFolder(), filename) : filename;
+        string path = appendPath || Path.GetFileName(filename) == filename ? Path.Combine(GetDataFolder(), filename) : filename;
         if (!File.Exists(path) && appendPath)
             path = Path.Combine(Application.persistentDataPath, filename);
         if (!File.Exists(path))

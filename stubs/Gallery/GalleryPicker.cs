@@ -1,9 +1,10 @@
 // Stand-in for the device's photo gallery, which the game opens through its Android plugin's
 // unityutilities.ImagePickService (static call OpenGalleryToChooseImage): the photo the player picks there is the
 // image file named by the environment variable WORDGAME_GALLERY_IMAGE, read at each opening. When it names a file,
-// the gallery answers on a later frame with OnImageSelectionSuccess(that path) on the game's
-// "GameNativeCallbackHandler" object, as the native side does; when it is not set (or names no file), nothing was
-// picked and the answer is OnImageSelectionFailure.
+// the gallery, on a later frame, writes that image as mypic.jpeg in the game's data folder
+// (Application.persistentDataPath), the file the game reads and uploads, and answers
+// OnImageSelectionSuccess("mypic.jpeg") on the game's "GameNativeCallbackHandler" object, as the native side does;
+// when it is not set (or names no file), nothing was picked and the answer is OnImageSelectionFailure.
 using System;
 using System.IO;
 using UnityEngine;
@@ -12,6 +13,7 @@ public static class GalleryPicker
 {
     const string JavaClass = "unityutilities.ImagePickService";
     const string Receiver = "GameNativeCallbackHandler";
+    const string Saved = "mypic.jpeg";
 
     // The gallery answers the Java class from now on.
     public static void Install()
@@ -29,7 +31,11 @@ public static class GalleryPicker
         {
             var bridge = GameObject.Find(Receiver);
             if (bridge == null) Debug.Log("GalleryPicker: no " + Receiver + " object");
-            else if (chosen) bridge.SendMessage("OnImageSelectionSuccess", picked);
+            else if (chosen)
+            {
+                File.WriteAllBytes(Path.Combine(Application.persistentDataPath, Saved), File.ReadAllBytes(picked));
+                bridge.SendMessage("OnImageSelectionSuccess", Saved);
+            }
             else bridge.SendMessage("OnImageSelectionFailure", "");
             return true;
         });

@@ -318,26 +318,35 @@ public class StoreAdsProfileTests
     }
 
     // Profile: the photo upload card's tap opens the device's gallery, and the photo picked there (the file
-    // WORDGAME_GALLERY_IMAGE names) is uploaded under the player's id; a new name and a picture swiped to (the card
+    // WORDGAME_GALLERY_IMAGE names, outside the game's data folder) is uploaded under the player's id as the player's
+    // custom picture and shows on the home bar and the profile; a new name and a picture swiped to (the card
     // after the photo upload's), saved in the profile popup, reach the server's save.
     [Fact]
     public void ProfileEditSavesTheNewNameToTheServer() => OnProfilePopup<EditProfilePopupV2>(popup =>
     {
-        byte[] photo = new Texture2D(64, 48).EncodeToJPG();
-        string path = System.IO.Path.Combine(Application.persistentDataPath, "mypic.jpeg");
-        System.IO.File.WriteAllBytes(path, photo);
-        System.Environment.SetEnvironmentVariable("WORDGAME_GALLERY_IMAGE", path);
+        string path = System.IO.Path.Combine(System.IO.Directory.CreateTempSubdirectory().FullName, "beach.png");
+        System.IO.File.WriteAllBytes(path, new Texture2D(64, 48).EncodeToPNG());
         var upload = popup.GetComponentsInChildren<UnityEngine.UI.Button>().Single(b => b.enabled && b.GetComponent<EditProfilePopupProfileImage>() != null);
-        World.Tap(() => upload.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current)));
-        Assert.True(Engine.RunUntil(() => GameServerHost.Server.Uploads.TryGetValue("profile_pics/" + UserWrapper.Instance.SyncId + ".jpg", out var up) && up.SequenceEqual(photo), 120));
-        System.Environment.SetEnvironmentVariable("WORDGAME_GALLERY_IMAGE", null);
+        string syncId = UserWrapper.Instance.SyncId;
+        try
+        {
+            System.Environment.SetEnvironmentVariable("WORDGAME_GALLERY_IMAGE", path);
+            World.Tap(() => upload.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current)));
+            Assert.True(Engine.RunUntil(() => GameServerHost.Server.Uploads.TryGetValue("profile_pics/" + syncId + ".jpg", out var up) && up.SequenceEqual(new Texture2D(64, 48).EncodeToJPG())
+                && GameServerHost.Server.GameSaves.TryGetValue(syncId, out var save) && (string)save[Game.PROFILE_PIC_TYPE_SET] == "CUSTOM", 300));
+        }
+        finally
+        {
+            System.Environment.SetEnvironmentVariable("WORDGAME_GALLERY_IMAGE", null);
+        }
+        Assert.All(new[] { World.Field<ProfileImage>(Object.FindObjectOfType<TopNavHud>(true), "_profileImage"), World.Field<ProfileImage>(Object.FindObjectOfType<ProfileScreen>(true), "profileImageFixed") },
+            shown => Assert.Equal(64, World.Field<WELREREN.WELRERENImage>(shown, "playerImage").sprite.texture.width));
 
         World.Field<ProfilesScroll>(popup, "profilesScroll").GetComponentInChildren<UnityEngine.UI.Extensions.HorizontalScrollSnap>(true).OnSelectionChangeEndEvent.Invoke(1);
         World.Field<WELREREN.WELRERENInputField>(popup, "inputField").text = "Robin";
         popup.OnInputValueChanged();
         popup.UpdateProfileButtonClicked();
         Assert.Equal("Robin", Game.GameInstance.Name);
-        string syncId = UserWrapper.Instance.SyncId;
         Assert.True(Engine.RunUntil(() => GameServerHost.Server.GameSaves.TryGetValue(syncId, out var save) && (string)save["nm"] == "Robin" && (string)save[Game.PROFILE_PIC_NAME] == "Bean", 300));
     });
 

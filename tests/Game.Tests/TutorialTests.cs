@@ -80,9 +80,16 @@ public class TutorialTests
         Engine.Run(30);
         Assert.Same(policy, PSScreenManager.GetTopMostBaseScreen());
 
-        System.Environment.SetEnvironmentVariable("WORDGAME_PRIVACY_LAW", "gdpr");
-        Assert.Contains("taps accept privacy policy", World.RunPlayer(Application.persistentDataPath));
-        Assert.Contains("\"ppav\":\"1\"", System.IO.File.ReadAllText(System.IO.Path.Combine(Application.persistentDataPath, "ccpa_v3.json")));
-        Assert.DoesNotContain("taps accept privacy policy", World.RunPlayer(Application.persistentDataPath));
+        try
+        {
+            System.Environment.SetEnvironmentVariable("WORDGAME_PRIVACY_LAW", "gdpr");
+            Assert.Contains("taps accept privacy policy", World.RunPlayer(Application.persistentDataPath));
+            Assert.Contains("\"ppav\":\"1\"", System.IO.File.ReadAllText(System.IO.Path.Combine(Application.persistentDataPath, "ccpa_v3.json")));
+            Assert.DoesNotContain("taps accept privacy policy", World.RunPlayer(Application.persistentDataPath));
+        }
+        finally
+        {
+            System.Environment.SetEnvironmentVariable("WORDGAME_PRIVACY_LAW", null);
+        }
     }
 }
