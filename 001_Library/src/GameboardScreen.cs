@@ -2554,11 +2554,13 @@ public class GameboardScreen : BaseGameboardScreen
     }
 
     /// <summary>
-    /// Refreshes the progress bar from the game (the bar has no animated refresh).
+    /// Refreshes the progress bar from the game; with animation, it then plays the bar's round animation
+    /// (UpdateProgressBar: the current round's dot grows and its number fades in).
     /// </summary>
     public void UpdateMpProgressBar(bool withAnimation)
     {
         InitMpGameProgressBar();
+        if (withAnimation) _mpGameProgressBar.UpdateProgressBar();
     }
 
     /// <summary>

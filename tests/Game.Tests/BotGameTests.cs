@@ -60,14 +60,32 @@ public class BotGameTests
         Engine.Run(15);
     }
 
+    // The round's multiplier popup covers the board, with the round's multiplier tile; as it goes, the round progress
+    // bar's current round fades its number in, and it is the one the header names.
+    static void RoundAnnounced(int round)
+    {
+        Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is RoundMultiplierPopup, 300));
+        var popup = PSScreenManager.GetTopMostBaseScreen();
+        Assert.Equal($"ROUND <size=128>{round}</size>", World.Field<WELREREN.WELRERENText>(popup, "_roundNoText").text);
+        var tile = World.Field<RoundMultiplierAnimUITile[]>(popup, "_roundMultiplierAnimUITiles")[round - 1];
+        Assert.Equal($"<size=65>x</size><size=98>{round}</size>", World.Field<WELREREN.WELRERENText>(tile, "_multiplierText").text);
+        var bar = FirstScene.Current.GetComponentInChildren<MpGameProgressBar>(true);
+        var number = World.Field<WELREREN.WELRERENText>(bar.ProgressBarElements[round - 1], "roundNumber");
+        Assert.True(Engine.RunUntil(() => number.alpha < 1f, 300));
+        Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is GameboardScreen, 300));
+        Assert.Equal($"ROUND {round} OF 5", World.Field<WELREREN.WELRERENText>(FirstScene.Current, "roundInfoHeaderText").text);
+        Assert.Equal(round.ToString(), string.Concat(bar.GetComponentsInChildren<WELREREN.WELRERENText>(false).Select(t => t.text)));
+    }
+
     // Words from the rack played on the board's free rows (the first one leaving its row unfilled, which hides the
     // bingo bar), each tapped as soon as a tap lands: each is scored by the row rule for its round (as its score slot
-    // shows it) and saved to the server, the bot answers each, each new round's multiplier popup announces it, and the
-    // board's round bar, header, rack and the rounds stay in step with the game's.
+    // shows it) and saved to the server, the bot answers each, each round's multiplier popup announces it (the first
+    // as the game starts), and the board's round bar, header, rack and the rounds stay in step with the game's.
     [Fact]
     public void PlayedWordsAreScoredSavedAndTheBotRepliesToEach()
     {
         var game = World.QuickGame();
+        RoundAnnounced(1);
         for (int n = 1; n <= 4; n++)
         {
             string word = World.NextWord(game, out int row, fill: n > 1);
@@ -80,16 +98,7 @@ public class BotGameTests
             Assert.Equal(expected.ToString(), game.CurrentPlayer.playerScores[row]);
             Assert.True(expected > 0);
             Assert.True(Engine.RunUntil(() => (string)SavedPlayer(game)["lwp"] == word, 60));
-            // Then the new round's multiplier popup covers the board, with the round's multiplier tile; once it has gone,
-            // the round progress bar's current round is the one the header names.
-            Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is RoundMultiplierPopup, 300));
-            var popup = PSScreenManager.GetTopMostBaseScreen();
-            Assert.Equal($"ROUND <size=128>{n + 1}</size>", World.Field<WELREREN.WELRERENText>(popup, "_roundNoText").text);
-            var tile = World.Field<RoundMultiplierAnimUITile[]>(popup, "_roundMultiplierAnimUITiles")[n];
-            Assert.Equal($"<size=65>x</size><size=98>{n + 1}</size>", World.Field<WELREREN.WELRERENText>(tile, "_multiplierText").text);
-            Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is GameboardScreen, 300));
-            Assert.Equal($"ROUND {n + 1} OF 5", World.Field<WELREREN.WELRERENText>(FirstScene.Current, "roundInfoHeaderText").text);
-            Assert.Equal((n + 1).ToString(), string.Concat(FirstScene.Current.GetComponentInChildren<MpGameProgressBar>(true).GetComponentsInChildren<WELREREN.WELRERENText>(false).Select(t => t.text)));
+            RoundAnnounced(n + 1);
         }
         Assert.True(Engine.RunUntil(() => !UIController.instance.IsEventSystemDisabled() && !ActionSequenceManager.Instance.IsAnySequenceInPlay(), 600));
         Engine.Run(30);

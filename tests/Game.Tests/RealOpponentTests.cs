@@ -291,9 +291,11 @@ public class RealOpponentTests
         }
     }
 
-    // The board's next-game button; the popup's card of that kind that fits.
+    // The board's next-game button (which does nothing while a sequence plays, such as a new game's round popup); the
+    // popup's card of that kind that fits.
     static T MoreGamesCard<T>(System.Func<T, bool> fits) where T : Component
     {
+        Assert.True(Engine.RunUntil(() => !ActionSequenceManager.Instance.IsAnySequenceInPlay(), 600));
         FirstScene.Current.GetComponentsInChildren<GameboardBottomHud>(true).Single().MoreGamesButtonClicked();
         Engine.Run(30);
         return Assert.IsType<MoreGamesPopupNew>(PSScreenManager.GetTopMostBaseScreen()).GetComponentsInChildren<T>(true).First(fits);
