@@ -36,31 +36,11 @@ public class LeaderboardRewardTests
         var top = RuntimeWrapper.LeaderboardRewardsTopTier;
         Assert.Equal(new[] { top.tier1, top.tier2, top.tier3 }.Select(c => c.ToString()), rewards.Select(r => Text(r, "_rewardText")));
 
-        // The weeks run Monday 00:00 UTC to Monday, the last day for rewards: the week is played from next Monday 01:00.
-        long day = PSUtil.GetCurrentTimestamp() / 86400;
-        PSUtil.TimeOffSet += ((day + 3) / 7 * 7 + 4) * 86400 + 3600 - PSUtil.GetCurrentTimestamp();
         var data = LeaderBoardDataManager.Instance;
-        Game.GameInstance.TotalWins = RuntimeWrapper.LeaderboardUnlockGamesCount;
-        LetterBag.tileDrawScriptableObject = null;
-        UIController.instance.ShowHomeScreen();
-        Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is QuickGameButtonFtuePopup, 300));
-        ((QuickGameButtonFtuePopup)PSScreenManager.GetTopMostBaseScreen()).QuickGameButtonClicked();
-        Engine.Run(60);
-        World.ResignOnBoard();
-        // The resigned game's over screen comes once the server has answered.
-        Assert.True(Engine.RunUntil(() => data.CurrentLeaderBoard?.LeaderBoardStatus == LbStates.LeaderBoardFTUEState
-            && PSScreenManager.GetTopMostBaseScreen() is GameOverScreenV2, 3000));
+        JoinLeaderboard<LeaderBoardFTUEPopupV3>(ftue => ftue.NextButtonClicked());
         Assert.True(data.IsNewLeaderboardEnabled());
-
-        UIController.instance.ShowHomeScreen();
-        Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is LeaderBoardFTUEPopupV3, 300));
-        var ftue = (LeaderBoardFTUEPopupV3)PSScreenManager.GetTopMostBaseScreen();
-        for (int page = 0; page < 3; page++)
-            ftue.NextButtonClicked();
-        Engine.Run(30);
         Assert.True(data.IsFTUEPlayed);
         var lb = data.CurrentLeaderBoard;
-        Assert.Equal(LbStates.LeaderBoardActiveState, lb.LeaderBoardStatus);
 
         // The first refresh (on entering the active state) is answered; rivals join the bucket after it.
         Assert.True(Engine.RunUntil(() => data.LastPlayersListUpdate > 0, 300));
@@ -118,6 +98,42 @@ public class LeaderboardRewardTests
         Engine.Run(4000);
         Assert.False(PSScreenManager.GetTopMostBaseScreen() is LeaderboardResultsPopupV3);
         Assert.Equal(paid, Economy.Instance.TotalCoins);
+    }
+
+    // Next Monday 01:00 (the weeks run Monday 00:00 UTC to Monday, the last day for rewards), with the games won that
+    // unlock the leaderboard: the home prompt's quick game, resigned, ends on the game over screen with the
+    // leaderboard's FTUE due; home (after the new day's login reward, claimed where it shows) shows the FTUE popup T,
+    // whose three pages join it.
+    internal static void JoinLeaderboard<T>(System.Action<T> next) where T : Component
+    {
+        long day = PSUtil.GetCurrentTimestamp() / 86400;
+        PSUtil.TimeOffSet += ((day + 3) / 7 * 7 + 4) * 86400 + 3600 - PSUtil.GetCurrentTimestamp();
+        var data = LeaderBoardDataManager.Instance;
+        Game.GameInstance.TotalWins = RuntimeWrapper.LeaderboardUnlockGamesCount;
+        LetterBag.tileDrawScriptableObject = null;
+        UIController.instance.ShowHomeScreen();
+        Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is QuickGameButtonFtuePopup, 300));
+        ((QuickGameButtonFtuePopup)PSScreenManager.GetTopMostBaseScreen()).QuickGameButtonClicked();
+        Engine.Run(60);
+        World.ResignOnBoard();
+        // The resigned game's over screen comes once the server has answered.
+        Assert.True(Engine.RunUntil(() => data.CurrentLeaderBoard?.LeaderBoardStatus == LbStates.LeaderBoardFTUEState
+            && PSScreenManager.GetTopMostBaseScreen() is GameOverScreenV2, 3000));
+
+        UIController.instance.ShowHomeScreen();
+        Engine.Run(30);
+        if (PSScreenManager.GetTopMostBaseScreen() is DailyLoginPopupV2 login)
+        {
+            login.ClaimButtonClicked();
+            Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is HomeScreenV2, 600));
+            UIController.instance.ShowHomeScreen();
+        }
+        Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is T, 600));
+        var ftue = (T)(object)PSScreenManager.GetTopMostBaseScreen();
+        for (int page = 0; page < 3; page++)
+            next(ftue);
+        Engine.Run(30);
+        Assert.Equal(LbStates.LeaderBoardActiveState, data.CurrentLeaderBoard.LeaderBoardStatus);
     }
 
     // A quick game played to its end: its game over screen's leaderboard popup (of type T) shows the bucket's rows,
