@@ -6,7 +6,7 @@ public class LeaderboardGameOverTests
 {
     // The older leaderboard, with the server stand-in's default experiments: unlocked by games won, it is joined by a
     // quick game from the home prompt and the three pages of its FTUE popup. A quick game played to its end shows the
-    // bucket in the game over screen's older popup and goes on to its buttons; home goes home.
+    // bucket in the game over screen's older popup and goes on to its buttons; its home button brings the player home.
     [Fact]
     public void OlderLeaderboardsGameOverGoesOnToItsButtons()
     {

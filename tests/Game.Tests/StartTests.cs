@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Google.Play.AppUpdate;
+using UnityEngine;
 using Xunit;
 
 public class StartTests
@@ -45,18 +46,25 @@ public class StartTests
     }
 
     // An update downloaded in an earlier session: the game's start asks the store to install it (the install's
-    // dialog is tracked).
+    // dialog is tracked), and the install succeeds (the game logs no install error once it has the answer).
     [Fact]
     public void DownloadedUpdateIsInstalledAtStart()
     {
+        var (output, errors, console, consoleErrors) = (new StringWriter(), new StringWriter(), Console.Out, Console.Error);
         AppUpdateTestHooks.SetUpdateStatus(AppUpdateStatus.Downloaded);
+        Console.SetOut(output);
+        Console.SetError(errors);
         try
         {
             World.Start();
             Assert.True(World.Tracked(":native_immediate_update:view:"));
+            Assert.True(Engine.RunUntil(() => output.ToString().Contains("app installation successfull"), 60));
+            Assert.DoesNotContain("Error in installing update", errors.ToString());
         }
         finally
         {
+            Console.SetOut(console);
+            Console.SetError(consoleErrors);
             AppUpdateTestHooks.SetUpdateStatus(AppUpdateStatus.Unknown);
         }
     }
