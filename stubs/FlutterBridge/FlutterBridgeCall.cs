@@ -1,6 +1,7 @@
 // Shared by the stand-ins of the native modules the game reaches by static calls on the Java class
 // in.obsario.common.flutter.FlutterBridge, method sendDataToFlutterModule (matchmaking, contacts): reads the game's
-// call and answers the game's "GameNativeCallbackHandler" object (HandleBridgeCall) as a native module does.
+// call and answers the game's "GameNativeCallbackHandler" object (HandleBridgeCall) as a native module does (the
+// gallery's stand-in answers through it too).
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine;

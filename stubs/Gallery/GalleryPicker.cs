@@ -3,7 +3,8 @@
 // image file named by the environment variable WORDGAME_GALLERY_IMAGE, read at each opening. When it names a file,
 // the gallery, on a later frame, writes that image as mypic.jpeg in the game's data folder
 // (Application.persistentDataPath), the file the game reads and uploads, and answers
-// OnImageSelectionSuccess("mypic.jpeg") on the game's "GameNativeCallbackHandler" object, as the native side does;
+// OnImageSelectionSuccess("mypic.jpeg") on the game's "GameNativeCallbackHandler" object, then the bridge message
+// ProfilePicChosen (HandleBridgeCall), which shows the photo in the open profile popup, as the native side does;
 // when it is not set (or names no file), nothing was picked and the answer is OnImageSelectionFailure.
 using System;
 using System.IO;
@@ -35,6 +36,7 @@ public static class GalleryPicker
             {
                 File.WriteAllBytes(Path.Combine(Application.persistentDataPath, Saved), File.ReadAllBytes(picked));
                 bridge.SendMessage("OnImageSelectionSuccess", Saved);
+                FlutterBridgeCall.Answer("GalleryPicker", "ProfilePicChosen", Saved);
             }
             else bridge.SendMessage("OnImageSelectionFailure", "");
             return true;

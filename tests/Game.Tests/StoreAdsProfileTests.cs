@@ -318,11 +318,11 @@ public class StoreAdsProfileTests
     }
 
     // Profile: the photo upload card's tap opens the device's gallery, and the photo picked there (the file
-    // WORDGAME_GALLERY_IMAGE names, outside the game's data folder) is uploaded under the player's id as the player's
-    // custom picture and shows on the home bar and the profile; a new name and a picture swiped to (the card
-    // after the photo upload's), saved in the profile popup, reach the server's save.
+    // WORDGAME_GALLERY_IMAGE names, outside the game's data folder) shows on the open popup's upload card, whose
+    // update button turns on, and is uploaded under the player's id as the player's custom picture and shows on
+    // the home bar and the profile.
     [Fact]
-    public void ProfileEditSavesTheNewNameToTheServer() => OnProfilePopup<EditProfilePopupV2>(popup =>
+    public void PickedPhotoShowsOnTheUploadCardAndIsUploaded() => OnProfilePopup<EditProfilePopupV2>(popup =>
     {
         string path = System.IO.Path.Combine(System.IO.Directory.CreateTempSubdirectory().FullName, "beach.png");
         System.IO.File.WriteAllBytes(path, new Texture2D(64, 48).EncodeToPNG());
@@ -332,6 +332,9 @@ public class StoreAdsProfileTests
         {
             System.Environment.SetEnvironmentVariable("WORDGAME_GALLERY_IMAGE", path);
             World.Tap(() => upload.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current)));
+            Assert.True(Engine.RunUntil(() => World.Field<WELREREN.WELRERENImage>(upload.GetComponent<EditProfilePopupProfileImage>(), "playerImage").sprite?.texture.width == 64, 30));
+            Assert.Same(popup, Top);
+            Assert.True(World.Field<bool>(popup, "_updateProfileButtonActive"));
             Assert.True(Engine.RunUntil(() => GameServerHost.Server.Uploads.TryGetValue("profile_pics/" + syncId + ".jpg", out var up) && up.SequenceEqual(new Texture2D(64, 48).EncodeToJPG())
                 && GameServerHost.Server.GameSaves.TryGetValue(syncId, out var save) && (string)save[Game.PROFILE_PIC_TYPE_SET] == "CUSTOM", 300));
         }
@@ -341,7 +344,14 @@ public class StoreAdsProfileTests
         }
         Assert.All(new[] { World.Field<ProfileImage>(Object.FindObjectOfType<TopNavHud>(true), "_profileImage"), World.Field<ProfileImage>(Object.FindObjectOfType<ProfileScreen>(true), "profileImageFixed") },
             shown => Assert.Equal(64, World.Field<WELREREN.WELRERENImage>(shown, "playerImage").sprite.texture.width));
+    });
 
+    // Profile: a new name and a picture swiped to (the card after the photo upload's), saved in the profile popup,
+    // reach the server's save.
+    [Fact]
+    public void ProfileEditSavesTheNewNameToTheServer() => OnProfilePopup<EditProfilePopupV2>(popup =>
+    {
+        string syncId = UserWrapper.Instance.SyncId;
         World.Field<ProfilesScroll>(popup, "profilesScroll").GetComponentInChildren<UnityEngine.UI.Extensions.HorizontalScrollSnap>(true).OnSelectionChangeEndEvent.Invoke(1);
         World.Field<WELREREN.WELRERENInputField>(popup, "inputField").text = "Robin";
         popup.OnInputValueChanged();
