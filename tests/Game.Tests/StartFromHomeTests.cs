@@ -13,9 +13,10 @@ public class StartFromHomeTests
         .SelectMany(l => MultiplayerGameDataManager.instance.MpGameDictionary.TryGetValue(l, out var games) ? games : new System.Collections.Generic.List<MultiPlayerGame>())
         .FirstOrDefault(g => g.GetOpponentRefId() == "%BOT%^1");
 
-    // The game played and the screen on top right after the tutorial's exit.
+    // The game played and the screen on top right after the tutorial's exit, and the word hint its board then shows.
     static MultiPlayerGame s_tutorialGame, s_playedAfterTutorial;
     static object s_screenAfterTutorial;
+    static string s_hintAfterTutorial;
 
     // The started game's new player goes on as a guest and leaves the tutorial as the Player does: the board has no skip
     // control, so its sequence is stopped and its exit sequence run.
@@ -28,12 +29,16 @@ public class StartFromHomeTests
             s_tutorialGame = TutorialGame();
             s_playedAfterTutorial = StateMachineManager.Instance.CurrentlyPlayedGame;
             s_screenAfterTutorial = FirstScene.Current;
+            // Left idle with no tile placed, the board spells its hint word in ghost tiles.
+            Engine.RunUntil(() => FirstScene.Current.GetComponentInChildren<ContextualTileRack>(false) != null, 300);
+            s_hintAfterTutorial = string.Concat(FirstScene.Current.GetComponentsInChildren<ContextualRackSlot>().Select(s => World.Field<WELREREN.WELRERENText>(s, "letterText").text));
         }
         return s_tutorialGame;
     }
 
     // The tutorial's next game is the first of the tutorial's bot games (an FTUE game), on its fixed board: the five
-    // rows of the first fixed grid (3, 4, 4, 5, 5 slots), plain squares; the board shows it.
+    // rows of the first fixed grid (3, 4, 4, 5, 5 slots), plain squares; the board shows it. The first easy rack is
+    // dealt, and left idle the board hints the best-scoring word it makes for a free row.
     [Fact]
     public void TutorialsNextBotGameStartsOnItsFixedBoard()
     {
@@ -44,6 +49,9 @@ public class StartFromHomeTests
         Assert.All(game.GridData.Values.SelectMany(r => r), m => Assert.Equal(ScoreMultiplier.NONE, m));
         Assert.Same(game, s_playedAfterTutorial);
         Assert.IsType<GameboardScreen>(s_screenAfterTutorial);
+        Assert.Equal("ABANDON", game.CurrentPlayer.Rack);
+        Assert.True(WordListManager.CheckIfWordPlayable(s_hintAfterTutorial) && s_hintAfterTutorial.GroupBy(c => c).All(g => "ABANDON".Count(r => r == g.Key) >= g.Count()), s_hintAfterTutorial);
+        Assert.Equal(game.CalculateRowScore(World.BestWord(game, 4), 4, MultiPlayerGame.PlayerType.PLAYER), game.CalculateRowScore(s_hintAfterTutorial, 4, MultiPlayerGame.PlayerType.PLAYER));
     }
 
     // Home shows its carousel; its quick game button starts a game against a bot picked at random: the versus
