@@ -207,7 +207,7 @@ public class ProfileManager : BaseGameDataManager
                         }
                     }
 
-                    profileData.RestoreContent(profile.Value);
+                    profileData.RestoreContent(profile.Value, true);
 
                     AddProfileToMap(profileData, true);
                 }

@@ -214,6 +214,25 @@ public class RealOpponentTests
         Assert.Contains(game.GameId, (string)nudge["nudgeData"]);
     }
 
+    // The opponent's profile (their name, and the wins their saved game holds), as the game saves it, is read back
+    // by the next start's read as it was, before any profile sync with the server.
+    [Fact]
+    public void OpponentsSavedProfileIsRestoredAtTheNextStart()
+    {
+        SignedIn();
+        var friend = NewOpponent("Hal Ito");
+        GameServerHost.Server.GameSaves[friend]["tw"] = "4";
+        Challenge(friend);
+        var profiles = ProfileManager.profileManager;
+        var saved = profiles.SaveContent(0);
+        profiles.profileMap.Remove(friend);
+
+        profiles.RestoreContent(saved, 0);
+
+        Assert.Equal("Hal Ito", profiles.profileMap[friend].Name);
+        Assert.Equal(4, profiles.profileMap[friend].TotalWins);
+    }
+
     // Waiting on the friend's turn, the board's next-game button opens the more-games popup; a best match tapped
     // there starts a game against that player on the board, which the server keeps. (The popup offers best matches
     // when no game waits on the player: they play out those home started for them first, resigning each, and come
