@@ -45,6 +45,12 @@ public class PrivacyPolicyPopup : PopupScreen
         ShowPrivacyPolicy();
     }
 
+    // Home's popup list shows the popup without calling Init.
+    public override void PostShow()
+    {
+        Init();
+    }
+
     private void ShowPrivacyPolicy()
     {
         UpdatePopup(SCREENS.PRIVACY_ACCEPT);

@@ -71,8 +71,9 @@ public static class FirstScene
 }
 
 // What a first-time player does on the screens that wait for a tap: goes on as a guest named
-// "Guest" and accepts the privacy policy where a law asks for it (over the first game, or on home), through
-// the handlers those screens' buttons call; it leaves the tutorial game, whose board has no skip control, itself.
+// "Guest" and accepts the privacy policy where a law asks for it (over the first game, or on home, after reading
+// the popup's text and tapping its link), through the handlers those screens' buttons call; it leaves the tutorial
+// game, whose board has no skip control, itself.
 public static class NewPlayer
 {
     static object s_lastTapped;
@@ -98,7 +99,11 @@ public static class NewPlayer
                 ActionSequenceManager.Instance.KillCurrentSequence(); ActionSequenceManager.Instance.ExecuteSequence(FTUEManager.ACTION_SEQ_NAME_1_EXIT);
                 break;
             case PrivacyPolicyPopupNew policy: Tap("accept privacy policy", policy.AcceptPrivacyPolicy); break;
-            case PrivacyPolicyPopup policy: Tap("accept privacy policy", policy.AcceptPrivacyPolicy); break;
+            case PrivacyPolicyPopup policy:
+                Debug.Log("Player: new player reads: " + policy.GetComponentInChildren<TMPro.TMP_Text>(false).text);
+                Tap("privacy policy link", () => policy.GetComponentInChildren<TMP_HyperLink>(false).OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current)));
+                Tap("accept privacy policy", policy.AcceptPrivacyPolicy);
+                break;
             default: s_lastTapped = null; break;
         }
     }

@@ -32,8 +32,8 @@ public class TutorialTests
     // on the last row. The bot answers each round, the coins intro grants the coins, and the outro's next game button
     // starts the first game against the tutorial's bot. A privacy law applies where the device is: the policy popup is
     // up over the first game, and the player closes the game with it unanswered. The next start's home asks through
-    // its popup list and the player (the Player's run) accepts, which records the accepted version; a later start
-    // asks no more.
+    // its popup list, with the policy's text and its link, and the player (the Player's run) accepts, which records
+    // the accepted version; a later start asks no more.
     [Fact]
     public void NewPlayerPlaysTheTutorialToTheFirstGame()
     {
@@ -83,7 +83,10 @@ public class TutorialTests
         try
         {
             System.Environment.SetEnvironmentVariable("WORDGAME_PRIVACY_LAW", "gdpr");
-            Assert.Contains("taps accept privacy policy", World.RunPlayer(Application.persistentDataPath));
+            string next = World.RunPlayer(Application.persistentDataPath);
+            Assert.Contains("reads: By clicking ACCEPT", next);
+            Assert.Contains("Application.OpenURL: https://privacy-policy.example/privacy", next);
+            Assert.Contains("taps accept privacy policy", next);
             Assert.Contains("\"ppav\":\"1\"", System.IO.File.ReadAllText(System.IO.Path.Combine(Application.persistentDataPath, "ccpa_v3.json")));
             Assert.DoesNotContain("taps accept privacy policy", World.RunPlayer(Application.persistentDataPath));
         }
