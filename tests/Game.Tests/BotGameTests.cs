@@ -60,11 +60,13 @@ public class BotGameTests
         Engine.Run(15);
     }
 
-    // The round's multiplier popup covers the board, with the round's multiplier tile; as it goes, the round progress
-    // bar's current round fades its number in, and it is the one the header names.
+    // The round's multiplier popup covers the board (round 1's once the game start screen is gone), with the round's
+    // multiplier tile; as it goes, the round progress bar's current round fades its number in, and it is the one the
+    // header names.
     static void RoundAnnounced(int round)
     {
         Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is RoundMultiplierPopup, 300));
+        Assert.False(PSScreenManager.IsScreenAlive(typeof(GameStartScreen)));
         var popup = PSScreenManager.GetTopMostBaseScreen();
         Assert.Equal($"ROUND <size=128>{round}</size>", World.Field<WELREREN.WELRERENText>(popup, "_roundNoText").text);
         var tile = World.Field<RoundMultiplierAnimUITile[]>(popup, "_roundMultiplierAnimUITiles")[round - 1];

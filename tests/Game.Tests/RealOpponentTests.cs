@@ -301,7 +301,8 @@ public class RealOpponentTests
         return Assert.IsType<MoreGamesPopupNew>(PSScreenManager.GetTopMostBaseScreen()).GetComponentsInChildren<T>(true).First(fits);
     }
 
-    // A card tapped: the popup closes and the board shows the card's game.
+    // A card tapped: the popup closes and the board shows the card's game (whose round popup, if it shows one, comes
+    // once its start screen is gone).
     static void OpensItsGame(System.Action tap, System.Func<MultiPlayerGame, bool> isItsGame)
     {
         tap();
@@ -309,6 +310,8 @@ public class RealOpponentTests
         Assert.Null(Object.FindObjectOfType<MoreGamesPopupNew>());
         Assert.IsType<GameboardScreen>(FirstScene.Current);
         Assert.True(isItsGame(StateMachineManager.Instance.CurrentlyPlayedGame));
+        Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is RoundMultiplierPopup || !ActionSequenceManager.Instance.IsAnySequenceInPlay(), 600));
+        Assert.False(PSScreenManager.IsScreenAlive(typeof(GameStartScreen)));
     }
 
     // After a game with another user ends (here by the player's resign), the game over screen's rematch starts a
