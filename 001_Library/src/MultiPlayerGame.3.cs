@@ -112,7 +112,7 @@ public partial class MultiPlayerGame : IComparable<MultiPlayerGame>, IEqualityCo
                 {
                     TimeStampDictionary.Add(TimeStamps.LastRoundMultiplierAnimationShownTs, 0);
                 }
-                UpdateRowToTicketStatusMap();
+                UpdateRowToTicketStatusMap(true);
             }
 
             // The game round advances only when both players have reached the same round count.

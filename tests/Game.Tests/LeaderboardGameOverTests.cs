@@ -12,7 +12,14 @@ public class LeaderboardGameOverTests
     {
         World.LeaveTutorial();
         World.PastFtueGames();
-        LeaderboardRewardTests.JoinLeaderboard<LeaderBoardFTUEPopupV2>(ftue => ftue.NextButtonClicked());
+        // Home first shows the new day's login reward; its claim brings home back, which goes on to the FTUE popup.
+        LeaderboardRewardTests.JoinLeaderboard<LeaderBoardFTUEPopupV2>(ftue => ftue.NextButtonClicked(), () =>
+        {
+            Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is DailyLoginPopupV2, 600));
+            ((DailyLoginPopupV2)PSScreenManager.GetTopMostBaseScreen()).ClaimButtonClicked();
+            Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is HomeScreenV2, 600));
+            UIController.instance.ShowHomeScreen();
+        });
         Assert.False(LeaderBoardDataManager.Instance.IsNewLeaderboardEnabled());
 
         LeaderboardRewardTests.GameOverGoesOnToItsButtons<GameOverLeaderboardPopup>(popup => popup.ContinueButtonClicked);

@@ -80,6 +80,11 @@ public class LeaderboardRewardTests
         // screen, then goes on to its buttons.
         var rows = GameOverGoesOnToItsButtons<GameOverLeaderboardPopupV2>(popup => popup.ContinueButtonClicked);
         Assert.Subset(rows.Select(r => r.CurrentPlayerModel.RefId).ToHashSet(), rivals.Append(UserWrapper.Instance.SyncId).ToHashSet());
+        // The game's full rows (a word on every slot) add their tickets to the player's score, and the booster its gem.
+        var game = World.Field<MultiPlayerGame>(PSScreenManager.GetTopMostBaseScreen(), "_mpGame");
+        int tickets = game.CurrentPlayer.playerMoves.Where(m => m.Key >= 0 && m.Value.Length == game.GetSlotsForRow(m.Key))
+            .Sum(m => RuntimeWrapper.NewLeaderboardTicket.ticketToRowMapping[m.Key]);
+        Assert.Equal(100 + tickets + 1, data.LeaderboardScore);
 
         PSUtil.TimeOffSet += lb.GetLeaderboardActivePeriodEndTime() + 60 - PSUtil.GetCurrentTimestamp();
         Assert.True(Engine.RunUntil(() => lb.LeaderBoardStatus == LbStates.LeaderBoardRewardState, 4000));
@@ -102,9 +107,9 @@ public class LeaderboardRewardTests
 
     // Next Monday 01:00 (the weeks run Monday 00:00 UTC to Monday, the last day for rewards), with the games won that
     // unlock the leaderboard: the home prompt's quick game, resigned, ends on the game over screen with the
-    // leaderboard's FTUE due; home (after the new day's login reward, claimed where it shows) shows the FTUE popup T,
-    // whose three pages join it.
-    internal static void JoinLeaderboard<T>(System.Action<T> next) where T : Component
+    // leaderboard's FTUE due; home, after the caller's own steps there (atHome), shows the FTUE popup T, whose three
+    // pages join it.
+    internal static void JoinLeaderboard<T>(System.Action<T> next, System.Action atHome = null) where T : Component
     {
         long day = PSUtil.GetCurrentTimestamp() / 86400;
         PSUtil.TimeOffSet += ((day + 3) / 7 * 7 + 4) * 86400 + 3600 - PSUtil.GetCurrentTimestamp();
@@ -121,13 +126,7 @@ public class LeaderboardRewardTests
             && PSScreenManager.GetTopMostBaseScreen() is GameOverScreenV2, 3000));
 
         UIController.instance.ShowHomeScreen();
-        Engine.Run(30);
-        if (PSScreenManager.GetTopMostBaseScreen() is DailyLoginPopupV2 login)
-        {
-            login.ClaimButtonClicked();
-            Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is HomeScreenV2, 600));
-            UIController.instance.ShowHomeScreen();
-        }
+        atHome?.Invoke();
         Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is T, 600));
         var ftue = (T)(object)PSScreenManager.GetTopMostBaseScreen();
         for (int page = 0; page < 3; page++)
@@ -138,7 +137,7 @@ public class LeaderboardRewardTests
 
     // A quick game played to its end: its game over screen's leaderboard popup (of type T) shows the bucket's rows,
     // each with its rank, and opens out (booster panel, Continue); its Continue brings the best word and the
-    // play-again and home buttons. The rows.
+    // play-again and home buttons. The other leaderboard popup stays off. It returns the rows the popup showed.
     internal static LeaderboardPlayerPanel[] GameOverGoesOnToItsButtons<T>(System.Func<T, System.Action> continueButton) where T : MonoBehaviour
     {
         var game = World.QuickGame();
@@ -153,6 +152,7 @@ public class LeaderboardRewardTests
         var over = (GameOverScreenV2)PSScreenManager.GetTopMostBaseScreen();
         var popup = over.GetComponentInChildren<T>(true);
         Assert.True(Engine.RunUntil(() => World.Field<GameObject>(popup, "_boosterPanel").activeInHierarchy, 1200));
+        Assert.Single(new[] { "_gameOverLeaderboardPopup", "_gameOverLeaderboardPopupV2" }, f => World.Field<MonoBehaviour>(over, f).gameObject.activeSelf);
         var rows = popup.GetComponentsInChildren<LeaderboardPlayerPanel>();
         Assert.Equal(Enumerable.Range(1, rows.Length).Select(n => n.ToString()), rows.Select(r => Text(World.Field<LeaderboardPlayerRank>(r, "_playerRank"), "rankText")));
         World.Tap(continueButton(popup));
