@@ -66,7 +66,7 @@ public class BoardAndGameOverTests
         Assert.Equal(word, TilesOn("UserRow" + wordRow));
         var bot = game.OpponentPlayer.playerMoves.Last();
 
-        UIController.instance.ShowHomeScreen();
+        World.Tap(() => UIController.instance.ShowHomeScreen());
         Engine.Run(30);
         Object.FindObjectOfType<TopNavHud>(true).ProfilePictureClicked();
         Engine.Run(30);
