@@ -30,7 +30,7 @@ public class StartFromHomeTests
             s_playedAfterTutorial = StateMachineManager.Instance.CurrentlyPlayedGame;
             s_screenAfterTutorial = FirstScene.Current;
             // Left idle with no tile placed, the board spells its hint word in ghost tiles.
-            Engine.RunUntil(() => FirstScene.Current.GetComponentInChildren<ContextualTileRack>(false) != null, 300);
+            Assert.True(Engine.RunUntil(() => FirstScene.Current.GetComponentInChildren<ContextualTileRack>(false) != null, 600));
             s_hintAfterTutorial = string.Concat(FirstScene.Current.GetComponentsInChildren<ContextualRackSlot>().Select(s => World.Field<WELREREN.WELRERENText>(s, "letterText").text));
         }
         return s_tutorialGame;
