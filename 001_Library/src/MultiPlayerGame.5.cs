@@ -270,7 +270,7 @@ public partial class MultiPlayerGame : IStateMachineSaver<StateMachineManager.Ga
     public virtual int GetPossibleMovesCount()
     {
         var opponentPossibleMoves = GetPossibleMoves(OpponentPlayer.Rack);
-        return opponentPossibleMoves.Count;
+        return opponentPossibleMoves.Count(moves => moves.Value.Any(word => !WordListManager.CheckIfExplicitWord(word)));
     }
 
     public int BotPossibleMoveIndex

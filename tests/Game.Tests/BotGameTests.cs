@@ -181,6 +181,19 @@ public class BotGameTests
         Assert.Equal(game.CurrentPlayer.Rack.OrderBy(c => c), RackOnBoard().OrderBy(c => c));
     }
 
+    // A bot whose rack spells only a word the game bars (UIJLUMC: "cum") counts no move, so it gets a new rack and replies.
+    [Fact]
+    public void BotWhoseRackSpellsOnlyABarredWordStillReplies()
+    {
+        var game = World.QuickGame();
+        game.OpponentPlayer.LetterBag = "UIJLUMC" + game.OpponentPlayer.LetterBag;
+        World.ResignOnBoard(skip: true);
+        Assert.True(BotReplied(game, 1));
+        Assert.Equal("UIJLUMC", game.OpponentPlayer.Rack);
+        World.ResignOnBoard(skip: true);
+        Assert.True(BotReplied(game, 2));
+    }
+
     // Swap button: the first swaps of a round are free, the next costs the swap price in coins, and without
     // the coins the swap is refused (the rack stays).
     [Fact]
