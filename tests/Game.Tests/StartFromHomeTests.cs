@@ -13,10 +13,11 @@ public class StartFromHomeTests
         .SelectMany(l => MultiplayerGameDataManager.instance.MpGameDictionary.TryGetValue(l, out var games) ? games : new System.Collections.Generic.List<MultiPlayerGame>())
         .FirstOrDefault(g => g.GetOpponentRefId() == "%BOT%^1");
 
-    // The game played and the screen on top right after the tutorial's exit, and the word hint its board then shows.
+    // The game played and the screen on top right after the tutorial's exit, the rack dealt and the word hint its board
+    // then shows (and the rack's best word for the last row), and the hint it shows at round 2.
     static MultiPlayerGame s_tutorialGame, s_playedAfterTutorial;
     static object s_screenAfterTutorial;
-    static string s_hintAfterTutorial;
+    static string s_rackAfterTutorial, s_hintAfterTutorial, s_bestAfterTutorial, s_hintAtRound2;
 
     // The started game's new player goes on as a guest and leaves the tutorial as the Player does: the board has no skip
     // control, so its sequence is stopped and its exit sequence run.
@@ -29,16 +30,27 @@ public class StartFromHomeTests
             s_tutorialGame = TutorialGame();
             s_playedAfterTutorial = StateMachineManager.Instance.CurrentlyPlayedGame;
             s_screenAfterTutorial = FirstScene.Current;
-            // Left idle with no tile placed, the board spells its hint word in ghost tiles.
-            Assert.True(Engine.RunUntil(() => FirstScene.Current.GetComponentInChildren<ContextualTileRack>(false) != null, 600));
-            s_hintAfterTutorial = string.Concat(FirstScene.Current.GetComponentsInChildren<ContextualRackSlot>().Select(s => World.Field<WELREREN.WELRERENText>(s, "letterText").text));
+            s_rackAfterTutorial = s_tutorialGame.CurrentPlayer.Rack;
+            s_bestAfterTutorial = World.BestWord(s_tutorialGame, 4);
+            s_hintAfterTutorial = IdleHint();
+            // A word played, the bot answers and round 2's popup shows; once it closes, the board hints again.
+            World.PlayOnBoard(World.NextWord(s_tutorialGame, out int row), row);
+            Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is RoundMultiplierPopup, 1200);
+            s_hintAtRound2 = IdleHint();
         }
         return s_tutorialGame;
+
+        // Left idle with no tile placed, the board spells its hint word in ghost tiles.
+        static string IdleHint()
+        {
+            Engine.RunUntil(() => FirstScene.Current.GetComponentInChildren<ContextualTileRack>(false) != null, 600);
+            return string.Concat(FirstScene.Current.GetComponentsInChildren<ContextualRackSlot>().Select(s => World.Field<WELREREN.WELRERENText>(s, "letterText").text));
+        }
     }
 
     // The tutorial's next game is the first of the tutorial's bot games (an FTUE game), on its fixed board: the five
     // rows of the first fixed grid (3, 4, 4, 5, 5 slots), plain squares; the board shows it. The first easy rack is
-    // dealt, and left idle the board hints the best-scoring word it makes for a free row.
+    // dealt, and left idle the board hints the best-scoring word it makes for a free row, and a word again at round 2.
     [Fact]
     public void TutorialsNextBotGameStartsOnItsFixedBoard()
     {
@@ -49,9 +61,10 @@ public class StartFromHomeTests
         Assert.All(game.GridData.Values.SelectMany(r => r), m => Assert.Equal(ScoreMultiplier.NONE, m));
         Assert.Same(game, s_playedAfterTutorial);
         Assert.IsType<GameboardScreen>(s_screenAfterTutorial);
-        Assert.Equal("ABANDON", game.CurrentPlayer.Rack);
+        Assert.Equal("ABANDON", s_rackAfterTutorial);
         Assert.True(WordListManager.CheckIfWordPlayable(s_hintAfterTutorial) && s_hintAfterTutorial.GroupBy(c => c).All(g => "ABANDON".Count(r => r == g.Key) >= g.Count()), s_hintAfterTutorial);
-        Assert.Equal(game.CalculateRowScore(World.BestWord(game, 4), 4, MultiPlayerGame.PlayerType.PLAYER), game.CalculateRowScore(s_hintAfterTutorial, 4, MultiPlayerGame.PlayerType.PLAYER));
+        Assert.Equal(game.CalculateRowScore(s_bestAfterTutorial, 4, MultiPlayerGame.PlayerType.PLAYER), game.CalculateRowScore(s_hintAfterTutorial, 4, MultiPlayerGame.PlayerType.PLAYER));
+        Assert.True(WordListManager.CheckIfWordPlayable(s_hintAtRound2), s_hintAtRound2);
     }
 
     // Home shows its carousel; its quick game button starts a game against a bot picked at random: the versus

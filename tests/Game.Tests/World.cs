@@ -233,8 +233,8 @@ public static class World
         }
     }
 
-    // The player goes home, as a tap does once input is on and the game over's intro is done (its back and home buttons
-    // wait for it); the game modes section home shows (its quick game and game modes buttons).
+    // The player goes home, as a tap does once input is on and the game over's intro is done (its back button waits
+    // for it); the game modes section home shows (its quick game and game modes buttons).
     public static GameModesSection HomeModes()
     {
         Assert.True(Engine.RunUntil(() => !(PSScreenManager.GetTopMostBaseScreen() is GameOverScreenV2 over) || !Field<bool>(over, "_isGameOverAnimInProgress"), 900));
