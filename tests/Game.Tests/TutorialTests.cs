@@ -27,7 +27,8 @@ public class TutorialTests
         .Select(t => t.GetComponentsInChildren<TMP_Text>(true).First(x => x.name == "letterText").text));
 
     // A new player's guest name made of a swear word and another word is refused (the popup stays up, nobody is logged
-    // in); the player goes on as "Guest" and plays the tutorial as its prompts ask: WISE from the rack and its row's
+    // in); the player goes on as "Guest"; the tutorial's start screen shows once, over the board before the first
+    // prompt, and closes by itself; the player plays the tutorial as its prompts ask: WISE from the rack and its row's
     // score button (PlayWordTapped), THIN, the swap button that deals the K, THINK on its row, then a word of their own
     // on the last row. The bot answers each round, the coins intro grants the coins, and the outro's next game button
     // starts the first game against the tutorial's bot. A privacy law applies where the device is: the policy popup is
@@ -48,6 +49,10 @@ public class TutorialTests
         Assert.Same(guest, PSScreenManager.GetTopMostBaseScreen());
         World.SignInToTutorial();
         int coins = Economy.Instance.TotalCoins;
+        Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is FtueGameStartScreen, 300));
+        var start = PSScreenManager.GetTopMostBaseScreen();
+        Assert.True(Engine.RunUntil(() => !start, 300));
+        Assert.Equal(0, OnboardingFtueManager.GetCurrentRoundNumber());
         Prompted("step1Screen2");
         Tap("WISE");
         Prompted("step1Screen5");
@@ -79,6 +84,8 @@ public class TutorialTests
         policy.HardwareBackButtonPressed();
         Engine.Run(30);
         Assert.Same(policy, PSScreenManager.GetTopMostBaseScreen());
+        Assert.True(World.Tracked(":ftue:step_1:screen_1:view:"));
+        Assert.Single(GameServerHost.Server.Tracked, r => r.Contains(":ftue:step_1:screen_1:view:"));
 
         try
         {
