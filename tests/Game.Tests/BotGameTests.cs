@@ -145,6 +145,41 @@ public class BotGameTests
         Assert.Equal(5, game.OpponentPlayer.playerMoves.Count);
     }
 
+    // A bot whose rows two to five hold full words, its first row free, fills that three-square row with its last word:
+    // its bingo plays on the opponent's side of the board (its score flies to its header) once the player's last move
+    // is in, before the game over screen.
+    [Fact]
+    public void BotsBingoPlaysOnceThePlayersLastMoveIsInBeforeTheGameOverScreen()
+    {
+        var game = World.QuickGame();
+        for (int n = 1; n <= 5; n++)
+        {
+            if (n == 5)
+            {
+                var bot = game.OpponentPlayer;
+                bot.playerMoves.Clear();
+                bot.playerScores.Clear();
+                bot.rowToRoundMapping.Clear();
+                for (int r = 1; r < 5; r++)
+                    bot.UpdatePlayerMovesScores(r, WordListManager.ScoreDictMap.Keys.First(w => w.Length == game.GetSlotsForRow(r)).ToUpper(), 10, r);
+            }
+            int row = Enumerable.Range(0, 5).FirstOrDefault(r => !game.CurrentPlayer.playerMoves.ContainsKey(r) && World.BestWord(game, r) != null, -1);
+            if (row < 0)
+                World.ResignOnBoard(skip: true);
+            else
+                World.PlayOnBoard(World.BestWord(game, row).ToUpper(), row);
+            if (n < 5)
+                Assert.True(BotReplied(game, n));
+        }
+
+        // The flying score holds a canvas of its own while the bingo plays.
+        var score = World.Field<RectTransform>(FirstScene.Current, "movedScore");
+        bool flew = false;
+        Assert.True(Engine.RunUntil(() => { flew |= score.GetComponent<Canvas>() != null; return PSScreenManager.GetTopMostBaseScreen() is GameOverScreenV2; }, 2400));
+        Assert.True(game.isBingoGame(game.OpponentPlayer));
+        Assert.True(flew);
+    }
+
     // A skipped turn (after a first move) counts as the player's round without a word, and the bot plays on.
     [Fact]
     public void SkippedTurnPassesToTheBot()
