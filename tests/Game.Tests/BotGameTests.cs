@@ -181,6 +181,39 @@ public class BotGameTests
         Assert.Equal(game.CurrentPlayer.Rack.OrderBy(c => c), RackOnBoard().OrderBy(c => c));
     }
 
+    // A bot that takes its time (one of the games the tutorial's exit starts, which the bot opened with its first word)
+    // replies while the player reads their word's meaning in the dictionary popup: its word flies in only once the
+    // popup is closed.
+    [Fact]
+    public void BotsWordWaitsForTheOpenDictionaryPopupToClose()
+    {
+        World.LeaveTutorial();
+        var game = MultiplayerGameDataManager.instance.GetYourMoveMpGamesList().First(g => g.GetBotGameType == MultiPlayerGame.BotGameType.BOT_SHORT);
+        World.HomeModes();
+        FirstScene.Current.GetComponentsInChildren<MovePanelV2>(true).Single(p => p.MpGame == game).OnPanelButtonClicked();
+        // The player's first word brings out the bot's; their second waits on the bot. The more-games popup that each
+        // word shows by itself is closed.
+        int row = 0;
+        for (int n = 0; n < 2; n++)
+        {
+            World.PlayOnBoard(World.NextWord(game, out row), row);
+            Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is GameboardMoreGamesPopup && !ActionSequenceManager.Instance.IsAnySequenceInPlay(), 600));
+            ((GameboardMoreGamesPopup)PSScreenManager.GetTopMostBaseScreen()).CloseMoreGamesPopup(false);
+        }
+        Assert.Equal(States.BotTurnState, game.CurrentPlayer.GameStatus);
+        var board = (GameboardScreen)FirstScene.Current;
+        World.Tap(board.GetComponentsInChildren<GridRow>(true).Single(r => r.name == "UserRow" + row).OnRowTouched);
+        Engine.Run(30);
+        var popup = Assert.IsType<DictionaryPopup>(PSScreenManager.GetTopMostBaseScreen());
+
+        // The bot's reply falls due on the game's clock; the games' periodic check plays it.
+        PSUtil.TimeOffSet += game.Duration;
+        Assert.True(BotReplied(game, 2));
+        Assert.False(Engine.RunUntil(board.IsWordFormedAnimationInProgress, 120));
+        popup.CloseButtonClicked();
+        Assert.True(Engine.RunUntil(board.IsWordFormedAnimationInProgress, 60));
+    }
+
     // Swap button: the first swaps of a round are free, the next costs the swap price in coins, and without
     // the coins the swap is refused (the rack stays).
     [Fact]
