@@ -78,8 +78,8 @@ public class MotdCard : CarouselCard
 			string friendType = FriendsDataManager.FriendsDataManagerInstance.TypeOfFriend(_oppProfileData.RefId);
 
 			MultiPlayerGame.GameType gameType = _oppProfileData.IsBot
-				? MultiPlayerGame.GameType.BOT
-				: MultiPlayerGame.GameType.REAL;
+				? MultiPlayerGame.GameType.BOT_MATCH_OF_THE_DAY
+				: MultiPlayerGame.GameType.MATCH_OF_THE_DAY;
 
 			MultiPlayerGame.CreateNewGame(_oppProfileData
 				, gameType
