@@ -24,35 +24,6 @@ public class DailyModesTests
         return Assert.IsType<GameModesScreen>(FirstScene.Current);
     }
 
-    // Bots reply at once for the body: the runtime config the game downloads gives each bot type ("min#max" minutes
-    // for instant, short and long bots) no reply time; the default times come down after it.
-    static void BotsReplyAtOnce(Action body)
-    {
-        string times = "0#0:0#0:0#0";
-        var server = UnityEngine.Networking.WebTransport.InProcess;
-        UnityEngine.Networking.WebTransport.InProcess = ex =>
-        {
-            if (!ex.url.EndsWith("/runtime.json"))
-                return server(ex);
-            ex.responseCode = 200;
-            ex.responseBody = System.Text.Encoding.UTF8.GetBytes("{\"lu\": 1, \"r\": \"bot_resp_rate_var1," + times + "\"}");
-            return true;
-        };
-        try
-        {
-            RuntimeWrapper.Instance.SyncToServer("none", true);
-            Assert.True(Engine.RunUntil(() => RuntimeWrapper.GetRuntimeString("bot_resp_rate_var1") == times, 300));
-            body();
-        }
-        finally
-        {
-            times = "0#0:2#5.5:120#1440";
-            RuntimeWrapper.Instance.SyncToServer("none", true);
-            Engine.RunUntil(() => RuntimeWrapper.GetRuntimeString("bot_resp_rate_var1") == times, 300);
-            UnityEngine.Networking.WebTransport.InProcess = server;
-        }
-    }
-
     // The daily showdown card's play button.
     static UnityEngine.UI.Button PlayButton(GameModesScreen modes) =>
         modes.GetComponentInChildren<SoloSeriesPlayButton>(false).GetComponentInChildren<UnityEngine.UI.Button>(true);
@@ -476,16 +447,16 @@ public class DailyModesTests
         Assert.IsType<GameboardScreen>(FirstScene.Current);
         Assert.Equal(before + 1, gamesWithOpponent());
 
-        // The creator's first move pays the reward the card promises (its popup closes by itself). With the bot replying
-        // at once, home then lists the game on the player's move, and their next move from its card pays nothing.
+        // The creator's first move pays the reward the card promises (its popup closes by itself). Once the bot's reply
+        // falls due on the game's clock, home lists the game on the player's move, and their next move from its card
+        // pays nothing.
         var game = StateMachineManager.Instance.CurrentlyPlayedGame;
         int coins = Economy.instance.Coins + Economy.Instance.GetValueForNewEconomy(RuntimeWrapper.MotdRewardValue);
-        BotsReplyAtOnce(() =>
-        {
-            World.PlayOnBoard(World.NextWord(game, out int row), row);
-            Assert.True(Engine.RunUntil(() => game.OpponentPlayer.playerMoves.Count == 1 && game.CurrentPlayer.GameStatus == StateMachineManager.GameStates.PlayerTurnState, 2400));
-        });
-        Assert.Equal(coins, Economy.instance.Coins);
+        World.PlayOnBoard(World.NextWord(game, out int row), row);
+        Assert.True(Engine.RunUntil(() => Economy.instance.Coins == coins, 600));
+        PSUtil.TimeOffSet += game.Duration;
+        Assert.True(Engine.RunUntil(() => game.OpponentPlayer.playerMoves.Count == 1 && game.CurrentPlayer.GameStatus == StateMachineManager.GameStates.PlayerTurnState, 2400));
+        PSUtil.TimeOffSet -= game.Duration;
         World.HomeModes();
         World.Tap(Assert.Single(FirstScene.Current.GetComponentsInChildren<YourMovePanelV2>(), p => p.MpGame == game).OnPanelButtonClicked);
         Engine.Run(60);
