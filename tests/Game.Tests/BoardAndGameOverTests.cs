@@ -131,6 +131,8 @@ public class BoardAndGameOverTests
     // over the board; right after it the turn and time cooldown holds the next one back. (The new player tapped on
     // before the experiments' answer came, so the ad SDK started before the interstitial experiment was known and
     // asked for none: the first word's sequence finds none ready and asks for one, which a later word shows.)
+    // With the no-ads feature unlocked (the no_ads experiment) and no package active, the ad's close over the board
+    // brings the no-ads offer; bought from there, no-ads is on, and the next word brings neither ad nor offer.
     [Fact]
     public void PlayedWordShowsAnInterstitialOnceAdsAllowIt()
     {
@@ -143,6 +145,15 @@ public class BoardAndGameOverTests
         PlayOnBoard(game, World.NextWord(game, out row), row);
         Assert.Equal(shown + 1, GamesAdsManager.instance.InterstitialShownToday);
         Assert.False(GamesAdsManager.CanShowInterstitialAdOnGameboard());
+        Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is NoAdsPackagePopup, 600));
+        var offer = (NoAdsPackagePopup)PSScreenManager.GetTopMostBaseScreen();
+        UnityEngine.Purchasing.PurchasingTestHooks.ApproveNextPurchase(NoAdsManager.Instance.GetNoAdsIapPackageFromPackageType(NoAdsManager.Instance.GetNoAdsPackageType()).productId);
+        World.Tap(offer.BuyButtonClicked);
+        Engine.Run(30);
+        Assert.True(NoAdsManager.Instance.IsNoAdsPackageActive());
+        PlayOnBoard(game, World.NextWord(game, out row), row);
+        Assert.Equal(shown + 1, GamesAdsManager.instance.InterstitialShownToday);
+        Assert.Null(Object.FindObjectOfType<NoAdsPackagePopup>());
     }
 
     // Game over's review board leaves the finished board in view with its words; its new match starts
