@@ -229,9 +229,8 @@ public class BotGameTests
         Assert.True(BotReplied(game, 2));
     }
 
-    // A bot that takes its time (one of the games the tutorial's exit starts, which the bot opened with its first word)
-    // replies while the player reads their word's meaning in the dictionary popup: its word flies in only once the
-    // popup is closed.
+    // A bot that takes its time (one of the games the tutorial's exit starts) replies while the player reads their word's
+    // meaning in the dictionary popup: its word flies in only once the popup is closed.
     [Fact]
     public void BotsWordWaitsForTheOpenDictionaryPopupToClose()
     {
@@ -239,16 +238,16 @@ public class BotGameTests
         var game = MultiplayerGameDataManager.instance.GetYourMoveMpGamesList().First(g => g.GetBotGameType == MultiPlayerGame.BotGameType.BOT_SHORT);
         World.HomeModes();
         FirstScene.Current.GetComponentsInChildren<MovePanelV2>(true).Single(p => p.MpGame == game).OnPanelButtonClicked();
-        // The player's first word brings out the bot's; their second waits on the bot. The more-games popup that each
-        // word shows by itself is closed.
-        int row = 0;
-        for (int n = 0; n < 2; n++)
+        // The player plays until a word waits on the bot (where the bot opened, the first word only brings out the bot's).
+        // The more-games popup that each word shows by itself is closed.
+        int row;
+        do
         {
             World.PlayOnBoard(World.NextWord(game, out row), row);
             Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is GameboardMoreGamesPopup && !ActionSequenceManager.Instance.IsAnySequenceInPlay(), 600));
             ((GameboardMoreGamesPopup)PSScreenManager.GetTopMostBaseScreen()).CloseMoreGamesPopup(false);
         }
-        Assert.Equal(States.BotTurnState, game.CurrentPlayer.GameStatus);
+        while (game.CurrentPlayer.GameStatus != States.BotTurnState);
         var board = (GameboardScreen)FirstScene.Current;
         World.Tap(board.GetComponentsInChildren<GridRow>(true).Single(r => r.name == "UserRow" + row).OnRowTouched);
         Engine.Run(30);
@@ -256,7 +255,7 @@ public class BotGameTests
 
         // The bot's reply falls due on the game's clock; the games' periodic check plays it.
         PSUtil.TimeOffSet += game.Duration;
-        Assert.True(BotReplied(game, 2));
+        Assert.True(BotReplied(game, game.CurrentPlayer.playerMoves.Count));
         Assert.False(Engine.RunUntil(board.IsWordFormedAnimationInProgress, 120));
         popup.CloseButtonClicked();
         Assert.True(Engine.RunUntil(board.IsWordFormedAnimationInProgress, 60));
