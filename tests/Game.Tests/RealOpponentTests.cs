@@ -243,6 +243,7 @@ public class RealOpponentTests
         SignedIn();
         var game = Challenge(NewOpponent("Ed Fox"));
         PlayFirstWord(game);
+        World.ClaimDailyLogin();
         // The move against a player who is not instant shows the popup by itself; closed, the board's bottom bar
         // knows it gone.
         Assert.IsType<GameboardMoreGamesPopup>(PSScreenManager.GetTopMostBaseScreen()).CloseMoreGamesPopup(false);

@@ -46,6 +46,7 @@ public class SocialAndRewardsTests
         string word = World.NextWord(game, out int row);
         World.PlayOnBoard(word, row);
         Assert.True(Engine.RunUntil(() => game.CurrentPlayer.GameStatus == StateMachine.StateMachineManager.GameStates.WaitForTurnState, 600));
+        World.ClaimDailyLogin();
         ChatFromItsCard(game);
         // The board opens on the chat, and offers the next games over it: the player closes them.
         Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is GameboardMoreGamesPopup, 600));

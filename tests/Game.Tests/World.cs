@@ -217,6 +217,18 @@ public static class World
         Tap(() => board.GetComponentsInChildren<GridRow>(true).Single(r => r.name == "UserRow" + row).ScoreSlot.PlayWord());
     }
 
+    // The day's login reward on top once the turn's sequences are done (home's popup list shows it, and the board's
+    // after the player's move while it is unclaimed): the player claims it as soon as a tap lands, and it closes.
+    public static void ClaimDailyLogin()
+    {
+        Assert.True(Engine.RunUntil(() => !ActionSequenceManager.Instance.IsAnySequenceInPlay(), 600));
+        if (PSScreenManager.GetTopMostBaseScreen() is DailyLoginPopupV2 login)
+        {
+            Tap(() => login.ClaimButtonClicked());
+            Assert.True(Engine.RunUntil(() => !PSScreenManager.IsScreenAlive(typeof(DailyLoginPopupV2)), 600));
+        }
+    }
+
     // On the board, the player taps its options button (the bottom HUD's, which does nothing while a sequence plays),
     // then the options sheet's resign button (or its skip turn button), on the sheet of either pop_up_ui variant.
     public static void ResignOnBoard(bool skip = false)
@@ -250,7 +262,10 @@ public static class World
         PastFtueGames();
         // The letter bag draws from the started game's own tile data, not from one a rules test put in the static.
         LetterBag.tileDrawScriptableObject = null;
-        HomeModes().QuickGameButtonClicked();
+        var modes = HomeModes();
+        // Unclaimed, the board would show it after the player's move.
+        ClaimDailyLogin();
+        modes.QuickGameButtonClicked();
         Engine.Run(60);
         return StateMachine.StateMachineManager.Instance.CurrentlyPlayedGame;
     }
