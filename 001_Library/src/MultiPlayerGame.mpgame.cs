@@ -292,15 +292,6 @@ public partial class MultiPlayerGame : IStateMachineSaver<StateMachineManager.Ga
         return mpGame.IsMultiPlayerGameMatchOfTheDay() && !mpGame.IsMotdRewardGranted
                && mpGame.CurrentPlayer.playerMoves.Keys.Count == 1 && mpGame.CreatedBy == UserWrapper.Instance.SyncId;
     }
-
-    /// <summary>
-    /// The Match of the Day reward popup is up. Unlike ShouldShowMOTDRewardGrantPopupForCurrentGame,
-    /// this stays true once the popup has granted the reward, so a later step can wait for it.
-    /// </summary>
-    public static bool IsMOTDRewardGrantPopupShown()
-    {
-        return PSScreenManager.IsScreenAlive(typeof(GameboardMOTDCoinGrantPopup));
-    }
     
     /// <summary>
     /// A game that is still in round 0 shows the start screen if its id still holds the "nogid"
