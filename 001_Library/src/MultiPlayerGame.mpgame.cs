@@ -310,15 +310,6 @@ public partial class MultiPlayerGame : IStateMachineSaver<StateMachineManager.Ga
     }
 
     /// <summary>
-    /// A start screen (the versus one or the solo series one) is up. Unlike CanShowGameStartScreen,
-    /// this stays true once the screen has marked itself viewed, so a later step can wait for it.
-    /// </summary>
-    public static bool IsGameStartScreenShown()
-    {
-        return PSScreenManager.IsScreenAlive(typeof(GameStartScreen)) || PSScreenManager.IsScreenAlive(typeof(SoloSeriesGameStartScreen));
-    }
-
-    /// <summary>
     /// Orders games by lastPlayed, oldest first. If either side is null this returns -1 both ways,
     /// so nulls give no stable order.
     /// </summary>
