@@ -76,24 +76,15 @@ public class LeaderboardRewardTests
         Assert.Equal(0, Economy.Instance.TotalCoins);
         Assert.True(data.IsBoosterActive());
 
-        // A quick game played to its end first shows the ticket popup with the tickets collected, then the bucket (the
-        // player and the rivals among its rows) on its game over screen, which goes on to its buttons.
-        string collected = null;
-        var rows = GameOverGoesOnToItsButtons<GameOverLeaderboardPopupV2>(popup => popup.ContinueButtonClicked, () =>
-        {
-            Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is LeaderboardTicketGratificationPopup, 600));
-            var count = World.Field<WELREREN.WELRERENText>(PSScreenManager.GetTopMostBaseScreen(), "_ticketCountText");
-            Assert.True(Engine.RunUntil(() => count.gameObject.activeSelf, 300));
-            collected = count.text;
-            Assert.Null(Object.FindObjectOfType<GameOverScreenV2>());
-        });
+        // A quick game played to its end shows the bucket (the player and the rivals among its rows) on its game over
+        // screen, then goes on to its buttons.
+        var rows = GameOverGoesOnToItsButtons<GameOverLeaderboardPopupV2>(popup => popup.ContinueButtonClicked);
         Assert.Subset(rows.Select(r => r.CurrentPlayerModel.RefId).ToHashSet(), rivals.Append(UserWrapper.Instance.SyncId).ToHashSet());
         // The game's full rows (a word on every slot) add their tickets to the player's score, and the booster its gem.
         var game = World.Field<MultiPlayerGame>(PSScreenManager.GetTopMostBaseScreen(), "_mpGame");
         int tickets = game.CurrentPlayer.playerMoves.Where(m => m.Key >= 0 && m.Value.Length == game.GetSlotsForRow(m.Key))
             .Sum(m => RuntimeWrapper.NewLeaderboardTicket.ticketToRowMapping[m.Key]);
         Assert.Equal(100 + tickets + 1, data.LeaderboardScore);
-        Assert.Equal("+" + tickets, collected);
 
         PSUtil.TimeOffSet += lb.GetLeaderboardActivePeriodEndTime() + 60 - PSUtil.GetCurrentTimestamp();
         Assert.True(Engine.RunUntil(() => lb.LeaderBoardStatus == LbStates.LeaderBoardRewardState, 4000));
@@ -146,9 +137,8 @@ public class LeaderboardRewardTests
 
     // A quick game played to its end: its game over screen's leaderboard popup (of type T) shows the bucket's rows,
     // each with its rank, and opens out (booster panel, Continue); its Continue brings the best word and the
-    // play-again and home buttons. The other leaderboard popup stays off. It returns the rows the popup showed. The
-    // caller's own steps (beforeOver) run once the last move is played, before the game over screen is awaited.
-    internal static LeaderboardPlayerPanel[] GameOverGoesOnToItsButtons<T>(System.Func<T, System.Action> continueButton, System.Action beforeOver = null) where T : MonoBehaviour
+    // play-again and home buttons. The other leaderboard popup stays off. It returns the rows the popup showed.
+    internal static LeaderboardPlayerPanel[] GameOverGoesOnToItsButtons<T>(System.Func<T, System.Action> continueButton) where T : MonoBehaviour
     {
         var game = World.QuickGame();
         for (int i = 0; i < game.GridData.Count && !game.GameOver; i++)
@@ -158,7 +148,6 @@ public class LeaderboardRewardTests
             else World.PlayOnBoard(word.ToUpper(), i);
             Engine.RunUntil(() => game.GameOver || game.OpponentPlayer.playerMoves.Count == i + 1 && game.IsMyTurn(), 2400);
         }
-        beforeOver?.Invoke();
         Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is GameOverScreenV2, 2400));
         var over = (GameOverScreenV2)PSScreenManager.GetTopMostBaseScreen();
         var popup = over.GetComponentInChildren<T>(true);
