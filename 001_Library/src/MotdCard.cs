@@ -104,7 +104,8 @@ public class MotdCard : CarouselCard
 		for (int i = 0, uniqueMpGamesCount = uniqueOpenGamesListFromObjectSyncIdsList.Count; i < uniqueMpGamesCount; i++)
 		{
 			MultiPlayerGame openGame = uniqueOpenGamesListFromObjectSyncIdsList[i];
-			if (openGame.GetGameType == MultiPlayerGame.GameType.MATCH_OF_THE_DAY)
+			if (openGame.GetGameType == MultiPlayerGame.GameType.MATCH_OF_THE_DAY ||
+				openGame.GetGameType == MultiPlayerGame.GameType.BOT_MATCH_OF_THE_DAY)
 			{
 				existMotdGame = openGame;
 				break;

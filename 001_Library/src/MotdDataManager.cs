@@ -4,8 +4,8 @@ using Newtonsoft.Json;
 
 /// <summary>
 /// The match of the day: one suggested opponent, saved in motd.dat. A real player from the
-/// best-match list is preferred over a bot; the suggestion is replaced once a game with it has
-/// started or after the refresh time (Runtime.MotdRefreshTime, minutes).
+/// best-match list is preferred over a bot; the suggestion is replaced after the refresh time
+/// (Runtime.MotdRefreshTime, minutes), whether a game with it has started or not.
 /// </summary>
 public class MotdDataManager : BaseGameDataManager
 {
@@ -73,12 +73,12 @@ public class MotdDataManager : BaseGameDataManager
     }
 
     /// <summary>
-    /// The current suggestion, assigning a new one when there is none, a game with it has started,
-    /// or it is older than the refresh time. Null when nobody can be suggested.
+    /// The current suggestion, assigning a new one when there is none or it is older than the
+    /// refresh time. Null when nobody can be suggested.
     /// </summary>
     public Motd GetMotd()
     {
-        if (_motd == null || _motd.MotdType == MotdType.NONE || _motd.MpGameStarted || IsMotdExpired(_motd))
+        if (_motd == null || _motd.MotdType == MotdType.NONE || IsMotdExpired(_motd))
         {
             AssignNewMotd();
         }

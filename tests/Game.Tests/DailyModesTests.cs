@@ -448,8 +448,8 @@ public class DailyModesTests
         Assert.Equal(before + 1, gamesWithOpponent());
 
         // The creator's first move pays the reward the card promises (its popup closes by itself). Once the bot's reply
-        // falls due on the game's clock, home lists the game on the player's move, and their next move from its card
-        // pays nothing.
+        // falls due on the game's clock, home's card, tapped again, opens that same game (no new one on the server),
+        // and the player's next move in it pays nothing.
         var game = StateMachineManager.Instance.CurrentlyPlayedGame;
         int coins = Economy.instance.Coins + Economy.Instance.GetValueForNewEconomy(RuntimeWrapper.MotdRewardValue);
         World.PlayOnBoard(World.NextWord(game, out int row), row);
@@ -458,8 +458,11 @@ public class DailyModesTests
         Assert.True(Engine.RunUntil(() => game.OpponentPlayer.playerMoves.Count == 1 && game.CurrentPlayer.GameStatus == StateMachineManager.GameStates.PlayerTurnState, 2400));
         PSUtil.TimeOffSet -= game.Duration;
         World.HomeModes();
-        World.Tap(Assert.Single(FirstScene.Current.GetComponentsInChildren<YourMovePanelV2>(), p => p.MpGame == game).OnPanelButtonClicked);
+        int games = GameServerHost.Server.Games.Count;
+        World.Tap(Assert.Single(FirstScene.Current.GetComponentsInChildren<MotdCard>()).MotdCardClicked);
         Engine.Run(60);
+        Assert.Equal(game.GameId, StateMachineManager.Instance.CurrentlyPlayedGame.GameId);
+        Assert.Equal(games, GameServerHost.Server.Games.Count);
         World.PlayOnBoard(World.NextWord(game, out int next), next);
         Assert.True(Engine.RunUntil(() => !ActionSequenceManager.Instance.IsAnySequenceInPlay(), 600));
         Assert.Equal(coins, Economy.instance.Coins);
