@@ -122,7 +122,8 @@ public class BotGameTests
     // word the rack makes for the row, but up to five letters on the fourth, which leave that row unfilled (its bingo
     // bar hides; five letters that score well also earn the gratification popup, which can close while the bot's word
     // flies in), and three on the last, whose taps land while the bot's word would still fly in if input came back
-    // early. The bot answers each word and the game ends on the game over screen.
+    // early. The bot answers each word, its last one put on its row of the board before the game ends on the game over
+    // screen.
     [Fact]
     public void QuickGamePlayedByTapsThroughItsFiveRowsEndsOnTheGameOverScreen()
     {
@@ -141,7 +142,17 @@ public class BotGameTests
                 World.PlayOnBoard(word.ToUpper(), row);
         }
 
-        Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is GameOverScreenV2, 2400));
+        bool onRow = false;
+        Assert.True(Engine.RunUntil(() =>
+        {
+            if (PSScreenManager.GetTopMostBaseScreen() is GameOverScreenV2)
+                return true;
+            var last = game.OpponentPlayer.LastPlayedMove;
+            onRow |= game.OpponentPlayer.playerMoves.Count == 5 && last.LastWordPlayed == string.Concat(StateMachineManager.Instance.MainGameBoard.GetComponentsInChildren<GridRow>(true)
+                .Single(r => r.name == "OppRow" + last.LastRowPlayed).GridBoardTile.Select(t => World.Field<TMPro.TMP_Text>(t, "letterText").text));
+            return false;
+        }, 2400));
+        Assert.True(onRow);
         Assert.Equal(5, game.OpponentPlayer.playerMoves.Count);
     }
 
