@@ -172,12 +172,13 @@ public class BotGameTests
                 Assert.True(BotReplied(game, n));
         }
 
-        // The flying score holds a canvas of its own while the bingo plays.
+        // The flying score holds a canvas of its own while the bingo plays: it is gone (the bingo over) as the game over screen comes.
         var score = World.Field<RectTransform>(FirstScene.Current, "movedScore");
-        bool flew = false;
-        Assert.True(Engine.RunUntil(() => { flew |= score.GetComponent<Canvas>() != null; return PSScreenManager.GetTopMostBaseScreen() is GameOverScreenV2; }, 2400));
+        bool flew = false, flying = false;
+        Assert.True(Engine.RunUntil(() => { flew |= flying = score.GetComponent<Canvas>() != null; return PSScreenManager.GetTopMostBaseScreen() is GameOverScreenV2; }, 2400));
         Assert.True(game.isBingoGame(game.OpponentPlayer));
         Assert.True(flew);
+        Assert.False(flying);
     }
 
     // A skipped turn (after a first move) counts as the player's round without a word, and the bot plays on.
