@@ -158,7 +158,8 @@ public class BotGameTests
 
     // A bot whose rows two to five hold full words, its first row free, fills that three-square row with its last word:
     // its bingo plays on the opponent's side of the board (its score flies to its header) once the player's last move
-    // is in, before the game over screen.
+    // is in, before the game over screen. The player skips round four, so their own bingo bar is gone before the last
+    // round (its hide raises the same completion event that the bingo's wait listens for).
     [Fact]
     public void BotsBingoPlaysOnceThePlayersLastMoveIsInBeforeTheGameOverScreen()
     {
@@ -175,7 +176,7 @@ public class BotGameTests
                     bot.UpdatePlayerMovesScores(r, WordListManager.ScoreDictMap.Keys.First(w => w.Length == game.GetSlotsForRow(r)).ToUpper(), 10, r);
             }
             int row = Enumerable.Range(0, 5).FirstOrDefault(r => !game.CurrentPlayer.playerMoves.ContainsKey(r) && World.BestWord(game, r) != null, -1);
-            if (row < 0)
+            if (row < 0 || n == 4)
                 World.ResignOnBoard(skip: true);
             else
                 World.PlayOnBoard(World.BestWord(game, row).ToUpper(), row);
