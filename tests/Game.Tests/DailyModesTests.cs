@@ -454,9 +454,10 @@ public class DailyModesTests
         int coins = Economy.instance.Coins + Economy.Instance.GetValueForNewEconomy(RuntimeWrapper.MotdRewardValue);
         World.PlayOnBoard(World.NextWord(game, out int row), row);
         Assert.True(Engine.RunUntil(() => Economy.instance.Coins == coins, 600));
-        PSUtil.TimeOffSet += game.Duration;
+        long due = game.Duration;
+        PSUtil.TimeOffSet += due;
         Assert.True(Engine.RunUntil(() => game.OpponentPlayer.playerMoves.Count == 1 && game.CurrentPlayer.GameStatus == StateMachineManager.GameStates.PlayerTurnState, 2400));
-        PSUtil.TimeOffSet -= game.Duration;
+        PSUtil.TimeOffSet -= due;
         World.HomeModes();
         int games = GameServerHost.Server.Games.Count;
         World.Tap(Assert.Single(FirstScene.Current.GetComponentsInChildren<MotdCard>()).MotdCardClicked);
