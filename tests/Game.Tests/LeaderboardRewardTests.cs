@@ -20,11 +20,7 @@ public class LeaderboardRewardTests
     [Fact]
     public void FinishedWeekPaysTheRankRewardOnceAndTheClaimClosesTheResults()
     {
-        World.LeaveTutorial();
-        World.PastFtueGames();
-        GameServerHost.Server.ExperimentConfig = "lb_mech:1:0:1:1:{0,0,1}";
-        ExperimentWrapper.Instance.SyncToServer("none", true);
-        Assert.True(Engine.RunUntil(() => Experiments.NewLbMechanic == 2, 300));
+        NewLeaderboardOn();
 
         // Before enough games, the footer's leaderboard is the new one, locked: the games still to play and the
         // top three tiers' rewards.
@@ -103,6 +99,16 @@ public class LeaderboardRewardTests
         Engine.Run(4000);
         Assert.False(PSScreenManager.GetTopMostBaseScreen() is LeaderboardResultsPopupV3);
         Assert.Equal(paid, Economy.Instance.TotalCoins);
+    }
+
+    // Past the tutorial and the FTUE games, the server's experiments turn the new leaderboard on (lb_mech variant 2).
+    internal static void NewLeaderboardOn()
+    {
+        World.LeaveTutorial();
+        World.PastFtueGames();
+        GameServerHost.Server.ExperimentConfig = "lb_mech:1:0:1:1:{0,0,1}";
+        ExperimentWrapper.Instance.SyncToServer("none", true);
+        Assert.True(Engine.RunUntil(() => Experiments.NewLbMechanic == 2, 300));
     }
 
     // Next Monday 01:00 (the weeks run Monday 00:00 UTC to Monday, the last day for rewards), with the games won that

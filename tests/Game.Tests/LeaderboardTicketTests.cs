@@ -11,11 +11,7 @@ public class LeaderboardTicketTests
     [Fact]
     public void FullRowsTicketIsCollectedAndThePopupCountsItBeforeTheGameOver()
     {
-        World.LeaveTutorial();
-        World.PastFtueGames();
-        GameServerHost.Server.ExperimentConfig = "lb_mech:1:0:1:1:{0,0,1}";
-        ExperimentWrapper.Instance.SyncToServer("none", true);
-        Assert.True(Engine.RunUntil(() => Experiments.NewLbMechanic == 2, 300));
+        LeaderboardRewardTests.NewLeaderboardOn();
         LeaderboardRewardTests.JoinLeaderboard<LeaderBoardFTUEPopupV3>(ftue => ftue.NextButtonClicked());
 
         var game = World.QuickGame();
