@@ -194,14 +194,23 @@ public static class World
     }
 
     // A word the player's rack makes for the first free row of the game's board that one fits (filling the row, or
-    // one letter short of it); its row.
+    // one letter short of it); its row. While the rack makes none, the player swaps its letters (the bottom HUD's swap
+    // button), as a player would.
     public static string NextWord(MultiPlayerGame game, out int row, bool fill = true)
     {
-        string rack = game.CurrentPlayer.Rack, word = null;
-        row = Enumerable.Range(0, game.GridData.Count).First(r => !game.CurrentPlayer.playerMoves.ContainsKey(r)
-            && (word = WordListManager.ScoreDictMap.Keys.FirstOrDefault(w => w.Length == game.GetSlotsForRow(r) - (fill ? 0 : 1) && WordListManager.CheckIfWordPlayable(w)
-                && w.ToUpper().GroupBy(c => c).All(g => rack.Count(x => x == g.Key) >= g.Count()))) != null);
-        return word.ToUpper();
+        string word = null;
+        for (string rack = game.CurrentPlayer.Rack; ; rack = game.CurrentPlayer.Rack)
+        {
+            row = Enumerable.Range(0, game.GridData.Count).FirstOrDefault(r => !game.CurrentPlayer.playerMoves.ContainsKey(r)
+                && (word = WordListManager.ScoreDictMap.Keys.FirstOrDefault(w => w.Length == game.GetSlotsForRow(r) - (fill ? 0 : 1) && WordListManager.CheckIfWordPlayable(w)
+                    && w.ToUpper().GroupBy(c => c).All(g => rack.Count(x => x == g.Key) >= g.Count()))) != null, -1);
+            if (row >= 0)
+                return word.ToUpper();
+            Assert.True(Engine.RunUntil(() => !ActionSequenceManager.Instance.IsAnySequenceInPlay(), 600));
+            Tap(FirstScene.Current.GetComponentInChildren<GameboardBottomHud>(false).SwapButtonClicked);
+            Assert.True(Engine.RunUntil(() => game.CurrentPlayer.Rack != rack, 600));
+            Engine.Run(60);
+        }
     }
 
     // On the board, the player taps the word's letters on the rack, then the row's score slot, each as soon as a tap lands.
