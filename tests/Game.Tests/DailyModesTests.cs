@@ -447,23 +447,24 @@ public class DailyModesTests
         Assert.IsType<GameboardScreen>(FirstScene.Current);
         Assert.Equal(before + 1, gamesWithOpponent());
 
-        // The creator's first move pays the reward the card promises (its popup closes by itself). Once the bot's reply
-        // falls due on the game's clock, home's card, tapped again, opens that same game (no new one on the server),
-        // and the player's next move in it pays nothing.
+        // The creator's first move pays the reward the card promises (its popup closes by itself). Home's card, tapped
+        // again within the suggestion's refresh time, opens that same game (no new one on the server); once the bot's
+        // reply falls due on the game's clock, the player's next move in it pays nothing.
         var game = StateMachineManager.Instance.CurrentlyPlayedGame;
         int coins = Economy.instance.Coins + Economy.Instance.GetValueForNewEconomy(RuntimeWrapper.MotdRewardValue);
         World.PlayOnBoard(World.NextWord(game, out int row), row);
         Assert.True(Engine.RunUntil(() => Economy.instance.Coins == coins, 600));
-        long due = game.Duration;
-        PSUtil.TimeOffSet += due;
-        Assert.True(Engine.RunUntil(() => game.OpponentPlayer.playerMoves.Count == 1 && game.CurrentPlayer.GameStatus == StateMachineManager.GameStates.PlayerTurnState, 2400));
-        PSUtil.TimeOffSet -= due;
+        Assert.True(Engine.RunUntil(() => !ActionSequenceManager.Instance.IsAnySequenceInPlay(), 600));
         World.HomeModes();
         int games = GameServerHost.Server.Games.Count;
         World.Tap(Assert.Single(FirstScene.Current.GetComponentsInChildren<MotdCard>()).MotdCardClicked);
         Engine.Run(60);
         Assert.Equal(game.GameId, StateMachineManager.Instance.CurrentlyPlayedGame.GameId);
         Assert.Equal(games, GameServerHost.Server.Games.Count);
+        long due = game.Duration;
+        PSUtil.TimeOffSet += due;
+        Assert.True(Engine.RunUntil(() => game.OpponentPlayer.playerMoves.Count == 1 && game.CurrentPlayer.GameStatus == StateMachineManager.GameStates.PlayerTurnState, 2400));
+        PSUtil.TimeOffSet -= due;
         World.PlayOnBoard(World.NextWord(game, out int next), next);
         Assert.True(Engine.RunUntil(() => !ActionSequenceManager.Instance.IsAnySequenceInPlay(), 600));
         Assert.Equal(coins, Economy.instance.Coins);
