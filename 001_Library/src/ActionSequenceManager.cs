@@ -422,17 +422,23 @@ public class ActionSequenceManager : MonoBehaviour
             if (IsSequenceInPlay(seqName))
             {
                 PSGameUtil.LoggerError("ActionSequenceManager", "ExecuteSequence", "Sequence already in play");
+                var seqToExecute = seqQueue.Count > 0 ? seqQueue.Dequeue() : "";
+                if (!string.IsNullOrEmpty(seqToExecute))
+                    ExecuteNextSequenceInQueue(seqToExecute, false);
                 return;
             }
             seqComp = gameActionsExecutor.AddComponent<GameActionSequence>();
             seqComp.Setup(gameActionSeqCfg, seqName);
 
-            // A failed requirement discards the sequence with no status recorded and does not
-            // start the next queued one.
+            // A failed requirement discards the sequence with no status recorded and moves on
+            // to the next queued one.
             if (!seqComp.CheckIfRequirementMet())
             {
                 Destroy(seqComp);
                 seqComp = null;
+                var seqToExecute = seqQueue.Count > 0 ? seqQueue.Dequeue() : "";
+                if (!string.IsNullOrEmpty(seqToExecute))
+                    ExecuteNextSequenceInQueue(seqToExecute, false);
                 return;
             }
 
