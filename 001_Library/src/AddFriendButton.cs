@@ -84,6 +84,7 @@ public class AddFriendButton : MonoBehaviour {
         sq.Insert(0.13f, _popEffectRt.DOScale(localScalePopEffect * 1.6f, 0.21f));
         sq.Insert(0.13f, _popEffectCanvasGroup.DOFade(1, 0.105f));
         sq.Insert(0.235f, _popEffectCanvasGroup.DOFade(0, 0.105f));
+        sq.Insert(0.34f, _popEffectRt.DOScale(localScalePopEffect, 0));
 
         return sq;
     }
