@@ -196,8 +196,8 @@ public class AdjustEventManager
         builder.Append(trackId + "?");
         builder.Append("campaign=");
         builder.Append(campaingName);
-        // Hardcoded true, so "_st" is appended to every campaign name regardless of environment.
-        var isDevOrStagingEnvironment = true;
+        // "_st" is appended to the campaign name only in staging or dev environments.
+        var isDevOrStagingEnvironment = PSUtil.IsStagingOrDevEnvironment();
         if (isDevOrStagingEnvironment)
         {
             builder.Append("_st");
