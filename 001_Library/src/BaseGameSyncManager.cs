@@ -46,19 +46,18 @@ public class BaseMonoGameSyncManager : MonoBehaviour, PSGameManager.IGameSyncMan
     }
 
     /// <summary>
-    /// These two properties read _baseManager directly, not Manager, so they throw if no
-    /// Manager-based call has created it yet.
+    /// These two properties go through Manager, so the BaseManager is created on first use.
     /// </summary>
     public bool IsInitInProgress
     {
         get
         {
-            return _baseManager.IsInitInProgress;
+            return Manager.IsInitInProgress;
         }
 
         set
         {
-            _baseManager.IsInitInProgress = value;
+            Manager.IsInitInProgress = value;
         }
     }
 
@@ -66,12 +65,12 @@ public class BaseMonoGameSyncManager : MonoBehaviour, PSGameManager.IGameSyncMan
     {
         get
         {
-            return _baseManager.IsInitComplete;
+            return Manager.IsInitComplete;
         }
 
         set
         {
-            _baseManager.IsInitComplete = value;
+            Manager.IsInitComplete = value;
         }
     }
 
