@@ -397,14 +397,18 @@ public class BaseUITile : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDr
         FireOnPlacedTracking(isTileClicked);
 
         //Fire event
+        bool placementRaised = false;
         transform.DOScale(Constants.VECTOR3_ONE, RACK_TO_RACK_SCALE_TIME).SetEase(Ease.Linear).OnComplete(() =>
         {
+            placementRaised = true;
             BaseGameboardScreen.RaiseOnSuccessfullyTilePlacement(false, false);
             GameboardFTUEScreen.RaiseOnTilePlaced();
             GameboardFtueScreenV2.RaiseOnTilePlaced();
         }).OnKill(() =>
         {
             transform.localScale = Constants.VECTOR3_ONE;
+            if (placementRaised)
+                return;
             BaseGameboardScreen.RaiseOnSuccessfullyTilePlacement(false, false);
             GameboardFTUEScreen.RaiseOnTilePlaced();
             GameboardFtueScreenV2.RaiseOnTilePlaced();
@@ -584,8 +588,8 @@ public class BaseUITile : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDr
         EventSystem.current.RaycastAll(eventData, raycastResults);
 
         // The raycast results are checked in order. The first rack area, drag area or gameboard
-        // hit decides the move. A hit on another tile moves the tile into the rack when the
-        // pointer is also over the rack area, and the loop goes on.
+        // hit decides the move. A hit on another tile moves the tile into the rack and ends the
+        // loop when the pointer is also over the rack area; otherwise the loop goes on.
         foreach (var r in raycastResults)
         {
             //If pointer is over itself, skip this check
@@ -600,6 +604,7 @@ public class BaseUITile : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDr
                 if (isOverRackArea)
                 {
                     GoToRackSlot(false, targetRackSlotForShifting); //For occupied slot, there can be two cases
+                    break;
                 }
             }
             //If pointer is over tileRackArea, either empty or being used, but no tile is marked as a target to place
