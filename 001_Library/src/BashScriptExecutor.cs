@@ -62,9 +62,10 @@ public class BashScriptExecutor : MonoBehaviour
             process = new Process();
             process.StartInfo = processInfo;
             process.Start();
+            process.BeginErrorReadLine();
 
             // Reading stdout to the end before WaitForExit stops the child blocking on a full
-            // pipe; stderr is redirected but never read.
+            // pipe; stderr is drained asynchronously.
             string line = process.StandardOutput.ReadToEnd();
 
             Debug.Log(line);
