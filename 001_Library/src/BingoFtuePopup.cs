@@ -28,6 +28,7 @@ public class BingoFtuePopup : BaseFtuePopup
     private const float DIALOGUE_Y_OFFSET = -658f;
 
     private MultiPlayerGame _mpGame;
+    private Sequence _hideSeq;
 
     public override void PostShow()
     {
@@ -70,7 +71,7 @@ public class BingoFtuePopup : BaseFtuePopup
         // In this variant there is no next button, so the popup closes itself after 2 seconds.
         if (Experiments.OnboardingOptsV3 == 1 && RuntimeWrapper.FtueGamePrompt.BingoPrompt == 0)
         {
-            Sequence hideSeq = DOTween.Sequence();
+            Sequence hideSeq = _hideSeq = DOTween.Sequence();
             hideSeq.InsertCallback(2f, () =>
             {
                 DismissPopup();
@@ -80,6 +81,7 @@ public class BingoFtuePopup : BaseFtuePopup
 
     public override void DismissPopup()
     {
+        _hideSeq?.Kill();
         CheckHide();
         GameEvents.RaiseGameActionComplete(Constants.GameActionType.OnBingoFtuePopupClosed);
     }
