@@ -211,6 +211,7 @@ public class BotGameManager : MonoBehaviour
             // that last creation failed.
             if (game != null)
             {
+                notifComments = game.GetOpponentName() + " invited you to play";
                 // The repeating notice starts 12 h after the first slot, for example 24 h when
                 // numHoursToStart is 12.
                 nextOffset = 3600 * (numHoursToStart + 12);
