@@ -305,6 +305,11 @@ public class BottomNavHud : MonoBehaviour
         // below runs OnEnable. The Canvas and raycaster are added while the object is inactive.
         gameObject.SetActive(false); // to trigger OnEnable of GameObject
         
+        var existingRaycaster = gameObject.GetComponent<GraphicRaycaster>();
+        if (existingRaycaster != null) DestroyImmediate(existingRaycaster);
+        var existingCanvas = gameObject.GetComponent<Canvas>();
+        if (existingCanvas != null) DestroyImmediate(existingCanvas);
+        
         var canvas = gameObject.AddComponent<Canvas>();
         gameObject.AddComponent<GraphicRaycaster>();
 

@@ -284,9 +284,11 @@ public class TopNavHud : MonoBehaviour
     /// </summary>
     private void HighlightUserProfile()
     {
-        // Calling this twice adds a second Canvas; RemoveHighlightFromUserProfile removes only one
-        // of each.
         _userProfileParent.SetActive(false);
+        var existingRaycaster = _userProfileParent.GetComponent<GraphicRaycaster>();
+        if (existingRaycaster != null) DestroyImmediate(existingRaycaster);
+        var existingCanvas = _userProfileParent.GetComponent<Canvas>();
+        if (existingCanvas != null) DestroyImmediate(existingCanvas);
         var canvas = _userProfileParent.AddComponent<Canvas>();
         _userProfileParent.AddComponent<GraphicRaycaster>();
         _userProfileParent.SetActive(true);

@@ -256,6 +256,10 @@ public class TopProfileHeader : MonoBehaviour
 		// The object is turned off while the Canvas and raycaster are added and on again
 		// afterwards, then sorting order 1 draws it above sibling UI.
 		_userProfileParent.SetActive(false);
+		var existingRaycaster = _userProfileParent.GetComponent<GraphicRaycaster>();
+		if (existingRaycaster != null) DestroyImmediate(existingRaycaster);
+		var existingCanvas = _userProfileParent.GetComponent<Canvas>();
+		if (existingCanvas != null) DestroyImmediate(existingCanvas);
 		Canvas canvas = _userProfileParent.AddComponent<Canvas>();
 		_userProfileParent.AddComponent<GraphicRaycaster>();
 		_userProfileParent.SetActive(true);

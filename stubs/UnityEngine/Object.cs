@@ -47,6 +47,7 @@ namespace UnityEngine
             if (t > 0) Engine.After(t, () => Engine.QueueDestroy(obj));
             else Engine.QueueDestroy(obj);
         }
+        public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
