@@ -92,8 +92,8 @@ public class ChallengeRequestFtuePopup : BaseFtuePopup
         EnableCrossButtonOnCard();
         yield return new WaitForEndOfFrame();
         _challengeCardRectTransform = RaiseOnChallengeCardPositionRequested();
-        // Unlike PositionSpotlight, this assumes a card is returned; a null transform here throws.
-        _acceptDeclinePanel = _challengeCardRectTransform.GetComponent<AcceptDeclinePanelV2>();
+        // As in PositionSpotlight, a missing card leaves no panel.
+        _acceptDeclinePanel = _challengeCardRectTransform != null ? _challengeCardRectTransform.GetComponent<AcceptDeclinePanelV2>() : null;
         DisableCrossButtonOnCard();
     }
 
