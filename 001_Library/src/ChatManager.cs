@@ -249,11 +249,11 @@ public class ChatManager : BaseGameDataManager
     public override void HandleServerResponse(string data)
     {
         JSONObject jsonObj = new JSONObject(data);
-        // Any failed response wipes the local muted-players list, and base handling is skipped for
-        // failures.
+        // A failed response sets the local muted-players list to empty only while it is still null,
+        // and base handling is skipped for failures.
         if (!jsonObj.GetField("s").b)
         {
-            _chatManagerLocalData.MutedPlayersList = new List<string>();
+            _chatManagerLocalData.MutedPlayersList = _chatManagerLocalData.MutedPlayersList ?? new List<string>();
             PSGameUtil.LoggerError("ChatsManager", "HandleServerResponse",
                 "Error in HandleServerResponse; Received success status as false;");
         }
@@ -362,6 +362,8 @@ public class ChatManager : BaseGameDataManager
 
     private string _firstBotMessageSyncId = "";
 
+    private Query _chatQuery;
+
     #region Send & Recieve Chat Messages
 
     public void SubscribeForNewData()
@@ -393,9 +395,9 @@ public class ChatManager : BaseGameDataManager
 
         // StartAt(last + 1) leaves out the message whose st equals the watermark. Example:
         // watermark 1700 starts the query at 1701.
-        FirebaseDatabase.DefaultInstance.GetReference(CHAT_DB + "/" + UserWrapper.Instance.SyncId)
-            .OrderByChild("st").StartAt(_chatManagerLocalData.LastMessageRecieved + 1)
-            .ChildAdded += OnChildAdded;
+        _chatQuery = FirebaseDatabase.DefaultInstance.GetReference(CHAT_DB + "/" + UserWrapper.Instance.SyncId)
+            .OrderByChild("st").StartAt(_chatManagerLocalData.LastMessageRecieved + 1);
+        _chatQuery.ChildAdded += OnChildAdded;
     }
 
     private void UnsubscribeToChatDatabase()
@@ -405,9 +407,11 @@ public class ChatManager : BaseGameDataManager
             return;
         }
 
-        FirebaseDatabase.DefaultInstance.GetReference(CHAT_DB + "/" + UserWrapper.Instance.SyncId)
-            .OrderByChild("st").StartAt(_chatManagerLocalData.LastMessageRecieved + 1)
-            .ChildAdded -= OnChildAdded;
+        if (_chatQuery != null)
+        {
+            _chatQuery.ChildAdded -= OnChildAdded;
+            _chatQuery = null;
+        }
         // Resetting the watermark here means the following SubscribeToChatDatabase query starts at
         // st >= 1 and replays every stored child. The MsgList key check in OnChildAdded keeps
         // replayed messages out of the history.
@@ -639,7 +643,7 @@ public class ChatManager : BaseGameDataManager
         // finished that tutorial step, and opponents who are already muted.
         if (PlayerPrefs.HasKey(PLAYERPREF_KEY_FIRST_BOT_CHAT_NOTIF_SCHEDULED) || !mpGame.Bot ||
             mpGame.GetBotGameType == MultiPlayerGame.BotGameType.BOT_INSTANT ||
-            mpGame.GetGameType == MultiPlayerGame.GameType.BOT_START || FTUEManager.Instance.isFTUEPlayed("botFirstChatMessage") || _chatManagerLocalData.MutedPlayersList.Contains(mpGame.OpponentPlayer.PlayerId))
+            mpGame.GetGameType == MultiPlayerGame.GameType.BOT_START || FTUEManager.Instance.isFTUEPlayed("botFirstChatMessage") || CheckIfPlayerExistsInMutedPlayersList(mpGame.OpponentPlayer.PlayerId))
         {
             return;
         }
@@ -786,7 +790,7 @@ public class ChatManager : BaseGameDataManager
 
         // The message is picked before this check, but nothing is scheduled or sent for a muted
         // bot.
-        if (_chatManagerLocalData.MutedPlayersList.Contains(botProfile.RefId))
+        if (CheckIfPlayerExistsInMutedPlayersList(botProfile.RefId))
         {
             return;
         }
