@@ -183,7 +183,7 @@ public class ChatScreen : PopupScreen
     {
         _profileImage.Setup(ProfileManager.profileManager.GetProfile(_mpGame.OpponentPlayer.PlayerId, false));
         _oppName.text = Util.GetFirstName(_mpGame.OpponentPlayer.PlayerName);
-        _oppLastPlayedStatus.text = LAST_PLAYED_TEXT.Replace("{x}", Util.SubtractTimestamps(Util.GetCurrentTimestamp(),_mpGame.OpponentPlayer.LastPlayedTimeStamp).Minutes.ToString());
+        _oppLastPlayedStatus.text = LAST_PLAYED_TEXT.Replace("{x}", ((long)Util.SubtractTimestamps(Util.GetCurrentTimestamp(),_mpGame.OpponentPlayer.LastPlayedTimeStamp).TotalMinutes).ToString());
     }
 
     //checkIfHiorPresetMessageNeedsToBeShown
@@ -741,6 +741,7 @@ public class ChatScreen : PopupScreen
     {
         if (_forceSendChatMessageForPreset)
         {
+            _forceSendChatMessageForPreset = false;
             SendChatMessage(_chatPromptPresetMessage);
         }
     }

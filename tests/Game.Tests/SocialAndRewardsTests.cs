@@ -47,12 +47,17 @@ public class SocialAndRewardsTests
         World.PlayOnBoard(word, row);
         Assert.True(Engine.RunUntil(() => game.CurrentPlayer.GameStatus == StateMachine.StateMachineManager.GameStates.WaitForTurnState, 600));
         World.ClaimDailyLogin();
+        // The opponent last played two hours ago.
+        foreach (var g in MultiplayerGameDataManager.instance.GetTheirMoveMpGameList().Where(g => g.GameId == game.GameId))
+            g.OpponentPlayer.LastPlayedTimeStamp = PSUtil.GetCurrentTimestamp() - 2 * 3600 - 30;
         ChatFromItsCard(game);
         // The board opens on the chat, and offers the next games over it: the player closes them.
         Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is GameboardMoreGamesPopup, 600));
         World.Tap(() => Top<GameboardMoreGamesPopup>().CloseMoreGamesPopup(false));
         Engine.Run(10);
         var chat = Top<ChatScreen>();
+        // Its header counts every minute since, not only those past the hour.
+        Assert.Equal("Played 120 min ago", World.Field<WELREREN.WELRERENText>(chat, "_oppLastPlayedStatus").text);
         World.Field<WELREREN.WELRERENInputField>(chat, "_welrerenInputfield").text = " Good move ";
         chat.SendButtonClicked();
         Engine.Run(10);
