@@ -358,7 +358,7 @@ public class ConnectionWrapper : MonoBehaviour
     public IEnumerator PostRequest(string url, JSONObject jObj,  IGameDataManager gameDataManager,long currentTs, string encryptedBody)
     {
         requestFinished = false;
-        requestErrorOccurred = false;
+        bool requestErrorOccurred = false;
         UnityWebRequest request = new UnityWebRequest(url, "POST");
         bool encrypted = true;
 
