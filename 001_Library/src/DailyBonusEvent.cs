@@ -58,7 +58,9 @@ public class DailyBonusEvent : ClassicEvent {
             int commonIndex = dailyBonusContext.RewardsToGrant.IndexOf(itemId);
             // The coin amount is picked by the item's position in RewardsToGrant. That position
             // must match an index of dailyBonusRewards.
-            consumablesValues.Add("Coins", RuntimeWrapper.DailyBonusRuntimeValues[Experiments.DailyBonus].dailyBonusRewards[commonIndex]);
+            if (commonIndex >= 0) {
+                consumablesValues.Add("Coins", RuntimeWrapper.DailyBonusRuntimeValues[Experiments.DailyBonus].dailyBonusRewards[commonIndex]);
+            }
         }
         return consumablesValues;
     }

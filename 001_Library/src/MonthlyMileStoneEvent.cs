@@ -23,7 +23,9 @@ public class MonthlyMileStoneEvent : ClassicEvent {
         if (EventsManager.Instance != null && EventsManager.Instance.AllEventsContexts.ContainsKey("MonthlyMileStoneEvent") && RuntimeWrapper.DailyBonusRuntimeValues.ContainsKey(Experiments.DailyBonus)) {
             ClassicEventContext dailyBonusContext = EventsManager.Instance.AllEventsContexts["MonthlyMileStoneEvent"];
             int commonIndex = dailyBonusContext.RewardsToGrant.IndexOf(itemId);
-            consumablesValues.Add("Coins", RuntimeWrapper.DailyBonusRuntimeValues[Experiments.DailyBonus].monthlyMileStoneRewards[commonIndex]);
+            if (commonIndex >= 0) {
+                consumablesValues.Add("Coins", RuntimeWrapper.DailyBonusRuntimeValues[Experiments.DailyBonus].monthlyMileStoneRewards[commonIndex]);
+            }
         }
         return consumablesValues;
     }
