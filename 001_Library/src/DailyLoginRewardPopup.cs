@@ -222,7 +222,9 @@ public class DailyLoginRewardPopup : PopupScreen
         }
         if (GamesAdsManager.instance.CanShowRewardedVideoAd())
         {
-            // The handlers are added on every click, but DoBeforeHide removes each only once.
+            // Any earlier subscription is removed first, so DoBeforeHide's single removal suffices.
+            GamesAdsManager.OnSuccessfullRewardedVideoWatched -= RewardedVideoWatched;
+            GamesAdsManager.OnRewardedVideoClosedEvent -= RewardedVideoClosed;
             GamesAdsManager.OnSuccessfullRewardedVideoWatched += RewardedVideoWatched;
             GamesAdsManager.OnRewardedVideoClosedEvent += RewardedVideoClosed;
 
