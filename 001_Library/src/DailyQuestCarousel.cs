@@ -24,14 +24,14 @@ public class DailyQuestCarousel : MonoBehaviour
     private QuestViewData _dailyQuestToShow = null;
 
     /// <summary>
-    /// Leaves _dailyQuestToShow from an earlier call, or null, when every quest is claimed; InitUI
-    /// then dereferences it.
+    /// Leaves _dailyQuestToShow null when every quest is claimed; InitUI then shows no description.
     /// </summary>
     public void Init()
     {
         var dqList = QuestCenterController.instance.DailyQuestList;
         var count = dqList.Count;
         
+        _dailyQuestToShow = null;
         for (int i = 0; i < count; i++)
         {
             var quest = dqList[i];
@@ -53,6 +53,12 @@ public class DailyQuestCarousel : MonoBehaviour
     private void SetupDailyQuestDescription()
     {
         var dqDesc = new StringBuilder();
+        if (_dailyQuestToShow == null)
+        {
+            _dqTaskDescriptionText.text = string.Empty;
+            _dqTaskDescriptionTextShadow.text = string.Empty;
+            return;
+        }
         // Enum.Parse throws when questType names no QuestTypes member.
         QuestTypes dailyQuestTypes = (QuestTypes)System.Enum.Parse(typeof(QuestTypes), _dailyQuestToShow.questType);
         dqDesc.Append(GetDescriptionStringForDailyQuest(dailyQuestTypes));
