@@ -216,7 +216,7 @@ public class DailyQuestPanel : MonoBehaviour
 
     public void ClaimReward(Action onComplete = null)
     {
-        if (_dailyQuestViewData.status == 3)
+        if (_dailyQuestViewData.status == 3 || IsPlayingClaimAnimation)
         {
             return;
         }
@@ -229,8 +229,8 @@ public class DailyQuestPanel : MonoBehaviour
         coinsBeforeRewardClaim = Economy.instance.TotalCoins;
         _coinCounter.SetRefreshEconomyUpdatesPauseStatus(true);
         SytezoQuestsManager.Instance.ClaimQuests(new List<string> { _dailyQuestViewData.questId });
-        // status is not changed here, so a second call before the quest data updates would start
-        // another claim.
+        // status is not changed here; IsPlayingClaimAnimation, set as the coroutine starts, blocks
+        // a second call while this claim is animating.
         StartCoroutine(PlayClaimAnimation(onComplete));
     }
 
