@@ -92,10 +92,17 @@ public class DbhData
             {
                 CurrentCheckPointIndex = 0; //This is to initialise initial days.
             }
-            // Progress that lands exactly on a milestone day jumps the index to that entry; any
-            // other value keeps the index already held. Example: with list [3,7,14], Progress 7
-            // gives 1, then Progress 8 and 9 stay at 1.
-            int index = RuntimeWrapper.DailyBingoHuntRuntimes.frameDayList.IndexOf(Progress);
+            // The index becomes the last milestone day at or below Progress. Example: with list
+            // [3,7,14], Progress 7 gives 1, then Progress 8 and 9 stay at 1.
+            int index = -1;
+            var frameDays = RuntimeWrapper.DailyBingoHuntRuntimes.frameDayList;
+            for (int i = 0; i < frameDays.Count; i++)
+            {
+                if (Progress >= frameDays[i])
+                {
+                    index = i;
+                }
+            }
 
             int currentIndex = CurrentCheckPointIndex;
             if (index == -1)
@@ -111,6 +118,10 @@ public class DbhData
                 PSGameUtil.LogException("DbhDataManager", "CheckAndSetCurrentCheckPointIndex", "Data issue in Dbhdata.Progress : " + Progress, new Exception("Issue when setting current checkpoint value. Check Dbh Progress value"));
                 CurrentCheckPointIndex = -1;
             }
+        }
+        else
+        {
+            CurrentCheckPointIndex = -1;
         }
     }
     /// <summary>
