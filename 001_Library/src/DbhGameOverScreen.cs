@@ -89,18 +89,13 @@ public class DbhGameOverScreen : PopupScreen
         // in End state get neither.
         showBingoPanel = DbhDataManager.instance.DbhSpGame.CurrentState == DbhStateMachine.States.Complete;
         _showInterstitialAd = showBingoPanel;
-        if (showBingoPanel)
-        {
-            // Subscribed per Initialize but removed only in OnDestroy, so repeated shows add
-            // repeat handlers.
-            GamesAdsManager.OnInterstitialClosed += OnInterstitialClosed;
-        }
 
         return base.Initialize(parameters);
     }
 
     private void OnInterstitialClosed()
     {
+        GamesAdsManager.OnInterstitialClosed -= OnInterstitialClosed;
         ShowHomeScreen();
     }
 
@@ -179,6 +174,9 @@ public class DbhGameOverScreen : PopupScreen
         if (_showInterstitialAd && GamesAdsManager.instance.CanShowInterstitialAd()
                                 && GamesAdsManager.instance.CanShowInterstitialAdOnDbhGameboard())
         {
+            // Subscribed only for this ad; OnInterstitialClosed removes it again.
+            GamesAdsManager.OnInterstitialClosed -= OnInterstitialClosed;
+            GamesAdsManager.OnInterstitialClosed += OnInterstitialClosed;
             GamesAdsManager.instance.ShowInterstitialAdOnGameboard();
         }
         else

@@ -105,18 +105,13 @@ public class DbhGameOverScreenV2 : PopupScreen
         showBingoPanel = DbhDataManager.instance.DbhSpGame.CurrentState == DbhStateMachine.States.Complete;
         
         _showInterstitialAd = showBingoPanel;
-        if (showBingoPanel)
-        {
-            // Subscribed only when an ad may be shown; OnDestroy always unsubscribes, which is
-            // harmless when nothing was added.
-            GamesAdsManager.OnInterstitialClosed += OnInterstitialClosed;
-        }
 
         return base.Initialize(parameters);
     }
 
     void OnInterstitialClosed()
     {
+        GamesAdsManager.OnInterstitialClosed -= OnInterstitialClosed;
         ShowHomeScreen();
     }
 
@@ -211,6 +206,9 @@ public class DbhGameOverScreenV2 : PopupScreen
         // OnInterstitialClosed instead of here.
         if (_showInterstitialAd && GamesAdsManager.instance.CanShowInterstitialAd() && GamesAdsManager.instance.CanShowInterstitialAdOnDbhGameboard())
         {
+            // Subscribed only for this ad; OnInterstitialClosed removes it again.
+            GamesAdsManager.OnInterstitialClosed -= OnInterstitialClosed;
+            GamesAdsManager.OnInterstitialClosed += OnInterstitialClosed;
             GamesAdsManager.instance.ShowInterstitialAdOnGameboard();
         }
         else
