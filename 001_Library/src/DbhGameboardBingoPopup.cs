@@ -21,6 +21,7 @@ public class DbhGameboardBingoPopup : MonoBehaviour
     readonly Vector3 RAYS_ROTATION_VECTOR = new Vector3(0, 0, -360);
 
     Transform bg;
+    Vector3? shineStartPos;
 
     /// <summary>
     /// Resets every element to its hidden start state, so the returned sequence can be replayed;
@@ -40,6 +41,9 @@ public class DbhGameboardBingoPopup : MonoBehaviour
         mainText.alpha = 0;
         bgCanvasGroup.alpha = 0;
         rays.DOFade(0, 0);
+        mainCanvasGroup.alpha = 1;
+        if (shineStartPos == null) shineStartPos = shine.transform.localPosition;
+        shine.transform.localPosition = shineStartPos.Value;
 
         // The rays spin endlessly outside the sequence, one turn every 15s; only the OnComplete
         // below kills them, so killing the sequence early leaves them spinning.
