@@ -1058,19 +1058,26 @@ public class DbhGameboardScreen : TweenedScreen
         List<DbhUITile> tilesToShow = new List<DbhUITile>(new DbhUITile[filledHintLetters.Length]);
         int totalFilledRackSlots = DbhTileRack.instance.GetActiveTileRackSlots().Count;
         // This applies only when fewer tiles sit on the rack than letters already revealed, for
-        // example after a recall. Each revealed letter takes the first matching tile that is still
-        // off the rack.
+        // example after a recall. Each revealed letter not already in place takes the first
+        // matching tile that is still off the rack and not yet chosen.
         if (!string.IsNullOrEmpty(filledHintLetters) && filledHintLetters.Length > totalFilledRackSlots)
         {
+            // Rack slots in sibling order, the order in which tiles fill the rack.
+            List<DbhTileRackSlot> rackSlots = DbhTileRack.instance.GetAllTileRackSlots();
             for (int i = 0; i < filledHintLetters.Length; i++)
             {
                 string c = filledHintLetters[i].ToString();
+                DbhTileRackSlot rackSlot = rackSlots[i];
+                if (!rackSlot.IsEmpty && rackSlot.DbhUITile != null && c.Equals(rackSlot.DbhUITile.Ch))
+                {
+                    continue;
+                }
                 for (int j = 0; j < _dbhUITiles.Length; j++)
                 {
                     DbhUITile tile = _dbhUITiles[j];
                     if (c.Equals(tile.Ch))
                     {
-                        if (tile.DbhTileRackSlot == null)
+                        if (tile.DbhTileRackSlot == null && !tilesToShow.Contains(tile))
                         {
                             tilesToShow.Add(tile);
                             break;
