@@ -111,7 +111,10 @@ public class DbhLevelIndicator : MonoBehaviour
         }
 
         else
+        {
             _canvasGroup.alpha = 1f;
+            pseudoHidden = false;
+        }
 
         // Past days are always shown as completed; when the new streak feedback is on, past frame
         // days get the completed-chest visual instead.
