@@ -187,6 +187,7 @@ public class DbhStreakFirstTimePopup : BaseDealsAndSalesPopup
             trackS, "", "");
         ReclaimStreak();
         DbhDataManager.instance.DbhData.SetFreeReclaimStreakUsed();
+        HardwareBackButtonPressed();
     }
 
     /// <summary>
