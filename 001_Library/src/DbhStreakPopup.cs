@@ -323,8 +323,9 @@ public class DbhStreakPopup : BaseDealsAndSalesPopup
         Track.TrackCounter("dialog", "",
             trackC, "reclaim_streak", "reclaim", trackG,
             trackS, "", "");
-        // The reward handler is subscribed on every tap and is only removed in OnDisable, so
-        // repeated taps add it more than once.
+        // The reward handler is subscribed once per tap, replacing any earlier subscription, and is
+        // removed after a reward or in OnDisable.
+        GamesAdsManager.OnSuccessfullRewardedVideoWatched -= RewardedVideoWatched;
         GamesAdsManager.OnSuccessfullRewardedVideoWatched += RewardedVideoWatched;
         GamesAdsManager.instance.ShowRewardedVideoAd();
         // Success or failure is tracked from whether an ad can be shown after the show call, not
@@ -341,6 +342,7 @@ public class DbhStreakPopup : BaseDealsAndSalesPopup
 
     private void RewardedVideoWatched()
     {
+        GamesAdsManager.OnSuccessfullRewardedVideoWatched -= RewardedVideoWatched;
         ReclaimStreak();
     }
 
