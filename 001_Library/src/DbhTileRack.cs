@@ -90,15 +90,14 @@ public class DbhTileRack : MonoBehaviour
         for (int i = 0; i < childCount; i++)
         {
             dbhTileSlot = _dbhTileRackParent.GetChild(i).GetComponent<DbhTileRackSlot>();
-            // Finds the first hidden empty slot; if none matches, the last child checked is still
-            // shown.
+            // Finds the first hidden empty slot; if none matches, nothing is shown.
             if (dbhTileSlot.IsEmpty && !dbhTileSlot.gameObject.activeSelf)
             {
                 break;
             }
         }
         
-        if (dbhTileSlot != null)
+        if (dbhTileSlot != null && dbhTileSlot.IsEmpty && !dbhTileSlot.gameObject.activeSelf)
         {
             // A value of -1 leaves the sibling order unchanged.
             if (siblingIndex != -1)
@@ -173,9 +172,12 @@ public class DbhTileRack : MonoBehaviour
     public void EnableAndMoveSlotPostion(bool positiveDirection)
     {
         EnableOtherSlot();
-        // Throws if no enabled empty slot exists afterwards, since the result is used without a
-        // null check.
+        // Does nothing if no enabled empty slot exists afterwards.
         var emptySlot = GetEmptySlot();
+        if (emptySlot == null)
+        {
+            return;
+        }
         if (positiveDirection)
         {
             emptySlot.transform.SetAsFirstSibling();

@@ -53,13 +53,12 @@ public class TileRack : MonoBehaviour
         for (int index = 0; index < childCount; index++)
         {
             slot = _tileRackParent.GetChild(index).GetComponent<TileRackSlot>();
-            // If nothing matches, slot keeps the last child and that child gets shown anyway. The
-            // null check only covers a rack with no children.
+            // If nothing matches, nothing is shown or moved.
             if (slot.IsEmpty && !slot.gameObject.activeSelf)
                 break;
         }
 
-        if (slot == null)
+        if (slot == null || !slot.IsEmpty || slot.gameObject.activeSelf)
             return;
 
         if(siblingIndex != -1)
