@@ -292,8 +292,8 @@ public class BaseUITile : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDr
     /// </summary>
     public virtual void OnPointerClick(PointerEventData eventData) 
     {
-        // Multi-touch is ignored in every pointer handler, so that a second finger cannot start or
-        // finish a placement.
+        // Multi-touch is ignored in the pointer handlers, so that a second finger cannot start a
+        // placement; only an end-drag still finishes a drag already in progress.
         if (Input.touchCount > 1) 
             return;
 
@@ -581,7 +581,7 @@ public class BaseUITile : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDr
     /// </summary>
     public virtual void OnEndDrag(PointerEventData eventData)
     {
-        if (Input.touchCount > 1)
+        if (Input.touchCount > 1 && !tileDragInProgress)
             return;
 
         List<RaycastResult> raycastResults = new List<RaycastResult>();

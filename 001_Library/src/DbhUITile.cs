@@ -366,7 +366,7 @@ public class DbhUITile : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDra
 
     public virtual void OnEndDrag(PointerEventData eventData)
     {
-        if (Input.touchCount > 1 || !isDraggable)
+        if ((Input.touchCount > 1 && !tileDragInProgress) || !isDraggable)
             return;
 
         List<RaycastResult> list = new List<RaycastResult>();
@@ -385,8 +385,8 @@ public class DbhUITile : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDra
                     continue;
 
                 // Dropping on another tile counts as a rack drop only when the rack area is also
-                // under the pointer; the loop keeps going so an area tag later in the list can
-                // still decide.
+                // under the pointer; otherwise the loop keeps going so an area tag later in the
+                // list can still decide.
                 if (raycastResult.gameObject.CompareTag(TAG_UI_TILE))
                 {
                     var isPointerOverTileRackArea = CheckIfPointerOverTileRackArea(list);
@@ -394,6 +394,7 @@ public class DbhUITile : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDra
                     {
                         GoToRackSlot(targetRackSlot: targetDbhRackSlotForShifting);
                         dropOverOtherObj = true;
+                        break;
                     }
 
                 }
