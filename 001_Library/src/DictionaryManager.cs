@@ -100,10 +100,17 @@ public class DictionaryManager : BaseGameDataManager
         // Parse throws on a body that is not JSON, and the flag is already cleared above.
         var jRequestResult = JObject.Parse(data);
         bool success = jRequestResult.GetValue(STATUS).ToObject<bool>();
-        // A failed status is only logged; parsing goes on and throws if the data field is missing.
+        // A failed status is only logged; parsing goes on with the data field, which still holds
+        // the word for a word without definitions.
         if (!success)
         {
             PSGameUtil.LoggerError("DictionaryManager", "HandleServerResponse", "Issue with fetching dictionary word data from misc web server : " + data);
+        }
+        // Without a data field there is no word, so the pending listeners are cleared.
+        if (jRequestResult.GetValue(DATA) == null)
+        {
+            OnSuccessfullWordFetched = null;
+            return;
         }
         var jDictionaryResponseData = jRequestResult.GetValue(DATA).ToObject<JObject>();
         // wordData holds a JSON string that is parsed a second time into a DictionaryWord.
