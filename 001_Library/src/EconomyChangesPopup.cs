@@ -69,6 +69,7 @@ public class EconomyChangesPopup : PopupScreen
     public override void PostShow()
     {
         trackScreen = PSScreenManager.IsTopTweenedScreenOfType(typeof(GameboardScreen)) ? "game" : "main";
+        claimAnimationSequence = null;
         claimButtonText.text = CLAIM_BUTTON_TEXT.Replace("{COINS}",ECONOMY_CHANGE_COIN_GRANT.ToString());
         multiplierText.text = MULTIPLIER_TEXT.Replace("{MULTIPLIER}",Economy.OLD_COINS.ToString());
         gameboardBGImage.sprite = gameboardBGSprite.GetAsset();
@@ -165,6 +166,10 @@ public class EconomyChangesPopup : PopupScreen
 
     public void ClaimButtonClicked()
     {
+        if (claimAnimationSequence != null)
+        {
+            return;
+        }
         var topScreen = PSScreenManager.GetTopMostTweenedScreen();
         var screen = topScreen is GameboardScreen ? "game" : "main";
         // The analytics label shows the total before and after the grant; the real AddCoins call
