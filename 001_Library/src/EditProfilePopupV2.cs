@@ -246,12 +246,20 @@ public class EditProfilePopupV2 : PopupScreen
         }
         else
         {
-            if (inputField.text.Contains(Game.GameInstance.Name))
+            if (inputField.text == Game.GameInstance.Name)
             {
-                _updateProfileButtonActive = false;
+                feedbackTextForInput.gameObject.SetActive(false);
                 _newProfileName = string.Empty;
+                if (string.IsNullOrEmpty(_newProfilePic))
+                {
+                    PerformDisableButtonAction();
+                }
+                else
+                {
+                    PerformEnableButtonAction();
+                }
             }
-            if (inputField.text.Length > 16)
+            else if (inputField.text.Length > 16)
             {
                 feedbackTextForInput.gameObject.SetActive(true);
                 feedbackTextForInput.text = EXCEEDED_LIMIT_TEXT;
@@ -397,6 +405,8 @@ public class EditProfilePopupV2 : PopupScreen
             }
             else
             {
+                _updateProfileButtonActive = false;
+                FTUEManager.Instance.SetFTUEPlayed("updateProfileCoinGrant");
                 coinsCounter.gameObject.SetActive(true);
                 coinsCounter.Init(Economy.Instance.TotalCoins);
                 Track.TrackCounter("cash", "earn", "edit_profile", string.Empty,
@@ -406,7 +416,6 @@ public class EditProfilePopupV2 : PopupScreen
                 SoundController.instance.PlayDLRCoinGrantSound();
                 CoinsCounter.RaiseCoinBurstAnimation(UPDATE_PROFILE_COINS, updateButton.gameObject.transform.position, coinsCounter, () =>
                 {
-                    FTUEManager.Instance.SetFTUEPlayed("updateProfileCoinGrant");
                     Invoke(nameof(ClosePopupAfterCoinBurstAnimation), TIME_TO_CLOSE_POPUP);
                 }, true);
             }

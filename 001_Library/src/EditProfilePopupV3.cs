@@ -169,17 +169,24 @@ public class EditProfilePopupV3 : BaseDealsAndSalesPopup
         }
         else
         {
-            // Text that still contains the current name, even with extra characters, clears the
-            // pending name here. A later branch can set both values again.
-            if (inputField.text.Contains(Game.GameInstance.Name))
+            // Text equal to the current name clears the pending name; the button stays on only
+            // for a pending picture change.
+            if (inputField.text == Game.GameInstance.Name)
             {
-                _updateProfileButtonActive = false;
+                feedbackTextForInput.gameObject.SetActive(false);
                 _newProfileName = string.Empty;
+                if (string.IsNullOrEmpty(_newProfilePic))
+                {
+                    PerformDisableButtonAction();
+                }
+                else
+                {
+                    PerformEnableButtonAction();
+                }
             }
-
             // More than 16 characters is rejected before the word check, so an over-long name
             // shows the limit message and not "Invalid word".
-            if (inputField.text.Length > 16)
+            else if (inputField.text.Length > 16)
             {
 
                 feedbackTextForInput.gameObject.SetActive(true);
