@@ -335,6 +335,8 @@ public class EditProfilePopupV3 : BaseDealsAndSalesPopup
             else
             {
                 coinsCounter.gameObject.SetActive(true);
+                _updateProfileButtonActive = false;
+                FTUEManager.Instance.SetFTUEPlayed("updateProfileCoinGrant");
                 // The counter starts at the balance before AddCoins, so the burst counts up by
                 // exactly the grant. The tracked total adds the grant ahead of time for the same
                 // reason.
@@ -344,9 +346,7 @@ public class EditProfilePopupV3 : BaseDealsAndSalesPopup
                 SoundController.instance.PlayDLRCoinGrantSound();
                 CoinsCounter.RaiseCoinBurstAnimation(UPDATE_PROFILE_COINS, updateButton.gameObject.transform.position, coinsCounter, () =>
                 {
-                    // The grant is marked as played only when the burst finishes, so closing the
-                    // popup before that lets the grant be paid again later.
-                    FTUEManager.Instance.SetFTUEPlayed("updateProfileCoinGrant");
+                    // The grant is already marked as played before the burst starts.
                     Invoke(nameof(ClosePopupAfterCoinBurstAnimation), TIME_TO_CLOSE_POPUP);
                 });
             }
