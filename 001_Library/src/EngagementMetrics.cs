@@ -56,11 +56,15 @@ public class EngagementMetrics : EngagementMetricsWrapper<EngagementMetricType>
     private void OnSessionChanged()
     {
         // If the session period cannot be rolled now, the flag defers it to UpdateMetricsData,
-        // which runs after game data is restored. Only that deferred path also adds to
+        // which runs after game data is restored. Either path also adds to
         // DailySessionCount.
         if (!OnPeriodChanged(EngagementMetricPeriodType.Session))
         {
             sessionChangedFlag = true;
+        }
+        else
+        {
+            IncrementCurrentPeriodMetric(EngagementMetricType.DailySessionCount, 1, EngagementMetricPeriodType.Day);
         }
     }
 
