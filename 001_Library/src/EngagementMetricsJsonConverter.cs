@@ -13,7 +13,7 @@ public class EngagementMetricsJsonConverter : JsonConverter
 
     /// <summary>
     /// Reads a dictionary whose keys arrive as strings and keeps only keys that parse as
-    /// EngagementMetricType. Unknown names are dropped silently, so a renamed enum member loses its
+    /// the dictionary's enum key type. Unknown names are dropped silently, so a renamed enum member loses its
     /// saved data.
     /// </summary>
     public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
@@ -24,16 +24,27 @@ public class EngagementMetricsJsonConverter : JsonConverter
         // Assumes objectType is a generic dictionary; the second generic argument is the value
         // type.
         var valueType = objectType.GetGenericArguments()[1];
+        var keyType = objectType.GetGenericArguments()[0];
         Type dictType = typeof(System.Collections.Generic.Dictionary<,>).MakeGenericType(new[] { typeof(string), valueType });
         IDictionary dictionary = (IDictionary)Activator.CreateInstance(dictType);
         serializer.Populate(reader, dictionary);
         IDictionary result = (IDictionary)Activator.CreateInstance(objectType);
         foreach (DictionaryEntry item in dictionary)
         {
-            if (Enum.TryParse(item.Key.ToString(), out EngagementMetricType enumEntry))
+            object enumEntry;
+            try
             {
-                result.Add(enumEntry, item.Value);
+                enumEntry = Enum.Parse(keyType, item.Key.ToString());
             }
+            catch (ArgumentException)
+            {
+                continue;
+            }
+            catch (OverflowException)
+            {
+                continue;
+            }
+            result.Add(enumEntry, item.Value);
         }
         return result;
 
