@@ -46,7 +46,7 @@ public class EventsManager : MonoBehaviour
         set => _allActiveEvents = value;
     }
 
-    private List<string> _allCompletedEvents;
+    private List<string> _allCompletedEvents = new List<string>();
     public List<string> AllCompletedEvents
     {
         get => _allCompletedEvents;
