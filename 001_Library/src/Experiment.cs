@@ -292,12 +292,12 @@ public class Experiment
         int oldVariant = oldExperiment.GetChosenVariant();
         List<Variant> oldVariants = oldExperiment.Variants;
 
-        // Assumes the old variant index exists in both the old and the new variant lists.
-        float oldVariantProb = oldVariants[oldVariant].Prob;
-        float currentVariantProb = variants[oldVariant].Prob;
+        // A variant index missing from either list counts as probability 0.
+        float oldVariantProb = oldVariant < oldVariants.Count ? oldVariants[oldVariant].Prob : 0;
+        float currentVariantProb = oldVariant < variants.Count ? variants[oldVariant].Prob : 0;
 
         // If probability of current variants is not lesser than old variant ,doesn't matter which v of exp, user will always get current variant
-        if (!(currentVariantProb < oldVariantProb))
+        if (oldVariant < variants.Count && !(currentVariantProb < oldVariantProb))
         {
             chosenVariant = oldVariant;
             return chosenVariant;

@@ -213,6 +213,24 @@ public class StoreAdsProfileTests
         }
     }
 
+    // An experiment's new version with fewer variants than the player's: the player moves to one the new version has.
+    [Fact]
+    public void ExperimentsNewVersionWithFewerVariantsMovesThePlayer()
+    {
+        string standIns = GameServerHost.Server.ExperimentConfig;
+        try
+        {
+            RunExperiments(standIns + "two_arms:1:0:1:1:{0,1};");
+            Assert.Equal(1, ExperimentWrapper.Instance.GetChosenVariant("two_arms"));
+            RunExperiments(standIns + "two_arms:2:0:1:1:{1};");
+            Assert.Equal(0, ExperimentWrapper.Instance.GetChosenVariant("two_arms"));
+        }
+        finally
+        {
+            RunExperiments(standIns);
+        }
+    }
+
     // Forced upgrade: a runtime minimum build above the installed one shows the force-upgrade popup; none without it.
     [Fact]
     public void RuntimeMinimumBuildAboveTheAppShowsForceUpgrade()
