@@ -46,6 +46,11 @@ public class ExperimentWrapper : BaseGameDataManager
     /// </summary>
     private void SetNotificationsBackgroundWorkerExpValue()
     {
+        if (Application.platform != RuntimePlatform.Android)
+        {
+            return;
+        }
+
         AndroidJavaClass cls = new AndroidJavaClass("com.unity.androidnotifications.NotificationBackgroundWorker");
         bool success = cls.CallStatic<bool>("SetNotificationBackgroundWorkExperimentValue", Experiments.NotificationBackgroundWorkerExperiment.ToString());
     }
@@ -131,7 +136,7 @@ public class ExperimentWrapper : BaseGameDataManager
             currentExps = _hardCodedExpsIos;
         }
 
-        List<Experiment> expList = DecodeExperimentConfig(currentExps);
+        List<Experiment> expList = DecodeExperimentConfig(currentExps, '#');
 
         for (int i = 0; i < expList.Count; i++)
         {
@@ -348,13 +353,14 @@ public class ExperimentWrapper : BaseGameDataManager
     /**
      * config to experiment object
      * format: <experiment_name>:<version>:<dimension>:<allocation_type>:<variant_keys>:<variant_weights>:<exp_id>:<tracking_id>;<experiment_name>:<version>
+     * The server config separates entries with ';'; the built-in config uses '#', since its weights contain ';'.
      */
-    private static List<Experiment> DecodeExperimentConfig(string encodedStr)
+    private static List<Experiment> DecodeExperimentConfig(string encodedStr, char separator = ';')
     {
         List<Experiment> expData = new List<Experiment>();
         if (!string.IsNullOrEmpty(encodedStr))
         {
-            string[] completeExperimentsStringArr = encodedStr.Split(';');
+            string[] completeExperimentsStringArr = encodedStr.Split(separator);
 
             for (int i = 0; i < completeExperimentsStringArr.Length; i++)
             {
