@@ -323,8 +323,11 @@ public class FirebaseDynamicLinks : BaseMonoGameDataManager
                 if (saveDL)
                 {
                     PSGameUtil.LoggerUtil("FirebaseDynamicLink", "Short link is: " + link.Url.OriginalString);
-                    generatedDLs.Enqueue(new KeyValuePair<string, string>(campaignName, link.Url.OriginalString));
-                    deepLinksGenerated = true;
+                    lock (generatedDLs)
+                    {
+                        generatedDLs.Enqueue(new KeyValuePair<string, string>(campaignName, link.Url.OriginalString));
+                        deepLinksGenerated = true;
+                    }
                 }
 
                 // Log warnings received
@@ -352,23 +355,26 @@ public class FirebaseDynamicLinks : BaseMonoGameDataManager
 
         // This dequeues one link per frame. A default pair (null key) is not stored and stops
         // draining until another link is queued.
-        if (deepLinksGenerated && generatedDLs.Count > 0)
+        lock (generatedDLs)
         {
-            KeyValuePair<string, string> deeplink = generatedDLs.Dequeue();
+            if (deepLinksGenerated && generatedDLs.Count > 0)
+            {
+                KeyValuePair<string, string> deeplink = generatedDLs.Dequeue();
 
-            if (!deeplink.Equals(default(KeyValuePair<string, string>)))
-            {
-                PlayerPrefs.SetString(deeplink.Key, deeplink.Value);
-                PlayerPrefs.Save();
-            }
-            else
-            {
-                deepLinksGenerated = false;
-            }
+                if (!deeplink.Equals(default(KeyValuePair<string, string>)))
+                {
+                    PlayerPrefs.SetString(deeplink.Key, deeplink.Value);
+                    PlayerPrefs.Save();
+                }
+                else
+                {
+                    deepLinksGenerated = false;
+                }
 
-            if (generatedDLs.Count == 0)
-            {
-                deepLinksGenerated = false;
+                if (generatedDLs.Count == 0)
+                {
+                    deepLinksGenerated = false;
+                }
             }
         }
     }
