@@ -25,7 +25,8 @@ public class FirebaseNotificationInitializer : BaseMonoGameDataManager
     public static FirebaseNotificationInitializer instance { get; private set; }
     /// <summary>
     /// Static so it outlives any single instance; once it is cleared, a later
-    /// InitializeFirebaseNotifs does nothing and the messaging handlers are never attached twice.
+    /// InitializeFirebaseNotifs does nothing until OnDestroy detaches the handlers and sets it
+    /// again, so the messaging handlers are never attached twice.
     /// </summary>
     public static bool initializationNeeded = true;
 
@@ -728,6 +729,7 @@ public class FirebaseNotificationInitializer : BaseMonoGameDataManager
         onNotifDataReceived -= NotifDataHandler;
         FirebaseMessaging.MessageReceived -= OnMessageReceived;
         FirebaseMessaging.TokenReceived -= OnTokenReceived;
+        initializationNeeded = true;
     }
 
     /// <summary>
