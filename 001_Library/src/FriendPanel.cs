@@ -72,11 +72,11 @@ public class FriendPanel : MonoBehaviour
                     finalString = new StringBuilder("Online Now!");
             }
 
-            // With Days 0, this block always replaces the online text set above.
-            if (result.Days == 0)
+            // Reached only when past the online window.
+            else if (result.Days == 0)
             {
                 //played today
-                if (ifOnlineInSeconds < 60 * 60)
+                if (timeSpanInSeconds < 60 * 60)
                 {
                     //played withtin last hour
                     int timeInMinutes = result.Minutes;
