@@ -239,9 +239,16 @@ public class FriendScreen : TweenedScreen
 
         BotStats BotStatsScriptableObject = WordOnAssetLoader.instance.BotStatsScriptableObject;
 
-        // Loops until MAX_BOTS_TO_SHOW distinct bots are found, so it only ends if the bot stats
-        // hold at least 4 bots with no open game; with fewer, the screen hangs here.
-        while (randomIndexesChosen.Count < MAX_BOTS_TO_SHOW)
+        int eligibleBots = 0;
+        for (int i = 0; i < BotStatsScriptableObject.stats.Count; i++)
+        {
+            if (!CheckIfAnyOpenMpGameExits(BotStatsScriptableObject.stats[i].refId))
+                eligibleBots++;
+        }
+
+        // Loops until MAX_BOTS_TO_SHOW distinct bots are found, or as many as the bot stats hold
+        // with no open game when there are fewer.
+        while (randomIndexesChosen.Count < Math.Min(MAX_BOTS_TO_SHOW, eligibleBots))
         {
             // Assumes the upper bound is exclusive, so every index drawn lies in 0..stats.Count-1.
             rand = PSUtil.GetRandomIntInRange(0, BotStatsScriptableObject.stats.Count);
