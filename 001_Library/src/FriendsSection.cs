@@ -109,10 +109,12 @@ public class FriendsSection : MonoBehaviour {
             // Using OnKill means the callback also runs if the fade is killed early, not just when
             // it finishes.
             _noFriendsSection.DOFade(0, SECTION_FADE_TIME).OnKill(() => {
+                _noFriendsSection.alpha = 1;
                 callback?.Invoke();
             });
         } else if (_fbConnectSection.gameObject.activeSelf) {
             _fbConnectSection.DOFade(0, SECTION_FADE_TIME).OnKill(() => {
+                _fbConnectSection.alpha = 1;
                 callback?.Invoke();
             });
         }
