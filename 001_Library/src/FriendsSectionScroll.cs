@@ -131,8 +131,12 @@ public class FriendsSectionScroll : OSA<FriendsScrollParams, BaseItemViewsHolder
 
     private void PlayCardAppearAnimation()
     {
-        // Only the first visible card is animated. This assumes at least one item is visible after
-        // the reset.
+        // Only the first visible card is animated. Nothing is animated when no item is visible
+        // after the reset.
+        if (_VisibleItems.Count == 0)
+        {
+            return;
+        }
         var visibleCardRectTransform = _VisibleItems[0].root;
         var cardCanvasGroup = visibleCardRectTransform.GetComponent<CanvasGroup>();
         var screenPlayCardAppearSequence = DOTween.Sequence();
