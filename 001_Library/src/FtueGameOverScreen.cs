@@ -385,6 +385,9 @@ public class FtueGameOverScreen : PopupScreen {
         Sequence sequence = DOTween.Sequence();
 
         sequence.Insert(0.0f, _wellDoneTextCanvasGroup.DOFade(1.0f, 0.1f));
+        sequence.Insert(0.2f, _popupBackgroundCanvasGroup.DOFade(1.0f, 0.25f));
+        sequence.Insert(0.2f, _spotlightRectTransform.DOScale(SPOTLIGHT_SCALE_UP, 0.25f));
+        sequence.Insert(0.55f, _spotlightRectTransform.DOScale(SPOTLIGHT_SCALE, 0.25f));
         sequence.Insert(0.2f, _ftueDialogue.DialogueTextCanvasGroup.DOFade(1.0f, 0.25f));
         sequence.Insert(0.2f, _ftueDialogue.OwlImageCanvasGroup.DOFade(1.0f, 0.25f));
 
