@@ -193,9 +193,9 @@ public class FtueGameOverScreenV2 : PopupScreen
         _sequence.Insert(3.2f, rays2CanvasGroup.DOFade(1, 0.1f));
         // Both ray images do one full 360-degree turn over 18 seconds, so the sequence lasts well
         // past the rest of the intro.
-        _sequence.Insert(3.2f, rayImage1.transform.DORotate(RAYS_ROTATION_ANGLE, 18, RotateMode.Fast));
+        _sequence.Insert(3.2f, rayImage1.transform.DORotate(RAYS_ROTATION_ANGLE, 18, RotateMode.FastBeyond360));
 
-        _sequence.Insert(3.2f, rayImage2.transform.DORotate(RAYS_ROTATION_ANGLE, 18, RotateMode.Fast));
+        _sequence.Insert(3.2f, rayImage2.transform.DORotate(RAYS_ROTATION_ANGLE, 18, RotateMode.FastBeyond360));
 
         coinCounterCanvasGroup.alpha = 0;
         coinValueCanvasGroup.alpha = 0;
