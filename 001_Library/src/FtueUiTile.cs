@@ -277,7 +277,7 @@ public class FtueUiTile : BaseUITile
             _duplicatTile.gameObject.SetActive(false);
             _duplicatTile.transform.rotation = this.transform.rotation;
             hand.transform.localScale = handOriginalScale;
-            Destroy(_duplicatTile);
+            Destroy(_duplicatTile.gameObject);
             onKill?.Invoke();
         });
     }
