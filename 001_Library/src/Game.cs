@@ -1236,7 +1236,7 @@ public class Game : BaseGameDataManager
                 // truncated to a long.
                 if (createdTimeStamp.Contains('e') || createdTimeStamp.Contains('E'))
                 {
-                    Created = (long)decimal.Parse(createdTimeStamp, NumberStyles.Float);
+                    Created = (long)decimal.Parse(createdTimeStamp, NumberStyles.Float, CultureInfo.InvariantCulture);
                 }
                 else
                 {
@@ -1372,6 +1372,12 @@ public class Game : BaseGameDataManager
                 if (gameData.HasField(DBH_TOTAL_GAMES_COMPLETED))
                     int.TryParse(gameData.GetField(DBH_TOTAL_GAMES_COMPLETED).str, out _dbhTotalGamesCompleted);
 
+                if (gameData.HasField(WOW_MOMENTS))
+                    DecodeWowMoments(gameData.GetField(WOW_MOMENTS).str);
+
+                if (gameData.HasField(UNIQUE_WORDS_FORMED))
+                    DecodeUniqueWords(gameData.GetField(UNIQUE_WORDS_FORMED).str);
+
                 if(gameData.HasField(IS_NEW_ECONOMY_ENABLED))
                 {
                     bool.TryParse(gameData.GetField(IS_NEW_ECONOMY_ENABLED).str, out _isNewEconomyEnabled);
@@ -1447,7 +1453,7 @@ public class Game : BaseGameDataManager
                 string createdTimeStamp = gameData.GetField(CREATED).str;
                 if (createdTimeStamp.Contains('e') || createdTimeStamp.Contains('E'))
                 {
-                    Created = (long)decimal.Parse(createdTimeStamp, NumberStyles.Float);
+                    Created = (long)decimal.Parse(createdTimeStamp, NumberStyles.Float, CultureInfo.InvariantCulture);
                 }
                 else
                 {
@@ -1503,7 +1509,7 @@ public class Game : BaseGameDataManager
         }
 
         // Items that fail to parse stop the loop; the values added before the failure are kept.
-        List<string> list = encodedUniqueWords.Split(';').ToList<string>();
+        List<string> list = encodedUniqueWords.Split(new[] { ':' }, StringSplitOptions.RemoveEmptyEntries).ToList<string>();
 
         try
         {

@@ -302,6 +302,22 @@ public class StoreAdsProfileTests
         Assert.True(Engine.RunUntil(() => ToasterV2.instance != null && ToasterV2.instance.toasterText.text == "Player successfully reported", 120));
     }
 
+    // Stats: the game's save read back on a device whose decimal mark is a comma keeps the words the player formed
+    // ("12:40:") and a creation time stored in exponent form.
+    [Fact]
+    public void SavedStatsReadBackOnACommaDeviceKeepTheFormedWords()
+    {
+        var saved = Game.GameInstance.SaveContent(0);
+        saved.SetField(Game.UNIQUE_WORDS_FORMED, "12:40:");
+        saved.SetField(Game.CREATED, "1.6E+09");
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try { Game.GameInstance.RestoreContent(saved, 0); }
+        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+        Assert.Equal(1600000000L, Game.GameInstance.Created);
+        Assert.Equal(new[] { 12, 40 }, Game.GameInstance.UniqueWordsFormed);
+    }
+
     // Privacy: the server's privacy answer names no law for this player, so nothing is asked or blocked.
     [Fact]
     public void PrivacyWithNoLawAsksNothingAndBlocksNothing()
