@@ -167,7 +167,13 @@ public class GameActionSequence : MonoBehaviour {
                     
                     seq[0].StartGameAction(isSubSequence);
                     seq[0].GameActionSkipped += SkippedCurrentGameAction;
-                    currentActionLogicCoroutine = StartCoroutine(seq[0].GameActionLogicEnumerator());
+                    GameAction startedAction = seq[0];
+                    Coroutine startedRoutine = StartCoroutine(startedAction.GameActionLogicEnumerator());
+                    // The first step may finish the action and start the next one, which then owns the handle.
+                    if (seq.Count > 0 && seq[0] == startedAction)
+                    {
+                        currentActionLogicCoroutine = startedRoutine;
+                    }
                 }
                 else
                 {
