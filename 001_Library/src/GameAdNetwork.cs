@@ -200,7 +200,7 @@ public class GameAdNetwork : MonoBehaviour
 
         // The store jewel dot is raised only when the experiment is on and the player is not
         // capped by the store-screen limits.
-        if(Experiments.IAPOptimisations != 0 && CanWatchW2EAdOnStoreScreen()) IAPManager.RaiseOnShowStoreScreenJewelNotif(BottomPanelJewelNotifTag.DOT, true);
+        if(Experiments.IAPOptimisations != 0 && Game.GameInstance != null && CanWatchW2EAdOnStoreScreen()) IAPManager.RaiseOnShowStoreScreenJewelNotif(BottomPanelJewelNotifTag.DOT, true);
 
     }
 
@@ -401,8 +401,8 @@ public class GameAdNetwork : MonoBehaviour
             if (String.IsNullOrEmpty(consentState))
             {
                 // If no consent is stored, consent counts as given when the current privacy policy
-                // is accepted, or when acceptance is required.
-                if(Library.PrivacyPolicy.IsCurrentPrivacyAccepted() || Library.PrivacyPolicy.IsPrivacyAcceptanceRequired() ) consentState = User.UserConsentStatus.Consented.ToString();
+                // is accepted, or when acceptance is not required.
+                if(Library.PrivacyPolicy.IsCurrentPrivacyAccepted() || !Library.PrivacyPolicy.IsPrivacyAcceptanceRequired() ) consentState = User.UserConsentStatus.Consented.ToString();
             }
             
             if (String.Equals(consentState, User.UserConsentStatus.Consented.ToString()))
@@ -609,9 +609,8 @@ public class GameAdNetwork : MonoBehaviour
         bool isInterstitialAdShown = false;
         _baseAdNetwork.ShowInterstitialAd(out isInterstitialAdShown, adType);
 
-        // Count and cooldown are recorded only for MOPUB, so under IronSource the last-shown state
-        // stays at its defaults.
-        if (isInterstitialAdShown && _mediationType == MediationType.MOPUB)
+        // Count and cooldown are recorded for every shown interstitial.
+        if (isInterstitialAdShown)
         {
             int currentInterstitialCount = _lastInterstitialShownAdTypeToCountKvp.Key == adType ? _lastInterstitialShownAdTypeToCountKvp.Value : 0;
             currentInterstitialCount++;

@@ -648,10 +648,10 @@ public class GamesAdsManager : MonoBehaviour
         {
             PSPrivacyHelper.ConsentType consent = PSPrivacyHelper.Instance.ConsentStatus;
             // An undefined consent counts as accepted when the current privacy policy is accepted,
-            // or when acceptance is required. Anything else sends false, including the case where
+            // or when acceptance is not required. Anything else sends false, including the case where
             // UserWrapper.Instance is null.
             if (consent == PSPrivacyHelper.ConsentType.None
-                && (PSPrivacyHelper.Instance.IsCurrentPrivacyAccepted() || PSPrivacyHelper.Instance.IsPrivacyAcceptanceRequired()))
+                && (PSPrivacyHelper.Instance.IsCurrentPrivacyAccepted() || !PSPrivacyHelper.Instance.IsPrivacyAcceptanceRequired()))
             {
                 consent = PSPrivacyHelper.ConsentType.Accepted;
             }
