@@ -66,7 +66,7 @@ public class GameModesButton : MonoBehaviour
             {
                 _jewelNotif.Show(JewelNotifType.Text, "New");
             }
-            else if((SoloSeriesManager.instance.IsSoloSeriesUnlocked() && SoloSeriesManager.instance.IsTimeConditionSatisfiedForSoloUnlock()
+            else if((SoloSeriesManager.instance != null && SoloSeriesManager.instance.IsSoloSeriesUnlocked() && SoloSeriesManager.instance.IsTimeConditionSatisfiedForSoloUnlock()
                 || DbhDataManager.instance.IsDailyBingoHuntUnlocked()) && lastGameModesScreenShownTimestamp > 0
                 && lastGameModesScreenShownDateTime.Date < PSUtil.ConvertTimestampToDateTime(PSUtil.GetCurrentTimestamp()).Date)
             {
