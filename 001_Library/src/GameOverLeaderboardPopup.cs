@@ -352,11 +352,12 @@ using Random = UnityEngine.Random;
 			// A booster purchase animates to the real backend rank, while a normal game animates
 			// to the post-gem display rank.
 			var rankToUseForAnim = fromBooster ? _currentPlayerRankOnBackend : _lbRankToShowPostGem;
+			var selfOldRank = _selfPanel.GetComponent<LeaderboardPlayerPanel>().CurrentPlayerModel.PlayerPosInLeaderboard;
 			foreach ( var item in _playerPosGameObjectMap )
 			{
-				// Every other row at or below the target rank moves down one place to make room
-				// for the player.
-				if (!item.Value.CurrentPlayerModel.RefId.Equals(UserWrapper.Instance.SyncId) && item.Value.CurrentPlayerModel.PlayerPosInLeaderboard >= rankToUseForAnim) {
+				// Every other row from the target rank down to just above the player's old rank
+				// moves down one place to make room for the player.
+				if (!item.Value.CurrentPlayerModel.RefId.Equals(UserWrapper.Instance.SyncId) && item.Value.CurrentPlayerModel.PlayerPosInLeaderboard >= rankToUseForAnim && item.Value.CurrentPlayerModel.PlayerPosInLeaderboard < selfOldRank) {
 					item.Value.UpdateRankAndReward( item.Value.CurrentPlayerModel.PlayerPosInLeaderboard + 1 );
 				}	
 			}

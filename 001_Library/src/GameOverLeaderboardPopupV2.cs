@@ -383,18 +383,21 @@ public class GameOverLeaderboardPopupV2 : MonoBehaviour
 		sequence.Insert(0f,
 			_selfPanel.DOScale(RANK_ANIMATION_SELF_PANEL_BIG_SCALE, RANK_ANIMATION_SELF_PANEL_SCALE_DURATION));
 
-		// Rows ranked at or below the target rank are pushed down one place, and the player's own
-		// row is skipped. Example: climbing to rank 3 turns the old 3 and 4 into 4 and 5.
+		// Rows from the target rank down to just above the player's old rank are pushed down one
+		// place, and the player's own row is skipped. Example: climbing from rank 5 to rank 3 turns
+		// the old 3 and 4 into 4 and 5.
 		Vector2 selfPanelPos = _selfPanel.position;
 
 
 		int rankToUseForAnim =
 			fromBooster ? _currentPlayerRankOnBackend : _lbRankToShowPostGem;
+		int selfOldRank = _selfPanel.GetComponent<LeaderboardPlayerPanel>().CurrentPlayerModel.PlayerPosInLeaderboard;
 
 		foreach (var panel in _playerPosGameObjectMap)
 		{
 			if (panel.Value.CurrentPlayerModel.RefId.Equals(UserWrapper.Instance.SyncId)
-			    || panel.Value.CurrentPlayerModel.PlayerPosInLeaderboard < rankToUseForAnim)
+			    || panel.Value.CurrentPlayerModel.PlayerPosInLeaderboard < rankToUseForAnim
+			    || panel.Value.CurrentPlayerModel.PlayerPosInLeaderboard >= selfOldRank)
 			{
 				continue;
 			}
