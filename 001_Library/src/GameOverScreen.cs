@@ -1002,9 +1002,11 @@ public class GameOverScreen : PopupScreen
 
         if (GamesAdsManager.instance.CanShowRewardedVideoAd())
         {
-            // The handlers are added on every press that can show an ad, and removed only in
-            // DoBeforeHide. The button is disabled until the ad closes, which prevents a second
-            // press from adding them again.
+            // The handlers are added on every press that can show an ad, and removed in
+            // DoBeforeHide. Any earlier subscription is removed first, so a second press never
+            // leaves them added twice.
+            GamesAdsManager.OnSuccessfullRewardedVideoWatched -= RewardedVideoWatched;
+            GamesAdsManager.OnRewardedVideoClosedEvent -= RewardedVideoClosed;
             GamesAdsManager.OnSuccessfullRewardedVideoWatched += RewardedVideoWatched;
             GamesAdsManager.OnRewardedVideoClosedEvent += RewardedVideoClosed;
             GamesAdsManager.instance.ShowRewardedVideoAd();
