@@ -1011,10 +1011,9 @@ public class GameOverScreenV2 : WellaLor.PopupScreen
                 {
                     ToggleGameObjectVisiblity(_chatButton, true);
                 }
-                // This insert runs from inside the sequence's own callback, after the sequence has
-                // already started.
-                s.Insert(0.4f, _chatButtonCanvasGroup.DOFade(1, .2f));
             });
+            // The fade is inserted before the sequence starts.
+            s.Insert(0.4f, _chatButtonCanvasGroup.DOFade(1, .2f));
 
         }
         else
@@ -1036,8 +1035,8 @@ public class GameOverScreenV2 : WellaLor.PopupScreen
                     {
                         ToggleGameObjectVisiblity(_chatButton, true);
                     }
-                    s.Insert(0.4f, _chatButtonCanvasGroup.DOFade(1, .2f));
                 });
+                s.Insert(0.4f, _chatButtonCanvasGroup.DOFade(1, .2f));
             }
         }
 
@@ -1494,14 +1493,16 @@ public class GameOverScreenV2 : WellaLor.PopupScreen
 
 
     /// <summary>
-    /// Removes the three static subscriptions made in Initialize so a destroyed screen is not
-    /// called back.
+    /// Removes the three static subscriptions made in Initialize and the rewarded video handlers
+    /// so a destroyed screen is not called back.
     /// </summary>
     private void OnDestroy()
     {
         GameOverLeaderboardPopup.OnContinueButtonClicked -= ContinuePostLeaderboardAnimation;
         GameOverLeaderboardPopupV2.OnContinueButtonClicked -= ContinuePostLeaderboardAnimation;
         GameOverLeaderboardPopupV2.OnGemAnimationSequenceComplete -= OnGemAnimationSequenceComplete;
+        GamesAdsManager.OnSuccessfullRewardedVideoWatched -= RewardedVideoWatched;
+        GamesAdsManager.OnRewardedVideoClosedEvent -= RewardedVideoClosed;
     }
 
 
