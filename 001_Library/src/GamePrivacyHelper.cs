@@ -119,7 +119,7 @@ public class GamePrivacyHelper : PSPrivacyHelper{
   }
 
   private static void TriggerPrivacyPolicyScreen(string country){
-    if (country.Equals(COUNTRY_US)){
+    if (String.Equals(country, COUNTRY_US)){
       Track.TrackCounter("dialog", "", "", "ccpa", "view");
     } else{
       Track.TrackCounter("dialog", "", "", "gdpr", "view");
