@@ -33,12 +33,12 @@ public class GameStartScreen : PopupScreen
     private const string QUICK_TIP_ASSET_PREFIX = "quickTip_";
 
     /// <summary>
-    /// Indices 3 and 4 are the two "free Swap" tips in QUICK_TIP_TEXTS. The rotation treats them as
-    /// one slot, and only index 3 is ever picked.
+    /// Indices 2 and 3 are the two "free Swap" tips in QUICK_TIP_TEXTS. The rotation treats them as
+    /// one slot, and only index 2 is ever picked.
     /// </summary>
-    private const int QUICK_TIP_INDEX_SWAP_2 = 3;
+    private const int QUICK_TIP_INDEX_SWAP_2 = 2;
 
-    private const int QUICK_TIP_INDEX_SWAP_1 = 4;
+    private const int QUICK_TIP_INDEX_SWAP_1 = 3;
     
     private const float ANIMATION_DELAY = 0.4f;
     private const float OPPONENT_ANIMATION_DELAY = 0.6f;
@@ -280,9 +280,9 @@ public class GameStartScreen : PopupScreen
 
     /// <summary>
     /// This picks the tip after the last one shown, but passes through the swap slot only once.
-    /// With no stored value it returns 0. Otherwise it gives last + 1, jumps from a swap tip (3 or
-    /// 4) straight to 5, folds a landing on 3 or 4 to 3, and wraps at the end. Example order:
-    /// 0,1,2,3,5,6,7,8,9,0. This method never returns 4.
+    /// With no stored value it returns 0. Otherwise it gives last + 1, jumps from a swap tip (2 or
+    /// 3) straight to 4, folds a landing on 2 or 3 to 2, and wraps at the end. Example order:
+    /// 0,1,2,4,5,6,7,8,9,0. This method never returns 3.
     /// </summary>
     private int GetCurrentQuickTipIndexToShow()
     {
@@ -293,7 +293,7 @@ public class GameStartScreen : PopupScreen
         {
             if (IsQuickTipIndexOfTypeSwap(lastShownQuickTipIndex))
             {
-                quickTipIndex = 5;
+                quickTipIndex = QUICK_TIP_INDEX_SWAP_1 + 1;
             }
             else
             {
