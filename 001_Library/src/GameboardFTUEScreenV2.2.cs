@@ -355,7 +355,7 @@ public class GameboardFTUEScreenV2 : BaseGameboardScreen {
         //play anim on the index which is not empty
         for (int i = 0; i < indicesToShowHandAnimationThisTurn.Count; i++) {
             int index = indicesToShowHandAnimationThisTurn[i];
-            if (index >= 0 && index < _uiTiles.Length && !_uiTiles[index].UiSlot.IsEmpty) {
+            if (index >= 0 && index < _uiTiles.Length && _uiTiles[index].UiSlot != null && !_uiTiles[index].UiSlot.IsEmpty) {
                 currentHandAnimatedFTUETile = _uiTiles[index] as FtueUiTile;
                 if (currentHandAnimatedFTUETile != null) {
                     // The handler removes itself on first interaction. That way each hinted tile
@@ -613,7 +613,9 @@ public class GameboardFTUEScreenV2 : BaseGameboardScreen {
 
             StringBuilder sb = new StringBuilder();
             for (int i = 0; i < _uiSlots.Length; i++) {
-                sb.Append(_uiSlots[i].UiTile.Ch);
+                if (_uiSlots[i].UiTile != null) {
+                    sb.Append(_uiSlots[i].UiTile.Ch);
+                }
             }
             ExitFromWaitForNextAction();
             EnableNextLetterTileMovement();
