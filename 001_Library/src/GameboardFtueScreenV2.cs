@@ -1024,6 +1024,7 @@ public class GameboardFtueScreenV2 : BaseGameboardScreen, IPointerClickHandler
                 return;
             }
 
+            SetGameboardScrollPosition(isPlayerSide ? 0 : 1);
             callback?.Invoke();
         }
     }
