@@ -701,7 +701,10 @@ public class GameboardMoreGamesPopup : PopupScreen
             GameEvents.RaiseGameActionComplete(Constants.GameActionType.OnMoreGamesPopupClosed);
         }
         
-        GameBoardBottomHudV2.Instance.StopPulseAnimationOnMoreGamesButton();
+        if (GameBoardBottomHudV2.Instance != null)
+        {
+            GameBoardBottomHudV2.Instance.StopPulseAnimationOnMoreGamesButton();
+        }
         GameBoardBottomHudV2.RaiseSetGameBoardBottomHudHighlight(false);
 
         OnMoreGamesMovePanelClicked -= HardwareBackButtonPressed;
