@@ -200,8 +200,8 @@ public class GameboardScreen : BaseGameboardScreen
         BaseGameboardScreen.instance = this;
         SubscribeEvents();
 
-        debugInfoButton.SetActive(true);
-        _simulateWinLossButton.SetActive(true);
+        debugInfoButton.SetActive(PSUtil.IsStagingOrDevEnvironment());
+        _simulateWinLossButton.SetActive(PSUtil.IsStagingOrDevEnvironment());
     }
 
     void SubscribeEvents()
@@ -1265,6 +1265,7 @@ public class GameboardScreen : BaseGameboardScreen
             Sequence _sequence = DOTween.Sequence();
             // The three counters step through rows in the order their callbacks fire.
             int scaleUpRow = 0, scaleDownRow = 0, shineEffectRow = 0;
+            float scaleUpTime = BOARD_TILE_SCALE_UP_TIME, scaleDownTime = BOARD_TILE_SCALE_DOWN_TIME, shineTime = BOARD_TILE_SHINE_TIME;
 
             SoundController.instance.PlayTilesGlowingSound();
 
@@ -1275,18 +1276,18 @@ public class GameboardScreen : BaseGameboardScreen
                 // order, row 0 is handled first, then row 1, and so on. With the default starting
                 // times, row 0 scales up at 0, shines at 0.05 and scales down at 0.2, and each
                 // later row starts 0.05 after the one before it.
-                _sequence.InsertCallback(BOARD_TILE_SCALE_UP_TIME, () => ScaleUpGridBoardTiles(rows[scaleUpRow++]));
-                BOARD_TILE_SCALE_UP_TIME += TIME_GAP_BETWEEN_CONSECUTIVE_ANIMATION;
+                _sequence.InsertCallback(scaleUpTime, () => ScaleUpGridBoardTiles(rows[scaleUpRow++]));
+                scaleUpTime += TIME_GAP_BETWEEN_CONSECUTIVE_ANIMATION;
 
                 // ScaleDownGridBoardTiles looks up bingoAnimGameObjects by row number. It relies
                 // on the scale-up callback for the same row having already added that row's
                 // parent, which it has, because scale-down for a row always fires later than
                 // scale-up for it.
-                _sequence.InsertCallback(BOARD_TILE_SCALE_DOWN_TIME, () => ScaleDownGridBoardTiles(rows, scaleDownRow++));
-                BOARD_TILE_SCALE_DOWN_TIME += TIME_GAP_BETWEEN_CONSECUTIVE_ANIMATION;
+                _sequence.InsertCallback(scaleDownTime, () => ScaleDownGridBoardTiles(rows, scaleDownRow++));
+                scaleDownTime += TIME_GAP_BETWEEN_CONSECUTIVE_ANIMATION;
 
-                _sequence.InsertCallback(BOARD_TILE_SHINE_TIME, () => PlayShineEffect(rows[shineEffectRow++]));
-                BOARD_TILE_SHINE_TIME += TIME_GAP_BETWEEN_CONSECUTIVE_ANIMATION;
+                _sequence.InsertCallback(shineTime, () => PlayShineEffect(rows[shineEffectRow++]));
+                shineTime += TIME_GAP_BETWEEN_CONSECUTIVE_ANIMATION;
             }
 
             if (isOpponent)
@@ -1904,8 +1905,13 @@ public class GameboardScreen : BaseGameboardScreen
         if (isW2Swap)
         {
             track_f = "w2e_swap";
-            // The handler stays subscribed to the static rewarded-video event.
-            GamesAdsManager.OnSuccessfullRewardedVideoWatched += () => PerformSwap(noOfLettersToSwap, uiTiles, track_f, isW2ESwap: true);
+            // The handler removes itself from the static rewarded-video event when it runs.
+            void OnRewardedForSwap()
+            {
+                GamesAdsManager.OnSuccessfullRewardedVideoWatched -= OnRewardedForSwap;
+                PerformSwap(noOfLettersToSwap, uiTiles, track_f, isW2ESwap: true);
+            }
+            GamesAdsManager.OnSuccessfullRewardedVideoWatched += OnRewardedForSwap;
             GamesAdsManager.instance.ShowRewardedVideoAd();
             Track.TrackCounter("dialog", "", "", "w2e", "success", "w2e_swap", "", "", "");
             return;

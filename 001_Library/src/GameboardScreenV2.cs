@@ -954,24 +954,23 @@ public class GameboardScreenV2 : BaseGameboardScreen
 			Sequence wordFormedTween = DOTween.Sequence();
 
 			int scaleUpRow = 0, scaleDownRow = 0, shineEffectRow = 0;
+			float scaleUpTime = BOARD_TILE_SCALE_UP_TIME, scaleDownTime = BOARD_TILE_SCALE_DOWN_TIME, shineTime = BOARD_TILE_SHINE_TIME;
 			SoundController.instance.PlayTilesGlowingSound();
 			for (int x = 0; x < rows.Length; x++)
 			{
 				// The callbacks read and post-increment shared counters rather than capturing x,
 				// so each firing takes the next row in firing order. With a 0.05 s gap, row 0
 				// scales up at 0, row 1 at 0.05, row 2 at 0.1, and so on.
-				wordFormedTween.InsertCallback(BOARD_TILE_SCALE_UP_TIME, () => ScaleUpGridBoardTiles(rows[scaleUpRow++]));
-				// These timing fields are instance state and are not reset here, so every later
-				// bingo animation on the same screen starts later than the previous one.
-				BOARD_TILE_SCALE_UP_TIME += TIME_GAP_BETWEEN_CONSECUTIVE_ANIMATION;
+				wordFormedTween.InsertCallback(scaleUpTime, () => ScaleUpGridBoardTiles(rows[scaleUpRow++]));
+				scaleUpTime += TIME_GAP_BETWEEN_CONSECUTIVE_ANIMATION;
 
 				// Scale-down starts 0.2 s after scale-up for the same row, so the row rests at
 				// 1.04 for about 0.05 s after its 0.15 s scale-up tween ends.
-				wordFormedTween.InsertCallback(BOARD_TILE_SCALE_DOWN_TIME, () => ScaleDownGridBoardTiles(rows, scaleDownRow++));
-				BOARD_TILE_SCALE_DOWN_TIME += TIME_GAP_BETWEEN_CONSECUTIVE_ANIMATION;
+				wordFormedTween.InsertCallback(scaleDownTime, () => ScaleDownGridBoardTiles(rows, scaleDownRow++));
+				scaleDownTime += TIME_GAP_BETWEEN_CONSECUTIVE_ANIMATION;
 
-				wordFormedTween.InsertCallback(BOARD_TILE_SHINE_TIME, () => PlayShineEffect(rows[shineEffectRow++]));
-				BOARD_TILE_SHINE_TIME += TIME_GAP_BETWEEN_CONSECUTIVE_ANIMATION;
+				wordFormedTween.InsertCallback(shineTime, () => PlayShineEffect(rows[shineEffectRow++]));
+				shineTime += TIME_GAP_BETWEEN_CONSECUTIVE_ANIMATION;
 			}
 
 			if (isOpponent == true)
