@@ -2154,6 +2154,9 @@ public class GameboardScreen : BaseGameboardScreen
     }
     private void OnWordSelectedOnGrid(params object[] args)
     {
+        if (gameboardScrollInProgress || wordFormedAnimationInProgress)
+            return;
+
         // Choosing a row plays the word, so the rack flag is cleared first.
         isWordPlacedOnRack = false;
         int rowIndex = -1;

@@ -123,7 +123,7 @@ public class GameboardScreenV2 : BaseGameboardScreen
         base.Awake();
 		BaseGameboardScreen.instance = this;
         SubscribeEvents();
-		debugInfoButton.SetActive(true);
+		debugInfoButton.SetActive(PSUtil.IsStagingOrDevEnvironment());
     }
 
 	void SubscribeEvents()
@@ -539,7 +539,10 @@ public class GameboardScreenV2 : BaseGameboardScreen
 		// -1 when no row scores above 0.
 		if(Game.GameInstance.TotalTurnCount == 0)
 		{
-			ShowHandPulseAnimationOnScoreSlot(maxScoreIndex);
+			if (maxScoreIndex >= 0)
+			{
+				ShowHandPulseAnimationOnScoreSlot(maxScoreIndex);
+			}
 			Track.TrackCounter(Constants.TrackCounterTypes.COUNTER_TRACK_TYPE_GRATIFICATION, associatedGame.GetGameIdForTracking(), associatedGame.RoundNo.ToString(), Constants.TrackCounterActions.COUNTER_TRACK_ACTION_SCORE_PROMPT, "", "", Game.GameInstance.TotalTurnCount.ToString());
 		}
 		else
@@ -1767,6 +1770,10 @@ public class GameboardScreenV2 : BaseGameboardScreen
 
     private void OnWordSelectedOnGrid(params object[] args)
 	{
+        if (gameboardScrollInProgress || wordFormedAnimationInProgress)
+        {
+            return;
+        }
         BaseGameboardScreen.isWordPlacedOnRack = false;
 		int rowIndex = -1;
         if (args.Length == 1)
