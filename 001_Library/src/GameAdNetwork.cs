@@ -63,9 +63,9 @@ public class GameAdNetwork : MonoBehaviour
 
     private static void RaiseOnRewardedVideoClosedEvent()
     {
-        // Closing also drops any pending success listener, so a reward callback that arrives after
-        // the close is not delivered. Both flags are reset so that later interstitial events are
-        // not treated as a rewarded backfill.
+        // Ends an interstitial backfill sequence: it also drops any pending success listener, so a
+        // later reward callback is not delivered. Both flags are reset so that later interstitial
+        // events are not treated as a rewarded backfill.
         OnRewardedVideoClosedEvent?.Invoke();
         OnRewardedVideoClosedEvent = null;
         OnSuccessfullRewardedVideoWatched = null;
@@ -168,9 +168,11 @@ public class GameAdNetwork : MonoBehaviour
     {
         SendAdTracking("w2e","closed",obj);
         // Close and reward events only reach listeners while a rewarded video started through
-        // ShowRewardedVideoAd is in progress.
+        // ShowRewardedVideoAd is in progress. The success listener and the shown flag are kept, so a
+        // reward callback that arrives after the close is still delivered.
         if(_rewardedVideoShown){
-            RaiseOnRewardedVideoClosedEvent();
+            OnRewardedVideoClosedEvent?.Invoke();
+            OnRewardedVideoClosedEvent = null;
         }
     }
 

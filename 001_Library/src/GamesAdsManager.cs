@@ -122,8 +122,8 @@ public class GamesAdsManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Closing also drops any pending reward subscribers and clears both shown flags. A close that
-    /// arrives after the reward therefore ends the cycle, and any later reward callback is ignored.
+    /// Ends an interstitial backfill sequence: it also drops any pending reward subscribers and clears
+    /// both shown flags, so any later reward callback is ignored.
     /// </summary>
     private static void RaiseOnRewardedVideoClosedEvent()
     {
@@ -193,8 +193,8 @@ public class GamesAdsManager : MonoBehaviour
         
         PSEngineEvents.RegisterForDayChange(OnDayChanged);
         
-        // The Android config is always used, and _scripatableObjectIOS is never read.
-        _scripatableObject = _scripatableObjectAndroid;
+        // The iOS config is used on iOS devices; every other platform uses the Android config.
+        _scripatableObject = Application.platform == RuntimePlatform.IPhonePlayer ? _scripatableObjectIOS : _scripatableObjectAndroid;
 			
         // Existing users wait for the entities to be read; new users wait for login to complete.
         // Either path leads to InitialiseAdMediationSdk, which guards against running twice.
@@ -490,8 +490,11 @@ public class GamesAdsManager : MonoBehaviour
     /// </summary>
     private void OnRewardedVideoClosed(string obj)
     {
-        if(_rewardedVideoShown)
-            RaiseOnRewardedVideoClosedEvent();
+        if(_rewardedVideoShown && OnRewardedVideoClosedEvent != null)
+        {
+            OnRewardedVideoClosedEvent.Invoke();
+            OnRewardedVideoClosedEvent = null;
+        }
     }
 
     private void OnRewardedVideoLoadFailed(string obj,string obj2)
@@ -506,7 +509,7 @@ public class GamesAdsManager : MonoBehaviour
     
     /// <summary>
     /// A reward counts only while _rewardedVideoShown is set. ShowInterstitialAdOnGameboard and the
-    /// close handler both clear this flag.
+    /// interstitial backfill sequence both clear this flag.
     /// </summary>
     private void OnRewardedVideoAdRewarded(string obj)
     {
@@ -948,11 +951,11 @@ public class GamesAdsManager : MonoBehaviour
 
         // Passes once InterstitialResetCooldown minutes have elapsed, whatever the turn count.
         // Otherwise it needs at least cooldownTurns turns and cooldownTimeInMins as well. For
-        // example, a cooldown pair of (3, 5) needs 3 turns and the 5-unit time check since the
-        // last ad. cooldownTimeInMins is passed without the "* 60" that the reset term uses.
+        // example, a cooldown pair of (3, 5) needs 3 turns and 5 minutes since the
+        // last ad. cooldownTimeInMins is passed with the same "* 60" that the reset term uses.
         if (PSUtil.PassesBasicSyncChecks(lastInterstitialShownCooldownTurnTimeKvp.Value, RuntimeWrapper.InterstitialResetCooldown * 60) ||
             ((Game.GameInstance.TotalTurnCount - lastInterstitialShownCooldownTurnTimeKvp.Key) >= cooldownTurns && 
-            PSUtil.PassesBasicSyncChecks(lastInterstitialShownCooldownTurnTimeKvp.Value, cooldownTimeInMins)))
+            PSUtil.PassesBasicSyncChecks(lastInterstitialShownCooldownTurnTimeKvp.Value, cooldownTimeInMins * 60)))
         {
             canShowInterstitialOnGameboard = true;
         }

@@ -126,6 +126,23 @@ public class BoardAndGameOverTests
         Assert.Equal(1, asked);
     }
 
+    // The interstitial cooldown's time is in minutes: with its turns played, as many seconds gone as it has minutes
+    // still hold the next interstitial back; once its minutes are gone, the board may show one.
+    [Fact]
+    public void InterstitialCooldownCountsItsTimeInMinutes()
+    {
+        World.QuickGame();
+        Assert.True(Engine.RunUntil(() => Experiments.InterstitialAds != 0 && PSScreenManager.GetTopMostBaseScreen() is GameboardScreen, 900));
+        Game.GameInstance.TotalTurnCount = RuntimeWrapper.InterstitialAdsUnlock + 50;
+        var cooldown = Experiments.InterstitialAds == 1 ? RuntimeWrapper.InterstitialCooldownTurnTimeKvpVar1 : RuntimeWrapper.InterstitialCooldownTurnTimeKvpVar2;
+        foreach (var (secondsGone, allowed) in new[] { (cooldown.Value + 1, false), (cooldown.Value * 60 + 1, true) })
+        {
+            GamesAdsDataManager.Instance.LocalData.LastInterstitialShownCooldownTurnTimeKvp = new System.Collections.Generic.KeyValuePair<int, long>(
+                Game.GameInstance.TotalTurnCount - cooldown.Key, PSUtil.GetCurrentTimestamp() - secondsGone);
+            Assert.Equal(allowed, GamesAdsManager.CanShowInterstitialAdOnGameboard());
+        }
+    }
+
     // With interstitials on (the interstitial_ads experiment the server stand-in chooses) for a player past the
     // turns that unlock them, a word played on the board runs the play-turn sequence, which shows an interstitial
     // over the board; right after it the turn and time cooldown holds the next one back. (The new player tapped on
