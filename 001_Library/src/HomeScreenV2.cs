@@ -219,8 +219,8 @@ public class HomeScreenV2 : TweenedScreen
     }
 
     /// <summary>
-    /// Only the IAP deals card is removed here, so a no-ads card created earlier stays beside this
-    /// one.
+    /// The IAP deals and no-ads cards are removed here, so only this right-hand card stays under
+    /// the promo section.
     /// </summary>
     private void ShowRightCardDLR()
     {
@@ -236,6 +236,12 @@ public class HomeScreenV2 : TweenedScreen
             _promoCardRightIAPDeals = null;
         }
         
+        if (_promoCardRightNoAdsPackage != null)
+        {
+            Destroy(_promoCardRightNoAdsPackage.gameObject);
+            _promoCardRightNoAdsPackage = null;
+        }
+
         _promoCardRightDlr.Init();
     }
     
@@ -253,6 +259,12 @@ public class HomeScreenV2 : TweenedScreen
             _promoCardRightDlr = null;
         }
         
+        if (_promoCardRightNoAdsPackage != null)
+        {
+            Destroy(_promoCardRightNoAdsPackage.gameObject);
+            _promoCardRightNoAdsPackage = null;
+        }
+
         _promoCardRightIAPDeals.Init();
     }
     
