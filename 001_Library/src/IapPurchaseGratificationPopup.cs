@@ -34,9 +34,8 @@ public class IapPurchaseGratificationPopup : PopupScreen
 		
 		_coinPackge = parameters[0] as IAPPackage;
 
-		// Reads parameters[1] directly, so a call with only one parameter throws
-		// IndexOutOfRangeException.
-		if (parameters[1] != null && parameters[1] is Sprite)
+		// The sprite in parameters[1] is optional.
+		if (parameters.Length > 1 && parameters[1] != null && parameters[1] is Sprite)
 		{
 			_coinStackSprite = (Sprite) parameters[1];
 		}
