@@ -200,9 +200,8 @@ public class ImageDownloader : MonoBehaviour {
          
             ProfileData pd = ProfileManager.profileManager.GetProfile(UserWrapper.Instance.SyncId, false);
             string profilePicPath = Game.GameInstance.GetProfilePicName();
-            // Uploads the fixed file name, not profilePicFileName, so a picture under another name
-            // has its sprite cached but is not the file sent.
-            S3Uploader.UploadPhotoToServer("mypic.jpeg", profilePicPath, Constants.S3_PROFILE_PIC_FOLDER, Game.GameInstance.OnPhotoUploaded, new object[] { false, Game.ProfilePicType.CUSTOM });
+            // Uploads profilePicFileName, the same file whose sprite was cached above.
+            S3Uploader.UploadPhotoToServer(profilePicFileName, profilePicPath, Constants.S3_PROFILE_PIC_FOLDER, Game.GameInstance.OnPhotoUploaded, new object[] { false, Game.ProfilePicType.CUSTOM });
             // Persists the new base64 entry added by GetLocalCustomImage.
             PSGameUtil.RequestSaveContent(ImageDataSet.imageDataSet, false);
         }
