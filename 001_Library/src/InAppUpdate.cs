@@ -144,7 +144,7 @@ public class AndroidUpdateManager : MonoBehaviour
         bool isDownloadingToasterShown = false;
         while (!startUpdateRequest.IsDone)
         {
-            if (_appUpdateInfo.AppUpdateStatus == AppUpdateStatus.Downloading)
+            if (startUpdateRequest.Status == AppUpdateStatus.Downloading)
             {
                 if (!isDownloadingToasterShown)
                 {
@@ -157,7 +157,7 @@ public class AndroidUpdateManager : MonoBehaviour
             yield return null;
         }
 
-        if (_appUpdateInfo.AppUpdateStatus != AppUpdateStatus.Downloaded)
+        if (startUpdateRequest.Status != AppUpdateStatus.Downloaded)
         {
             Debug.Log("###:- failed flexible update");
             Track.TrackCounter("dialog", currScreen.name, _currentBuildVersionNumber.ToString(), "native_flexible_update", "failed", "", "", "", "");

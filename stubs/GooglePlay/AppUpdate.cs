@@ -56,6 +56,8 @@ namespace Google.Play.AppUpdate
 
         public AppUpdateErrorCode Error { get; internal set; }
 
+        public AppUpdateStatus Status { get; internal set; }
+
         public override bool keepWaiting
         {
             get { return !IsDone; }
