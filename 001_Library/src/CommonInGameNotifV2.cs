@@ -116,6 +116,12 @@ public class CommonInGameNotifV2 : InGameNotifPanel
 
     protected override void CloseInGameNotif(float timeDuration = NOTIF_STAY_DURATION)
     {
+        // An earlier close still waiting is dropped without its cleanup, so the panel closes once.
+        if (notifTween != null && notifTween.IsActive())
+        {
+            notifTween.OnKill(null);
+            notifTween.Kill();
+        }
         // Slide-out back to Y 0 starts only after the notif has stayed for timeDuration seconds, 4
         // by default.
         notifTween = notifContainerRectTransform.DOAnchorPosY(0, NOTIF_ANIMATION_DURATION).SetDelay(timeDuration);

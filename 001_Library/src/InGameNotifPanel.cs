@@ -30,6 +30,7 @@ public abstract class InGameNotifPanel : MonoBehaviour
     private const float NOTIF_FORCE_CLOSE_DURATION = 0f;
     
     private Tween notifTween;
+    private Tween closeTween;
     private RectTransform notifContainerRectTransform;
     private UnityAction _onInGameNotifClicked;
     
@@ -170,7 +171,13 @@ public abstract class InGameNotifPanel : MonoBehaviour
 
     protected virtual void CloseInGameNotif(float timeDuration = NOTIF_STAY_DURATION) 
     {
+        if (closeTween != null && closeTween.IsActive())
+        {
+            closeTween.OnKill(null);
+            closeTween.Kill();
+        }
         notifTween = notifContainerRectTransform.DOAnchorPosY(STARTING_NOTIF_POS, NOTIF_ANIMATION_DURATION).SetDelay(timeDuration);
+        closeTween = notifTween;
         // The cleanup runs whether the tween completes or is killed, so the controller is always
         // told the banner has closed.
         notifTween.OnKill(delegate

@@ -121,6 +121,24 @@ public class InviteTests : IClassFixture<PlayerStart>
         Assert.Equal("Link Expired", banner.GetComponentInChildren<TMPro.TMP_Text>(true).text);
     }
 
+    // A banner tapped away, then the next one on the same panel: the first banner's close, still waiting when it was
+    // tapped, does not hide the next one early.
+    [Fact]
+    public void TappedBannerLeavesTheNextBannerUp()
+    {
+        SignedIn();
+        GameEvents.RaiseOnInGameNotifTrigger(InGameNotifType.Internet, "You are offline.");
+        Engine.Run(30);
+        var banner = UnityEngine.Object.FindObjectOfType<ErrorInGameNotif>(true);
+        Assert.True(banner.gameObject.activeInHierarchy);
+        banner.GetComponentInChildren<UnityEngine.UI.Button>(true).onClick.Invoke();
+        Engine.Run(30);
+        Assert.False(banner.gameObject.activeInHierarchy);
+        GameEvents.RaiseOnInGameNotifTrigger(InGameNotifType.Internet, "You are offline.");
+        Engine.Run(60);
+        Assert.True(banner.gameObject.activeInHierarchy);
+    }
+
     // The create screen lists the best matches as cards, among them a player of the server the matchmaking module
     // found for the game's next request (the periodic update's, five minutes on); its challenge-a-friend shares the
     // create screen's link.
