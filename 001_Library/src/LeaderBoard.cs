@@ -58,10 +58,11 @@ public class LeaderBoard :
             for (int valueIndex = 0; valueIndex < schemas.Length; valueIndex++)
             {
                 LeaderBoardSchema leaderBoardSchema;
-                // An unrecognised schema name leaves the enum at its default (eventId), so that
-                // value can overwrite the real event id.
-                System.Enum.TryParse(schemas[valueIndex], out leaderBoardSchema);
-                leaderboardData[leaderBoardSchema] = values[valueIndex];
+                // An unrecognised schema name is skipped, so its value is not stored.
+                if (System.Enum.TryParse(schemas[valueIndex], out leaderBoardSchema))
+                {
+                    leaderboardData[leaderBoardSchema] = values[valueIndex];
+                }
             }
         }
     }

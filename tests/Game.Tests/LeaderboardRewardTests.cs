@@ -101,6 +101,14 @@ public class LeaderboardRewardTests
         Assert.Equal(paid, Economy.Instance.TotalCoins);
     }
 
+    // A config row with a column this build does not know (a newer server's) keeps the event's own id.
+    [Fact]
+    public void UnknownConfigColumnKeepsTheEventId()
+    {
+        var lb = new LeaderBoard(new[] { "7", "Weekly Leaderboard", "x" }, new[] { "eventId", "Name", "newColumn" });
+        Assert.Equal(7, lb.GetLeaderBoardEventID());
+    }
+
     // Past the tutorial and the FTUE games, the server's experiments turn the new leaderboard on (lb_mech variant 2).
     internal static void NewLeaderboardOn()
     {
