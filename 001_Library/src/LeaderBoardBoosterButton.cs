@@ -148,13 +148,14 @@ public class LeaderboardBoosterButton : MonoBehaviour
 
             if (GamesAdsManager.instance.CanShowRewardedVideoAd())
             {
-                // These handlers are added on every ad shown and never removed here, so repeated
-                // ads stack extra subscriptions.
+                // Any earlier subscription is removed first, so each handler is registered once.
+                GamesAdsManager.OnSuccessfullRewardedVideoWatched -= RewardedVideoWatched;
+                GamesAdsManager.OnRewardedVideoClosedEvent -= RewardedVideoClosed;
                 GamesAdsManager.OnSuccessfullRewardedVideoWatched += RewardedVideoWatched;
                 GamesAdsManager.OnRewardedVideoClosedEvent += RewardedVideoClosed;
                 GamesAdsManager.instance.ShowRewardedVideoAd();
-                // Input stays blocked while the ad plays; the close and reward handlers do not
-                // re-enable it.
+                // Input stays blocked while the ad plays; the close handler re-enables it unless
+                // a booster is active.
                 mainCanvasGroup.interactable = false;
 
                 // The "success" event is logged when the ad is shown, before the player has
@@ -180,6 +181,8 @@ public class LeaderboardBoosterButton : MonoBehaviour
     /// </summary>
     private void RewardedVideoClosed()
     {
+        mainCanvasGroup.interactable = !LeaderBoardDataManager.Instance.IsBoosterActive();
+
         if (!videoWatchedSuccessfull)
         {
             UIController.instance.ShowToaster(WATCH_FULL_VIDEO_TEXT, Toaster.Type.ERROR, 2f);
@@ -233,5 +236,11 @@ public class LeaderboardBoosterButton : MonoBehaviour
     public void UpdateBoosterCount()
     {
         boosterCountText.text = LeaderBoardDataManager.Instance.BoosterInfo.BoostedGames.ToString();
+    }
+
+    private void OnDestroy()
+    {
+        GamesAdsManager.OnSuccessfullRewardedVideoWatched -= RewardedVideoWatched;
+        GamesAdsManager.OnRewardedVideoClosedEvent -= RewardedVideoClosed;
     }
 }
