@@ -10,6 +10,8 @@ using UnityEngine;
 /// </summary>
 public class LeaderBoardRewardState : LeaderBoardGenericState
 {
+	private bool rewardClaimed;
+
 	void OnDestroy()
 	{
 	}
@@ -31,6 +33,7 @@ public class LeaderBoardRewardState : LeaderBoardGenericState
 		try
 		{
 			base.OnEntry();
+			rewardClaimed = false;
 			PSEngineEvents.onPeriodicUpdate += CheckForLeaderBoardFinish;
 		}
 		catch (System.Exception e)
@@ -67,14 +70,17 @@ public class LeaderBoardRewardState : LeaderBoardGenericState
 
     public override bool CheckAndShowStatePopup()
     {
-        // Opening the popup also claims the reward, so it can run here and again from the periodic
-        // check.
+        // Opening the popup also claims the reward; the claim pays only once per entry, so the
+        // periodic check cannot pay it again.
         ClaimRewardAndMoveToNextState();
         return true;
 	}
 
     private void ClaimRewardAndMoveToNextState()
     {
+        if (rewardClaimed)
+            return;
+        rewardClaimed = true;
         int reward = 0;
         int playerPosInLeaderboard;
         // A negative position means no rank, and no reward is paid.
