@@ -749,11 +749,15 @@ public class LeaderBoardDataManager : BaseGameDataManager
     public override void HandleServerResponse(string data)
     {
         JSONObject response = new JSONObject(data);
-        // Failed responses are dropped quietly, so any in-progress flags that wait on them stay
-        // set.
+        // Failed responses clear the in-progress flags, so the requests can be sent again.
         bool success = (response.GetField("s")).b;
         if (!success)
+        {
+            isAllocateUserInProgress = false;
+            isRealPlayersRequestInProgress = false;
+            isGameDataFetchInProgress = false;
             return;
+        }
         string action = (response.GetField("a")).str;
         JSONObject serverData = response.GetField("d");
         Constants.ActionController actionNumber;
@@ -1242,8 +1246,8 @@ public class LeaderBoardDataManager : BaseGameDataManager
     private void AllocateUser(LeaderBoard lb)
     {
         // Only one allocate request may be outstanding at a time. The flag is set after the send
-        // and cleared only in HandleAllocateUser, so a lost response blocks any further allocation
-        // until the object is recreated.
+        // and cleared in HandleAllocateUser or on a failed response, so only a lost response
+        // blocks any further allocation until the object is recreated.
         if (isAllocateUserInProgress)
             return;
         if (UserWrapper.Instance == null || Game.GameInstance == null)
