@@ -352,8 +352,9 @@ public class LeaderboardPanelV2 : MonoBehaviour
 
     private void SetupReward()
     {
-        // A zero or negative reward hides the reward image and skips the text setup entirely.
-        if (_reward <= 0)
+        // A row not meant to show a reward, or a zero or negative reward, hides the reward image and
+        // skips the text setup entirely.
+        if (!_showReward || _reward <= 0)
         {
             _rewardImage.gameObject.SetActive(false);
             return;

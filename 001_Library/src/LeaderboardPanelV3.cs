@@ -328,8 +328,9 @@ public class LeaderboardPanelV3 : MonoBehaviour
 
     private void SetupReward()
     {
-        // No reward, zero or negative, hides the prize image; the value text is left as it was.
-        if (_reward <= 0)
+        // A row not meant to show a reward, or no reward (zero or negative), hides the prize image;
+        // the value text is left as it was.
+        if (!_showReward || _reward <= 0)
         {
             _rewardImage.gameObject.SetActive(false);
             return;
