@@ -230,11 +230,11 @@ public class LeaderboardResultsPopupV2 : PopupScreen
     private void ShowTop3LeaderboardPlayers()
     {
         var leaderboardList = LeaderBoardDataManager.Instance.GetSortedLeaderboardList();
+        int rowCount = Mathf.Min(MAX_TOP_PLAYERS_TO_SHOW, leaderboardList.Count);
 
-        // Always builds exactly three rows and indexes the sorted list directly, so the list must
-        // hold at least three entries. Rows are added under the parent on every call and are never
-        // cleared here.
-        for (int i = 0; i < MAX_TOP_PLAYERS_TO_SHOW; i++)
+        // Builds up to three rows, one per available entry in the sorted list. Rows are added under
+        // the parent on every call and are never cleared here.
+        for (int i = 0; i < rowCount; i++)
         {
             GameObject                  itemGo  = Instantiate(leaderboardPlayerPanelPrefab.GetAsset(), leaderboardPlayerPanelParent);
             LeaderboardPanelV2 panelV2 = itemGo.GetComponent<LeaderboardPanelV2>();
