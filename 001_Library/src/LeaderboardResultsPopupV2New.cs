@@ -113,9 +113,8 @@ public class LeaderboardResultsPopupV2New : BaseDealsAndSalesPopup
             _reward = LeaderboardPlayerRankHelperV2.GetPlayerRewardFromLeaderboardPosition(_playerPos);
         }
 
-        // A negative position from the lookup also lands here, so an unranked player is treated as
-        // top 3 and gets no appended row.
-        if(_playerPos <= 3)
+        // Only positions 1 to 3 count as top 3; an unranked player gets an appended row.
+        if(_playerPos > 0 && _playerPos <= 3)
         {
             _isPlayerInTop3 = true;
         }
