@@ -102,9 +102,9 @@ public class LeaderboardResultsPopupV3 : BaseDealsAndSalesPopup
             _reward = LeaderboardPlayerRankHelperV3.GetPlayerRewardFromLeaderboardPosition(_playerPos);
         }
 
-        // A negative position from the lookup also passes this check, so an unranked user takes
-        // the top-3 path.
-        if (_playerPos <= 3)
+        // Only a real position from 1 to 3 counts as top 3; an unranked user gets their own row
+        // added below the first three.
+        if (_playerPos >= 1 && _playerPos <= 3)
         {
             _isPlayerInTop3 = true;
         }
