@@ -226,10 +226,9 @@ public class LeaderboardScreenPlayMorePrompt : MonoBehaviour
                 }
             }
         }
-        // If the manager instance is null here, execution has already passed the guard above and
-        // this dereference throws.
+        // If the manager instance is null here, no bot is picked and no game is started.
         var mpGDMInstance = MultiplayerGameDataManager.instance;
-        var botToPlay = mpGDMInstance.GetRandomBotToPlay();
+        var botToPlay = mpGDMInstance != null ? mpGDMInstance.GetRandomBotToPlay() : null;
 
 
         SoundController.instance.PlayTapSound();
