@@ -324,12 +324,20 @@ public class LeaderboardScreenV2 : TweenedScreen
 		_scrollRect.enabled = true;
 
 		// Opponent panels are parked under the hidden container to be reused instead of destroyed.
-		// The user panel is kept separately in _userPanel and is not parked.
+		// The user panel is kept separately in _userPanel and is parked too, until a list holds
+		// the player again.
 		if (_playerPanels != null) {
 			for (int i = 0; i < _playerPanels.Count; i++) {
 				_playerPanels[i].gameObject.SetActive(false);
 				_playerPanels[i].transform.SetParent(_hiddenLbPanelContainerTransform, false);
 			}
+		}
+		if (_userPanel != null) {
+			_userPanel.SetActive(false);
+			_userPanel.transform.SetParent(_hiddenLbPanelContainerTransform, false);
+		}
+		if (_stickyPanel != null) {
+			_stickyPanel.gameObject.SetActive(false);
 		}
 
 		List<KeyValuePair<string, int>> sortedLbList = null;
@@ -470,8 +478,9 @@ public class LeaderboardScreenV2 : TweenedScreen
 
 	private void CheckAndShowStickyPanel(Vector2 arg0)
 	{
-		// Nothing to pin until a list containing the player has been built.
-		if (_userPanel == null || _stickyPanel == null) {
+		// Nothing to pin until a list containing the player has been built, or while the
+		// player's row is hidden.
+		if (_userPanel == null || _stickyPanel == null || !_userPanel.activeInHierarchy) {
 			return;
 		}
 		float userPanelHeight = (_userPanel.transform as RectTransform).rect.height;

@@ -315,6 +315,15 @@ public class LeaderboardScreenV3 : TweenedScreen
                 _playerPanels[_i].transform.SetParent(_hiddenLbPanelContainerTransform, false);
             }
         }
+        if (_userPanel != null)
+        {
+            _userPanel.SetActive(false);
+            _userPanel.transform.SetParent(_hiddenLbPanelContainerTransform, false);
+        }
+        if (_stickyPanel != null)
+        {
+            _stickyPanel.gameObject.SetActive(false);
+        }
 
         List<KeyValuePair<string, int>> _playersList = null;
 
@@ -474,11 +483,11 @@ public class LeaderboardScreenV3 : TweenedScreen
     /// <summary>
     /// Docks to the top when the row's top edge (centre + half height) reaches _topStickyPos. Docks
     /// to the bottom when its bottom edge reaches _bottomStickyPos. The top check wins if both
-    /// hold. Does nothing while either panel is missing.
+    /// hold. Does nothing while either panel is missing or the player's row is hidden.
     /// </summary>
     private void CheckAndShowStickyPanel(Vector2 arg0)
     {
-        if (_userPanel == null || _stickyPanel == null)
+        if (_userPanel == null || _stickyPanel == null || !_userPanel.activeInHierarchy)
         {
             return;
         }
