@@ -144,6 +144,10 @@ public class LeaderboardScroll : MonoBehaviour, IBeginDragHandler, IEndDragHandl
             }
             scrollViewContainerLarge.offsetMin = new Vector2(0, yPad);
         }
+        else
+        {
+            scrollViewContainerLarge.offsetMin = Vector2.zero;
+        }
         _myRt.offsetMax = Vector2.zero;
         _myRt.offsetMin = Vector2.zero;
         _noFriendsObjRt.offsetMax = Vector2.zero;
@@ -292,8 +296,8 @@ public class LeaderboardScroll : MonoBehaviour, IBeginDragHandler, IEndDragHandl
         if (_scrollSnapIndex != -1)
         {
             // Maps the row index to a normalized scroll position, where 1 is the top. Row 5 of 11
-            // gives 5/10 = 0.5. A single child makes the divisor 0.
-            float snapPosition = (float)_scrollSnapIndex / (leaderboardPlayerPanelsParent.childCount - 1);
+            // gives 5/10 = 0.5. A single child stays at the top.
+            float snapPosition = leaderboardPlayerPanelsParent.childCount > 1 ? (float)_scrollSnapIndex / (leaderboardPlayerPanelsParent.childCount - 1) : 0f;
 
             scrollRect.verticalNormalizedPosition = (1f - snapPosition);
 
