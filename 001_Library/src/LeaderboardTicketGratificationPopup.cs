@@ -47,7 +47,7 @@ public class LeaderboardTicketGratificationPopup : PopupScreen
     {
         var _game = StateMachine.StateMachineManager.Instance.MainGameBoard.AssociatedGame;
 
-        return LeaderBoardDataManager.Instance.IsNewLeaderboardEnabled() && LeaderBoardDataManager.Instance != null && LeaderBoardDataManager.Instance.IsLeaderBoardUnlocked() && LeaderBoardDataManager.Instance.IsLeaderBoardActive()
+        return LeaderBoardDataManager.Instance != null && LeaderBoardDataManager.Instance.IsNewLeaderboardEnabled() && LeaderBoardDataManager.Instance.IsLeaderBoardUnlocked() && LeaderBoardDataManager.Instance.IsLeaderBoardActive()
             && _game != null && _game.GetGameType != MultiPlayerGame.GameType.SOLO_BOT && _game.CurrentPlayer.PlayerResultScreenView <= 1
             && (_game.CurrentPlayer.GameCompletionStatus == MultiPlayerGame.GameCompletionType.WON || _game.CurrentPlayer.GameCompletionStatus == MultiPlayerGame.GameCompletionType.LOST
             || _game.CurrentPlayer.GameCompletionStatus == MultiPlayerGame.GameCompletionType.DRAW) && _game.IsAnyLbTicketCollected();
