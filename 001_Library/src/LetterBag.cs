@@ -182,7 +182,7 @@ public class LetterBag
 
         PSUtil.Shuffle<string>(innerLetterBunch);
         HashSet<int> seenIndex = new HashSet<int>();
-        while (letterBucketCount > 0)
+        while (letterBucketCount > 0 && innerLetterBunch.Count > 0)
         {
             int index = PSUtil.GetRandomIntInRange(0, innerLetterBunch.Count);
             var indexAdd = seenIndex.Add(index);
