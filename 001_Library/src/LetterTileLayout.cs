@@ -77,6 +77,14 @@ public class LetterTileLayout : MonoBehaviour
         {
             int noOfTiles = _tiles.Count;
 
+            // Moves the bubble off a tracked tile so that it outlives the tiles destroyed below.
+            Transform bubbleParent = bubbleScore.transform.parent;
+            if (bubbleParent != null && _tiles.Contains(bubbleParent.gameObject))
+            {
+                bubbleScore.SetActive(false);
+                bubbleScore.transform.SetParent(this.transform, false);
+            }
+
             for (int i = 0; i < noOfTiles; i++)
             {
                 Destroy(_tiles[i]);
