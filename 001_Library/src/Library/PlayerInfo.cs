@@ -56,9 +56,9 @@ namespace Library
             {
                 for(int i = 0; i < pInfoSegments.Length; i++)
                 {
-                    // Empty fields are dropped, so a player with any empty value yields fewer than
-                    // three parts and is skipped.
-                    string[] data = pInfoSegments[i].Split(new string[] { ";" }, StringSplitOptions.RemoveEmptyEntries);
+                    // Empty fields are kept, so a player with an empty value still yields
+                    // three parts.
+                    string[] data = pInfoSegments[i].Split(new string[] { ";" }, StringSplitOptions.None);
                     // A name or id containing ";" also breaks the count and the entry is lost.
                     if(data.Length == 3)
                     {
