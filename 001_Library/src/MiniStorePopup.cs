@@ -183,7 +183,7 @@ public class MiniStorePopup : PopupScreen
         }
         else
         {
-            if (IAPManager.SpecialIapPackage != null)
+            if (IAPManager.SpecialIapPackage != null && IAPManager.instance != null)
             {
                 // Shown only once the cooldown, in days converted to seconds, has passed since the
                 // last IAP purchase.
@@ -205,6 +205,8 @@ public class MiniStorePopup : PopupScreen
     private bool CheckAndShowTieredSpecialIAPPackage()
     {
         bool isSpecialIAPPackage = false;
+        if (IAPManager.instance == null)
+            return false;
 
         SpecialIAPPackageTiers packageTier = IAPManager.instance.GetIAPOptimisationPackToShow();
         if (packageTier != SpecialIAPPackageTiers.None)

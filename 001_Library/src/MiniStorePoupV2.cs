@@ -224,6 +224,8 @@ public class MiniStorePoupV2 : BaseDealsAndSalesPopup
     private bool CanShowSpecialTieredIapPackage()
     {
         bool canShowPackage = false;
+        if (IAPManager.instance == null)
+            return false;
         
         SpecialIAPPackageTiers tierToShow = IAPManager.instance.GetIAPOptimisationPackToShow();
         if (tierToShow != SpecialIAPPackageTiers.IAPPACK_Default
@@ -486,6 +488,8 @@ public class MiniStorePoupV2 : BaseDealsAndSalesPopup
 
     private void OnDestroy()
     {
+        if (TimeManager.Instance != null)
+            TimeManager.Instance.UnregisterForTimeComplete(_w2eCooldownResetTime, OnW2eTimerComplete);
         instance = null;
     }
 }

@@ -470,6 +470,8 @@ public class StoreScreenV2 : TweenedScreen
 
 	private void OnDestroy()
 	{
+		if (TimeManager.Instance != null)
+			TimeManager.Instance.UnregisterForTimeComplete(_w2eCooldownResetTime, OnW2eTimerComplete);
 		instance = null;
 	}
 }
