@@ -136,7 +136,7 @@ public class MoreGamesDailyShowdownPanel : MonoBehaviour, IMoreGamesPopupPanel
 		if(MoreGamesPopupNew.IsMoreGamesPromptEnabled)
 		{
 			Track.TrackCounter("dialog", "",
-				"", "more_games_prompt", "continue", _mpGame.GetGameTypeForTracking(), "", "", "");
+				"", "more_games_prompt", "continue", _mpGame != null ? _mpGame.GetGameTypeForTracking() : "", "", "", "");
 		}
 	}
 

@@ -15,7 +15,7 @@ public class MoreGamesQuickGamePanel : MonoBehaviour, IMoreGamesPopupPanel
 		if(MoreGamesPopupNew.IsMoreGamesPromptEnabled)
 		{
 			Track.TrackCounter("dialog", "", "",
-				"more_games_prompt", "continue", StateMachine.StateMachineManager.Instance.CurrentlyPlayedGame.GetGameTypeForTracking(), "", "", "");
+				"more_games_prompt", "continue", StateMachine.StateMachineManager.Instance.CurrentlyPlayedGame != null ? StateMachine.StateMachineManager.Instance.CurrentlyPlayedGame.GetGameTypeForTracking() : "", "", "", "");
 		}
 		
 		MultiplayerGameDataManager mpgDataManagerInstance = MultiplayerGameDataManager.instance;
