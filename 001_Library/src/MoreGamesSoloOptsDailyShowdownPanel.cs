@@ -159,7 +159,7 @@ public class MoreGamesSoloOptsDailyShowdownPanel : MonoBehaviour, IMoreGamesPopu
 		if(MoreGamesPopupNew.IsMoreGamesPromptEnabled)
 		{
 			Track.TrackCounter("dialog", "",
-				"", "more_games_prompt", "continue", _mpGame.GetGameTypeForTracking(), "", "", "");
+				"", "more_games_prompt", "continue", _mpGame != null ? _mpGame.GetGameTypeForTracking() : "", "", "", "");
 		}
 	}
 
