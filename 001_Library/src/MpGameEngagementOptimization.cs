@@ -11,9 +11,18 @@ public class MpGameEngagementOptimization
     private int         _gamesCreatedInDay              = 0;
     private int         _realPlayerGamesCreatedInDay     = 0;
 
+    private static MpGameEngagementOptimization _current = null;
+
 
     public MpGameEngagementOptimization()
     {
+        if(_current != null)
+        {
+            PSScreenManager.OnScreenManagerScreenOpened -= _current.OnScreenChanged;
+            GameEvents.onRoundChanged                   -= _current.OnRoundChanged;
+        }
+        _current = this;
+
         PSScreenManager.OnScreenManagerScreenOpened += OnScreenChanged;
         GameEvents.onRoundChanged                   += OnRoundChanged;
     }
