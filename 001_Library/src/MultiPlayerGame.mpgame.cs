@@ -523,6 +523,10 @@ public partial class MultiPlayerGame : IStateMachineSaver<StateMachineManager.Ga
         if (string.IsNullOrEmpty(gameTypeForTracking))
         {
             ProfileData profileData = ProfileManager.profileManager.GetProfile(this.GetOpponentRefId());
+            if (profileData == null)
+            {
+                profileData = new ProfileData(this.GetOpponentRefId(), this.GetOpponentFbId(), this.GetOpponentName(), 3);
+            }
             if (this.Bot == true)
             {
                 if (this.GetBotGameType == BotGameType.BOT_INSTANT)
