@@ -1542,9 +1542,11 @@ public class MultiplayerGameDataManager : BaseMonoGameDataManager
 		}
 		if (_toUpdate == MpListType.COMPLETED_GAMES)
 		{
-			// Completed games are sorted by CompareToDecreasing, but the id list is not reordered
-			// here, so the index match between the two lists can be broken.
+			// Completed games are sorted by CompareToDecreasing, and the id list is rebuilt in the
+			// same order so the index match between the two lists holds.
 			gameList.Sort(MultiPlayerGame.CompareToDecreasing);
+			gameIdList.Clear();
+			gameIdList.AddRange(gameList.Select(g => g.GameId));
 		}
 
 		if (_toUpdate == MpListType.YOUR_MOVE)
@@ -1605,8 +1607,10 @@ public class MultiplayerGameDataManager : BaseMonoGameDataManager
 		List<MultiPlayerGame> gameList = MpGameDictionary[_toUpdate];
 		List<string> gameIdList = MpGameIdDictionary[_toUpdate];
 
-		// Sorts ascending so element 0 is the one removed.
+		// Sorts ascending so element 0 is the one removed; the id list is rebuilt in the same order.
 		gameList.Sort(MultiPlayerGame.CompareToIncreasing);
+		gameIdList.Clear();
+		gameIdList.AddRange(gameList.Select(g => g.GameId));
 		MultiPlayerGame gameToRemove = gameList[0];
 
 		if (_toUpdate == MpListType.WON_GAMES || _toUpdate == MpListType.LOST_GAMES)
@@ -1977,6 +1981,7 @@ public class MultiplayerGameDataManager : BaseMonoGameDataManager
 		if (MpGameDictionary.ContainsKey(MpListType.BOT_STARTED_GAMES))
 		{
 			MpGameDictionary[MpListType.BOT_STARTED_GAMES] = new List<MultiPlayerGame>();
+			MpGameIdDictionary[MpListType.BOT_STARTED_GAMES] = new List<string>();
 		}
 	}
 
@@ -2000,16 +2005,15 @@ public class MultiplayerGameDataManager : BaseMonoGameDataManager
 					botStartsIndex = utilityPlugin.CallStatic<int>("GetAndResetBotStartsIndex");
 				}
 			}
-			// Force starts up to 3 games; the count is capped at the list size minus one, so the
-			// last bot-started game is never started on this path.
+			// Force starts up to 3 games; the count is capped at the list size.
 			if (force)
 			{
 				botStartsIndex = 3;
 			}
 			List<MultiPlayerGame> gamesToStart = new List<MultiPlayerGame>();
-			if (botStartsIndex > botStartedGamesList.Count - 1)
+			if (botStartsIndex > botStartedGamesList.Count)
 			{
-				botStartsIndex = botStartedGamesList.Count - 1;
+				botStartsIndex = botStartedGamesList.Count;
 			}
 			for (int i = 0; i < botStartsIndex; i++)
 			{

@@ -131,4 +131,27 @@ public class StartFromHomeTests
         Assert.IsType<HomeScreenV2>(FirstScene.Current);
         Assert.False(LeaderboardIntroDummyPopup.ForceShowPopup);
     }
+
+    // Home's finished games are listed newest first; an older one filed again keeps the newer one listed beside it
+    // (games still on a "nogid" id are filed without the update events, so no home panel is made for them).
+    [Fact]
+    public void CompletedGameFiledAgainKeepsTheNewerOneListed()
+    {
+        var lists = MultiplayerGameDataManager.instance;
+        var older = new MultiPlayerGame { GameId = "nogid_done_1", LastPlayed = 100 };
+        var newer = new MultiPlayerGame { GameId = "nogid_done_2", LastPlayed = 200 };
+        try
+        {
+            lists.UpdateGamesList(older, Lists.COMPLETED_GAMES);
+            lists.UpdateGamesList(newer, Lists.COMPLETED_GAMES);
+            lists.UpdateGamesList(older, Lists.COMPLETED_GAMES);
+            Assert.Single(lists.MpGameDictionary[Lists.COMPLETED_GAMES], g => g == newer);
+            Assert.Single(lists.MpGameDictionary[Lists.COMPLETED_GAMES], g => g == older);
+        }
+        finally
+        {
+            lists.UpdateGamesList(older, Lists.COMPLETED_GAMES, true);
+            lists.UpdateGamesList(newer, Lists.COMPLETED_GAMES, true);
+        }
+    }
 }
