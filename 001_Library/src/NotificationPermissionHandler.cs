@@ -295,15 +295,22 @@ public class NotificationPermissionHandler : MonoBehaviour
         _popupShownCount        =   _popupShownCount + 1;
         _lastShownTimeStamp     =   PSUtil.GetCurrentTimestamp();
 
-        PlayerPrefs.SetInt(PLAYERPREF_PERMISSION_POPUP_SHOW_COUNT, _popupShownCount);
-        PlayerPrefs.SetString(PLAYERPREF_PERMISSION_POPUP_LAST_SHOWN_TS, _lastShownTimeStamp.ToString());
+        int                 shownCount              = _popupShownCount;
+        long                lastShownTs             = _lastShownTimeStamp;
+        bool                canShowPopup            = _canShowNativePopup;
+        bool                isGranted               = _isNotifPermissionGranted;
+        ThreadHelper.InvokeOnMainThread(() =>
+        {
+            PlayerPrefs.SetInt(PLAYERPREF_PERMISSION_POPUP_SHOW_COUNT, shownCount);
+            PlayerPrefs.SetString(PLAYERPREF_PERMISSION_POPUP_LAST_SHOWN_TS, lastShownTs.ToString());
 
-        // The value is written inverted (0 means allowed) to match how Init reads it back.
-        PlayerPrefs.SetInt(PLAYERPREF_CAN_SHOW_PERMISSION_POPUP, _canShowNativePopup ? 0 : 1);  //set this value based on CanShowPermissionDialog
-        // UNDEFINED is never saved; any outcome other than granted is stored as DENIED.
-        PlayerPrefs.SetInt(PLAYERPREF_NOTIFICATION_PERMISSION_STATUS, _isNotifPermissionGranted ? NOTIFS_PERMISSIONS_GRANTED : NOTIFS_PERMISSIONS_DENIED);
+            // The value is written inverted (0 means allowed) to match how Init reads it back.
+            PlayerPrefs.SetInt(PLAYERPREF_CAN_SHOW_PERMISSION_POPUP, canShowPopup ? 0 : 1);  //set this value based on CanShowPermissionDialog
+            // UNDEFINED is never saved; any outcome other than granted is stored as DENIED.
+            PlayerPrefs.SetInt(PLAYERPREF_NOTIFICATION_PERMISSION_STATUS, isGranted ? NOTIFS_PERMISSIONS_GRANTED : NOTIFS_PERMISSIONS_DENIED);
 
-        PlayerPrefs.Save();
+            PlayerPrefs.Save();
+        });
 
         
     }
