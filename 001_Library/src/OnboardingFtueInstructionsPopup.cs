@@ -691,11 +691,12 @@ public class OnboardingFtueInstructionsPopup : PopupScreen
                 sequence.Insert(0f, _ftueDialogue.OwlImageRectTransform.DOScale(Vector3.zero, ANIMATION_DURATION_15_FRAMES));
                 sequence.Insert(0f, _ftueDialogue.OwlImageCanvasGroup.DOFade(0f, ANIMATION_DURATION_12_FRAMES));
                 break;
-            // Screens without an outro close at once. The sequence is left empty.
+            // Screens without an outro close at once. The sequence is discarded.
             default:
                 {
                     outroCallback?.Invoke();
-                    break;
+                    sequence.Kill();
+                    return;
                 }
         }
 
