@@ -143,7 +143,7 @@ public class PSAppLifecycleEvents : MonoBehaviour
         {
             // With no stored pause time or session length, both are 0, so any unpause with a
             // positive timestamp counts as a new session.
-            if ((PSUtil.GetCurrentTimestamp() - GetLastPauseTimeStamp() > GetSessionTime()))
+            if ((PSUtil.GetCurrentLocalTimestamp() - GetLastPauseTimeStamp() > GetSessionTime()))
             {
                 RaiseOnSessionChangeEvent();
             }
