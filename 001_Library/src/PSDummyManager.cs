@@ -11,7 +11,12 @@ public class PSDummyManager : BaseMonoGameDataManager
     {
         base.RestoreContent(jObj, index);
         // A missing or non-numeric field leaves the value at 0.
-        int.TryParse(jObj.GetField("dint").str, out _dummyInteger);
+        JSONObject field = jObj.GetField("dint");
+        _dummyInteger = 0;
+        if (field != null && field.type == JSONObject.Type.NUMBER)
+            _dummyInteger = (int)field.n;
+        else if (field != null)
+            int.TryParse(field.str, out _dummyInteger);
     }
 
     public override JSONObject ResetContent()
