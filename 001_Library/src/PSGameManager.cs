@@ -190,6 +190,7 @@ public class PSGameManager : MonoBehaviour
         }
         catch (Exception exception)
         {
+            _localSaveInProgress.Remove(fileName);
             PSGameUtil.LoggerUtil("SavePlayerContent", "Error while Saving player content" + exception);
         }
     }
@@ -283,8 +284,8 @@ public class PSGameManager : MonoBehaviour
 
         try
         {
-            // If an exception is thrown the flag stays true, and every later local save is
-            // blocked.
+            // The flag blocks overlapping drains while the queue is being saved; it is cleared
+            // again if an exception is thrown.
             _saveInProgress = true;
 
             while (_toBeSaved.Count > 0)
@@ -300,6 +301,7 @@ public class PSGameManager : MonoBehaviour
         }
         catch (Exception)
         {
+            _saveInProgress = false;
             PSGameUtil.LoggerUtil("DoLocalSync", "Error while saving content locally");
         }
     }
@@ -377,8 +379,8 @@ public class PSGameManager : MonoBehaviour
         Queue<KeyValuePair<string, string>> _toBeCopied = PSGameUtil.RequestedSyncs;
         try
         {
-            // As with local saves, an exception leaves this flag set and stops all later cloud
-            // syncs.
+            // As with local saves, the flag blocks overlapping drains and is cleared again if an
+            // exception is thrown.
             _cloudSyncInProgress = true;
 
             while (_toBeCopied.Count > 0)
@@ -395,6 +397,7 @@ public class PSGameManager : MonoBehaviour
         }
         catch (Exception exception)
         {
+            _cloudSyncInProgress = false;
             PSGameUtil.LoggerUtil("DoCloudSync", "Error while uploading content to server" + exception);
         }
     }
