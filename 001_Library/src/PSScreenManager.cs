@@ -153,7 +153,7 @@ public class PSScreenManager : MonoBehaviour
     {
         // Unity looks the method up by its string name, so renaming InvokeRepeatingOnStart
         // silently stops pending actions from running. The first call has no initial delay.
-        InvokeRepeating("InvokeRepeatingOnStart", 0f, REPEAT_COMPUTATION_DURATION_MS);
+        InvokeRepeating("InvokeRepeatingOnStart", 0f, REPEAT_COMPUTATION_DURATION_MS / 1000f);
     }
 
     public void InvokeRepeatingOnStart()
@@ -658,7 +658,7 @@ public class PSScreenManager : MonoBehaviour
                     // Only popups from the non-overlapping paths are reported to the screen.
                     if (_instance.IsPopupManagerFlowActive() && !allowOverlapWithOtherPopups)
                     {
-                        localScreen.OnPopupShownFromScreenManager(returnValue.GetType());
+                        localScreen?.OnPopupShownFromScreenManager(returnValue.GetType());
                     }
                 }
 
