@@ -16,6 +16,8 @@ public class ParticleEffectTimer : MonoBehaviour
 
     void OnEnable()
     {
+        if (particleSystem == null)
+            particleSystem = GetComponent<ParticleSystem>();
         particleSystem.Play();
         startTime = Time.time;
     }
