@@ -12,7 +12,7 @@ using UnityEngine;
             {
                 if (_instance == null)
                 {
-                    _instance = new PopupManager();
+                    _instance = new GameObject(nameof(PopupManager)).AddComponent<PopupManager>();
                 }
                 return _instance;
             }
