@@ -38,6 +38,7 @@ public class ProfilePopupTopProfileHeaderPrompt : PopupScreen
 
     public void ClosePrompt()
     {
+        CancelInvoke(nameof(AutoClosePrompt));
         Track.TrackCounter("dialog", string.Empty, string.Empty, "profile_intro_toaster", "close", "user_dismissed", string.Empty, string.Empty, string.Empty);
         HardwareBackButtonPressed();
     }
