@@ -111,11 +111,16 @@ public class ProfileScreen : TweenedScreen
     }
     protected override void Start()
     {
-        // Subscribed in Start but removed in OnDisable, so after the screen is disabled and
-        // enabled again the handlers stay off until Start runs again.
+        base.Start();
+    }
+
+    private void OnEnable()
+    {
+        // Subscribed in OnEnable and removed in OnDisable, so the handlers return whenever the
+        // screen is enabled again.
         GameEvents.OnProfileDataChanged += ChangeName;
         EditProfilePopupV2.OnEditProfilePopupOpened += EditProfilePopupOpened;
-        base.Start();
+        base.OnEnable();
     }
 
     private void OnDisable()
