@@ -140,10 +140,11 @@ public class ProfilesScroll : MonoBehaviour
     public void SetProfilePicSectionUi()
     {
         string profilePicChosen = Game.GameInstance.ProfilePicChosenFromProfilePopup;
+        _profileSpriteNames = new List<string>(){ "Bean", "Sum", "Bear", "Snow", "Kai" };
         if(!string.IsNullOrEmpty(profilePicChosen))
         {
-            // _profileSpriteNames is never reset, so a second call adds another upload card and
-            // can shift the chosen name again.
+            // _profileSpriteNames is reset above, so each call builds the order from the default
+            // list with a single upload card.
             if (_profileSpriteNames.Contains(profilePicChosen))
             {
                 // Moves the chosen avatar to the front and appends the upload card at the end.
