@@ -78,7 +78,7 @@ public class PromoCardLeft : MonoBehaviour
         
         /// <summary>
         /// A questType that fails to parse becomes the enum's first member. Cohorts below 1 always
-        /// return -1, which is not a consistent ordering for List.Sort.
+        /// return 0, so every quest compares as equal.
         /// </summary>
         private int DailyQuestSurfaceComparator(QuestViewData questObject1, QuestViewData questObject2)
         {
@@ -103,7 +103,7 @@ public class PromoCardLeft : MonoBehaviour
                 return questType1.CompareTo(questType2);
             }
 
-            return -1;
+            return 0;
         }
 
         #endregion
