@@ -72,8 +72,8 @@ public class PromoCardRightIAPDeals : MonoBehaviour
     #endregion
 
     /// <summary>
-    /// None stands for the starter pack. Only the master-pack branch of Init assigns a tier, so a
-    /// card showing the starter pack keeps None and buys the starter pack on click.
+    /// None stands for the starter pack. The starter-pack branch of Init resets it to None, so a
+    /// card showing the starter pack buys the starter pack on click.
     /// </summary>
     private SpecialIAPPackageTiers _tier = SpecialIAPPackageTiers.None;
 
@@ -143,6 +143,8 @@ public class PromoCardRightIAPDeals : MonoBehaviour
             _backgroundGradient.OnThemedSetup();
 
             _headingText.text = STARTER_PACK_STRING;
+
+            _tier = SpecialIAPPackageTiers.None;
 
             IAPPackage pricedPack = IAPManager.PricingSpecialIapPackage[IAPManager.SpecialIapPackage.productId];
 
