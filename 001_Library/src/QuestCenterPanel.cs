@@ -74,6 +74,10 @@ public class QuestCenterPanel : MonoBehaviour
 
 	private bool _panelAnimInProgress;
 
+	private Sprite _defaultIconContainerSprite;
+
+	private Color _defaultIconContainerColor;
+
 	/// <summary>
 	/// Static, so one claim in progress blocks the claim button on every card until its coin burst
 	/// ends.
@@ -91,6 +95,8 @@ public class QuestCenterPanel : MonoBehaviour
 		QuestEvents.OnQuestClaimed += OnQuestClaimed;
 		QuestEvents.OnNewQuestDataFetched += OnNewQuestDataFetched;
 		QuestEvents.OnQuestComplete += OnQuestComplete;
+		_defaultIconContainerSprite = _questCenterPanelStruct.questIconContainerImage.sprite;
+		_defaultIconContainerColor = _questCenterPanelStruct.questIconContainerImage.color;
 		// Joined here and removed in OnDestroy; Remove matches on target and method, so a fresh
 		// delegate of the same method still takes out this card's entry.
 		PlayPanelAction = (Action<string>)Delegate.Combine(PlayPanelAction, new Action<string>(PlayPanelAnimation));
@@ -165,7 +171,7 @@ public class QuestCenterPanel : MonoBehaviour
 	{
 		int reqProgress = _questData.reqProgress;
 		// reqProgress 0 hides the bar, which also keeps SetupProgressBar from dividing by zero.
-		// The three types below only return false and leave the bar's active state unchanged.
+		// The three types below also hide the bar and return false.
 		if (reqProgress == 0)
 		{
 			_questCenterPanelStruct.questProgressBar.gameObject.SetActive(false);
@@ -173,8 +179,10 @@ public class QuestCenterPanel : MonoBehaviour
 		}
 		if (_questType == QuestTypes.fbConnect || _questType == QuestTypes.installGame || _questType == QuestTypes.inviteFbMessenger)
 		{
+			_questCenterPanelStruct.questProgressBar.gameObject.SetActive(false);
 			return false;
 		}
+		_questCenterPanelStruct.questProgressBar.gameObject.SetActive(true);
 		return true;
 	}
 
@@ -214,6 +222,9 @@ public class QuestCenterPanel : MonoBehaviour
 		}
 		else
 		{
+			_questCenterPanelStruct.questIcon.gameObject.SetActive(true);
+			_questCenterPanelStruct.questIconContainerImage.sprite = _defaultIconContainerSprite;
+			_questCenterPanelStruct.questIconContainerImage.color = _defaultIconContainerColor;
 			if (_questType == QuestTypes.fbConnect)
 			{
 				_questCenterPanelStruct.questIconContainerImage.color = (Color)COLOR_FACEBOOK;
