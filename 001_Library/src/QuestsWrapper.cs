@@ -633,15 +633,13 @@ public class QuestsWrapper : PSGameManager.IGameData, PSGameManager.IRegistry
             version = data.GetField("v").str;
             if (!string.Equals(version, curQuestsVersion) || IsJsonObjectNull(curQuests))
             {
-                // The version is recorded before the download finishes. It is set again in the
-                // completion handler, which reports the version that was actually fetched.
-                curQuestsVersion = version;
+                // The version is recorded in the completion handler, which reports the version
+                // that was actually fetched.
                 DownloadCurQuestsInfo(version);
             }
 
             if (!string.Equals(version, allQuestsVersion) || IsJsonObjectNull(allQuests))
             {
-                allQuestsVersion = version;
                 DownloadAllQuestsInfo(version);
             }
         }
@@ -1240,7 +1238,7 @@ public class QuestsWrapper : PSGameManager.IGameData, PSGameManager.IRegistry
             // installTime and its "gh" is "20". Once cross-game data has arrived, such a quest
             // gets status QUEST_COMPLETED_BEFORE_START if it has no progress entry yet, or if it
             // is absent from curQuests.
-            if (((tempQuestJSON.HasField("qt") && tempQuestJSON.GetField("qt").str.IndexOf("installAnd") == 0) || (tempQuestJSON.GetField("qt").str.IndexOf("installAction") == 0)|| tempQuestJSON.GetField("qt").str.IndexOf("installTime") == 0) && tempQuestJSON.HasField("gh") && tempQuestJSON.GetField("gh").str == "20")
+            if (tempQuestJSON.HasField("qt") && (tempQuestJSON.GetField("qt").str.IndexOf("installAnd") == 0 || tempQuestJSON.GetField("qt").str.IndexOf("installAction") == 0 || tempQuestJSON.GetField("qt").str.IndexOf("installTime") == 0) && tempQuestJSON.HasField("gh") && tempQuestJSON.GetField("gh").str == "20")
             {
                 tempList.Add(tempQuestJSON.GetField("id"));
 
@@ -1404,9 +1402,17 @@ public class QuestsWrapper : PSGameManager.IGameData, PSGameManager.IRegistry
         if (allQuests != null && allQuests.HasField(questId))
         {
             Quests.UpdateCrossGameStatus(questId, QUEST_CLAIMED, 0, true);
+            if (!allQuests.GetField(questId).HasField("r"))
+            {
+                return;
+            }
             var relatedQuestsArr = allQuests.GetField(questId).GetField("r").str.Split(new char[] { ':' });
             for (int i = 0; i < relatedQuestsArr.Length; i++)
             {
+                if (String.IsNullOrEmpty(relatedQuestsArr[i]) || relatedQuestsArr[i].Equals("0"))
+                {
+                    continue;
+                }
                 Quests.UpdateCrossGameStatus(relatedQuestsArr[i], QUEST_CLAIMED, 0, true);
             }
         }
@@ -1702,11 +1708,11 @@ public class QuestsWrapper : PSGameManager.IGameData, PSGameManager.IRegistry
             if (x.HasField("params"))
             {
                 var parameters = x.GetField("params").list;
-                // A "params" field that is not a list writes a single ':' and skips the trailing
-                // ';' for that quest.
+                // A "params" field that is not a list writes a single ':' followed by the
+                // trailing ';' for that quest.
                 if (parameters == null)
                 {
-                    progressStr = progressStr + ":";
+                    progressStr = progressStr + ":;";
                     continue;
                 }
                 int paramsCount = parameters.Count;
