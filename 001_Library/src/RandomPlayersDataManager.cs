@@ -707,7 +707,7 @@ public class RandomPlayersDataManager : BaseGameDataManager
         finalBestMatchList = ApplyFilter(finalBestMatchList, realPlayerCount,false);
         if (finalBestMatchList.Count < realPlayerCount)
         {
-            finalBestMatchList = ApplyFilter(finalBestMatchList, realPlayerCount - finalBestMatchList.Count, true);
+            finalBestMatchList = ApplyFilter(finalBestMatchList, realPlayerCount, true);
         }
 
         int botsNeeded = 30 - finalBestMatchList.Count;
@@ -944,6 +944,10 @@ public class RandomPlayersDataManager : BaseGameDataManager
                 {
                     fetchedBotDataCounter = Util.RandomIntExcept(listOfBots.stats.Count, skippedIndex);
                     skippedIndex.Add(fetchedBotDataCounter);
+                    if (fetchedBotDataCounter == -1)
+                    {
+                        break;
+                    }
                     stats = listOfBots.stats[fetchedBotDataCounter];
                 }
 
