@@ -23,6 +23,7 @@ public class RoundIndicatorFtuePopup : BaseFtuePopup
     private const float DIALOGUE_Y_OFFSET = -428f;
 
     private MultiPlayerGame _mpGame;
+    private Sequence _hideSeq;
     /// <summary>
     /// Updates the progress bar once the intro animation finishes; the handler is removed in
     /// OnDestroy.
@@ -74,6 +75,7 @@ public class RoundIndicatorFtuePopup : BaseFtuePopup
         if (Experiments.OnboardingOptsV3 == 1 && RuntimeWrapper.FtueGamePrompt.PvpPrompt == 0)
         {
             Sequence hideSeq = DOTween.Sequence();
+            _hideSeq = hideSeq;
             hideSeq.InsertCallback(2f, () =>
             {
                 DismissPopup();
@@ -83,6 +85,8 @@ public class RoundIndicatorFtuePopup : BaseFtuePopup
 
     public override void DismissPopup()
     {
+        _hideSeq?.Kill();
+        _hideSeq = null;
         CheckHide();
         GameEvents.RaiseGameActionComplete(Constants.GameActionType.OnRoundIndicatorFtuePopupClosed);
     }
@@ -123,6 +127,8 @@ public class RoundIndicatorFtuePopup : BaseFtuePopup
     private void OnDestroy()
     {
         OnIntroAnimationComplete -= UpdateMpGameProgressBar;
+        _hideSeq?.Kill();
+        _hideSeq = null;
     }
    
 }
