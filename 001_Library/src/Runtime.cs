@@ -2134,15 +2134,19 @@ public class Runtime : RuntimeWrapper {
 		if (string.IsNullOrEmpty(strVal)) {
 			mustPopulateDefault = true;
 		} else {
-			// Rows map to levels by index. There is no try block here, so a malformed row throws
-			// out of LoadRuntimes and skips every creator after it.
-			string[] array = strVal.Split(new[] {':'});
-			int index = 0;
-			foreach (string value in array) {
-				string[] array2 = value.Split(new[] {'#'});
-				Game.LEVEL level = (Game.LEVEL)index;
-				_soloSeriesDifficultyTuning[level] = new SoloSeriesDifficulty (int.Parse (array2 [0]), int.Parse (array2 [1]), int.Parse (array2 [2]));
-				index = index + 1;
+			// Rows map to levels by index. A malformed row falls back to the defaults below.
+			try {
+				string[] array = strVal.Split(new[] {':'});
+				int index = 0;
+				foreach (string value in array) {
+					string[] array2 = value.Split(new[] {'#'});
+					Game.LEVEL level = (Game.LEVEL)index;
+					_soloSeriesDifficultyTuning[level] = new SoloSeriesDifficulty (int.Parse (array2 [0]), int.Parse (array2 [1]), int.Parse (array2 [2]));
+					index = index + 1;
+				}
+			} catch (System.Exception ex) {
+				PSGameUtil.LogException (TAG, "CreateSoloSeriesBotDifficultyTuningRuntime", "Exception while parsing solo series difficulty runtime : " + strVal, ex);
+				mustPopulateDefault = true;
 			}
 		}
 		if (mustPopulateDefault) {
@@ -2250,9 +2254,9 @@ public class Runtime : RuntimeWrapper {
 				string[] timeParts1 = parts1[0].Split (new[] {'#'}, StringSplitOptions.RemoveEmptyEntries);
 				string[] timeParts2 = parts1[1].Split (new[] {'#'}, StringSplitOptions.RemoveEmptyEntries);
 				string[] timeParts3 = parts1[2].Split (new[] {'#'}, StringSplitOptions.RemoveEmptyEntries);
-				// Only the first two groups are length-checked. A third group shorter than two
-				// values throws IndexOutOfRangeException, and there is no try block to catch it.
-				if (timeParts1.Length == 2 && timeParts2.Length == 2) {
+				// The first two groups need exactly two values and the third at least two;
+				// otherwise the defaults apply.
+				if (timeParts1.Length == 2 && timeParts2.Length == 2 && timeParts3.Length >= 2) {
 					float.TryParse (timeParts1[0], out _scorePromptsTimingsNew.buttonDelayTillMove10);
 					float.TryParse (timeParts1[1], out _scorePromptsTimingsNew.handIconDelayTillMove10);
 					float.TryParse (timeParts2[0], out _scorePromptsTimingsNew.buttonDelayMove10Above);
