@@ -1650,13 +1650,18 @@ public class RuntimeWrapper : BaseGameDataManager
         else
         {
             // Each "a#b#c" entry is stored under (Game.LEVEL)position. Entries with fewer than
-            // three parts throw, and nothing catches that here.
+            // three parts send the whole table to the defaults.
             string[] soloSeriesLevelRuntimeStrArrs = soloSeriesDifficultyRuntimeStr.Split(new char[] { ':' });
 
             int count = 0;
             foreach (string soloSeriesLevelRuntimeStr in soloSeriesLevelRuntimeStrArrs)
             {
                 string[] runtimeArr = soloSeriesLevelRuntimeStr.Split(new char[] { '#' });
+                if (runtimeArr.Length < 3)
+                {
+                    isExceptionCaughtWhileParsingRuntime = true;
+                    break;
+                }
                 Game.LEVEL level = (Game.LEVEL)count;
                 _soloSeriesDifficultyTuning[level] =
                     new SoloSeriesDifficulty(
@@ -1808,9 +1813,8 @@ public class RuntimeWrapper : BaseGameDataManager
                 string[] m10 = timingConfigSplit[1].Split(new string[] { "#" }, StringSplitOptions.RemoveEmptyEntries);
                 string[] m20 = timingConfigSplit[2].Split(new string[] { "#" }, StringSplitOptions.RemoveEmptyEntries);
 
-                // Only the first two groups are length-checked. The third group's two values are
-                // still read by index.
-                if (mt10.Length == 2 && m10.Length == 2)
+                // The first two groups need exactly two values and the third at least two.
+                if (mt10.Length == 2 && m10.Length == 2 && m20.Length >= 2)
                 {
                     mt10[0].TryParseToFloat(out _scorePromptsTimingsNew.buttonDelayTillMove10);
                     mt10[1].TryParseToFloat(out _scorePromptsTimingsNew.handIconDelayTillMove10);
@@ -1863,7 +1867,7 @@ public class RuntimeWrapper : BaseGameDataManager
 				string[] m10   = timingConfigSplit[1].Split(new string[] { "#" }, StringSplitOptions.RemoveEmptyEntries);
 				string[] m20   = timingConfigSplit[2].Split(new string[] { "#" }, StringSplitOptions.RemoveEmptyEntries);
 
-				if (mt10.Length == 2 && m10.Length == 2)
+				if (mt10.Length == 2 && m10.Length == 2 && m20.Length >= 2)
 				{
 					mt10[0].TryParseToFloat(out _scorePromptsTimingsOC.buttonDelayTillMove10);
 					mt10[1].TryParseToFloat(out _scorePromptsTimingsOC.handIconDelayTillMove10);

@@ -31,4 +31,35 @@ public class RuntimeConfigTests
             WebTransport.InProcess = server;
         }
     }
+
+    // A solo series difficulty row short of a part, or score prompt timings whose third group holds one value, fall
+    // back to their defaults; the runtimes read after them still load.
+    [Fact]
+    public void ShortRuntimeRowsFallBackToDefaultsAndLaterRuntimesStillLoad()
+    {
+        var server = WebTransport.InProcess;
+        string r = "Solo_series_difficulty,50#100:70#110#15;score_prompt_new,1#2:3#4:5;score_prompt_oc,1#2:3#4:5;swap_pricing_new,30:300";
+        WebTransport.InProcess = ex =>
+        {
+            if (!ex.url.EndsWith("/runtime.json"))
+                return server(ex);
+            ex.responseCode = 200;
+            ex.responseBody = Encoding.UTF8.GetBytes("{\"lu\": 9, \"r\": \"" + r + "\"}");
+            return true;
+        };
+        try
+        {
+            RuntimeWrapper.Instance.SyncToServer("none", true);
+
+            Assert.True(Engine.RunUntil(() => RuntimeWrapper.SwapPricing.swapPriceNewEconomy == 300, 300));
+            Assert.Equal(2, RuntimeWrapper.ScorePromptsTimingsNew.buttonDelayTillMove10);
+        }
+        finally
+        {
+            r = "Solo_series_difficulty,;score_prompt_new,;score_prompt_oc,;swap_pricing_new,";
+            RuntimeWrapper.Instance.SyncToServer("none", true);
+            Engine.RunUntil(() => RuntimeWrapper.SwapPricing.swapPriceNewEconomy == 350, 300);
+            WebTransport.InProcess = server;
+        }
+    }
 }
