@@ -12,6 +12,10 @@ public class DbhScoreButtonRays : MonoBehaviour
     private const float RAYS_FADE_DURATION = 0.4f;
     private const float TEXT_MOVE_VALUE = -3f;
     private Sequence sequence;
+    private bool startStateSaved;
+    private Vector3 tickStartPosition;
+    private float tickStartAlpha;
+    private float raysStartAlpha;
     /// <summary>
     /// Sequence: the tick scales in with a sound, drops by 3 units, and then fades out while the
     /// rays fade out alongside it.
@@ -20,7 +24,21 @@ public class DbhScoreButtonRays : MonoBehaviour
     {
         sequence = DOTween.Sequence();
 
+        if (!startStateSaved)
+        {
+            tickStartPosition = _tickImage.transform.localPosition;
+            tickStartAlpha = _tickImage.color.a;
+            raysStartAlpha = rays.alpha;
+            startStateSaved = true;
+        }
+
+        // Scale, position and alpha are reset before each play, so repeated plays start from nothing.
         _tickImage.transform.localScale = Vector3.zero;
+        _tickImage.transform.localPosition = tickStartPosition;
+        Color tickColor = _tickImage.color;
+        tickColor.a = tickStartAlpha;
+        _tickImage.color = tickColor;
+        rays.alpha = raysStartAlpha;
         gameObject.SetActive(true);        
         sequence.Append(_tickImage.transform.DOScale(1, 0.2f)).OnStart(() =>
         {

@@ -20,6 +20,11 @@ public class ScoreButtonRays : MonoBehaviour
     const float TEXT_MOVE_VALUE = -3f;
     #endregion
 
+    bool startStateSaved;
+    Vector3 textStartPosition;
+    float textStartAlpha;
+    float raysStartAlpha;
+
     public void Setup(string score)
     {
         scoreText.text = score;
@@ -29,8 +34,21 @@ public class ScoreButtonRays : MonoBehaviour
     {
         Sequence sequence = DOTween.Sequence();
 
-        // The scale is reset before each play, so repeated plays start from nothing.
+        if (!startStateSaved)
+        {
+            textStartPosition = scoreText.transform.localPosition;
+            textStartAlpha = scoreText.color.a;
+            raysStartAlpha = rays.alpha;
+            startStateSaved = true;
+        }
+
+        // Scale, position and alpha are reset before each play, so repeated plays start from nothing.
         scoreText.transform.localScale = Vector3.zero;
+        scoreText.transform.localPosition = textStartPosition;
+        Color textColor = scoreText.color;
+        textColor.a = textStartAlpha;
+        scoreText.color = textColor;
+        rays.alpha = raysStartAlpha;
         gameObject.SetActive(true);
 
         // OnStart is set on the whole sequence, so the sound plays once when the sequence starts.
