@@ -342,13 +342,14 @@ public class DbhScoreSlot
         }));
 
         // The kill callback restores scale, rotation and the focus ring, and destroys the rays.
-        // This assumes OnStart ran; killed before then, scoreButtonRays may be unset.
+        // The rays exist only once the first step has started.
         sequence.OnKill(() =>
         {
             gameObject.transform.localScale = new Vector3(0.6640625f, 0.6640625f, 1);
             gameObject.transform.rotation = Quaternion.identity;
             circularFocus.gameObject.SetActive(false);
-            Destroy(scoreButtonRays.gameObject);
+            if (scoreButtonRays != null)
+                Destroy(scoreButtonRays.gameObject);
         });
 
         return sequence;

@@ -365,7 +365,8 @@ public class ScoreSlot : MonoBehaviour
             gameObject.transform.localScale = new Vector3(0.6640625f, 0.6640625f, 1f);
             gameObject.transform.rotation = Quaternion.identity;
             circularFocus.gameObject.SetActive(false);
-            Destroy(scoreButtonRays.gameObject);
+            if (scoreButtonRays != null)
+                Destroy(scoreButtonRays.gameObject);
         });
         return sequence;
     }
