@@ -17,20 +17,22 @@ public class ScreenManagerHistoryEntry
     }
 
     /// <summary>
-    /// Throws if either Parameters array is null, as the single-argument constructor leaves it.
+    /// A null Parameters array, as the single-argument constructor leaves it, is treated as empty.
     /// </summary>
     public static bool ObjectComparer(ScreenManagerHistoryEntry a, ScreenManagerHistoryEntry b)
     {
         bool result = true;
         if (a.ScreenType == b.ScreenType)
         {
-            if (a.Parameters.Length == b.Parameters.Length)
+            object[] aParams = a.Parameters ?? new object[0];
+            object[] bParams = b.Parameters ?? new object[0];
+            if (aParams.Length == bParams.Length)
             {
-                for (int i = 0; i < a.Parameters.Length; i++)
+                for (int i = 0; i < aParams.Length; i++)
                 {
-                    // Compares with != on object, so boxed values such as two equal ints count as
-                    // different unless they are the same reference.
-                    if (a.Parameters[i] != b.Parameters[i])
+                    // Compares with object.Equals, so boxed values such as two equal ints count as
+                    // the same even when they are different references.
+                    if (!object.Equals(aParams[i], bParams[i]))
                     {
                         result = false;
                         break;
