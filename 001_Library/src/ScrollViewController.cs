@@ -196,6 +196,11 @@ public class ScrollViewController : MonoBehaviour, IBeginDragHandler, IDragHandl
         if (pages.Count > 0)
         {
             screenWidth = GetComponent<RectTransform>().rect.width;
+
+            // Pages are reordered by each ScrollElement's elementSortOrder before positioning. From
+            // here on, all page IDs index this sorted list.
+            pages = pages.OrderBy(x => x.GetComponent<ScrollElement>().elementSortOrder).ToList<RectTransform>();
+
             if (pages.Count == 1)
             {
                 previousPgaeID = nullConstant;
@@ -249,10 +254,6 @@ public class ScrollViewController : MonoBehaviour, IBeginDragHandler, IDragHandl
                     }
                 }
             }
-
-            // Pages are reordered by each ScrollElement's elementSortOrder after positioning. From
-            // here on, all page IDs index this sorted list.
-            pages = pages.OrderBy(x => x.GetComponent<ScrollElement>().elementSortOrder).ToList<RectTransform>();
 
             ScheduleAutoplayInvoke();
         }
@@ -324,9 +325,9 @@ public class ScrollViewController : MonoBehaviour, IBeginDragHandler, IDragHandl
     private void UpdateScrollPages(float scrollvalue)
     {
 
-        // This passes for any carousel with two or more pages, even while an animation holds
+        // This passes for any carousel with two or more pages, unless an animation holds
         // lockSwipe.
-        if (!lockSwipe || pages.Count > 1)
+        if (!lockSwipe && pages.Count > 1)
         {
 
             float finalValue = scrollvalue;
@@ -504,7 +505,7 @@ public class ScrollViewController : MonoBehaviour, IBeginDragHandler, IDragHandl
     private void ResetScrollToDefault()
     {
         // Each neighbour is only returned to its side when that direction is unlocked.
-        if (!lockLeftSwipe && previousPgaeID != nullConstant)
+        if (!lockRightSwipe && previousPgaeID != nullConstant)
         {
             pages[previousPgaeID].DOAnchorPosX(-screenWidth, 0.25f, false).SetEase(Ease.InSine);
             pages[previousPgaeID].DOPivot(new Vector2(0.5f, 0.5f), 0.25f).SetEase(Ease.InSine);
@@ -519,7 +520,7 @@ public class ScrollViewController : MonoBehaviour, IBeginDragHandler, IDragHandl
         }).SetEase(Ease.InSine);
         pages[currentPageID].DOPivot(new Vector2(0.5f, 0.5f), 0.25f).SetEase(Ease.InSine);
 
-        if (!lockRightSwipe && nextPageID != nullConstant)
+        if (!lockLeftSwipe && nextPageID != nullConstant)
         {
             pages[nextPageID].DOAnchorPosX(screenWidth, 0.25f, false).SetEase(Ease.InSine);
             pages[nextPageID].DOPivot(new Vector2(0.5f, 0.5f), 0.25f).SetEase(Ease.InSine);
@@ -588,18 +589,18 @@ public class ScrollViewController : MonoBehaviour, IBeginDragHandler, IDragHandl
             if (previousPgaeID != nullConstant)
             {
                 pages[previousPgaeID].pivot = new Vector2(0.5f, 0.5f);
-                // The pivot is reset and the pages are set to fixed screen positions, previous at
-                // -Screen.width, current at 0, next at +Screen.width, as if no finger were down.
-                pages[previousPgaeID].transform.position = new Vector2(-Screen.width, pages[previousPgaeID].position.y);
+                // The pivot is reset and the pages are set to fixed anchored positions, previous at
+                // -screenWidth, current at 0, next at +screenWidth, as if no finger were down.
+                pages[previousPgaeID].anchoredPosition = new Vector2(-screenWidth, pages[previousPgaeID].anchoredPosition.y);
             }
 
             pages[currentPageID].pivot = new Vector2(0.5f, 0.5f);
-            pages[currentPageID].transform.position = new Vector2(0, pages[currentPageID].position.y);
+            pages[currentPageID].anchoredPosition = new Vector2(0, pages[currentPageID].anchoredPosition.y);
 
             if (nextPageID != nullConstant)
             {
                 pages[nextPageID].pivot = new Vector2(0.5f, 0.5f);
-                pages[nextPageID].transform.position = new Vector2(Screen.width, pages[nextPageID].position.y);
+                pages[nextPageID].anchoredPosition = new Vector2(screenWidth, pages[nextPageID].anchoredPosition.y);
             }
 
             // float.MaxValue always exceeds the threshold and is positive, so this always performs
