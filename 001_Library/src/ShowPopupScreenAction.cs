@@ -412,7 +412,7 @@ public class ShowPopupScreenAction : GameAction
                         // "false" plays the dialogue outro instead of closing; the cast yields
                         // null if another popup type is tracked.
                         if (param3 == "false") {
-                            (popup as OnboardingFtueInstructionsPopup).PlayDialogueOutro();
+                            (popup as OnboardingFtueInstructionsPopup)?.PlayDialogueOutro();
                         }
                         else {
                             popup.CheckHide();
