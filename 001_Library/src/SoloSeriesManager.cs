@@ -84,7 +84,10 @@ public class SoloSeriesManager
     /// </summary>
     ~SoloSeriesManager()
     {
-        instance = null;
+        if (instance == this)
+        {
+            instance = null;
+        }
         UnsubscribeToEvents();
         _soloSeriesData = null;
     }
