@@ -47,12 +47,12 @@ public class SoloSeriesPlayButton : MonoBehaviour
     }
 
     /// <summary>
-    /// Fires only when ads become unavailable. The button then falls back to the coin-paid match.
+    /// Fires only when ads become unavailable. A watch-to-earn button then falls back to the coin-paid match.
     /// When ads become available again, the current state stays as it is.
     /// </summary>
     private void ReInit(bool adAvailabilityChanged)
     {
-        if (adAvailabilityChanged == false)
+        if (adAvailabilityChanged == false && _soloSeriesPlayButtonType == SoloSeriesPlayButtonType.WatchToEarn)
         {
             _soloSeriesPlayButtonType = SoloSeriesPlayButtonType.Paid;
             Init();
@@ -272,7 +272,7 @@ public class SoloSeriesPlayButton : MonoBehaviour
         {
             UIController.instance.ShowStoreScreen(false, "ooc");
         }
-        else
+        else if (MultiplayerGameDataManager.instance != null)
         {
             // Coins are deducted before the game is requested. The counter is then refreshed so
             // the displayed balance matches.

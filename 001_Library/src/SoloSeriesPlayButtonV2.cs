@@ -393,11 +393,9 @@ public class SoloSeriesPlayButtonV2 : MonoBehaviour
                     "ooc");
             }
         }
-        else
+        else if (MultiplayerGameDataManager.instance != null)
         {         
-            // Coins are subtracted and the counter refreshed before the game is created;
-            // CreateSoloSeriesGame returns quietly if MultiplayerGameDataManager.instance is null,
-            // and the coins stay spent.
+            // Coins are subtracted and the counter refreshed before the game is created.
             Economy.instance.SubtractCoins(RuntimeWrapper.SoloSeriesRuntime.paidMatchCoinsCount,
                                             "spend",
                                             "solo_series",
