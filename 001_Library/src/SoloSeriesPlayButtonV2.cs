@@ -67,7 +67,7 @@ public class SoloSeriesPlayButtonV2 : MonoBehaviour
     }
 
     /// <summary>
-    /// An availability change to false moves the button to Paid and rebuilds it; a change to true
+    /// An availability change to false moves a WatchToEarn button to Paid and rebuilds it; a change to true
     /// does not switch back to WatchToEarn.
     /// </summary>
     private void ReInit(bool adAvailabilityChanged)
@@ -81,7 +81,7 @@ public class SoloSeriesPlayButtonV2 : MonoBehaviour
 
         // Ad callbacks subscribed in OnEnable stay attached after the switch to Paid until
         // OnDisable.
-        if (!adAvailabilityChanged)
+        if (!adAvailabilityChanged && _soloSeriesPlayButtonType == SoloSeriesPlayButtonType.WatchToEarn)
         {
             _soloSeriesPlayButtonType = SoloSeriesPlayButtonType.Paid;
             Init();
