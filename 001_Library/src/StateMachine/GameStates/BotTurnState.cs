@@ -282,7 +282,7 @@ namespace StateMachine.GameStates
             // rounds for bot-start games, odd rounds for others.
             if (Experiments.MpBotTurnFrequency == 1)
             {
-                if (game.GetBotGameType == MultiPlayerGame.BotGameType.BOT_SHORT || game.GetBotGameType == MultiPlayerGame.BotGameType.BOT_LONG)
+                if (_game.GetBotGameType == MultiPlayerGame.BotGameType.BOT_SHORT || _game.GetBotGameType == MultiPlayerGame.BotGameType.BOT_LONG)
                 {
                     if (_game.GetGameType == MultiPlayerGame.GameType.BOT_START && _game.RoundNo % 2 == 0)
                     {
