@@ -93,8 +93,8 @@ namespace StateMachine.GameStates
         {
             try
             {
-                // The base exit runs only when this state holds no board.
-                if (mainGameBoard == null && game != null)
+                // The base exit runs only when this state holds a board, as on entry.
+                if (mainGameBoard != null && game != null)
                 {
                     base.OnExit();
                 }                

@@ -87,7 +87,7 @@ namespace StateMachine.GameStates.CommonEngine.GameStates
         {
             try
             {
-                if (mainGameBoard == null && game != null)
+                if (mainGameBoard != null && game != null)
                 {
                     base.OnExit();
                 }
