@@ -129,7 +129,8 @@ namespace StateMachine.GameStates
             var resultofGame = game.CheckForGameCompletion();
             // The round number is updated only when both players' last moves are in the same
             // round.
-            if (game.CurrentPlayer.LastPlayedMove.PlayerRoundNo == game.OpponentPlayer.LastPlayedMove.PlayerRoundNo)
+            if (game.CurrentPlayer.LastPlayedMove != null && game.OpponentPlayer.LastPlayedMove != null
+                && game.CurrentPlayer.LastPlayedMove.PlayerRoundNo == game.OpponentPlayer.LastPlayedMove.PlayerRoundNo)
             {
                 game.RoundNo = game.CurrentPlayer.LastPlayedMove.PlayerRoundNo;
             }
