@@ -61,8 +61,9 @@ namespace StateMachine.GameStates
 
         void CommonEntryFunc(bool fromStorage = true)
         {
-            // Subscribed on every entry and removed only after a wait sequence completes; if none
-            // completes, the handler stays attached and a later entry adds a second one.
+            // Subscribed on every entry and removed after a wait sequence completes; any handler
+            // left from an earlier entry is removed first so only one stays attached.
+            GameEvents.OnSequenceComplete -= OnSequenceComplete;
             GameEvents.OnSequenceComplete += OnSequenceComplete;
 
             if (game.CurrentPlayer.LastPlayedMove.PlayerRoundNo >= 1)
