@@ -254,7 +254,10 @@ namespace StateMachine
                 // After a restore, entry actions are invoked directly because Load does not rerun
                 // them. This calls OnEntry, unlike the game machine, which calls
                 // OnEntryFromStorage.
-                _LeaderBoardStateMachineManager.AllStates[CurrentLeaderBoardState].OnEntry();
+                if (CurrentLeaderBoardState != LeaderBoardStates.NotSet)
+                {
+                    _LeaderBoardStateMachineManager.AllStates[CurrentLeaderBoardState].OnEntry();
+                }
 
                 // The restored state is saved back at once so that the stored content stays in
                 // step with the machine.
