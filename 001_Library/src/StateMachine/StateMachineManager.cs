@@ -333,7 +333,11 @@ namespace StateMachine
                 CurrentGameState = loadedCurrentState.ExtractOrThrow();
                 // A restored state uses OnEntryFromStorage rather than OnEntry, so turn start
                 // logic can tell a resume from a live transition.
-                _stateMachineManager.AllStates[CurrentGameState].OnEntryFromStorage();
+                GenericGameState loadedState;
+                if (_stateMachineManager.AllStates.TryGetValue(CurrentGameState, out loadedState))
+                {
+                    loadedState.OnEntryFromStorage();
+                }
 
                 _stateMachineManager.SaveStateContent(_stateMachineManager.CurrentlyPlayedGame);
 
