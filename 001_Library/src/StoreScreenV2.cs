@@ -46,6 +46,8 @@ public class StoreScreenV2 : TweenedScreen
     
     private IAPBundlePack       _iapBundlePack;
     
+    private List<GameObject>    _coinPackInstances = new List<GameObject>();
+    
     private NoAdsPackageStorePanel _noAdsPackagePanel;
 
     private bool _firstStoreScreenViewTodayForTracking;
@@ -104,7 +106,10 @@ public class StoreScreenV2 : TweenedScreen
 		// first use.
 		_firstStoreScreenViewTodayForTracking = _isFirstStoreScreenVisitToday;
 			
-		CheckAndShowSpecialIapPackage();
+		if (IAPManager.instance != null)
+		{
+			CheckAndShowSpecialIapPackage();
+		}
 		CheckAndShowW2ePanel();
 		
 		if (IAPManager.instance != null)
@@ -149,6 +154,14 @@ public class StoreScreenV2 : TweenedScreen
 	void CheckAndShowIapPackages()
 	{
 		Dictionary<string, IAPPackage> coinPackages = IAPManager.CoinPackages;
+		foreach (GameObject oldPackInstance in _coinPackInstances)
+		{
+			if (oldPackInstance != null)
+			{
+				Destroy(oldPackInstance);
+			}
+		}
+		_coinPackInstances.Clear();
 		int currentIndex = 0;
 		
 		foreach (KeyValuePair<string, IAPPackage> item in coinPackages)
@@ -157,6 +170,7 @@ public class StoreScreenV2 : TweenedScreen
 			
 			GameObject packInstance = Instantiate(_iapPanelPrefabReference.GetAsset(), _iapPanelContainerTransform);
 			packInstance.transform.SetAsLastSibling();
+			_coinPackInstances.Add(packInstance);
 			IapPanel iapPack = packInstance.GetComponent<IapPanel>();
 			iapPack.Init(package, _coinsCounter, this, currentIndex);
 			currentIndex++;
@@ -192,6 +206,11 @@ public class StoreScreenV2 : TweenedScreen
 			// With a bundle present, the top padding drops to 0.
 			_verticalLayoutGroupStore.padding.top = IAP_PANEL_CONTAINER_PADDING_WITH_SPECIAL_IAP_PACK;
 			
+			_iapBundlePackContainerTransform.gameObject.SetActive(true);
+			if (_iapBundlePack != null)
+			{
+				Destroy(_iapBundlePack.gameObject);
+			}
 			GameObject packInstance = Instantiate(_iapBundlePackPrefabReference.GetAsset(), _iapBundlePackContainerTransform);
 			_iapBundlePack = packInstance.GetComponent<IAPBundlePack>();
 			package.ToString();
