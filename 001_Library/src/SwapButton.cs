@@ -99,11 +99,11 @@ public class SwapButton : MonoBehaviour
             coinImage.SetActive(false);
             infoText.text = "FREE";
             // The freeSwap arrays must have at least as many entries as the maximum number of free
-            // swaps. Only the pip at index swapsRemaining is drawn as used. For example, with a
+            // swaps. Pips from index swapsRemaining up are drawn as used. For example, with a
             // maximum of 3 and 2 left, index 2 is greyed out and indexes 0 and 1 show 1 and 2.
             for (int i = 0; i < maxSwaps; i++)
             {
-                if (i == swapsRemaining)
+                if (i >= swapsRemaining)
                 {
                     freeSwapTexts[i].gameObject.SetActive(false);
                     freeSwapImages[i].sprite = WordOnAssetLoader.LoadSpriteAssetFromCurrentAtlas(DISBALED_SPRITE, false);
