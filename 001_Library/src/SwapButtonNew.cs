@@ -143,10 +143,10 @@ public class SwapButtonNew : MonoBehaviour
         // maxSwapsAllowed entries, or this loop throws.
         for (int index = 0; index < maxSwapsAllowed; index++)
         {
-            // Only the badge at index noOfSwapsLeft is drawn disabled. Example: max 3 and 2 left
-            // gives badges "1" and "2" enabled and index 2 disabled. Badges past that index go
-            // through the else branch and show as enabled.
-            if (index == noOfSwapsLeft)
+            // Badges from index noOfSwapsLeft onward are drawn disabled. Example: max 3 and 2 left
+            // gives badges "1" and "2" enabled and index 2 disabled. Badges past that index are
+            // drawn disabled as well.
+            if (index >= noOfSwapsLeft)
             {
                 freeSwapTexts[index].gameObject.SetActive(false);
                 freeSwapImages[index].sprite = WordOnAssetLoader.LoadSpriteAssetFromCurrentAtlas(DISBALED_SPRITE, false);
