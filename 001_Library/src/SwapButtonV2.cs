@@ -131,7 +131,7 @@ public class SwapButtonV2 : MonoBehaviour
                 for (var i = 0; i < maxFreeSwapsAllowed; i++)
                 {
                     freeSwapObjects[i].transform.parent.gameObject.SetActive(true);
-                    if (i == pendingFreeSwaps)
+                    if (i >= pendingFreeSwaps)
                     {
                         freeSwapObjects[i].SetActive(false);
                     }
