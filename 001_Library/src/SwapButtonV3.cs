@@ -100,9 +100,8 @@ public class SwapButtonV3 : MonoBehaviour
             // least that many entries.
             for (int i = 0; i < maxFreeSwapsAllowed; i++)
             {
-                // The slot just past the remaining free swaps is dimmed with no number; slots
-                // further on keep whatever state they already had.
-                if (i == freeSwapCount)
+                // Every slot past the remaining free swaps is dimmed with no number.
+                if (i >= freeSwapCount)
                 {
                     freeSwapTexts[i].gameObject.SetActive(false);
                     freeSwapImages[i].themedColor = new WELRERENColorInPalette(WELRERENColorType.Neutrals, WELRERENIndexInPalette._11, 20);
