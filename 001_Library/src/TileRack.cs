@@ -122,8 +122,10 @@ public class TileRack : MonoBehaviour
     public void EnableAndMoveSlotPostion(bool positiveDirection)
     {
         EnableOtherSlot();
-        // emptySlot is null when no active empty slot exists, and then the sibling move throws.
+        // emptySlot is null when no active empty slot exists, and then there is nothing to move.
         var emptySlot = GetEmptySlot();
+        if (emptySlot == null)
+            return;
         if (positiveDirection)
         {
             emptySlot.transform.SetAsFirstSibling();
