@@ -97,13 +97,13 @@ public class TimeManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Reads always return the device's local timestamp, and the setter only writes _curTime. So
-    /// CurTime++ and CurTime += paused time change nothing that CurTime reads back.
+    /// Reads return _curTime once server or mock time is in use and _curTime is set. Before that
+    /// they return the device's local timestamp. The setter writes _curTime.
     /// </summary>
     private long CurTime {
         get
         {
-            return PSUtil.GetCurrentLocalTimestamp();
+            return (IsServerTimeFetched || UseMockTime) && _curTime != 0 ? _curTime : PSUtil.GetCurrentLocalTimestamp();
         }
 
         set
@@ -348,6 +348,19 @@ public class TimeManager : MonoBehaviour
             builder.Append(minutes);
             builder.Append("m");
         }
+        else if (timerFormat == TimerFormat.HRSMNoSeparator)
+        {
+            minutes %= 60;
+            SEP = " ";
+            if (hours >= 1)
+            {
+                builder.Append(hours);
+                builder.Append(hours > 1 ? HOURS_EXTENSION : HOUR_EXTENSION_LONG);
+                builder.Append(SEP);
+            }
+            builder.Append(minutes);
+            builder.Append("m");
+        }
         else if (timerFormat == TimerFormat.HMSNoSeperator)
         {
             // Minutes and seconds are appended with no space between them, for example 1h 5m3s.
@@ -362,8 +375,7 @@ public class TimeManager : MonoBehaviour
             builder.Append("s");
         }
 
-        // Formats with no branch here, such as HRSMNoSeparator and DHMNoSeperator, return an empty
-        // string.
+        // Formats with no branch here return an empty string.
         timeText = builder.ToString();
         return timeText;
     }
@@ -493,7 +505,7 @@ public class TimeManager : MonoBehaviour
         if (_curMsTime > 1) {
             _curMsTime--;
 
-            if (IsServerTimeFetched)
+            if (IsServerTimeFetched || UseMockTime)
             {
                 CurTime++;
             }
@@ -610,6 +622,9 @@ public class TimeManager : MonoBehaviour
     // Dictionary<identifier, shouldRepeat>
     Dictionary<int, bool> _repeatInvokes;
 
+    // Dictionary<identifier, token of the current registration>
+    Dictionary<int, object> _repeatInvokeTokens = new Dictionary<int, object>();
+
     public void RegisterForTimeComplete(long time, TimeManager.OnTimeComplete onTimeComplete) {
 
         // Events exactly at the current second are accepted, but they only fire if that second has
@@ -656,20 +671,19 @@ public class TimeManager : MonoBehaviour
     }
 
     void CheckAndFireTimeEvents() {
-        // Only the exact current second is checked. A timestamp the clock skips over never fires
-        // and stays in the dictionary.
-        if (!_timeEventDictionary.ContainsKey(CurTime))
+        // Every timestamp at or before the current second fires, in order, so a second the clock
+        // skips over still fires.
+        var dueTimes = _timeEventDictionary.Keys.Where(t => t <= CurTime).OrderBy(t => t).ToList();
+        foreach (var dueTime in dueTimes)
         {
-            return;
+            var timeEvent = _timeEventDictionary[dueTime];
+            if (timeEvent != null)
+                timeEvent();
+
+            // The entry is removed only after the callbacks run. A callback that registers at
+            // CurTime joins this entry and is then removed without being called.
+            _timeEventDictionary.Remove(dueTime);
         }
-
-        var timeEvent = _timeEventDictionary[CurTime];
-        if (timeEvent != null)
-            timeEvent();
-
-        // The entry is removed only after the callbacks run. A callback that registers at CurTime
-        // joins this entry and is then removed without being called.
-        _timeEventDictionary.Remove(CurTime);
     }
 
     /// <summary>
@@ -692,6 +706,7 @@ public class TimeManager : MonoBehaviour
         if (!_repeatInvokes.ContainsKey(identifier))
         {
             _repeatInvokes.Add(identifier, true);
+            _repeatInvokeTokens[identifier] = new object();
             RegisterRepeatInvokeInternal(identifier, duration, onTimeComplete);
         }
         else
@@ -704,10 +719,12 @@ public class TimeManager : MonoBehaviour
 
     void RegisterRepeatInvokeInternal(int identifier, long duration, TimeManager.OnTimeComplete onTimeComplete)
     {
+        _repeatInvokeTokens.TryGetValue(identifier, out var token);
         RegisterForTimeComplete(
             CurTime + duration,
             () => {
-                if (_repeatInvokes.ContainsKey(identifier) && _repeatInvokes[identifier])
+                if (_repeatInvokes.ContainsKey(identifier) && _repeatInvokes[identifier]
+                    && _repeatInvokeTokens.TryGetValue(identifier, out var current) && current == token)
                 {
                     onTimeComplete?.Invoke();
                     // Reschedules from the current time after each fire. Removing the identifier
@@ -725,6 +742,7 @@ public class TimeManager : MonoBehaviour
             // The pending timed event stays in place but does nothing, because the identifier is
             // no longer present.
             _repeatInvokes.Remove(identifier);
+            _repeatInvokeTokens.Remove(identifier);
         }
         else
         {
