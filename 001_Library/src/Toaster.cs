@@ -35,8 +35,8 @@ public class Toaster : MonoBehaviour
     Toaster.Type currentType;
 
     /// <summary>
-    /// The latest caller becomes the shared instance and panel, so a second toast overwrites which
-    /// panel HideToaster fades and destroys.
+    /// The latest caller becomes the shared instance and panel; HideToaster fades and destroys
+    /// its own panel.
     /// </summary>
     public void ShowToaster(string message, Type type = Type.SUCCESS, float hideTime = DEFAULT_HIDE_TIME)
     {
@@ -86,7 +86,8 @@ public class Toaster : MonoBehaviour
     void HideToaster()
     {
         // The panel is deactivated and destroyed only once the fade completes.
-        panel.GetComponent<CanvasGroup>().DOFade(0f, .5f).OnComplete(() => { panel.SetActive(false); DestroyPanel(); });
+        GameObject own = gameObject;
+        own.GetComponent<CanvasGroup>().DOFade(0f, .5f).OnComplete(() => { own.SetActive(false); Destroy(own); if (panel == own) panel = null; });
     }
 
     public void DestroyPanel()
