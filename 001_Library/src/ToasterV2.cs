@@ -83,10 +83,18 @@ public class ToasterV2 : MonoBehaviour
     {
         // The fade takes 0.5 s and the panel is destroyed only after it finishes. Total on-screen
         // time is about hideTime + 0.5 s.
-        panel.GetComponent<CanvasGroup>().DOFade(0f, 0.5f).OnComplete(delegate
+        GameObject self = gameObject;
+        self.GetComponent<CanvasGroup>().DOFade(0f, 0.5f).OnComplete(delegate
         {
-            panel.SetActive(false);
-            DestroyPanel();
+            self.SetActive(false);
+            if (panel == self)
+            {
+                DestroyPanel();
+            }
+            else
+            {
+                Destroy(self);
+            }
         });
     }
 

@@ -230,5 +230,13 @@ public class SocialAndRewardsTests
         QuestCenterController.instance.ShowQuestCenterScreen();
         Assert.IsNotType<QuestCenterScreenV2>(FirstScene.Current);
         Assert.Equal("Quests Center will be ready soon", ToasterV2.instance.toasterText.text);
+
+        // Tapped again while the notice fades out: the old notice goes, the new one stays.
+        var first = ToasterV2.instance;
+        Assert.True(Engine.RunUntil(() => !first.IsInvoking("HideToaster"), 300));
+        QuestCenterController.instance.ShowQuestCenterScreen();
+        var second = ToasterV2.instance;
+        Assert.True(Engine.RunUntil(() => first == null, 60));
+        Assert.True(second != null && second.gameObject.activeSelf);
     }
 }
