@@ -664,9 +664,9 @@ public class Track : BaseMonoGameDataManager
 					trackingData.Add(new Tracking(s));
 				}
 
-                // Reads "lastSync" while GetTrackingObj writes "lastUpdate"; a throw here skips
+                // Reads "lastUpdate" as GetTrackingObj writes it; a throw here skips
                 // the origin and trackingIndex reads below, since they sit in the same try.
-                lastUpdate = Convert.ToInt64(obj.GetField("lastSync").str);
+                lastUpdate = Convert.ToInt64(obj.GetField("lastUpdate").str);
 
                 if (obj.HasField("origin"))
                 {
