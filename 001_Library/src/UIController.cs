@@ -585,8 +585,8 @@ public class UIController : MonoBehaviour
                 && StateMachineManager.Instance != null )
             {
                 // Starts the first your-move game unless a dynamic link is pending, in which case
-                // the link is tried instead; gameStarted is true even when that parse starts
-                // nothing.
+                // the link is tried instead; gameStarted is true only when that parse starts
+                // a game.
                 if (yourMoveGames.Count > 0)
                 {
                     if (yourMoveGames[0] != null && !FirebaseDynamicLinks.LinkReceived)
@@ -596,8 +596,7 @@ public class UIController : MonoBehaviour
                     }
                     else
                     {
-                        gameStarted = true;
-                        ParseDataAndStartDynamicLinkGame();
+                        gameStarted = ParseDataAndStartDynamicLinkGame();
                     }
                 }
             }
