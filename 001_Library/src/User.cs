@@ -650,13 +650,13 @@ public class NativeCallbackManager : MonoBehaviour
             return;
 
         // Expects "bool$reason"; empty entries are dropped, so input with no reason part leaves
-        // data with one element and data[1] throws.
+        // data with one element and the reason is left empty.
         string[] data = consentParams.Split(new[] {"$"}, StringSplitOptions.RemoveEmptyEntries);
  
         bool success;
         // An unparseable first part leaves success false, which is reported as a denial.
         bool.TryParse(data[0], out success);
-        var reason = data[1];
+        var reason = data.Length > 1 ? data[1] : "";
 
         common_infra.Unity.PSPrivacyHelper.RaiseOnUserConsentUpdated(success, reason);
         

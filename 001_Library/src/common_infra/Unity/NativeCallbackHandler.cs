@@ -310,12 +310,12 @@ namespace common_infra.Unity {
                 return;
             // Expected format is "flag$country", for example "true$FR", which gives coppaFlag true
             // and gdprString "FR". RemoveEmptyEntries also accepts repeated '$' separators such as
-            // "true$$FR". The input must contain at least two non-empty parts.
+            // "true$$FR". Input with no second part gives an empty gdprString.
             var consentValues = consentParams.Split(new string[] { "$" }, StringSplitOptions.RemoveEmptyEntries);
             // bool.TryParse ignores case. Any text that is not "true" or "false" leaves coppaFlag
             // false.
             bool.TryParse(consentValues[0], out var coppaFlag);
-            var gdprString = consentValues[1];
+            var gdprString = consentValues.Length > 1 ? consentValues[1] : "";
             PSPrivacyHelper.Instance.RaiseUserAcceptedPrivacyPolicy(coppaFlag, gdprString);
         }
     }
