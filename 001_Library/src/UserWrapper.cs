@@ -488,7 +488,7 @@ public class UserWrapper : BaseGameDataManager
         jObj.AddField(ADJUST_DEVICE_ID, this.adjustDeviceId);
         jObj.AddField(GAME_ID, "20");
 
-        jObj.AddField(FBACCESS_TOKEN, (localCopy) ? "" : this.fbAccessToken);
+        jObj.AddField(FBACCESS_TOKEN, (localCopy) ? "" : this.FbAccessToken);
         jObj.AddField(FACEBOOK_BID, this.fbbid);
 
         jObj.AddField(APPLE_ID, this.appleid);
