@@ -410,7 +410,8 @@ public class MiniStorePopup : PopupScreen
         Track.TrackCounter("dialog", "", "", "mini_store", "w2e");
         if(GamesAdsManager.instance.CanShowRewardedVideoAd())
         {
-            // Subscribed per click; removed only in DoBeforeHide.
+            // Subscribed per click, after removing any earlier subscription; removed in DoBeforeHide.
+            GamesAdsManager.OnSuccessfullRewardedVideoWatched -= RewardedVideoWatched;
             GamesAdsManager.OnSuccessfullRewardedVideoWatched += RewardedVideoWatched;
             GamesAdsManager.instance.ShowRewardedVideoAd();
             Track.TrackCounter("dialog", "", "", "w2e", "success", "mini_store");

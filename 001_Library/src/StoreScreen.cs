@@ -510,6 +510,8 @@ public class StoreScreen : TweenedScreen
 
         if (showW2eButton)
         {
+            GamesAdsManager.OnSuccessfullRewardedVideoWatched -= RewardedVideoWatched;
+            GamesAdsManager.OnRewardedVideoClosedEvent -= RewardedVideoClosed;
             GamesAdsManager.OnSuccessfullRewardedVideoWatched += RewardedVideoWatched;
             GamesAdsManager.OnRewardedVideoClosedEvent += RewardedVideoClosed;
             GamesAdsManager.instance.ShowRewardedVideoAd();

@@ -169,7 +169,9 @@ public class W2ePanel : MonoBehaviour
         if (canShowRewardedVideoAd && !canWatchLimitedRewardedAd && _isW2eEnabledForMiniStore)
         {
             // The handlers are attached just before the ad is shown, so the callbacks reach this
-            // panel. They are detached only in OnDisable.
+            // panel. Any earlier attachment is removed first, and they are detached in OnDisable.
+            GamesAdsManager.OnSuccessfullRewardedVideoWatched -= RewardedVideoWatched;
+            GamesAdsManager.OnRewardedVideoClosedEvent -= RewardedVideoClosed;
             GamesAdsManager.OnSuccessfullRewardedVideoWatched += RewardedVideoWatched;
             GamesAdsManager.OnRewardedVideoClosedEvent += RewardedVideoClosed;
 
