@@ -262,6 +262,8 @@ public class W2ePanelV2 : MonoBehaviour
         {
             // These are added on every click that shows an ad. They are removed in OnDisable and
             // OnDestroy.
+            GamesAdsManager.OnSuccessfullRewardedVideoWatched -= RewardedVideoWatched;
+            GamesAdsManager.OnRewardedVideoClosedEvent -= RewardedVideoClosed;
             GamesAdsManager.OnSuccessfullRewardedVideoWatched += RewardedVideoWatched;
             GamesAdsManager.OnRewardedVideoClosedEvent += RewardedVideoClosed;
 
@@ -401,5 +403,7 @@ public class W2ePanelV2 : MonoBehaviour
     {
         GamesAdsManager.OnSuccessfullRewardedVideoWatched -= RewardedVideoWatched;
         GamesAdsManager.OnRewardedVideoClosedEvent -= RewardedVideoClosed;
+
+        TimeManager.Instance.UnregisterForTimeComplete(GamesAdsManager.instance.GetRewardedVideoCooldownResetTime(), OnTimeComplete);
     }
 }
