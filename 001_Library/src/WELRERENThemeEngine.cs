@@ -77,6 +77,14 @@ public class WELRERENThemeEngine : MonoBehaviour {
 		}
 	}
 
+	void Awake()
+	{
+		if(themedActions == null)
+		{
+			themedActions = new List<WELREREN.IPSUIThemedElement>();
+		}
+	}
+
 	void OnDestroy()
 	{
 		// After this, adds and removes are ignored until the static list is recreated.
