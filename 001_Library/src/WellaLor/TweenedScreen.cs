@@ -231,7 +231,7 @@ namespace WellaLor
 
             // When the queue is empty, or neither flag is set, the priority stays 0.
             PopupConfigData data = new PopupConfigData(popup.GetType().ToString(), true, newPopupPriority, parameters, null);
-            QueueOfPopups.Add(newPopupPriority, new Tuple<Type, PopupConfigData>(popup.GetType(), data));
+            QueueOfPopups[newPopupPriority] = new Tuple<Type, PopupConfigData>(popup.GetType(), data);
         }
 
         private void DequeueAllPopups()
