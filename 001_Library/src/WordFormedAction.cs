@@ -39,7 +39,7 @@ public class WordFormedAction : GameAction
 
         // Stops early, still raising the completion event, when no player move exists, either side
         // resigned, or the opponent move is null while the player's is not.
-        if (!(playerLPM != null && !opponentLPM.ResignGame) || playerLPM.ResignGame)
+        if (!(playerLPM != null && opponentLPM != null && !opponentLPM.ResignGame) || playerLPM.ResignGame)
         {
             OnActionCompleteCallback(mpGame);
             return;
