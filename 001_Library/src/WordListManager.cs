@@ -18,7 +18,7 @@ public static class WordListManager
     private static Dictionary<string, int> scoreIndexDictMap;
     private static Dictionary<string, int> wordIndexDictMap;
     /// <summary>
-    /// Never assigned here, so ContainsKeyAsPrefix dereferences null.
+    /// Every prefix of every dictionary word, filled by LoadWordDictionaryNew.
     /// </summary>
     private static HashSet<string> prefixes;
     private static List<string> goodWords;
@@ -86,9 +86,14 @@ public static class WordListManager
         // Must run before the loop, because the goodWords filter reads explicitWords.
         LoadExplicitWordsList();
         goodWords = new List<string>();
+        prefixes = new HashSet<string>();
 
         for (int i = 0 ; i < obj.words.Length; i++)
         {
+            for (int j = 1; j <= obj.words[i].Length; j++)
+            {
+                prefixes.Add(obj.words[i].Substring(0, j));
+            }
             indexWordDictMap[i+1] = obj.words[i];
             scoreIndexDictMap[obj.words[i]] = obj.scores[i];
             wordIndexDictMap[obj.words[i]] = i+1;
