@@ -45,7 +45,7 @@ public class YourMovePanel : MovePanel
             expTextSB.Append(_timeSpan.Hours);
             expTextSB.Append("h left");
         }
-        else if(_timeSpan.Hours < 1 && _timeSpan.Minutes >= 1)
+        else if(_timeSpan.Days < 1 && _timeSpan.Hours < 1 && _timeSpan.Minutes >= 1)
         {
             expTextSB.Append(_timeSpan.Minutes);
             expTextSB.Append("m left");
