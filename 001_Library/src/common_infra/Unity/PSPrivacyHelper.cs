@@ -155,9 +155,14 @@ namespace common_infra.Unity
             {
                 // The version is assigned before the status because the status setter is what
                 // writes the file. The setter writes only when the status changes, so accepting
-                // again while already Accepted does not save through this path.
+                // again while already Accepted is saved explicitly below.
+                bool alreadyAccepted = _consentStatus == PSPrivacyHelper.ConsentType.Accepted;
                 _privacyPolicyAcceptedVersion = _privacyVersionChecked;
                 ConsentStatus = PSPrivacyHelper.ConsentType.Accepted;
+                if (alreadyAccepted)
+                {
+                    SaveToFile();
+                }
                 _userAcceptedPrivacyPolicy?.Invoke();
             }
             else
