@@ -70,7 +70,7 @@ namespace ZallaVan
         public static T LoadAsset<T>(string assetBundleName, string assetName) where T : UnityEngine.Object
         {
             var ab = Instance.GetBundle(assetBundleName);
-            var asset = ab.LoadAsset<T>(assetName);
+            var asset = ab != null ? ab.LoadAsset<T>(assetName) : null;
             return asset;
         }
 
@@ -89,7 +89,7 @@ namespace ZallaVan
             }
 
             // A failed LoadFromFile returns null, and that null is cached, so later calls for this
-            // name fail in ab.LoadAsset.
+            // name yield no asset from LoadAsset.
             var result = LoadAssetBundle(assetBundleName);
             RaiseOnAssetBundleLoaded(assetBundleName);
             _assetBundles.Add(assetBundleName, result);
