@@ -332,10 +332,10 @@ public class IronSourceAdNetwork : BaseAdNetwork
 
     public override void UpdateConsent(bool consentGranted)
     {
-        // bool.ToString gives "True" or "False". do_not_sell mirrors consentGranted, and
+        // bool.ToString gives "True" or "False". do_not_sell is the inverse of consentGranted, and
         // is_child_directed is always "False".
         IronSource.Agent.setConsent(consentGranted);
-        IronSource.Agent.setMetaData(KEY_DO_NOT_SELL, consentGranted ? true.ToString() : false.ToString());
+        IronSource.Agent.setMetaData(KEY_DO_NOT_SELL, consentGranted ? false.ToString() : true.ToString());
         IronSource.Agent.setMetaData(KEY_IS_CHILD_DIRECTED, false.ToString());
     }
 
