@@ -19,6 +19,7 @@ public class IronSourceBannerAd : AdUnit
     public Action LoadAmazonBannerBids;
     
     private IronSourceBannerPosition _adPosition;
+    private bool _hideRequested;
 
     public IronSourceBannerPosition ADPosition
     {
@@ -85,8 +86,16 @@ public class IronSourceBannerAd : AdUnit
 
         IsAdLoaded = true;
         // ironSource shows a banner as soon as it loads, so a loaded banner is marked as in view
-        // at once.
-        IsAdInView = true;
+        // at once unless a hide was asked for while it was loading.
+        if (_hideRequested)
+        {
+            IronSource.Agent.hideBanner();
+            IsAdInView = false;
+        }
+        else
+        {
+            IsAdInView = true;
+        }
 
         RetryAttempt = 0;
         LoadTime = AdUtils.GetCurrentTimestamp();
@@ -105,6 +114,10 @@ public class IronSourceBannerAd : AdUnit
             IronSource.Agent.hideBanner();
             IsAdInView = false;
             OnAdHided?.Invoke();
+        }
+        else
+        {
+            _hideRequested = true;
         }
     }
 
@@ -137,6 +150,7 @@ public class IronSourceBannerAd : AdUnit
     /// </summary>
     public override void ShowAd()
     {
+        _hideRequested = false;
         if (!IsAdLoaded && !IsAdInView)
         {
             LoadAd();
