@@ -61,6 +61,7 @@ public class IronSourceInterstitialAd : AdUnit
     {
         // Time since the last successful load, not since the request.
         var diff = AdUtils.GetCurrentTimestamp() - LoadTime;
+        IsAdLoaded = false;
         OnInterstitialAdShowFailed?.Invoke(error.ToString(), diff.ToString());
     }
 
