@@ -41,6 +41,9 @@ public class ReturningPlayerTests
         Object.FindObjectOfType<DbhHintButton>().HintButtonCLicked();
         Assert.True(Engine.RunUntil(() => FTUEManager.Instance.isFTUEPlayed(DbhDataManager.FTUE_DAILY_BINGO_HUNT), 300));
 
+        // The server names a hunt by the second of its own clock, which the device's offset does not move: the day's
+        // hunt lasts longer than that second, so the next day's gets an id of its own.
+        System.Threading.Thread.Sleep(1000);
         Engine.SendApplicationPause(true);
         PSUtil.TimeOffSet += 86400;
         Engine.SendApplicationPause(false);
