@@ -134,6 +134,8 @@ public class LeaderboardRewardTests
         Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is QuickGameButtonFtuePopup, 300));
         ((QuickGameButtonFtuePopup)PSScreenManager.GetTopMostBaseScreen()).QuickGameButtonClicked();
         Engine.Run(60);
+        // A game lasts longer than the second its id carries.
+        System.Threading.Thread.Sleep(1000);
         World.ResignOnBoard();
         // The resigned game's over screen comes once the server has answered.
         Assert.True(Engine.RunUntil(() => data.CurrentLeaderBoard?.LeaderBoardStatus == LbStates.LeaderBoardFTUEState
