@@ -308,6 +308,8 @@ public class BotGameTests
     public void ResignedGameIsLostAndShowsTheGameOverScreen()
     {
         var game = World.QuickGame();
+        // A game lasts longer than the second its id carries.
+        System.Threading.Thread.Sleep(1000);
         World.ResignOnBoard();
         Assert.True(game.GameOver);
         Assert.Equal(MultiPlayerGame.GameCompletionType.LOSS_BY_RESIGN, game.CurrentPlayer.GameCompletionStatus);
