@@ -357,25 +357,25 @@ public class FirebaseDynamicLinks : BaseMonoGameDataManager
         // draining until another link is queued.
         lock (generatedDLs)
         {
-            if (deepLinksGenerated && generatedDLs.Count > 0)
+        if (deepLinksGenerated && generatedDLs.Count > 0)
+        {
+            KeyValuePair<string, string> deeplink = generatedDLs.Dequeue();
+
+            if (!deeplink.Equals(default(KeyValuePair<string, string>)))
             {
-                KeyValuePair<string, string> deeplink = generatedDLs.Dequeue();
-
-                if (!deeplink.Equals(default(KeyValuePair<string, string>)))
-                {
-                    PlayerPrefs.SetString(deeplink.Key, deeplink.Value);
-                    PlayerPrefs.Save();
-                }
-                else
-                {
-                    deepLinksGenerated = false;
-                }
-
-                if (generatedDLs.Count == 0)
-                {
-                    deepLinksGenerated = false;
-                }
+                PlayerPrefs.SetString(deeplink.Key, deeplink.Value);
+                PlayerPrefs.Save();
             }
+            else
+            {
+                deepLinksGenerated = false;
+            }
+
+            if (generatedDLs.Count == 0)
+            {
+                deepLinksGenerated = false;
+            }
+        }
         }
     }
 
