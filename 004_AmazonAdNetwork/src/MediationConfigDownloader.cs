@@ -50,7 +50,7 @@ public class MediationConfigDownloader
         // assume Unity's main thread.
         AdUtils.DownloadJsonTask<MediationConfigResponse>(GetAdConfigJsonURL(gameId, env)).ContinueWith((Task<MediationConfigResponse> result) =>
         {
-            if (!result.IsFaulted)
+            if (!result.IsFaulted && !result.IsCanceled)
             {
                 var newFile = new MediationConfig()
                 {
