@@ -97,6 +97,7 @@ public class MopubInterstitialAd : AdUnit
         if (adUnitId.Equals(ID))
         {
             OnInterstitialExpiredEvent?.Invoke(adUnitId);
+            IsAdLoaded = false;
             //Retry request here
             RequestInterstitial();
         }

@@ -59,8 +59,9 @@ public class MopubRewardedAd : AdUnit
         if (adUnitId.Equals(ID))
         {
             OnRewardedVideoExpiredEvent?.Invoke(adUnitId);
-            // The loaded flag stays set here, so the reload goes ahead only if IsAdExpired reports
-            // the current ad as stale.
+            // The SDK's expiry can come before IsAdExpired's, so the loaded flag is cleared for the
+            // reload to pass the guard.
+            IsAdLoaded = false;
             RequestRewarded();
         }
     }
