@@ -33,7 +33,7 @@ namespace UnityEngine
             foreach (var start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
                 for (var d = new DirectoryInfo(start); d != null; d = d.Parent)
                 {
-                    var p = Path.Combine(d.FullName, "001_Library", "StreamingAssets");
+                    var p = Path.Combine(d.FullName, "StreamingAssets");
                     if (Directory.Exists(p)) return p;
                 }
             return Path.Combine(Directory.GetCurrentDirectory(), "StreamingAssets");
