@@ -70,7 +70,7 @@ public class DailyLoginTests
             {
                 Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is HomeScreenV2, 600));
                 Engine.SendApplicationPause(true);
-                PSUtil.TimeOffSet += 86400;
+                PSUtil.TimeOffSet += PSConstants.SECONDS_IN_DAY;
                 Engine.SendApplicationPause(false);
                 SignedInWithDailyBonus();
                 Assert.True(DailyLoginDummyPopup.CheckPopupRequirements());
@@ -85,7 +85,7 @@ public class DailyLoginTests
             Assert.Equal(Economy.Instance.TotalCoins.ToString(), counter.text);
             Assert.True(MonthCardShows(popup, "8"));
             Engine.SendApplicationPause(true);
-            PSUtil.TimeOffSet += 86400;
+            PSUtil.TimeOffSet += PSConstants.SECONDS_IN_DAY;
             Engine.SendApplicationPause(false);
             SignedInWithDailyBonus();
             Engine.Run(5);
@@ -101,7 +101,7 @@ public class DailyLoginTests
     [Fact]
     public void NextDayKeepsTheStreakAndAMissedDayRestartsIt()
     {
-        const long day = 24 * 3600;
+        const long day = PSConstants.SECONDS_IN_DAY;
         var bonus = new DailyBonusEvent { EventContextData = EventsManager.Instance.GetEventContext("DailyBonusEvent") };
         bonus.EventServerData = new ClassicEventServerData { status = EventStatus.STARTED, ActiveStreakDay = 1, ClaimedRewardForTheDay = true,
             EventStartedDateTimeStamp = PSUtil.GetCurrentTimestamp() - day - 60 };

@@ -199,13 +199,13 @@ public class DailyModesTests
         // The player leaves the app and comes back the next day: the day's reward is not paid again, and the streak
         // holds.
         Engine.SendApplicationPause(true);
-        PSUtil.TimeOffSet += 86400;
+        PSUtil.TimeOffSet += PSConstants.SECONDS_IN_DAY;
         Engine.SendApplicationPause(false);
         Engine.Run(60);
         Assert.Equal(paid, Economy.Instance.TotalCoins);
         Assert.Equal(progress + 1, DbhDataManager.instance.GetCurrentProgress());
         // Today again for the other tests of this process (the server's configs are dated by its own clock).
-        PSUtil.TimeOffSet -= 86400;
+        PSUtil.TimeOffSet -= PSConstants.SECONDS_IN_DAY;
         // The hunt's game over screen was set up to its end (its view tracked).
         Assert.True(World.Tracked(":game_over_dbh:view:"));
     }
@@ -259,7 +259,7 @@ public class DailyModesTests
         Assert.StartsWith("Starts in", World.Field<WELREREN.WELRERENText>(solo, "_footerText").text);
         Assert.True(World.Field<GameObject>(solo, "_lockedState").activeSelf);
         Engine.SendApplicationPause(true);
-        PSUtil.TimeOffSet += 86400;
+        PSUtil.TimeOffSet += PSConstants.SECONDS_IN_DAY;
         Engine.SendApplicationPause(false);
         Engine.Run(60);
         int coins = Economy.Instance.TotalCoins;
@@ -390,7 +390,7 @@ public class DailyModesTests
         Engine.Run(30);
         Assert.IsType<HomeScreenV2>(FirstScene.Current);
         // Today again for the other tests of this process.
-        PSUtil.TimeOffSet -= late + 86400;
+        PSUtil.TimeOffSet -= late + PSConstants.SECONDS_IN_DAY;
     }
 
     // Today's word comes from the config the server sends, with every letter unused; home's word of the day card

@@ -36,7 +36,7 @@ public class HomePopupTests
     static void AwayFor(int days)
     {
         Engine.SendApplicationPause(true);
-        PSUtil.TimeOffSet += days * 86400;
+        PSUtil.TimeOffSet += days * PSConstants.SECONDS_IN_DAY;
         Engine.SendApplicationPause(false);
         Engine.Run(60);
     }

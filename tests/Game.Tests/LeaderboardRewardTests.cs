@@ -125,8 +125,8 @@ public class LeaderboardRewardTests
     // pages join it.
     internal static void JoinLeaderboard<T>(System.Action<T> next, System.Action atHome = null) where T : Component
     {
-        long day = PSUtil.GetCurrentTimestamp() / 86400;
-        PSUtil.TimeOffSet += ((day + 3) / 7 * 7 + 4) * 86400 + 3600 - PSUtil.GetCurrentTimestamp();
+        long day = PSUtil.GetCurrentTimestamp() / PSConstants.SECONDS_IN_DAY;
+        PSUtil.TimeOffSet += ((day + 3) / 7 * 7 + 4) * PSConstants.SECONDS_IN_DAY + PSConstants.SECONDS_IN_HOUR - PSUtil.GetCurrentTimestamp();
         var data = LeaderBoardDataManager.Instance;
         Game.GameInstance.TotalWins = RuntimeWrapper.LeaderboardUnlockGamesCount;
         LetterBag.tileDrawScriptableObject = null;

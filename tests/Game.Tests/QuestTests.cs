@@ -66,11 +66,11 @@ public class QuestTests
         Home();
         var quests = QuestCenterController.instance;
         long installDay = PSUtil.TimeOffSet;
-        PSUtil.TimeOffSet += 86400 + 3600;
+        PSUtil.TimeOffSet += PSConstants.SECONDS_IN_DAY + PSConstants.SECONDS_IN_HOUR;
         try
         {
             Assert.False(quests.IsDailyQuestUnlocked());
-            PSUtil.TimeOffSet += 86400;
+            PSUtil.TimeOffSet += PSConstants.SECONDS_IN_DAY;
             Assert.True(quests.IsDailyQuestUnlocked());
             World.HomeModes().QuickGameButtonClicked();
             Assert.True(Engine.RunUntil(() => FirstScene.Current is GameboardScreen && quests.DailyQuestList.Count == 3, 300));

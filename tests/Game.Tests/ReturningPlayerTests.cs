@@ -45,7 +45,7 @@ public class ReturningPlayerTests
         // hunt lasts longer than that second, so the next day's gets an id of its own.
         System.Threading.Thread.Sleep(1000);
         Engine.SendApplicationPause(true);
-        PSUtil.TimeOffSet += 86400;
+        PSUtil.TimeOffSet += PSConstants.SECONDS_IN_DAY;
         Engine.SendApplicationPause(false);
         Engine.Run(60);
         var day = PSUtil.ConvertTimestampToDateTime(PSUtil.GetCurrentTimestamp());
@@ -55,7 +55,7 @@ public class ReturningPlayerTests
         Assert.Equal(config.rackList[day.ToString("dd-MM-yyyy")], (string)GameServerHost.Server.DailyBingoHuntGames[id]["Rack"]);
         Assert.Equal(WotdDataManager.instance.GetWOTDStringForADate(day), WotdDataManager.instance.WOTD.Word, ignoreCase: true);
         // Today again, and home, for the other test of this process.
-        PSUtil.TimeOffSet -= 86400;
+        PSUtil.TimeOffSet -= PSConstants.SECONDS_IN_DAY;
         World.HomeModes();
     }
 

@@ -49,7 +49,7 @@ public class SocialAndRewardsTests
         World.ClaimDailyLogin();
         // The opponent last played two hours ago.
         foreach (var g in MultiplayerGameDataManager.instance.GetTheirMoveMpGameList().Where(g => g.GameId == game.GameId))
-            g.OpponentPlayer.LastPlayedTimeStamp = PSUtil.GetCurrentTimestamp() - 2 * 3600 - 30;
+            g.OpponentPlayer.LastPlayedTimeStamp = PSUtil.GetCurrentTimestamp() - 2 * PSConstants.SECONDS_IN_HOUR - 30;
         ChatFromItsCard(game);
         // The board opens on the chat, and offers the next games over it: the player closes them.
         Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is GameboardMoreGamesPopup, 600));

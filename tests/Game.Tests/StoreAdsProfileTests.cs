@@ -147,7 +147,7 @@ public class StoreAdsProfileTests
             Assert.IsType<NoAdsPackPurchaseGratificationPopup>(Top);
             ClosePopup();
 
-            RestoreNoAds(now - 400L * 86400, now - 366L * 86400);
+            RestoreNoAds(now - 400L * PSConstants.SECONDS_IN_DAY, now - 366L * PSConstants.SECONDS_IN_DAY);
             Assert.False(NoAdsManager.Instance.IsNoAdsPackageActive());
         }
         finally
@@ -185,7 +185,7 @@ public class StoreAdsProfileTests
             Engine.Run(300);
             Assert.Equal(capped, Economy.Instance.TotalCoins);
             Assert.StartsWith("More videos in", ToasterV2.instance.toasterText.text);
-            Assert.InRange(GamesAdsManager.instance.GetTimeLeftInRewardedVideoCooldown(), 5 * 3600, 6 * 3600);
+            Assert.InRange(GamesAdsManager.instance.GetTimeLeftInRewardedVideoCooldown(), 5 * PSConstants.SECONDS_IN_HOUR, 6 * PSConstants.SECONDS_IN_HOUR);
         }
         finally
         {
