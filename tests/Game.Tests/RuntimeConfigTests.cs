@@ -46,8 +46,8 @@ public class RuntimeConfigTests
     [Fact]
     public void ShortRuntimeRowsFallBackToDefaultsAndLaterRuntimesStillLoad()
     {
-        string r = "Solo_series_difficulty,50#100:70#110#15;score_prompt_new,1#2:3#4:5;score_prompt_oc,1#2:3#4:5;swap_pricing_new,30:300";
-        Served(() => "{\"lu\": 9, \"r\": \"" + r + "\"}", () =>
+        string runtimes = "Solo_series_difficulty,50#100:70#110#15;score_prompt_new,1#2:3#4:5;score_prompt_oc,1#2:3#4:5;swap_pricing_new,30:300";
+        Served(() => "{\"lu\": 9, \"r\": \"" + runtimes + "\"}", () =>
         {
             try
             {
@@ -58,7 +58,7 @@ public class RuntimeConfigTests
             }
             finally
             {
-                r = "Solo_series_difficulty,;score_prompt_new,;score_prompt_oc,;swap_pricing_new,";
+                runtimes = "Solo_series_difficulty,;score_prompt_new,;score_prompt_oc,;swap_pricing_new,";
                 RuntimeWrapper.Instance.SyncToServer("none", true);
                 Engine.RunUntil(() => RuntimeWrapper.SwapPricing.swapPriceNewEconomy == 350, 300);
             }
