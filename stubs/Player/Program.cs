@@ -48,7 +48,7 @@ public static class FirstScene
         ContactsModule.Install(GameServerHost.Server.Users);
         UnityUtilitiesPlugin.Install();
         GalleryPicker.Install();
-        PSScreenManager.OnScreenManagerScreenOpened += (screen, a) => Debug.Log("Player: screen shown: " + screen.GetType().Name);
+        PSScreenManager.OnScreenManagerScreenOpened += (screen, args) => Debug.Log("Player: screen shown: " + screen.GetType().Name);
         // The scene's objects with their serialized fields: StreamingAssets/scene/<Type>.prefab.
         var scene = AssetBundle.LoadFromFile(Path.Combine(Application.streamingAssetsPath, "scene"));
         foreach (var type in Objects)

@@ -53,7 +53,7 @@ namespace UnityEngine
         {
             if (data == null || data.Length < 11) return false;
             int w = 0, h = 0;
-            if (data[0] == 0x89 && data[1] == 0x50) { if (data.Length < 24) return false; w = BE(data, 16); h = BE(data, 20); }
+            if (data[0] == 0x89 && data[1] == 0x50) { if (data.Length < 24) return false; w = BigEndianInt(data, 16); h = BigEndianInt(data, 20); }
             else if (data[0] == 0xFF && data[1] == 0xD8)
             {
                 for (int i = 2; i + 9 < data.Length;)
@@ -68,7 +68,7 @@ namespace UnityEngine
             width = w; height = h; m_pixels = new Color32[Math.Max(0, w * h)];
             return w > 0 && h > 0;
         }
-        static int BE(byte[] d, int o) => (d[o] << 24) | (d[o + 1] << 16) | (d[o + 2] << 8) | d[o + 3];
+        static int BigEndianInt(byte[] d, int o) => (d[o] << 24) | (d[o + 1] << 16) | (d[o + 2] << 8) | d[o + 3];
 
         public void Apply() { }
         public void ReadPixels(Rect source, int destX, int destY) { }
