@@ -74,13 +74,12 @@ public class DailyLoginPopup : PopupScreen
 
     void Awake()
     {
-        // The double cast goes through object because GetActiveEvent's return type cannot be cast
-        // straight to these event types; a mismatched event would throw here.
+        // A mismatched event would throw here.
         DailyBonusEvent =
-            (DailyBonusEvent)(object)EventsManager.Instance.GetActiveEvent("DailyBonusEvent");
+            (DailyBonusEvent)EventsManager.Instance.GetActiveEvent("DailyBonusEvent");
 
         MonthlyMileStoneEvent =
-            (MonthlyMileStoneEvent)(object)EventsManager.Instance.GetActiveEvent("MonthlyMileStoneEvent");
+            (MonthlyMileStoneEvent)EventsManager.Instance.GetActiveEvent("MonthlyMileStoneEvent");
 
         OnPlayCoinBurstAnimatiom += InitCoinsCounter;
         OnHardStreakCardClicked += HardStreakCardClicked;
