@@ -217,12 +217,12 @@ public class BotGameStartManager : BaseGameDataManager
             var mpGamesObj = obj[MP_GAMES_KEY];
             var dic = mpGamesObj.ToDictionaryJson();
 
-            foreach (var obj1 in dic)
+            foreach (var savedGame in dic)
             {
                 MultiPlayerGame mpgame = new MultiPlayerGame();
                 // Restored games are put back into the bot-start category, not your-move, whatever
                 // list they were in before the save.
-                mpgame.RestoreContent(obj1.Value, index, (int)MultiPlayerGame.OpponentCategory.BOT_START);
+                mpgame.RestoreContent(savedGame.Value, index, (int)MultiPlayerGame.OpponentCategory.BOT_START);
                 MultiplayerGameDataManager.instance.UpdateAssociatedLists(mpgame, MultiplayerGameDataManager.OpponentCategory.BOT_START);
             }
         }

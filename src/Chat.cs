@@ -108,9 +108,9 @@ public class Chat
                 var json = new JSONObject();
                 message.ConvertToJsonObject(json);
 
-                JSONObject val = new JSONObject();
-                val.AddField(".sv", "timestamp");
-                json.AddField("st", val);
+                JSONObject serverTimestamp = new JSONObject();
+                serverTimestamp.AddField(".sv", "timestamp");
+                json.AddField("st", serverTimestamp);
                 string jsonstring = json.ToString();
 
                 DatabaseReference rootRef = FirebaseDB.getDBRef();

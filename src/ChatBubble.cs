@@ -115,8 +115,8 @@ public class ChatBubble : MonoBehaviour
 		// is fine on one thread.
 		ChatBubble.stringBuilder.Length = 0;
 		long currentLocalTimestampInMs = PSUtil.GetCurrentLocalTimestampInMs();
-		long num = currentLocalTimestampInMs - msgTs;
-		TimeSpan timeSpan = TimeSpan.FromMilliseconds((double)num);
+		long elapsedMs = currentLocalTimestampInMs - msgTs;
+		TimeSpan timeSpan = TimeSpan.FromMilliseconds((double)elapsedMs);
 		int days = timeSpan.Days;
 		// A message a day or more old shows e.g. "2d ago"; otherwise clock time.
 		if (days > 0)
@@ -130,25 +130,25 @@ public class ChatBubble : MonoBehaviour
 		{
 			// msgTs is milliseconds since the Unix epoch; the DateTime is unspecified kind, so
 			// ToLocalTime treats it as local and may not shift.
-			DateTime d = new DateTime(1970, 1, 1).AddMilliseconds((double)msgTs);
-			d = d.ToLocalTime();
-			string text = "AM";
-			int num2 = d.Hour;
+			DateTime sentTime = new DateTime(1970, 1, 1).AddMilliseconds((double)msgTs);
+			sentTime = sentTime.ToLocalTime();
+			string amPm = "AM";
+			int hour = sentTime.Hour;
 			// 12-hour clock: hour 0 stays 00 AM, 12 shows 12 PM, 13 shows 01 PM.
-			if (num2 >= 12)
+			if (hour >= 12)
 			{
-				text = "PM";
-				num2 -= 12;
-				if (num2 == 0)
+				amPm = "PM";
+				hour -= 12;
+				if (hour == 0)
 				{
-					num2 = 12;
+					hour = 12;
 				}
 			}
-			ChatBubble.stringBuilder.Append(num2.ToString("d2"));
+			ChatBubble.stringBuilder.Append(hour.ToString("d2"));
 			ChatBubble.stringBuilder.Append(":");
-			ChatBubble.stringBuilder.Append(d.Minute.ToString("d2"));
+			ChatBubble.stringBuilder.Append(sentTime.Minute.ToString("d2"));
 			ChatBubble.stringBuilder.Append(" ");
-			ChatBubble.stringBuilder.Append(text);
+			ChatBubble.stringBuilder.Append(amPm);
 		}
 		return ChatBubble.stringBuilder.ToString();
 	}
@@ -160,24 +160,24 @@ public class ChatBubble : MonoBehaviour
 			return chatMessage;
 		}
 		// Splits on single spaces only, so a word with trailing punctuation is checked as written.
-		string[] array = chatMessage.Split(new char[]
+		string[] words = chatMessage.Split(new char[]
 		{
 			' '
 		});
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < words.Length; i++)
 		{
-			string letters = array[i].ToLower();
-			bool flag = WordListManager.CheckIfExplicitWordForChat(letters);
-			if (flag)
+			string letters = words[i].ToLower();
+			bool isExplicit = WordListManager.CheckIfExplicitWordForChat(letters);
+			if (isExplicit)
 			{
-				array[i] = "*****";
+				words[i] = "*****";
 			}
 		}
 		// Every word, including the last, gets a trailing space, so "hi you" returns "hi you ".
 		ChatBubble.stringBuilder.Length = 0;
-		for (int j = 0; j < array.Length; j++)
+		for (int j = 0; j < words.Length; j++)
 		{
-			ChatBubble.stringBuilder.Append(array[j]);
+			ChatBubble.stringBuilder.Append(words[j]);
 			ChatBubble.stringBuilder.Append(" ");
 		}
 		return ChatBubble.stringBuilder.ToString();

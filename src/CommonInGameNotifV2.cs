@@ -61,33 +61,33 @@ public class CommonInGameNotifV2 : InGameNotifPanel
     {
         if (_inGameNotif is MoveInGameNotif)
         {
-            MoveInGameNotif t = _inGameNotif as MoveInGameNotif;
-            _pd = t.pd;
-            _mpGame = t.mpGame;           
+            MoveInGameNotif notif = _inGameNotif as MoveInGameNotif;
+            _pd = notif.pd;
+            _mpGame = notif.mpGame;           
         }
         else if (_inGameNotif is GameStartInGameNotif)
         {
-            GameStartInGameNotif t = _inGameNotif as GameStartInGameNotif;
-            _pd = t.pd;
-            _mpGame = t.mpGame;
+            GameStartInGameNotif notif = _inGameNotif as GameStartInGameNotif;
+            _pd = notif.pd;
+            _mpGame = notif.mpGame;
         }
         else if (_inGameNotif is GameEndInGameNotif)
         {
-            GameEndInGameNotif t = _inGameNotif as GameEndInGameNotif;
-            _pd = t.pd;
-            _mpGame = t.mpGame;
+            GameEndInGameNotif notif = _inGameNotif as GameEndInGameNotif;
+            _pd = notif.pd;
+            _mpGame = notif.mpGame;
         }
         else if (_inGameNotif is ChatInGameNotif)
         {
-            ChatInGameNotif t = _inGameNotif as ChatInGameNotif;
-            _pd = t.pd;
-            _mpGame = t.mpGame;
+            ChatInGameNotif notif = _inGameNotif as ChatInGameNotif;
+            _pd = notif.pd;
+            _mpGame = notif.mpGame;
         }
         else if (_inGameNotif is NudgeInGameNotif)
         {
-            NudgeInGameNotif t = _inGameNotif as NudgeInGameNotif;
-            _pd = t.pd;
-            _mpGame = t.mpGame;
+            NudgeInGameNotif notif = _inGameNotif as NudgeInGameNotif;
+            _pd = notif.pd;
+            _mpGame = notif.mpGame;
         }
         else if (_inGameNotif is QCInGameNotif)
         {

@@ -444,9 +444,9 @@ public class DailyLoginPopupV2 : BaseDealsAndSalesPopup
         sb.Append(dailyStreak);
         sb.Append("_");
         sb.Append(monthlyStreak);
-        string value7 = sb.ToString();
-        string value8 = hardStreakCardClicked ? "screen_cta" : "claim_cta";
-        Track.TrackCounter("dialog", value7, "daily_bonus", action, origin, value8,
+        string streakLabel = sb.ToString();
+        string ctaLabel = hardStreakCardClicked ? "screen_cta" : "claim_cta";
+        Track.TrackCounter("dialog", streakLabel, "daily_bonus", action, origin, ctaLabel,
             _monthlyMileStoneEvent.GetDaysRemaining().ToString(), "", "");
     }
 

@@ -380,13 +380,13 @@ public class DbhDataManager : BaseGameDataManager
                     var newIndex = (dayValueList.Count - 1 - i + index);
                     // The float cast keeps the share from being truncated before rounding; an
                     // all-zero frameDayList would make totalFrameValue zero here.
-                    var value5 = ((float)dayValueList[newIndex] * 100) / totalFrameValue;
-                    percentageList.Add(Math.Round(value5));
+                    var share = ((float)dayValueList[newIndex] * 100) / totalFrameValue;
+                    percentageList.Add(Math.Round(share));
                 }
                 else
                 {
-                    var value6 = ((float)dayValueList[i] * 100) / totalFrameValue;
-                    percentageList.Add(Math.Round(value6));
+                    var share = ((float)dayValueList[i] * 100) / totalFrameValue;
+                    percentageList.Add(Math.Round(share));
                 }
             }
 
@@ -405,9 +405,9 @@ public class DbhDataManager : BaseGameDataManager
                 // bots in the list without a reassigned frame. Example: 30 bots at 70% gives 21.
                 var valueInBotsCount = (totalCount) * valueInInt / 100;
                 // Clamped so the running offset never indexes past the end of the stats list.
-                var index1 = Math.Min(totalCount, lastIndex + valueInBotsCount);
+                var endIndex = Math.Min(totalCount, lastIndex + valueInBotsCount);
                 int j = lastIndex;
-                for (; j < index1; j++)
+                for (; j < endIndex; j++)
                 {
                     // The frame number passed is the percentage slot, so slot 0 gives a frame name
                     // ending in 0.
