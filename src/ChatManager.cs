@@ -758,14 +758,14 @@ public class ChatManager : BaseGameDataManager
         MultiPlayerGame botGame = eligibleBotGamesList[0];
         botSyncId = botGame.GetOpponentRefId();
         long oneHourInSeconds = 3600L;
-        // This is in seconds despite the "millis" name below. Example: the last move was 1200 s
+        // This is in seconds. Example: the last move was 1200 s
         // ago, so 3600 - 1200 = 2400 s, which gives a 40-minute delay.
         long lastPlayedTime = PSUtil.GetCurrentTimestamp() - botGame.CurrentPlayer.LastPlayedTimeStamp;
         var deltaInMins = 0;
-        var millisToTrigger = oneHourInSeconds - lastPlayedTime;
+        var secondsToTrigger = oneHourInSeconds - lastPlayedTime;
 
         // An hour or more of waiting means the nudge is delivered now instead of scheduled.
-        if (millisToTrigger < 0)
+        if (secondsToTrigger < 0)
         {
             deltaInMins = 0;
         }
@@ -773,7 +773,7 @@ public class ChatManager : BaseGameDataManager
         {
             // Integer division truncates, so under 60 s remaining gives 0 and the nudge is
             // delivered immediately.
-            deltaInMins = (int) (millisToTrigger / 60L);
+            deltaInMins = (int) (secondsToTrigger / 60L);
         }
 
         var botProfile = ProfileManager.profileManager.GetProfile(botSyncId, false);

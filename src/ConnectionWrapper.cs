@@ -861,12 +861,12 @@ public class ConnectionWrapper : MonoBehaviour
     private void OnNativeNetworkRefresh(string data)
     {
         JSONObject dat = new JSONObject(data, -2, false, false);
-        // This local shadows the static conn field, and b holds the connected flag reported by the
+        // b holds the connected flag reported by the
         // native layer.
-        bool conn = dat.GetField("data").b;
+        bool nativeConnected = dat.GetField("data").b;
         // A full check runs only when the native state disagrees with the cached one, and it is
         // forced so the 60 window does not skip it.
-        if (isInternetConnected != conn)
+        if (isInternetConnected != nativeConnected)
         {
             RefreshInternetStatus(true);
         }

@@ -60,33 +60,33 @@ public RectTransform GreenTickObjRt => _greenTickObjRt;
 
     private void SetupResetTimer()
     {
-        // Despite the name, this is the time remaining. Only the two largest non-zero units are
+        // Only the two largest non-zero units are
         // shown, e.g. 2 days 5 hours gives "2d 5h".
-        var elapsedTimeSpan = _monthlyMileStoneEvent.GetTimeRemainingForEvent() ;
+        var timeRemaining = _monthlyMileStoneEvent.GetTimeRemainingForEvent() ;
 
         var result = new StringBuilder();
-        if (elapsedTimeSpan.Days > 0)
+        if (timeRemaining.Days > 0)
         {
-            result.Append(elapsedTimeSpan.Days);
+            result.Append(timeRemaining.Days);
             result.Append("d");
             result.Append(" ");
-            result.Append(elapsedTimeSpan.Hours);
+            result.Append(timeRemaining.Hours);
             result.Append("h");
         }
-        else if (elapsedTimeSpan.Hours > 0)
+        else if (timeRemaining.Hours > 0)
         {
-            result.Append(elapsedTimeSpan.Hours);
+            result.Append(timeRemaining.Hours);
             result.Append("h");
             result.Append(" ");
-            result.Append(elapsedTimeSpan.Minutes);
+            result.Append(timeRemaining.Minutes);
             result.Append("m");
         }
-        else if (elapsedTimeSpan.Minutes > 0)
+        else if (timeRemaining.Minutes > 0)
         {
-            result.Append(elapsedTimeSpan.Minutes);
+            result.Append(timeRemaining.Minutes);
             result.Append("m");
         }
-        else if (elapsedTimeSpan.Minutes == 0)
+        else if (timeRemaining.Minutes == 0)
         {
             result.Append("1m");
         }

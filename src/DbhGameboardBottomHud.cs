@@ -301,13 +301,13 @@ public class DbhGameboardBottomHud : MonoBehaviour
     }
 
     /// <summary>
-    /// Despite the name, a true flag enables these buttons and false disables them.
+    /// A true flag enables these buttons and false disables them.
     /// </summary>
-    void PerformFtueStateActions(bool started)
+    void PerformFtueStateActions(bool enable)
     {
-        _shuffleButton.GetComponent<Button>().enabled = started;
-        _recallButton.GetComponent<Button>().enabled = started;
-        _optionsButton.enabled = started;
+        _shuffleButton.GetComponent<Button>().enabled = enable;
+        _recallButton.GetComponent<Button>().enabled = enable;
+        _optionsButton.enabled = enable;
     }
 
     /// <summary>
