@@ -175,7 +175,7 @@ public class BotGameManager : MonoBehaviour
             {
                 // For example, a start of 12 h and an interval of 24 h give 12, 36, 60, … hours.
                 numOfHours = numHoursToStart + (index * RuntimeWrapper.NewBotGameRepeatInterval);
-                nextOffset = 3600 * numOfHours;
+                nextOffset = Constants.SECONDS_IN_AN_HOUR * numOfHours;
 
                 game = MultiPlayerGame.CreateBotStartGame();
                 if (game == null)
@@ -214,19 +214,19 @@ public class BotGameManager : MonoBehaviour
                 notifComments = game.GetOpponentName() + " invited you to play";
                 // The repeating notice starts 12 h after the first slot, for example 24 h when
                 // numHoursToStart is 12.
-                nextOffset = 3600 * (numHoursToStart + 12);
+                nextOffset = Constants.SECONDS_IN_AN_HOUR * (numHoursToStart + 12);
                 DateTime epochStart = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
                 long pendingTime = PSUtil.GetCurrentTimestamp() + nextOffset;
                 DateTime dateTime = epochStart.AddSeconds(pendingTime).ToLocalTime();
 
                 int notificationId = 98;
 
-                long interval = 3600 * RuntimeWrapper.NewBotGameRepeatInterval;
+                long interval = Constants.SECONDS_IN_AN_HOUR * RuntimeWrapper.NewBotGameRepeatInterval;
 
                 StringBuilder track_scheduleinterval = new StringBuilder();
                 // The tracking label is "<offset minutes>_<interval minutes>", for example 24 h
                 // and 24 h give "1440_1440".
-                long nextoffset_mins = nextOffset / 60;
+                long nextoffset_mins = nextOffset / Constants.SECONDS_IN_A_MINUTE;
                 track_scheduleinterval.Append(nextoffset_mins);
                                 
                 track_scheduleinterval.Append("_");

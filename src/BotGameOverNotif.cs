@@ -107,7 +107,7 @@ public class BotGameOverNotif : BaseLocalNotif
         {
             // Otherwise uses the bot timeout; with 2880 minutes that is 172800 s minus the elapsed
             // time.
-            long totalGameDurationTimeout = 60 * RuntimeWrapper.BotTimeOutInMinutes;
+            long totalGameDurationTimeout = Constants.SECONDS_IN_A_MINUTE * RuntimeWrapper.BotTimeOutInMinutes;
             diff = totalGameDurationTimeout - lastTimeLong;
         }
 

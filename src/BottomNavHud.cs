@@ -222,10 +222,10 @@ public class BottomNavHud : MonoBehaviour
             if (jewelNotifType == JewelNotifType.Dot && LastScreenShownTimes.Instance != null)
             {
                  // The dot shows only when PassesBasicSyncChecks passes on the store's last-shown
-                 // timestamp with 86400L.
+                 // timestamp with one day.
                  if (!PSUtil.PassesBasicSyncChecks(
                          LastScreenShownTimes.Instance.GetLastScreenShownTimestamp<StoreScreenV2>(),
-                         86400L))
+                         Constants.twentyFourHoursInSeconds))
                      return;
             } 
 
@@ -443,7 +443,7 @@ public class BottomNavHud : MonoBehaviour
         // A time of 0 never shows the dot. Unlike the store check, the dot shows when
         // PassesBasicSyncChecks fails.
         if (lastJewelNotifShownTimeForNewFriendRequests > 0 &&
-            !PSUtil.PassesBasicSyncChecks(lastJewelNotifShownTimeForNewFriendRequests, 86400L))
+            !PSUtil.PassesBasicSyncChecks(lastJewelNotifShownTimeForNewFriendRequests, Constants.twentyFourHoursInSeconds))
         {
             _friendsButton.ShowJewelNotif(JewelNotifType.Dot, "");
         }

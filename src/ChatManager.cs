@@ -686,7 +686,7 @@ public class ChatManager : BaseGameDataManager
             // The interval setting is multiplied by 60, so it is treated as minutes. Example: 5
             // gives 300 s between pushes per opponent.
             if (!PSUtil.PassesBasicSyncChecks(lastPushNotifSentTime,
-                    60 * RuntimeWrapper.ChatPushNotifInterval.notifInterval))
+                    Constants.SECONDS_IN_A_MINUTE * RuntimeWrapper.ChatPushNotifInterval.notifInterval))
             {
                 Track.TrackCounter("push", "not_sent", "", "chat", "sent_recently", "real_player", "text", "",
                     "");
@@ -717,7 +717,7 @@ public class ChatManager : BaseGameDataManager
     public void CheckAndScheduleBotWaitMessage()
     {
         // At most one wait nudge per 86400 s (one day) since the last immediate send.
-        if (!PSUtil.PassesBasicSyncChecks(_chatManagerLocalData.LastWaitBotChatSentTs, 86400L))
+        if (!PSUtil.PassesBasicSyncChecks(_chatManagerLocalData.LastWaitBotChatSentTs, Constants.twentyFourHoursInSeconds))
         {
             return;
         }
@@ -757,7 +757,7 @@ public class ChatManager : BaseGameDataManager
         eligibleBotGamesList.Sort(MultiPlayerGame.CompareToIncreasing);
         MultiPlayerGame botGame = eligibleBotGamesList[0];
         botSyncId = botGame.GetOpponentRefId();
-        long oneHourInSeconds = 3600L;
+        long oneHourInSeconds = Constants.SECONDS_IN_AN_HOUR;
         // This is in seconds. Example: the last move was 1200 s
         // ago, so 3600 - 1200 = 2400 s, which gives a 40-minute delay.
         long lastPlayedTime = PSUtil.GetCurrentTimestamp() - botGame.CurrentPlayer.LastPlayedTimeStamp;
@@ -773,7 +773,7 @@ public class ChatManager : BaseGameDataManager
         {
             // Integer division truncates, so under 60 s remaining gives 0 and the nudge is
             // delivered immediately.
-            deltaInMins = (int) (secondsToTrigger / 60L);
+            deltaInMins = (int) (secondsToTrigger / Constants.SECONDS_IN_A_MINUTE);
         }
 
         var botProfile = ProfileManager.profileManager.GetProfile(botSyncId, false);

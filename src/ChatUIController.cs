@@ -200,7 +200,7 @@ public class ChatUIController : MonoBehaviour
         if (!mpGame.GameOver &&
             !mpGame.Bot &&
             mpGame.RoundNo >= MIN_ROUND_TO_SHOW_CHAT_PROMPT_ON_TOP_HUD &&
-            PSUtil.PassesBasicSyncChecks(ChatManager.instance.ChatManagerLocalData.LastChatPromptOnTopHudViewTs, 86400L) &&
+            PSUtil.PassesBasicSyncChecks(ChatManager.instance.ChatManagerLocalData.LastChatPromptOnTopHudViewTs, Constants.twentyFourHoursInSeconds) &&
             !ChatManager.instance.CheckIfPlayerExistsInMutedPlayersList(mpGame.OpponentPlayer.PlayerId))
         {
             return true;

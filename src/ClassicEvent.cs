@@ -148,7 +148,7 @@ public class ClassicEvent
             Type type = Type.GetType(parts[0]);
             var methodInfo = type.GetMethod(parts[1], System.Reflection.BindingFlags.Public|System.Reflection.BindingFlags.Static);
             EventContextData.Duration = (int)methodInfo.Invoke(null, new object[] { });
-            EventContextData.DurationInSecs = EventContextData.Duration * 60;
+            EventContextData.DurationInSecs = EventContextData.Duration * Constants.SECONDS_IN_A_MINUTE;
         }
     }
 

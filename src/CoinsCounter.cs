@@ -382,7 +382,7 @@ public class CoinsCounter : MonoBehaviour
                 else if (LastScreenShownTimes.Instance != null)
                 {
                     // Hides the dot if the store was shown within the last 86400 seconds.
-                    if (!PSUtil.PassesBasicSyncChecks(LastScreenShownTimes.Instance.GetLastScreenShownTimestamp<StoreScreenV2>(), 86400L))
+                    if (!PSUtil.PassesBasicSyncChecks(LastScreenShownTimes.Instance.GetLastScreenShownTimestamp<StoreScreenV2>(), Constants.twentyFourHoursInSeconds))
                     {
                         if (notifScript != null)
                         {

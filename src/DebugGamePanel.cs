@@ -87,7 +87,7 @@ public class DebugGamePanel : MonoBehaviour
     {
         int.TryParse(value, out int iValue);
         // Minutes become seconds: an input of 5 adds 300 to TimeOffSet; bad text adds 0.
-        PSUtil.TimeOffSet += iValue*60;
+        PSUtil.TimeOffSet += iValue*Constants.SECONDS_IN_A_MINUTE;
         SetValueTo.text = string.Empty;
     }
 }
