@@ -795,16 +795,14 @@ public class AdNetwork : MonoBehaviour
 		// The count is reset before the cooldown is checked, so a rolling window that has expired
 		// clears the count first.
 		CheckAndResetRewardedVideoCount();
-		bool canWatchLimitedRewardedAd = !IsRewardedVideoInCooldownForStoreScreen();
-		return canWatchLimitedRewardedAd;
+		return !IsRewardedVideoInCooldownForStoreScreen();
 	}
 
 	public bool CanWatchW2EAdOnStoreScreen()
 	{
 		bool isVideoLoaded = CanShowRewardedVideoAd();
 		bool isRewardedVideoInCoolDown = !CanWatchLimitedRewardedAd();
-		bool notInCooldownAndVideoLoaded = isVideoLoaded && !isRewardedVideoInCoolDown;
-		return notInCooldownAndVideoLoaded;
+		return isVideoLoaded && !isRewardedVideoInCoolDown;
 	}
 	
 	private bool IsRewardedVideoInCooldownForStoreScreen()
@@ -839,8 +837,7 @@ public class AdNetwork : MonoBehaviour
 	public long GetTimeLeftInRewardedVideoCooldown()
 	{
 		long resetTime = GetRewardedVideoCooldownResetTime();
-		long timeLeft = resetTime - PSUtil.GetCurrentTimestamp();
-		return timeLeft;
+		return resetTime - PSUtil.GetCurrentTimestamp();
 	}
 
 	public long GetRewardedVideoCooldownResetTime()
@@ -848,8 +845,7 @@ public class AdNetwork : MonoBehaviour
 		var cooldownInHours = Game.GameInstance.IsPayer ? Runtime.W2EStoreScreenCooldownForPayerInHours : Runtime.W2EStoreScreenCooldownForNonPayerInHours;
 		// Example: a start of 1000 with 2 cooldown hours gives a reset time of 8200; the time left
 		// becomes negative once the cooldown has passed.
-		long resetTime = _rewardedVideoCooldownStartTime + Constants.SECONDS_IN_AN_HOUR * cooldownInHours;
-		return resetTime;
+		return _rewardedVideoCooldownStartTime + Constants.SECONDS_IN_AN_HOUR * cooldownInHours;
 	}
 
 	public bool CanShowRewardedVideoAd()

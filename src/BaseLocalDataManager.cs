@@ -136,8 +136,7 @@ public class BaseMonoLocalDataManager: MonoBehaviour, PSGameManager.IGameLoadMan
         /// </summary>
         public virtual JSONObject SaveContent(int index)
         {
-            JSONObject obj = new JSONObject();
-            return obj;
+            return new JSONObject();
         }
         /// <summary>
         /// Read is set even for a null object, so a missing file still counts as read, but IsLoaded
@@ -295,8 +294,7 @@ public class BaseLocalDataManager: PSGameManager.IGameLoadManager
 
         public virtual JSONObject SaveContent(int index)
         {
-            JSONObject obj = new JSONObject();
-            return obj;
+            return new JSONObject();
         }
         /// <summary>
         /// IsLoaded means real data arrived; IsRead only means a load was tried.

@@ -553,8 +553,7 @@ public class ChatManager : BaseGameDataManager
         // serialized.
         SaveChats();
         string data = JsonConvert.SerializeObject(_chatManagerLocalData);
-        JSONObject jObj = new JSONObject(data);
-        return jObj;
+        return new JSONObject(data);
     }
 
     private void SaveChats()

@@ -61,8 +61,7 @@ public class ClassicEvent
         long currTimeStamp = PSUtil.GetCurrentTimestamp();
         DateTime currTime = PSUtil.ConvertTimestampToDateTime(currTimeStamp);
         DateTime evnStartTime = PSUtil.ConvertTimestampToDateTime(EventServerData.EventStartedDateTimeStamp);
-        int dayDiff = (currTime - evnStartTime).Days;
-        return dayDiff;
+        return (currTime - evnStartTime).Days;
     }
 
     /// <summary>

@@ -45,8 +45,7 @@ public class DailyBonusEvent : ClassicEvent {
             int daysPassed = dailyBonusEvent.CalculateDaysSinceEventStart();
             // Days since the start minus the streak, plus one. For example, 3 days passed with
             // streak 2 gives 2, which means one day was missed.
-            int daysLapsed = daysPassed - dailyBonusEvent.EventServerData.ActiveStreakDay + 1;
-            return daysLapsed;
+            return daysPassed - dailyBonusEvent.EventServerData.ActiveStreakDay + 1;
         }
         return 0;
     }

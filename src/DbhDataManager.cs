@@ -899,8 +899,7 @@ public class DbhDataManager : BaseGameDataManager
 
     public int GetPreviousFrameDay()
     {
-        int previousRewardDay = 0;
-        return previousRewardDay;
+        return 0;
     }
 
     public bool IsRewardCollectedForTheDay()
