@@ -330,37 +330,37 @@ public class BaseUITile : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDr
         // tracking whether the move came from a click.
         bool isTileClicked = enableOtherSlot;
 
-        TileRackSlot tr = null;
+        TileRackSlot rackSlot = null;
         // On a tap, a new rack slot is enabled and then taken as the first empty one. During a
         // drag, the slot found while hovering is used, or else the current rack slot.
         if (enableOtherSlot)
         {
             TileRack.instance.EnableOtherSlot();
-            tr = TileRack.instance.GetEmptySlot();
+            rackSlot = TileRack.instance.GetEmptySlot();
         }
         else
         {
             if (targetRackSlot != null)
-                tr = targetRackSlot;
+                rackSlot = targetRackSlot;
             else if (_tileRackSlot != null)
-                tr = _tileRackSlot;
+                rackSlot = _tileRackSlot;
         }
 
         //If there is an empty slot, place tile in that slot, otherwise put back in UISlot
-        if (tr != null)
+        if (rackSlot != null)
         {
             if (withAnimation)
             {
-                transform.DOMove(tr.transform.position, RACK_TO_SLOT_TIME).OnComplete(() =>
+                transform.DOMove(rackSlot.transform.position, RACK_TO_SLOT_TIME).OnComplete(() =>
                 {
-                    OnGoToRackSlotComplete(tr, isTileClicked);
+                    OnGoToRackSlotComplete(rackSlot, isTileClicked);
                     onAnimationComplete?.Invoke();
                 });
             }
             else
             {
-                transform.position = tr.transform.position;
-                OnGoToRackSlotComplete(tr, isTileClicked);
+                transform.position = rackSlot.transform.position;
+                OnGoToRackSlotComplete(rackSlot, isTileClicked);
             }
         }
         else

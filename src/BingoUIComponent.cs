@@ -257,8 +257,8 @@ public class BingoUIComponent : MonoBehaviour
         // A skip or resign has no word-formed animation to wait for, so the hide starts at once.
         float delay = WORD_FORMED_ANIM_TIME;
         MultiPlayerGame mpGame = StateMachine.StateMachineManager.Instance.CurrentlyPlayedGame;
-        MultiPlayerGame.LastPlayedMove lmp = mpGame.GetLastPlayedSet(MultiPlayerGame.PlayerType.PLAYER);
-        if (lmp.LastMoveType == MultiPlayerGame.MoveType.SKIP || lmp.LastMoveType == MultiPlayerGame.MoveType.RESIGN)
+        MultiPlayerGame.LastPlayedMove lastPlayedMove = mpGame.GetLastPlayedSet(MultiPlayerGame.PlayerType.PLAYER);
+        if (lastPlayedMove.LastMoveType == MultiPlayerGame.MoveType.SKIP || lastPlayedMove.LastMoveType == MultiPlayerGame.MoveType.RESIGN)
         {
             delay = 0.0f;
         }

@@ -485,16 +485,16 @@ public class ChatScreen : PopupScreen
     /// </summary>
     private void UnpopulateChatScreen()
     {
-        int l = _chatContainerTransform.childCount;
+        int childCount = _chatContainerTransform.childCount;
         _chatPanelList.Clear();
         GameObject currentChatObject = null;
-        for (int i = 0; i < l; i++)
+        for (int i = 0; i < childCount; i++)
         {
             currentChatObject = _chatContainerTransform.GetChild(i).gameObject;
             _chatPanelList.Add(currentChatObject);
         }
 
-        for (int i = 0; i < l; i++)
+        for (int i = 0; i < childCount; i++)
         {
             currentChatObject = _chatPanelList[i];
             currentChatObject.transform.SetParent(null, false);
@@ -517,9 +517,9 @@ public class ChatScreen : PopupScreen
         // Read before reattaching, since this is the value CheckAndShowChatMessages set and the
         // panel itself is reattached in the loop below.
         bool showMoreButtonPanel = _showMoreButtonPanel.activeSelf;
-        int l = _chatPanelList.Count;
+        int panelCount = _chatPanelList.Count;
         GameObject currentChatObject = null;
-        for (int i = 0; i < l; i++)
+        for (int i = 0; i < panelCount; i++)
         {
             currentChatObject = _chatPanelList[i];
             currentChatObject.transform.SetParent(_chatContainerTransform, false);

@@ -69,10 +69,10 @@ public class DailyBonusEvent : ClassicEvent {
         // here runs a second time.
         bool ret = base.OnDayChanged(daysLapsed);
         int daysPassed = CalculateDaysSinceEventStart();
-        int daysLapsed2 = daysPassed - EventServerData.ActiveStreakDay + 1;
+        int computedDaysLapsed = daysPassed - EventServerData.ActiveStreakDay + 1;
         // A gap of more than one day, whether passed in or computed, breaks the streak and
         // restarts it.
-        if ((daysLapsed > 1 || daysLapsed2 > 1) || ret) {
+        if ((daysLapsed > 1 || computedDaysLapsed > 1) || ret) {
             ret = true;
             ResetContent();
         }

@@ -329,10 +329,10 @@ public class DailyQuestPopupV2 : BaseDealsAndSalesPopup
             int questCount = completedQuests.Count;
             for (int i = 0; i < questCount; i++)
             {
-                QuestViewData qDay = completedQuests[i];
-                if (qDay.status == QuestDataController.QuestStatus.Completed)
+                QuestViewData quest = completedQuests[i];
+                if (quest.status == QuestDataController.QuestStatus.Completed)
                 {
-                    Track.TrackCounter("dialog", "", _trackC, "daily_quest", "view", _trackS, qDay.questId, "", "");
+                    Track.TrackCounter("dialog", "", _trackC, "daily_quest", "view", _trackS, quest.questId, "", "");
                 }
             }
         }

@@ -1066,16 +1066,16 @@ public class DbhGameboardScreen : TweenedScreen
             List<DbhTileRackSlot> rackSlots = DbhTileRack.instance.GetAllTileRackSlots();
             for (int i = 0; i < filledHintLetters.Length; i++)
             {
-                string c = filledHintLetters[i].ToString();
+                string filledLetter = filledHintLetters[i].ToString();
                 DbhTileRackSlot rackSlot = rackSlots[i];
-                if (!rackSlot.IsEmpty && rackSlot.DbhUITile != null && c.Equals(rackSlot.DbhUITile.Ch))
+                if (!rackSlot.IsEmpty && rackSlot.DbhUITile != null && filledLetter.Equals(rackSlot.DbhUITile.Ch))
                 {
                     continue;
                 }
                 for (int j = 0; j < _dbhUITiles.Length; j++)
                 {
                     DbhUITile tile = _dbhUITiles[j];
-                    if (c.Equals(tile.Ch))
+                    if (filledLetter.Equals(tile.Ch))
                     {
                         if (tile.DbhTileRackSlot == null && !tilesToShow.Contains(tile))
                         {
