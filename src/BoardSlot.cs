@@ -106,7 +106,7 @@ public class BoardSlot : MonoBehaviour
         letterText.text = string.Empty;
 
         // Set the board slot image's color based on the score multiplier
-        boardSlotImage.color = (Color)Constants.smTileColorMap[scoreMultiplier];
+        boardSlotImage.color = Constants.smTileColorMap[scoreMultiplier];
 
         // Set score multiplier icon visibility
         scoreMultiplierIconImage.gameObject.SetActive(false);
@@ -129,7 +129,7 @@ public class BoardSlot : MonoBehaviour
         if (scoreMultiplier != ScoreMultiplier.NONE)
         {
             // The icon marks a bonus that is now covered by a letter.
-            scoreMultiplierIconImage.color = (Color)Constants.smIconColorMap[scoreMultiplier];
+            scoreMultiplierIconImage.color = Constants.smIconColorMap[scoreMultiplier];
             scoreMultiplierIconImage.gameObject.SetActive(true);
         }
     }

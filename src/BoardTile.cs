@@ -67,7 +67,7 @@ public class BoardTile : MonoBehaviour
         if (scoreMultiplierType != ScoreMultiplier.NONE)
         {
             scoreMultiplierImage.gameObject.SetActive(true);
-            scoreMultiplierImage.color = (Color)Constants.smTileColorMap[scoreMultiplierType];
+            scoreMultiplierImage.color = Constants.smTileColorMap[scoreMultiplierType];
         }
         else
         {
