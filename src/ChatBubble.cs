@@ -88,11 +88,11 @@ public class ChatBubble : MonoBehaviour
 		// The check uses the raw message, not the filtered text.
 		if (this.CheckIfSingleEmojiIsPresent(msg.Msg))
 		{
-			this.chatText.fontSize = 80f;
+			this.chatText.fontSize = FONT_SIZE_SINGLE_EMOJI;
 		}
 		else
 		{
-			this.chatText.fontSize = 45f;
+			this.chatText.fontSize = FONT_SIZE_NORMAL;
 		}
 	}
 
@@ -135,7 +135,7 @@ public class ChatBubble : MonoBehaviour
 			string amPm = "AM";
 			int hour = sentTime.Hour;
 			// 12-hour clock: hour 0 stays 00 AM, 12 shows 12 PM, 13 shows 01 PM.
-			if (hour >= 12)
+			if (hour >= HOUR_VALUE_PM)
 			{
 				amPm = "PM";
 				hour -= 12;

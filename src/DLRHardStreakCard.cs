@@ -212,7 +212,7 @@ public class DLRHardStreakCard : MonoBehaviour
         if (_day7RaysObj != null && _sparkleObj != null)
             if ((_dlrHardStreakCardData.Active || _dlrHardStreakCardData.NextDayRaysActive) &&
                 !_dlrHardStreakCardData.Claimed &&
-                _dlrHardStreakCardData.DayNo == 7)
+                _dlrHardStreakCardData.DayNo == DAY_7)
             {
                 _day7RaysObj.SetActive(true);
                 _sparkleObj.SetActive(true);
@@ -221,7 +221,7 @@ public class DLRHardStreakCard : MonoBehaviour
 
     public void HardStreakCardClicked()
     {
-        if (_dlrHardStreakCardData.DayNo == 7)
+        if (_dlrHardStreakCardData.DayNo == DAY_7)
         {
             //DayNo 7 objects will be null in HSS popup;
             if (_day7RaysObj != null && _sparkleObj != null)
@@ -280,7 +280,7 @@ public class DLRHardStreakCard : MonoBehaviour
         sequence.Insert(0f, _bottomImage.DOColor(BOTTOM_GREEN_COLOR.color, 0.15f));
         sequence.Insert(0f, _bgImage.DOColor(BG_COLOR_ACTIVE_CARD, 0.15f));
 
-        if (_dlrHardStreakCardData.DayNo == 7)
+        if (_dlrHardStreakCardData.DayNo == DAY_7)
         {
             // Unlike the other day 7 paths, this one does not check the objects for null.
             sequence.InsertCallback(0.15f, () =>

@@ -110,7 +110,7 @@ public class DbhHowToPlayPopup : PopupScreen
     public void NextButtonClicked()
     {
         // On the last slide the button closes the popup instead of advancing.
-        if (screenIndex == 4)
+        if (screenIndex == MAX_SCREEN_COUNT)
         {
             track_f = "close";
             HardwareBackButtonPressed();

@@ -96,7 +96,7 @@ public class DbhScoreSlot
         {
             if (Game.GameInstance.TotalTurnCount == 0)
             {
-                return 4f;
+                return TIME_TO_SHOW_HAND_PULSE_ANIMATION;
             }
             else if (Game.GameInstance.TotalTurnCount < 10)
             {
