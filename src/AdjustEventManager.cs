@@ -218,8 +218,8 @@ public class AdjustEventManager
         return builder.ToString();
     }
 
-    private static void OnSucessfullSeverEventFired(string obj)
+    private static void OnSucessfullSeverEventFired(string response)
     {
-        Debug.Log("Adjust Tracking Status : " + obj);
+        Debug.Log("Adjust Tracking Status : " + response);
     }
 }

@@ -68,11 +68,11 @@ public class ChatUIController : MonoBehaviour
     /// Sound and in-game alert are handled independently: the sound is throttled, the alert is
     /// suppressed only for the opponent on screen.
     /// </summary>
-    private void OnChatMessageRecieved(Message obj)
+    private void OnChatMessageRecieved(Message message)
     {
         CheckAndPlayChatSound();
 
-        CheckAndSendChatInGameNotif(obj.SenderSyncId);
+        CheckAndSendChatInGameNotif(message.SenderSyncId);
     }
 
     public void CheckAndSendChatInGameNotif(string oppSyncId)

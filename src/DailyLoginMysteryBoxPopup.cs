@@ -70,10 +70,10 @@ public class DailyLoginMysteryBoxPopup : PopupScreen
         mysteryBoxRT.position = giftboxRectTransform.position;
     }
 
-    private void SetupTotalCoinsEarnedText(int val)
+    private void SetupTotalCoinsEarnedText(int coins)
     {
         // With a reward of 50, the label reads "+50".
-        totalCoinsAdded.text = TOTAL_COINS_EARNED.Replace("{}", val.ToString());
+        totalCoinsAdded.text = TOTAL_COINS_EARNED.Replace("{}", coins.ToString());
     }
 
     private IEnumerator PlayIntroAndCoinBurstAnimation()

@@ -479,11 +479,11 @@ public class DailyLoginPopup : PopupScreen
 
     #endregion HELPER
 
-    void SetProgressBar(int val)
+    void SetProgressBar(int softStreak)
     {
         if(dlrSoftStreak != null)
         {
-            dlrSoftStreak.SetProgressBar(val);
+            dlrSoftStreak.SetProgressBar(softStreak);
         }
     }
 

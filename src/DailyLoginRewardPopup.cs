@@ -190,20 +190,20 @@ public class DailyLoginRewardPopup : PopupScreen
         _multiplier = RuntimeWrapper.DailyBonusRuntimeValues[Experiments.DailyBonus].multiplier;
         _bonusAward = RuntimeWrapper.DailyBonusRuntimeValues[Experiments.DailyBonus].bonusAward;
 
-        string str = null;
+        string bonusText = null;
 
         if (_multiplier > 1)
         {
-            str = MULTIPLIER_VALUE.Replace("{}", _multiplier.ToString());
-            multiplier.text = str;
+            bonusText = MULTIPLIER_VALUE.Replace("{}", _multiplier.ToString());
+            multiplier.text = bonusText;
 
             multiplierSection.SetActive(true);
             adderSection.SetActive(false);
         }
         else
         {
-            str = BONUS_AWARD_ADDER.Replace("{}", _bonusAward.ToString());
-            adderText.text = str;
+            bonusText = BONUS_AWARD_ADDER.Replace("{}", _bonusAward.ToString());
+            adderText.text = bonusText;
 
             multiplierSection.SetActive(false);
             adderSection.SetActive(true);
@@ -289,11 +289,11 @@ public class DailyLoginRewardPopup : PopupScreen
         ClosePopup();
     }
 
-    void SetupTotalCoinsEarnedText(int val)
+    void SetupTotalCoinsEarnedText(int coins)
     {
-        string str = TOTAL_COINS_EARNED.Replace("{}", val.ToString());
-        totalCoinsAdded.text = str;
-        day7Multiplier.text = str;
+        string coinsText = TOTAL_COINS_EARNED.Replace("{}", coins.ToString());
+        totalCoinsAdded.text = coinsText;
+        day7Multiplier.text = coinsText;
     }
 
     void SetCoinStackImage()

@@ -83,16 +83,16 @@ public class DailyLoginSoftStreak : MonoBehaviour
     /// Sets the bar with no animation; each checkpoint at or below val shows as reached with its
     /// box open.
     /// </summary>
-    public void SetProgressBar(int val)
+    public void SetProgressBar(int softStreak)
     {
-        var animationVal = val * PROGRESS_BAR_FILL_FACTOR;
+        var animationVal = softStreak * PROGRESS_BAR_FILL_FACTOR;
         progressBar.SetFillAmount(animationVal);
 
         for (int i = 0; i < checkPointDays.Count; i++)
         {
             // Assigned on every pass, though the result is the same each time.
             calenderIcon.sprite = CalenderSprite;
-            if (checkPointDays[i] <= val)
+            if (checkPointDays[i] <= softStreak)
             {
                 checkPointEnabled[i].gameObject.SetActive(true);
                 giftBoxes[i].SetGiftBoxState(true);
@@ -108,16 +108,16 @@ public class DailyLoginSoftStreak : MonoBehaviour
     /// <summary>
     /// Only an exact checkpoint day triggers the pop; days between checkpoints only set the fill.
     /// </summary>
-    private void CheckAndPlayCheckPointScaleAnimation(int val)
+    private void CheckAndPlayCheckPointScaleAnimation(int softStreak)
     {
-        var animationVal = val * PROGRESS_BAR_FILL_FACTOR;
+        var animationVal = softStreak * PROGRESS_BAR_FILL_FACTOR;
         progressBar.SetFillAmount(animationVal);
 
         int checkpointIcIndex = 0;
         bool scaleAnimRequired = false;
         for (checkpointIcIndex = 0; checkpointIcIndex < checkPointDays.Count; checkpointIcIndex++)
         {
-            if (checkPointDays[checkpointIcIndex] == val)
+            if (checkPointDays[checkpointIcIndex] == softStreak)
             {
                 checkPointEnabled[checkpointIcIndex].gameObject.SetActive(true);
                 scaleAnimRequired = true;
@@ -158,10 +158,10 @@ public class DailyLoginSoftStreak : MonoBehaviour
     }
 
     /// <summary>
-    /// val indexes giftBoxes directly, so it must lie in range.
+    /// giftBoxIndex indexes giftBoxes directly, so it must lie in range.
     /// </summary>
-    public RectTransform GetRectTransformForGiftbox(int val)
+    public RectTransform GetRectTransformForGiftbox(int giftBoxIndex)
     {
-        return giftBoxes[val].GiftBoxRT;
+        return giftBoxes[giftBoxIndex].GiftBoxRT;
     }
 }
