@@ -428,8 +428,8 @@ public class ActiveGamesSection : MonoBehaviour
         _yourMoveGamesCount = 0;
         
         var yourMpGames = MultiplayerGameDataManager.instance.GetYourMoveMpGamesList();
-        int count = yourMpGames.Count;
-        for (int i = 0; i < count; ++i)
+        int yourMoveCount = yourMpGames.Count;
+        for (int i = 0; i < yourMoveCount; ++i)
         {
             MultiPlayerGame mpGame = yourMpGames[i];
             // Games without a cached panel are skipped, so the counts only include cards actually
@@ -446,8 +446,8 @@ public class ActiveGamesSection : MonoBehaviour
         _resultGamesCount = 0;
         
         var resultMpGames = MultiplayerGameDataManager.instance.GetResultMpGameList();
-        int count2 = resultMpGames.Count;
-        for (int i = 0; i < count2; ++i)
+        int resultCount = resultMpGames.Count;
+        for (int i = 0; i < resultCount; ++i)
         {
             MultiPlayerGame mpGame = resultMpGames[i];
             if (_mpGameIdsToPanelMap.TryGetValue(mpGame.GameId, out GameObject panel) && panel != null)
@@ -471,8 +471,8 @@ public class ActiveGamesSection : MonoBehaviour
         _theirMoveGamesCount = 0;
         
         var theirMpGames = MultiplayerGameDataManager.instance.GetTheirMoveMpGameList();
-        int count3 = theirMpGames.Count;
-        for (int i = 0; i < count3; ++i)
+        int theirMoveCount = theirMpGames.Count;
+        for (int i = 0; i < theirMoveCount; ++i)
         {
             MultiPlayerGame mpGame = theirMpGames[i];
             if (_mpGameIdsToPanelMap.TryGetValue(mpGame.GameId, out GameObject panel) && panel != null)

@@ -12,7 +12,7 @@ public class AssetLoad : MonoBehaviour
     [SerializeField] private PSAssetLoader.Bundle _assetBundle;
     [SerializeField] private bool _loadAutomatically = false;
 
-    private Object _obj;
+    private Object _loadedAsset;
     
     public PSAssetLoader.Bundle Bundle { get => _assetBundle; set => _assetBundle = value; }
     public PSAssetLoader.AssetTypes AssetType { get => _assetType; set => _assetType = value; }
@@ -35,49 +35,49 @@ public class AssetLoad : MonoBehaviour
     {
         // Passes the current object in, so the loader sees any earlier result alongside type, name
         // and bundle name.
-        _obj = WordOnAssetLoader.LoadAsset(_obj, _assetType, _assetName, _assetBundle.ToString(), cacheSprite);
+        _loadedAsset = WordOnAssetLoader.LoadAsset(_loadedAsset, _assetType, _assetName, _assetBundle.ToString(), cacheSprite);
     }
 
     public Sprite GetSprite(bool cacheSprite = false, bool forceLoad = false)
     {
-        if (_obj == null || forceLoad)
+        if (_loadedAsset == null || forceLoad)
         {
             LoadObj(cacheSprite);
         }
 
         // A direct cast throws if the loaded object is of another type, so the asset type must
         // match the getter used.
-        return (Sprite)_obj;
+        return (Sprite)_loadedAsset;
     }
 
     public SpriteAtlas GetAtlas()
     {
         // Cached after the first load and never reloaded here, unlike GetSprite with forceLoad.
-        if (_obj == null)
+        if (_loadedAsset == null)
         {
             LoadObj();
         }
 
-        return (SpriteAtlas)_obj;
+        return (SpriteAtlas)_loadedAsset;
     }
 
     public GameObject GetGameObject()
     {
-        if (_obj == null)
+        if (_loadedAsset == null)
         {
             LoadObj();
         }
 
-        return (GameObject)_obj;
+        return (GameObject)_loadedAsset;
     }
 
     public ScriptableObject GetScriptableObject()
     {
-        if (_obj == null)
+        if (_loadedAsset == null)
         {
             LoadObj();
         }
 
-        return (ScriptableObject)_obj;
+        return (ScriptableObject)_loadedAsset;
     }
 }

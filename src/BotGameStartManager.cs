@@ -215,9 +215,9 @@ public class BotGameStartManager : BaseGameDataManager
         if (obj.HasField(MP_GAMES_KEY))
         {
             var mpGamesObj = obj[MP_GAMES_KEY];
-            var dic = mpGamesObj.ToDictionaryJson();
+            var savedGames = mpGamesObj.ToDictionaryJson();
 
-            foreach (var savedGame in dic)
+            foreach (var savedGame in savedGames)
             {
                 MultiPlayerGame mpgame = new MultiPlayerGame();
                 // Restored games are put back into the bot-start category, not your-move, whatever

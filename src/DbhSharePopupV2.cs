@@ -80,17 +80,17 @@ public class DbhSharePopupV2 : BaseDealsAndSalesPopup {
     private void SetupNextLevelIndicatorAndTexts() {
         int currentProgress = DbhDataManager.instance.GetCurrentProgress();
         int nextLevelNumber = currentProgress + 1;
-        int nextLevelNumber2 = currentProgress + 2;
+        int levelAfterNextNumber = currentProgress + 2;
         // With progress 1 these are -1 and 0, so the "> 0" checks below keep IsFrameDay from being
         // asked about days that do not exist.
-        int prevLevelNumber = currentProgress - 2;
-        int prevLevelNumber2 = currentProgress - 1;
+        int levelBeforePreviousNumber = currentProgress - 2;
+        int previousLevelNumber = currentProgress - 1;
 
         //Show Level Tex
         _fourthIndicatorChestBoxInProgressLevelText.text = nextLevelNumber.ToString();
         _fourthIndicatorInProgressLevelText.text = nextLevelNumber.ToString();
-        _fifthIndicatorChestBoxInProgressLevelText.text = nextLevelNumber2.ToString();
-        _fifthIndicatorInProgressLevelText.text = nextLevelNumber2.ToString();
+        _fifthIndicatorChestBoxInProgressLevelText.text = levelAfterNextNumber.ToString();
+        _fifthIndicatorInProgressLevelText.text = levelAfterNextNumber.ToString();
 
         //Show 4th/5th Indicator
         if (DbhDataManager.instance.IsFrameDay(nextLevelNumber)) {
@@ -101,7 +101,7 @@ public class DbhSharePopupV2 : BaseDealsAndSalesPopup {
             _fourthIndicatorInProgressCanvasGroup.alpha = 1;
         }
 
-        if (DbhDataManager.instance.IsFrameDay(nextLevelNumber2)) {
+        if (DbhDataManager.instance.IsFrameDay(levelAfterNextNumber)) {
             _fifthIndicatorInProgressCanvasGroup.alpha = 0;
             _fifthIndicatorChestBoxInProgressCanvasGroup.alpha = 1;
         } else {
@@ -117,7 +117,7 @@ public class DbhSharePopupV2 : BaseDealsAndSalesPopup {
         }
 
         //If -2 chestbox, else complete.
-        if(prevLevelNumber > 0 && DbhDataManager.instance.IsFrameDay(prevLevelNumber)) {
+        if(levelBeforePreviousNumber > 0 && DbhDataManager.instance.IsFrameDay(levelBeforePreviousNumber)) {
             _firstIndicatorChestBoxCompleteCanvasGroup.alpha = 1;
             _firstIndicatorCompleteCanvasGroup.alpha = 0;
         } else {
@@ -126,7 +126,7 @@ public class DbhSharePopupV2 : BaseDealsAndSalesPopup {
         }
 
         //If -1 chestbox, else complete.
-        if(prevLevelNumber2 > 0 && DbhDataManager.instance.IsFrameDay(prevLevelNumber2)) {
+        if(previousLevelNumber > 0 && DbhDataManager.instance.IsFrameDay(previousLevelNumber)) {
             _secondIndicatorChestBoxCompleteCanvasGroup.alpha = 1;
             _secondndicatorCompleteCanvasGroup.alpha = 0;
         } else {

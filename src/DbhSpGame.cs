@@ -474,11 +474,11 @@ public class DbhSpGame
     public List<string> GetWordsPlayedOnGrid()
     {
         List<string> playedWords = new List<string>();
-        foreach (var v in this.RowToWordMapping)
+        foreach (var rowWord in this.RowToWordMapping)
         {
-            if (!playedWords.Contains(v.Value))
+            if (!playedWords.Contains(rowWord.Value))
             {
-                playedWords.Add(v.Value);
+                playedWords.Add(rowWord.Value);
             }
         }
         return playedWords;
