@@ -122,7 +122,7 @@ public class SoloSeriesGameStartScreen : PopupScreen
         
         // The cast assumes the current game is a MultiPlayerGame. _mpGame is used by everything
         // that follows.
-        _mpGame                 = (MultiPlayerGame)StateMachineManager.Instance.CurrentlyPlayedGame;
+        _mpGame                 = StateMachineManager.Instance.CurrentlyPlayedGame;
         _userProfileData        = ProfileManager.profileManager.GetProfile(Game.GameInstance.RefId, false);
         _opponentProfileData    = ProfileManager.profileManager.GetProfile(_mpGame.GetOpponentRefId());
         

@@ -73,7 +73,7 @@ public class User : UserWrapper
     {
         // Ignores requests meant for other managers and forced saves; only a plain sync of this
         // user is queued.
-        if (manager == (PSGameManager.IGameDataManager)this && !forceSave)
+        if (manager == this && !forceSave)
             PSGameUtil.RequestedSyncToServer(this);
     }
 

@@ -502,7 +502,7 @@ public class WordOnAssetLoader : AssetLoader
         // sprite.
         if (_cachedSprites.ContainsKey(spriteName))
         {
-            loadedSprite = (Sprite)_cachedSprites[spriteName];
+            loadedSprite = _cachedSprites[spriteName];
         }
         else
         {
@@ -614,7 +614,7 @@ public class WordOnAssetLoader : AssetLoader
         Sprite loadedSprite = null;
         if (_cachedSprites.ContainsKey(spriteName))
         {
-            loadedSprite = (Sprite)_cachedSprites[spriteName];
+            loadedSprite = _cachedSprites[spriteName];
         }
         else
         {

@@ -356,7 +356,7 @@ namespace StateMachine.GameStates
                 {
                     long maxDuration = 0;
 
-                    maxDuration = (long)PSUtil.GetRandomIntInRange((int)(minTime * 60), (int)(maxTime * 60));
+                    maxDuration = PSUtil.GetRandomIntInRange((int)(minTime * 60), (int)(maxTime * 60));
                     game.Duration = maxDuration;
                 }
             }
