@@ -106,7 +106,7 @@ public class IronSourceAdMediation : BaseAdMediation
     /// present; otherwise the revenue stays "0.0" and the encrypted value goes out as the
     /// precision.
     /// </summary>
-    private void GetImpressionLevelData(IronSourceImpressionData obj)
+    private void GetImpressionLevelData(IronSourceImpressionData impressionData)
     {
         if (_ironSourceConfig.showLogs)
             Debug.Log("IronSourceAdMediation: Getting Impression level data and invoking ILRD tracking for the same");
@@ -115,27 +115,27 @@ public class IronSourceAdMediation : BaseAdMediation
         var adRevenue = "0.0";
 
         var adNetwork = "ironsource_ilrd";
-        var adPlacement = obj.instanceId ?? "";
-        var adUnitName = obj.instanceName ?? "";
-        var placementName = obj.segmentName ?? "";
-        var adSource = obj.adNetwork + "." + obj.adUnit;
-        var adId = obj.auctionId ?? "";
-        var adRevenuePrecision = obj.encryptedCPM ?? "";
+        var adPlacement = impressionData.instanceId ?? "";
+        var adUnitName = impressionData.instanceName ?? "";
+        var placementName = impressionData.segmentName ?? "";
+        var adSource = impressionData.adNetwork + "." + impressionData.adUnit;
+        var adId = impressionData.auctionId ?? "";
+        var adRevenuePrecision = impressionData.encryptedCPM ?? "";
 
         // For example, revenue 0.0123 with an empty encryptedCPM gives "0.0123" for both adRevenue
         // and adRevenuePrecision, and banner revenue goes out.
-        if (string.IsNullOrEmpty(adRevenuePrecision) && obj.revenue.HasValue)
+        if (string.IsNullOrEmpty(adRevenuePrecision) && impressionData.revenue.HasValue)
         {
             sendBannerTracking = true;
             // Round-trip format under the invariant culture keeps a '.' decimal separator on any
             // device locale.
-            adRevenue = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:R}", obj.revenue);
+            adRevenue = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:R}", impressionData.revenue);
             adRevenuePrecision = adRevenue;
         }
 
         // ToLower throws if adUnit is null; the other impression fields are null-guarded with ??
         // "".
-        if (obj.adUnit.ToLower().Equals("interstitial"))
+        if (impressionData.adUnit.ToLower().Equals("interstitial"))
         {
             if (isInterstitialShownAsRewarded)
             {
@@ -143,7 +143,7 @@ public class IronSourceAdMediation : BaseAdMediation
             }
         }
 
-        CheckAndSendBannerAdViewTracking(obj.adUnit, sendBannerTracking, adRevenue);
+        CheckAndSendBannerAdViewTracking(impressionData.adUnit, sendBannerTracking, adRevenue);
         OnSuccessfulAdImpressionTracked?.Invoke(adNetwork, adPlacement, adUnitName, placementName, adSource, adId,
             adRevenuePrecision);
     }

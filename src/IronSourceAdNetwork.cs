@@ -41,12 +41,12 @@ public class IronSourceAdNetwork : BaseAdNetwork
         IronSourceEvents.onImpressionSuccessEvent += GetImpressionLevelData;
     }
 
-    private void GetImpressionLevelData(IronSourceImpressionData obj)
+    private void GetImpressionLevelData(IronSourceImpressionData impressionData)
     {
         // The argument order follows the action: tracking name, auction id, an empty slot, ad
         // unit, network, instance, encrypted CPM.
-        this.OnSuccessfulAdImpressionTracked?.Invoke(TRACK_IRONSOURCE_ILRD, obj.auctionId,
-            "", obj.adUnit, obj.adNetwork, obj.instanceId, obj.encryptedCPM);
+        this.OnSuccessfulAdImpressionTracked?.Invoke(TRACK_IRONSOURCE_ILRD, impressionData.auctionId,
+            "", impressionData.adUnit, impressionData.adNetwork, impressionData.instanceId, impressionData.encryptedCPM);
     }
 
     /// <summary>

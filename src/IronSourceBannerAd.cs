@@ -70,10 +70,10 @@ public class IronSourceBannerAd : AdUnit
         OnAdClickedEvent?.Invoke("");
     }
 
-    private void BannerAdLoadFailedEvent(IronSourceError obj)
+    private void BannerAdLoadFailedEvent(IronSourceError error)
     {
 
-        OnAdFailedEvent?.Invoke(obj.ToString());
+        OnAdFailedEvent?.Invoke(error.ToString());
         
         IsAdLoaded = false;
         // RetryAttempt counts consecutive load failures and is reported with the next request; it

@@ -41,14 +41,14 @@ public class IronSourceRewardedAd : AdUnit
         OnRewardedVideoAdShowFailed?.Invoke(error.ToString(), diff.ToString());
     }
     
-    private void RewardedVideoAdLoadFailedEvent(IronSourceError obj)
+    private void RewardedVideoAdLoadFailedEvent(IronSourceError error)
     {
-        OnRewardedVideoAdLoadFailed?.Invoke(obj.ToString());
+        OnRewardedVideoAdLoadFailed?.Invoke(error.ToString());
     }
 
-    private void RewardedVideoAdRewardedEvent(IronSourcePlacement obj, IronSourceAdInfo adInfo)
+    private void RewardedVideoAdRewardedEvent(IronSourcePlacement placement, IronSourceAdInfo adInfo)
     {
-        OnRewardedVideoAdRewarded?.Invoke(obj.ToString());
+        OnRewardedVideoAdRewarded?.Invoke(placement.ToString());
     }
 
     /// <summary>
@@ -81,9 +81,9 @@ public class IronSourceRewardedAd : AdUnit
         IsAdInView = false;
     }
 
-    private void RewardedVideoAdClickedEvent(IronSourcePlacement obj, IronSourceAdInfo adInfo)
+    private void RewardedVideoAdClickedEvent(IronSourcePlacement placement, IronSourceAdInfo adInfo)
     {
-        OnRewardedVideoClicked?.Invoke(obj.ToString());
+        OnRewardedVideoClicked?.Invoke(placement.ToString());
     }
 
     private void RewardedVideoAdOpenedEvent(IronSourceAdInfo adInfo)

@@ -288,12 +288,12 @@ public class MopubAdMediation : BaseAdMediation
     /// </summary>
     private void GetImpressionLevelData(string adUnit, MoPubBase.ImpressionData impressionData)
     {
-        ImpressionObject obj = JsonUtility.FromJson<ImpressionObject>(impressionData.JsonRepresentation);
+        ImpressionObject impression = JsonUtility.FromJson<ImpressionObject>(impressionData.JsonRepresentation);
 
         JObject jobject = JObject.Parse(impressionData.JsonRepresentation);
 
         string trackName = TRACK_MOPUB_ILRD;
-        string pubRevenue = obj.publisher_revenue;
+        string pubRevenue = impression.publisher_revenue;
         // When the demand partner supplies encrypted_cpm, that string replaces publisher_revenue
         // as the reported revenue.
         if (jobject != null && jobject.ContainsKey(KEY_DEMAND_PARTNER_DATA))
@@ -307,11 +307,11 @@ public class MopubAdMediation : BaseAdMediation
 
         OnSuccessfulAdImpressionTracked?.Invoke(
             trackName,
-            obj.adgroup_id,
-            obj.adgroup_name,
-            obj.adunit_name,
-            obj.network_name,
-            obj.network_placement_id,
+            impression.adgroup_id,
+            impression.adgroup_name,
+            impression.adunit_name,
+            impression.network_name,
+            impression.network_placement_id,
             pubRevenue);
     }
 
