@@ -49,8 +49,8 @@ public class StoreScreen : TweenedScreen
             {
                 // Loaded only while the cached prefab is null, so a failed load is retried on the
                 // next access and the getter can return null.
-                var t = (GameObject)WordOnAssetLoader.LoadAsset(_specialTieredIapCarouselPagePrefab, PSAssetLoader.AssetTypes.ASSET_TYPE_GAMEOBJECT, "IapSpecialTieredPackage", "common");
-                _specialTieredIapCarouselPagePrefab = t != null ? t.GetComponent<SpecialTieredIAPCarouselPage>() : null;
+                var pageObject = (GameObject)WordOnAssetLoader.LoadAsset(_specialTieredIapCarouselPagePrefab, PSAssetLoader.AssetTypes.ASSET_TYPE_GAMEOBJECT, "IapSpecialTieredPackage", "common");
+                _specialTieredIapCarouselPagePrefab = pageObject != null ? pageObject.GetComponent<SpecialTieredIAPCarouselPage>() : null;
             }
             
             return _specialTieredIapCarouselPagePrefab;

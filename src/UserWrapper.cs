@@ -882,12 +882,12 @@ public class UserWrapper : BaseGameDataManager
     public override void HandleServerResponse(string data)
     {
         JSONObject jObj = new JSONObject(data,-2,false,false);
-        string a = jObj.GetField("a").str;
+        string action = jObj.GetField("a").str;
         bool hasAllocatedNewIds = false;
         bool isServerAllocation = false;
         JSONObject d = jObj.GetField("d");
 
-        switch (a)
+        switch (action)
         {
             case "save":
                 loginInitiated = false;

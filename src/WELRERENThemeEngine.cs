@@ -94,22 +94,22 @@ public class WELRERENThemeEngine : MonoBehaviour {
 
 	public static TMP_FontAsset GetFontAssetForTextType(WELRERENTextType textType, WELRERENTextStyle textStyle = WELRERENTextStyle.Default)
 	{
-		string s = "";
+		string fontName = "";
 		try
 		{
 			// A missing key throws KeyNotFoundException; both that and an empty mapping fall back
 			// to "Lato-Bold SDF".
-			s = WELRERENTheme.fontMapping[new KeyValuePair<WELRERENTextType, WELRERENTextStyle>(textType, textStyle)];
-			if(string.IsNullOrEmpty(s))
+			fontName = WELRERENTheme.fontMapping[new KeyValuePair<WELRERENTextType, WELRERENTextStyle>(textType, textStyle)];
+			if(string.IsNullOrEmpty(fontName))
 			{
-				s = "Lato-Bold SDF";
+				fontName = "Lato-Bold SDF";
 			}
 		}		
 		catch(Exception)
 		{
-			s = "Lato-Bold SDF";
+			fontName = "Lato-Bold SDF";
 		}
 
-		return  GetFontAsset(s);
+		return  GetFontAsset(fontName);
 	}
 }

@@ -45,12 +45,12 @@ public static class WordListManager
     public static bool IsCommonWord(string word)
     {
         word = word.ToLower();
-        int val = 0;
+        int score = 0;
         if(scoreIndexDictMap.ContainsKey(word))
         {
-            val = scoreIndexDictMap[word];
+            score = scoreIndexDictMap[word];
         }
-        return (val > 0);
+        return (score > 0);
     }
 
 

@@ -92,13 +92,13 @@ public class WotdDataManager : BaseGameDataManager
 
         // Today is taken from the app's current timestamp, not from DateTime.Now.
         DateTime currentTimeDate = PSUtil.ConvertTimestampToDateTime(PSUtil.GetCurrentTimestamp());
-        string str = currentTimeDate.ToString("dd-MM-yyyy");
-        if (str[0] == '0')
-            str = str.Substring(1);
+        string dateKey = currentTimeDate.ToString("dd-MM-yyyy");
+        if (dateKey[0] == '0')
+            dateKey = dateKey.Substring(1);
 
-        if (_wotdData._wordList != null && _wotdData._wordList.ContainsKey(str))
+        if (_wotdData._wordList != null && _wotdData._wordList.ContainsKey(dateKey))
         {
-            string word = _wotdData._wordList[str];
+            string word = _wotdData._wordList[dateKey];
             // WOTD is assigned and the event raised only when this callback runs. If today's date
             // is missing from the list, the previous WOTD stays in place.
             DictionaryManager.instance.GetWordInfo(word, (dictWord) =>
@@ -128,12 +128,12 @@ public class WotdDataManager : BaseGameDataManager
         // Returns an empty string when there is no list or no entry for that date.
         if (_wotdData._wordList != null && _wotdData._wordList.Count >0)
         {
-            string str = dateTime.ToString("dd-MM-yyyy");
-            if (str[0] == '0')
-                str = str.Substring(1);
-            if (_wotdData._wordList.ContainsKey(str))
+            string dateKey = dateTime.ToString("dd-MM-yyyy");
+            if (dateKey[0] == '0')
+                dateKey = dateKey.Substring(1);
+            if (_wotdData._wordList.ContainsKey(dateKey))
             {
-                returnStr = _wotdData._wordList[str];
+                returnStr = _wotdData._wordList[dateKey];
             }
         }
         return returnStr;

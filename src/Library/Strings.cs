@@ -320,15 +320,15 @@ namespace Library
         public static int ToBase10(string num)
         {
             int len = num.Length;
-            int bol = 0;
+            int value = 0;
             for (int i = 0; i < len; i++)
             {
                 // Horner step: shift the running value one base-62 place left, then add the next
                 // digit. For "21" this gives 62 * 0 + 2 = 2, then 62 * 2 + 1 = 125.
-                bol = 62 * bol + Table.IndexOf(num[i]);
+                value = 62 * value + Table.IndexOf(num[i]);
             }
 
-            return bol;
+            return value;
         }
 
         /// <summary>
@@ -337,16 +337,16 @@ namespace Library
         /// </summary>
         public static string ToBase62(int num)
         {
-            int bol = num % 62;
-            var base62String = Table[bol].ToString();
-            // This is integer division by 62 for non-negative input. For 125, v becomes 2, the
+            int digit = num % 62;
+            var base62String = Table[digit].ToString();
+            // This is integer division by 62 for non-negative input. For 125, quotient becomes 2, the
             // loop prepends Table[2], and the result is "21".
-            var v = (int)Math.Floor((double)num / 62);
-            while (v > 0)
+            var quotient = (int)Math.Floor((double)num / 62);
+            while (quotient > 0)
             {
-                bol = v % 62;
-                v = (int)Math.Floor((double)v / 62);
-                base62String = Table[bol] + base62String;
+                digit = quotient % 62;
+                quotient = (int)Math.Floor((double)quotient / 62);
+                base62String = Table[digit] + base62String;
             }
 
             return base62String;
