@@ -94,7 +94,7 @@ public class W2EPopup : PopupScreen
 
         // Cooldown hours are turned into seconds, e.g. 6 hours gives 21600. The popup is in
         // cooldown unless the sync check passes for that span.
-        return PSUtil.passesBasicSyncChecks(lastPopupShownTimestamp, Runtime.W2EPopupCooldownInHours * 3600, false)
+        return PSUtil.passesBasicSyncChecks(lastPopupShownTimestamp, Runtime.W2EPopupCooldownInHours * PSConstants.SECONDS_IN_HOUR, false)
             ? false // Not in cooldown as recency has crossed cooldown
             : true; // In cooldown
     }

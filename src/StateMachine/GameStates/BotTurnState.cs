@@ -338,9 +338,9 @@ namespace StateMachine.GameStates
                     duration = (EngagementMetrics.Instance.GetTurnsPlayedInCurrentSession() - MultiplayerGameDataManager.instance.GetRetentionBotThresholdValue()) * MultiplayerGameDataManager.instance.GetRetentionBotThresholdValue() * 10;
                 }
                 // Caps the dynamic delay at 86400.
-                if (duration > 86400)
+                if (duration > PSConstants.SECONDS_IN_DAY)
                 {
-                    duration = 86400;
+                    duration = PSConstants.SECONDS_IN_DAY;
                 }
                 game.Duration = duration;
                 SetDebugMultiplayerGameValues();

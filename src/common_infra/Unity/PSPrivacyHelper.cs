@@ -624,7 +624,7 @@ namespace common_infra.Unity
             {
                 // This checks at most once per 3600 seconds (one hour) after the last recorded
                 // check. With the timestamp still 0, the first resume always checks.
-                if (_lastStatusCheckTimestamp + 3600 < PSUtil.GetCurrentTimestamp())
+                if (_lastStatusCheckTimestamp + PSConstants.SECONDS_IN_HOUR < PSUtil.GetCurrentTimestamp())
                 {
                     PerformStatusCheck();
                 }
