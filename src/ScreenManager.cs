@@ -91,8 +91,7 @@ public class ScreenManager : PSScreenManager {
     }
 
     protected override T ShowInternalPopup<T>(Type popupScreenType, bool allowOverlapWithOtherPopups, params object[] parameters) {
-        T popup = base.ShowInternalPopup<T>(popupScreenType, allowOverlapWithOtherPopups, parameters);
-        return popup;
+        return base.ShowInternalPopup<T>(popupScreenType, allowOverlapWithOtherPopups, parameters);
     }
 
     private void CheckAndShowBannerAd(string unUsedAdIdVariable = "") {
@@ -207,8 +206,7 @@ public class ScreenManager : PSScreenManager {
             return null;
         }
 
-        PopupScreen popup = base.ShowInternalPopup<PopupScreen>(popupType, true, parameters);
-        return popup;
+        return base.ShowInternalPopup<PopupScreen>(popupType, true, parameters);
     }
 
     #endregion

@@ -294,8 +294,7 @@ public class Util :PSUtil {
 
 	public static string GetIpAddress()
 	{
-		string ip = "";
-		return ip;
+		return "";
 	}
 
 	public static string GetFirstName(string name)
@@ -405,16 +404,14 @@ public class Util :PSUtil {
 		// Positive for past timestamps. A future time gives a negative span, and the difference is
 		// cut to int seconds.
 		int deltaTime = (int)(PSUtil.GetCurrentTimestamp() - time);
-		TimeSpan span = TimeSpan.FromSeconds(deltaTime);
-		return span;
+		return TimeSpan.FromSeconds(deltaTime);
 	}
 
 	public static TimeSpan GetExpiringTimeSpan(long time)
 	{
 		// Positive while the expiry time is still ahead, and negative once it has passed.
 		int deltaTime = (int)(time - PSUtil.GetCurrentTimestamp());
-		TimeSpan span = TimeSpan.FromSeconds(deltaTime);
-		return span;
+		return TimeSpan.FromSeconds(deltaTime);
 	}
 
 
@@ -747,8 +744,7 @@ public class Util :PSUtil {
 	{
 		// The result is sorted by descending value. OrderBy is stable, so ties keep the
 		// dictionary's enumeration order.
-		List<KeyValuePair<string,int>> res = dict.OrderBy(kv => -kv.Value).ToList();
-		return res;
+		return dict.OrderBy(kv => -kv.Value).ToList();
 	}
 
 	public static string GetNumberSuperscript(int number)

@@ -70,8 +70,7 @@ namespace ZallaVan
         public static T LoadAsset<T>(string assetBundleName, string assetName) where T : UnityEngine.Object
         {
             var ab = Instance.GetBundle(assetBundleName);
-            var asset = ab != null ? ab.LoadAsset<T>(assetName) : null;
-            return asset;
+            return ab != null ? ab.LoadAsset<T>(assetName) : null;
         }
 
         AssetBundle GetBundle(string assetBundleName)
@@ -99,8 +98,7 @@ namespace ZallaVan
         private static AssetBundle LoadAssetBundle(string assetBundleName)
         {
             // Bundle names are file paths relative to the streaming assets folder.
-            var result = AssetBundle.LoadFromFile(Path.Combine(Application.streamingAssetsPath, assetBundleName));
-            return result;
+            return AssetBundle.LoadFromFile(Path.Combine(Application.streamingAssetsPath, assetBundleName));
         }
     }
 }
