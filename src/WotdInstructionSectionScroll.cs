@@ -9,7 +9,7 @@ using UnityEngine;
 public class WotdInstructionSectionScroll : MonoBehaviour,IBeginDragHandler, IEventSystemHandler, IEndDragHandler, IDragHandler
 {
     bool positiveDirection = false;
-    float xDir=0;
+    float dragStartX=0;
     public static Action<bool> OnStepSectionScrolled;
     private static void RaiseOnStepSectionScrolled(bool isPositiveDirectionScrolled)
     {
@@ -18,17 +18,17 @@ public class WotdInstructionSectionScroll : MonoBehaviour,IBeginDragHandler, IEv
 
     public void OnBeginDrag(PointerEventData eventData)
     {
-        var tmpVar = Camera.main.ScreenToWorldPoint(eventData.position);
-        xDir = tmpVar.x;
+        var dragWorldPosition = Camera.main.ScreenToWorldPoint(eventData.position);
+        dragStartX = dragWorldPosition.x;
         
     }
 
     public void OnEndDrag(PointerEventData eventData)
     {
-        var tmpVar = Camera.main.ScreenToWorldPoint(eventData.position);
+        var dragWorldPosition = Camera.main.ScreenToWorldPoint(eventData.position);
 
         // Zero movement counts as negative and therefore shows step 2.
-        if (tmpVar.x - xDir > 0)
+        if (dragWorldPosition.x - dragStartX > 0)
         {
             positiveDirection = true;
         }
