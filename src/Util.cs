@@ -167,10 +167,10 @@ public class Util :PSUtil {
 		{
 			// iOS
 			string bundleVersion = Application.version;
-			string[] zallalinVersion = bundleVersion.Split('.');
+			string[] versionParts = bundleVersion.Split('.');
 			// On iOS the version code is the second dot-separated part of the bundle version, so
 			// "1.42.0" gives 42. At least two parts are required.
-			versionCode = (Int32)Convert.ToDouble(zallalinVersion[1]);
+			versionCode = (Int32)Convert.ToDouble(versionParts[1]);
 		}
 
 		return versionCode;
