@@ -527,8 +527,8 @@ public class UserWrapper : BaseGameDataManager
         var userObj = GetUserObject();
         userObj.AddField("oldSyncId", oldSyncId);
         userObj.AddField("newSyncId", newSyncId);
-        ConnectionWrapper conrefId = ConnectionWrapper.Conn;
-        conrefId.SendRequest(PSConstants.LOGIN_SERVER_LOGIN, "updateSyncId", "user", userObj, true);
+        ConnectionWrapper conn = ConnectionWrapper.Conn;
+        conn.SendRequest(PSConstants.LOGIN_SERVER_LOGIN, "updateSyncId", "user", userObj, true);
     }
 
     /// <summary>
@@ -869,9 +869,9 @@ public class UserWrapper : BaseGameDataManager
         userObj.AddField("reqId", _reqId.ToString() ?? "");
         
         LoginInProgress = true;
-        ConnectionWrapper conrefId = ConnectionWrapper.Conn;
+        ConnectionWrapper conn = ConnectionWrapper.Conn;
 
-        conrefId.SendRequest(PSConstants.LOGIN_SERVER_LOGIN, jObj, true);
+        conn.SendRequest(PSConstants.LOGIN_SERVER_LOGIN, jObj, true);
         Debug.Log("IDRevamp - synctoserver: " + jObj.Print());
     }
 
