@@ -131,8 +131,7 @@ public class ScreenManager : PSScreenManager {
     public static Type PreviousScreenType {
         get {
             if (ScreenHistory.Count > 1) {
-                ScreenTransitionStruct s = PSScreenManager.ScreenHistory[PSScreenManager.ScreenHistory.Count - 2];
-                return s.ScreenType;
+                return PSScreenManager.ScreenHistory[PSScreenManager.ScreenHistory.Count - 2].ScreenType;
             }
 
             return null;

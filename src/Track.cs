@@ -486,8 +486,7 @@ public class Track : BaseMonoGameDataManager
     public static void TrackCounterSampled(string k, string p, string c, string o, string f, string g, string s, string co, string oppId)
     {
         // Range(0, 100) yields 0..99, so hitting exactly 1 keeps about 1 in 100 calls.
-        int v = UnityEngine.Random.Range(0, _SAMPLING_LIMIT);
-        if(v == 1)
+        if(UnityEngine.Random.Range(0, _SAMPLING_LIMIT) == 1)
         {
             TrackCounter(k, p, c, o, f, g, s, co, oppId);
         }

@@ -183,8 +183,7 @@ public class VersusStatsDataManager : BaseGameDataManager
 
     public override JSONObject ResetContent()
     {
-        JSONObject resetObject = new JSONObject();
-        return resetObject;
+        return new JSONObject();
     }
 
     /// <summary>

@@ -146,8 +146,7 @@ public class WotdDataManager : BaseGameDataManager
         if (_wotdData._wordList != null)
         {
             string serializedObj = JsonConvert.SerializeObject(_wotdData);
-            JSONObject saveObj = new JSONObject(serializedObj);
-            return saveObj;
+            return new JSONObject(serializedObj);
         }
         else
             return new JSONObject();

@@ -263,8 +263,7 @@ public class WotdGameboardPopup : BaseNavigationalPopup
         
         // Requires at least one example; unlike WotdStepSection, there is no check for a null or
         // empty array here.
-        var def = WotdDataManager.instance.WotdData.Wotd.Examples[0].Defintion;
-        _defintionText.text = def;
+        _defintionText.text = WotdDataManager.instance.WotdData.Wotd.Examples[0].Defintion;
     }
 
     private void SetupTimerText()
@@ -311,8 +310,7 @@ public class WotdGameboardPopup : BaseNavigationalPopup
     private IEnumerator RebuildLayouts()
     {
         yield return new WaitForEndOfFrame();
-        RectTransform rt = transform as RectTransform;
-        LayoutRebuilder.ForceRebuildLayoutImmediate(rt);
+        LayoutRebuilder.ForceRebuildLayoutImmediate(transform as RectTransform);
         LayoutRebuilder.ForceRebuildLayoutImmediate(_topSectionRt);
         LayoutRebuilder.ForceRebuildLayoutImmediate(_timerSectionRt);
         LayoutRebuilder.ForceRebuildLayoutImmediate(_definitionSectionRt);
