@@ -527,8 +527,8 @@ public class StoreScreen : TweenedScreen
 
             if (rewardVideoCounterAvailable)
             {
-                long milliSecondsLeft = GamesAdsManager.instance.GetTimeLeftInRewardedVideoCooldown();
-                string time = TimeManager.GetTimeFormatted(milliSecondsLeft, TimeManager.TimerFormat.HMS, false);
+                long secondsLeft = GamesAdsManager.instance.GetTimeLeftInRewardedVideoCooldown();
+                string time = TimeManager.GetTimeFormatted(secondsLeft, TimeManager.TimerFormat.HMS, false);
                 failureMessage = Constants.MORE_VIDEOS_IN_TIME_MSG.Replace(Constants.TIME_TOKEN, time);
                 viewTrackingAction = "w2e_cooldown";
             }

@@ -31,17 +31,17 @@ public class SytezoQuestsInitState
     /// </summary>
     private int GetEngagementValueForLastNDays(int nDays)
     {
-        int metricForLast7Days = 0;
+        int metricForLastNDays = 0;
         if (EngagementMetrics.Instance != null)
         {
             int totalTurnsPlayed = EngagementMetrics.Instance.GetTotalTurnsPlayedInLastNDays(nDays, false);
             int totalDaysPlayed  = EngagementMetrics.Instance.GetNumberOfDaysPlayedInLastNDays(nDays, false);
             if(totalDaysPlayed > 0)
             {
-                metricForLast7Days = totalTurnsPlayed / totalDaysPlayed;
+                metricForLastNDays = totalTurnsPlayed / totalDaysPlayed;
             }
         }
-        return metricForLast7Days;
+        return metricForLastNDays;
     }
 
     public void Initialize()
