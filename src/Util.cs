@@ -560,10 +560,10 @@ public class Util :PSUtil {
 		return internalPath;
 	}
 
-	public static int RoundOff(int i, int roundOfValue = 10)
+	public static int RoundOff(int value, int roundOfValue = 10)
 	{
 	    // Math.Round rounds halves to even by default, so 25 gives 20 while 35 gives 40.
-	    return ((int)Math.Round(i / (double)roundOfValue)) * roundOfValue;
+	    return ((int)Math.Round(value / (double)roundOfValue)) * roundOfValue;
 	}
 
 	public static bool IsTablet()
