@@ -120,8 +120,7 @@ public class SoloSeriesGameStartScreen : PopupScreen
     {
         base.PostShow();
         
-        // The cast assumes the current game is a MultiPlayerGame. _mpGame is used by everything
-        // that follows.
+        // _mpGame, the current game, is used by everything that follows.
         _mpGame                 = StateMachineManager.Instance.CurrentlyPlayedGame;
         _userProfileData        = ProfileManager.profileManager.GetProfile(Game.GameInstance.RefId, false);
         _opponentProfileData    = ProfileManager.profileManager.GetProfile(_mpGame.GetOpponentRefId());
