@@ -343,9 +343,6 @@ public class GameBoardBottomHudV2: MonoBehaviour
         CheckAndSetMoreGamesButtonText();
     }
 
-    /// <summary>
-    /// WOW-3614
-    /// </summary>
     private void CheckAndSetMoreGamesButtonText()
     {
         // Skipped while the popup is topmost so that the Back To Game label and its close listener
@@ -664,10 +661,6 @@ public class GameBoardBottomHudV2: MonoBehaviour
 
     }
 
-    /// <summary>
-    /// WOW-3614
-    /// </summary>
-    /// <param name="isMoreGamesPopupVisible"></param>
     private void UpdateMoreGamesButton(bool isMoreGamesPopupVisible)
     {
         if (isMoreGamesPopupVisible)
@@ -684,9 +677,6 @@ public class GameBoardBottomHudV2: MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// WOW-3614
-    /// </summary>
     private void CloseMoreGamesPopup()
     {
         BaseScreen baseScreen = null;

@@ -1339,7 +1339,6 @@ public class GameboardScreenV2 : BaseGameboardScreen
 
     protected override void InitUserGrid()
     {
-        //[ONS-3045]
         try
         {
 
@@ -1415,7 +1414,6 @@ public class GameboardScreenV2 : BaseGameboardScreen
 
     void InitOppGrid()
     {
-        //[ONS-3045]
         try
         {
             List<int> usedOppRows = new List<int>(this.associatedGame.OpponentPlayer.playerMoves.Keys.ToList());
