@@ -691,7 +691,7 @@ public class FirebaseNotificationInitializer : BaseMonoGameDataManager
         {
             // The value is a sync id matched against the opponent side of open games, not a game
             // id.
-            string gameSyncIdString = (string)data[SHOW_CHAT_SENDER_GAMEBOARD];
+            string gameSyncIdString = data[SHOW_CHAT_SENDER_GAMEBOARD];
             MultiPlayerGame game = MultiplayerGameDataManager.instance.GetMpGameFromOpenGamesListFromOppSyncId(gameSyncIdString);
             if (game != null)
             {

@@ -31,7 +31,7 @@ public class Friend
         network = (int)jObj.GetField(NETWORK).i;
         psId = jObj.GetField(PS_ID).str;
         picId = jObj.GetField(PIC_ID).str;
-        createdAt = (long)jObj.GetField(CREATED_AT).i;
+        createdAt = jObj.GetField(CREATED_AT).i;
         syncId = jObj.GetField(SYNC_ID).str;
     }
 

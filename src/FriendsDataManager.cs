@@ -188,7 +188,7 @@ public class FriendsDataManager : BaseGameDataManager
 
         if (jObj.HasField(LAST_PS_FRIENDS_FETCH))
         {
-            lastPsFriendsFetch = (long)jObj.GetField(LAST_PS_FRIENDS_FETCH).i;
+            lastPsFriendsFetch = jObj.GetField(LAST_PS_FRIENDS_FETCH).i;
         }
 
         if (jObj.HasField(LAST_RECENTLY_PLAYED_SYNC_IDS))

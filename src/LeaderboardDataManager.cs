@@ -1856,7 +1856,7 @@ public class LeaderBoardDataManager : BaseGameDataManager
         {
             // With no current bucket, the experiment value decides the mechanic. Once a bucket
             // exists, only the bucket id decides it, whatever the experiment says.
-            return (int)Experiments.NewLbMechanic > 0;
+            return Experiments.NewLbMechanic > 0;
         }
         
         return false;
