@@ -137,8 +137,7 @@ public class EditProfilePopupProfileImage : MonoBehaviour
 
     private Color32 FetchBackGroundColorForAppImage(ProfileData pd)
     {
-        var bgColor = GuestProfile.GetBackgroundColorForSpriteName(pd.ProfilePicName);
-        return bgColor;
+        return GuestProfile.GetBackgroundColorForSpriteName(pd.ProfilePicName);
 
     }
 }

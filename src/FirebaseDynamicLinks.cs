@@ -411,9 +411,7 @@ public class FirebaseDynamicLinks : BaseMonoGameDataManager
 
     public override JSONObject ResetContent()
     {
-        JSONObject obj = new JSONObject();
-
-        return obj;
+        return new JSONObject();
     }
 
     public void RegisterComponent(List<string> fileNames, PSGameUtil.LoadContentActionType type, string controller, string actionController = "none")

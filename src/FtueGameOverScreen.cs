@@ -545,8 +545,7 @@ public class FtueGameOverScreen : PopupScreen {
     }
 
     private bool CanShowWinnerTag() {
-        bool isWinner = _gameCompletionStatus == MultiPlayerGame.GameCompletionType.WON || _gameCompletionStatus == MultiPlayerGame.GameCompletionType.LOST;
-        return isWinner;
+        return _gameCompletionStatus == MultiPlayerGame.GameCompletionType.WON || _gameCompletionStatus == MultiPlayerGame.GameCompletionType.LOST;
     }
 
     private Sequence PlayCoinsAnimation() {

@@ -794,9 +794,7 @@ public class Game : BaseGameDataManager
     public override JSONObject ResetContent()
     {
         //method not required
-        JSONObject objInner = new JSONObject();
-
-        return objInner;
+        return new JSONObject();
     }
 
     //Sync game data to server, and receive a copy that may have been synced with another session in the mean time

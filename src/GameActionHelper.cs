@@ -12,8 +12,7 @@ public static class GameActionHelper
     public static System.Type[] GetGameActionTypes()
     {
         Type[] types = System.Reflection.Assembly.GetExecutingAssembly().GetTypes();
-        Type[] gameActions = types.Cast<Type>().Where(type => type.IsSubclassOf(typeof(GameAction))).ToArray();
-        return gameActions;
+        return types.Cast<Type>().Where(type => type.IsSubclassOf(typeof(GameAction))).ToArray();
 
     }
 

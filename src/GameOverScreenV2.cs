@@ -781,9 +781,8 @@ public class GameOverScreenV2 : WellaLor.PopupScreen
     /// </summary>
     private bool CanShowWinnerTag()
     {
-        bool status = _gameCompletionStatus == MultiPlayerGame.GameCompletionType.WON ||
+        return _gameCompletionStatus == MultiPlayerGame.GameCompletionType.WON ||
         _gameCompletionStatus == MultiPlayerGame.GameCompletionType.LOST;
-        return status;
     }
 
     private Sequence PlayCoinsAnimation()

@@ -93,8 +93,7 @@ public class GamesAdsDataManager : BaseGameDataManager
     {
         string serializedObject = JsonConvert.SerializeObject(LocalData);
         
-        JSONObject content = new JSONObject(serializedObject, -2, false, false);
-        return content;
+        return new JSONObject(serializedObject, -2, false, false);
     }
     
     public override void FetchProgress()

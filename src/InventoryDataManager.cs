@@ -45,8 +45,7 @@ public class InventoryDataManager : BaseGameDataManager
     public override JSONObject SaveContent(int index)
     {
         var data = JsonConvert.SerializeObject(InventoryData);
-        var saveContentData = new JSONObject(data);
-        return saveContentData;
+        return new JSONObject(data);
     }
 
     public override void RestoreContent(JSONObject obj, int index)

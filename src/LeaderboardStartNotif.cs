@@ -77,8 +77,7 @@ public class LeaderboardStartNotif : BaseLocalNotif
     public override DateTime GetScheduleTime()
     {
         // No time-slot adjustment; it fires at the board's start timestamp, converted by PSUtil.
-        var localScheduleTime = PSUtil.ConvertTimestampToDateTime(_leaderBoard.GetLeaderBoardStartTimeStamp());
-        return localScheduleTime;
+        return PSUtil.ConvertTimestampToDateTime(_leaderBoard.GetLeaderBoardStartTimeStamp());
     }
 
     public override void Initialize()
