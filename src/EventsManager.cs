@@ -94,13 +94,13 @@ public class EventsManager : MonoBehaviour
     /// COMPLETED removes the event. Repetitive events are reset and removed but never added to
     /// AllCompletedEvents or end-tracked.
     /// </summary>
-    private void UpdateEventProgress(ClassicEvent arg1, EventStatus arg2)
+    private void UpdateEventProgress(ClassicEvent updatedEvent, EventStatus status)
     {
-        string eventId = arg1.EventContextData.EventId;
+        string eventId = updatedEvent.EventContextData.EventId;
 
         if (AllActiveEvents.ContainsKey(eventId))
         {
-            if (arg2 == EventStatus.COMPLETED)
+            if (status == EventStatus.COMPLETED)
             {
                 ClassicEvent classicEvent = AllActiveEvents[eventId];
 
@@ -154,12 +154,12 @@ public class EventsManager : MonoBehaviour
                 {
                     if (!AllActiveEvents.ContainsKey(entry.Key))
                     {
-                        ClassicEventContext t = entry.Value;
-                        var classicEvent = Type.GetType(entry.Key);
+                        ClassicEventContext eventContext = entry.Value;
+                        var eventType = Type.GetType(entry.Key);
 
-                        ClassicEvent createdEvent = (ClassicEvent)Activator.CreateInstance(classicEvent);
+                        ClassicEvent createdEvent = (ClassicEvent)Activator.CreateInstance(eventType);
 
-                        createdEvent.EventContextData = t;
+                        createdEvent.EventContextData = eventContext;
                         createdEvent.StartEvent();
 
                         // Checked again after StartEvent because Dictionary.Add throws on a
@@ -217,13 +217,13 @@ public class EventsManager : MonoBehaviour
             {
                 if (AllActiveEvents.ContainsKey(entry.Key))
                 {
-                    ClassicEvent e = AllActiveEvents[entry.Key];
+                    ClassicEvent activeEvent = AllActiveEvents[entry.Key];
 
-                    int daysLapsed = e.CheckForDaysLapsed();
+                    int daysLapsed = activeEvent.CheckForDaysLapsed();
 
-                    if (e != null && daysLapsed > 0)
+                    if (activeEvent != null && daysLapsed > 0)
                     {
-                        e.OnDayChanged(daysLapsed);
+                        activeEvent.OnDayChanged(daysLapsed);
                     }
                 }
             }
@@ -248,12 +248,12 @@ public class EventsManager : MonoBehaviour
 
                 if (reqMatched && !AllActiveEvents.ContainsKey(entry.Key))
                 {
-                    ClassicEventContext t = entry.Value;
-                    var classicEvent = Type.GetType(entry.Key);
+                    ClassicEventContext eventContext = entry.Value;
+                    var eventType = Type.GetType(entry.Key);
 
-                    ClassicEvent createdEvent = (ClassicEvent)Activator.CreateInstance(classicEvent);
+                    ClassicEvent createdEvent = (ClassicEvent)Activator.CreateInstance(eventType);
 
-                    createdEvent.EventContextData = t;
+                    createdEvent.EventContextData = eventContext;
                     createdEvent.StartEvent();
 
                     if (!AllActiveEvents.ContainsKey(entry.Key))
@@ -355,12 +355,12 @@ public class EventsManager : MonoBehaviour
         {
             if (AllEventsContexts.ContainsKey(eventId))
             {
-                ClassicEventContext t = AllEventsContexts[eventId];
-                var classicEvent = Type.GetType(eventId);
+                ClassicEventContext eventContext = AllEventsContexts[eventId];
+                var eventType = Type.GetType(eventId);
 
-                ClassicEvent createdEvent = (ClassicEvent)Activator.CreateInstance(classicEvent);
+                ClassicEvent createdEvent = (ClassicEvent)Activator.CreateInstance(eventType);
 
-                createdEvent.EventContextData = t;
+                createdEvent.EventContextData = eventContext;
 
                 createdEvent.RestoreContent(data);
 

@@ -305,11 +305,11 @@ public class Experiment
 
         // By probability of not shifting old variant, if old variant has been chosen, we should do nothing & move on
         // Else we will do a 2nd level shift
-        float v = (float)PSUtil.randomObj.NextDouble();
+        float randomDraw = (float)PSUtil.randomObj.NextDouble();
         // This value equals the share of old users who must leave. Example: old 0.5 and new 0.3
         // gives 0.4. In this case, a draw of 0.4 or more keeps the user.
         float notShiftChance = (oldVariantProb - currentVariantProb) / oldVariantProb;
-        if (v >= notShiftChance)
+        if (randomDraw >= notShiftChance)
         {
             chosenVariant = oldVariant;
             return chosenVariant;

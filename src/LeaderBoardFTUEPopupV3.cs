@@ -109,10 +109,10 @@ public class LeaderBoardFTUEPopupV3: BaseDealsAndSalesPopup {
             _currentPageIndex = _currentPageIndex % 3;
           }
 
-          int index = _currentPageIndex - 1 >= 0 ? _currentPageIndex - 1 : 2;
+          int previousPageIndex = _currentPageIndex - 1 >= 0 ? _currentPageIndex - 1 : 2;
 
           ShowPage(_currentPageIndex);
-          HidePage(index);
+          HidePage(previousPageIndex);
           OnSwipeAnimationComplete(_currentPageIndex);
           break;
         }
@@ -127,8 +127,8 @@ public class LeaderBoardFTUEPopupV3: BaseDealsAndSalesPopup {
         }
         ShowPage(_currentPageIndex);
 
-        int index2 = (_currentPageIndex + 1)%3;
-        HidePage(index2);
+        int nextPageIndex = (_currentPageIndex + 1)%3;
+        HidePage(nextPageIndex);
         OnSwipeAnimationComplete(_currentPageIndex);
         break;
     }

@@ -98,8 +98,8 @@ public class LeaderBoardIntroPopupV3 : BaseDealsAndSalesPopup
     /// hour, or once the end has passed, the result is empty.
     /// </summary>
     private string GetTimeForCurrentLeaderboardEnd() {
-        double r =  LeaderBoardDataManager.Instance.CurrentLeaderBoard.GetLeaderboardActivePeriodEndTime() - PSUtil.GetCurrentTimestamp();
-        int seconds = (int) r;
+        double secondsLeft =  LeaderBoardDataManager.Instance.CurrentLeaderBoard.GetLeaderboardActivePeriodEndTime() - PSUtil.GetCurrentTimestamp();
+        int seconds = (int) secondsLeft;
         TimeSpan timeSpan = TimeSpan.FromSeconds(seconds);
         StringBuilder s = new StringBuilder();
         if(timeSpan.Days > 0)
