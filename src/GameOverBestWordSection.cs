@@ -29,29 +29,27 @@ public class GameOverBestWordSection : MonoBehaviour
     public void InitUI(MultiPlayerGame mpGame, MultiPlayerGame.GameCompletionType completionType)
     {
         string playerAndWord = "";
-        // Despite its name, this holds the current player's best word and the next line holds the
-        // opponent's.
-        MultiPlayerGame.BestWord opponentPlayerBestWord = mpGame.CurrentPlayer.BestWordFormed;
-        MultiPlayerGame.BestWord opponentPlayerBestWord2 = mpGame.OpponentPlayer.BestWordFormed;
+        MultiPlayerGame.BestWord currentPlayerBestWord = mpGame.CurrentPlayer.BestWordFormed;
+        MultiPlayerGame.BestWord opponentPlayerBestWord = mpGame.OpponentPlayer.BestWordFormed;
 
         MultiPlayerGame.BestWord bestWordToShow = null;
 
         if(completionType == MultiPlayerGame.GameCompletionType.DRAW)
         {
-            bestWordToShow = opponentPlayerBestWord;
+            bestWordToShow = currentPlayerBestWord;
             playerAndWord = YOU;
         }
         else
         {
             // Ties go to the current player: with 12 vs 12, "YOU" is shown.
-            if (opponentPlayerBestWord.score >= opponentPlayerBestWord2.score)
+            if (currentPlayerBestWord.score >= opponentPlayerBestWord.score)
             {
-                bestWordToShow = opponentPlayerBestWord;
+                bestWordToShow = currentPlayerBestWord;
                 playerAndWord = YOU;
             }
             else
             {
-                bestWordToShow = opponentPlayerBestWord2;
+                bestWordToShow = opponentPlayerBestWord;
                 playerAndWord = THEY;
             }
         }

@@ -164,11 +164,11 @@ public class GameboardTicket : MonoBehaviour {
       _ticketImage.sprite = WordOnAssetLoader.LoadSpriteAssetFromUIRevampAtlas("Ticket_collected");
     }
 
-    var s = transform as RectTransform;
+    var rectTransform = transform as RectTransform;
     // Centre anchor and pivot are set before reading position, so the curve starts from the
     // ticket's centre.
-    RectTransformTool.SetAnchorPreset(s, RectTransformTool.AnchorPreset.MiddleCenter);
-    RectTransformTool.SetPivotPreset(s, RectTransformTool.PivotPreset.MiddleCenter);
+    RectTransformTool.SetAnchorPreset(rectTransform, RectTransformTool.AnchorPreset.MiddleCenter);
+    RectTransformTool.SetPivotPreset(rectTransform, RectTransformTool.PivotPreset.MiddleCenter);
 
     Vector3 startingPosition = transform.position;
     Vector3 endingPosition = ScreenManager.GetAnimationCanvasTransform().position;
@@ -184,24 +184,24 @@ public class GameboardTicket : MonoBehaviour {
         PlayBounceEffectOnFirstTicket(repeatTimes);
       }
     }));
-    Sequence sequence1 = DOTween.Sequence();
+    Sequence sequence = DOTween.Sequence();
 
     float animationDuration = 0;
     // Scale jumps to 7x during the flight, then settles to 5x. The bounce goes to 5.1x.
-    sequence1.InsertCallback(0, () => PlayScaleUpAnimationForGratification(7, TIME_DURATION));
+    sequence.InsertCallback(0, () => PlayScaleUpAnimationForGratification(7, TIME_DURATION));
     animationDuration += TIME_DURATION;
 
-    sequence1.InsertCallback(animationDuration, () => PlayScaleUpAnimationForGratification(5, 0.3f));
+    sequence.InsertCallback(animationDuration, () => PlayScaleUpAnimationForGratification(5, 0.3f));
     if(!isFirstTicket)
     {
       animationDuration += 0.2f;
-      sequence1.InsertCallback(animationDuration, () => PlayFadeOutAnimation());
+      sequence.InsertCallback(animationDuration, () => PlayFadeOutAnimation());
     }
   }
 
   private void PlayBounceEffectOnFirstTicket(int repeatTimes)
   {
-    Sequence sequence1 = DOTween.Sequence();
+    Sequence sequence = DOTween.Sequence();
     _firstGameboardTicketForAnimation.transform.DOScale(_originalScale * 5.1f, 0.15f).SetLoops(repeatTimes, LoopType.Restart);
   }
 

@@ -1801,19 +1801,19 @@ public class LeaderBoardDataManager : BaseGameDataManager
 
     public bool IsLeaderboardDay(long notifTimeStamp)
     {
-        bool result1 = false;
+        bool isLeaderboardDay = false;
         foreach (var leaderBoardEvent in LeaderBoardDataManager.Instance.LeaderBoardMap)
         {
             // Both bounds are strict, so a time exactly at a board's start or end does not count
             // as a leaderboard day.
             if (notifTimeStamp > leaderBoardEvent.Value.GetLeaderBoardStartTimeStamp() && notifTimeStamp < leaderBoardEvent.Value.GetLeaderBoardEndTimeStamp())
             {
-                result1 = true;
+                isLeaderboardDay = true;
                 break;
             }
         }
 
-        return result1;
+        return isLeaderboardDay;
     }
 
     #region W2E Specific

@@ -476,7 +476,7 @@ public class LeaderboardScreenV2 : TweenedScreen
 		PSScreenManager.ShowPopup<LeaderBoardFTUEPopupV2>();
 	}
 
-	private void CheckAndShowStickyPanel(Vector2 arg0)
+	private void CheckAndShowStickyPanel(Vector2 scrollPosition)
 	{
 		// Nothing to pin until a list containing the player has been built, or while the
 		// player's row is hidden.

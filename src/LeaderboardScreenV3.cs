@@ -485,7 +485,7 @@ public class LeaderboardScreenV3 : TweenedScreen
     /// to the bottom when its bottom edge reaches _bottomStickyPos. The top check wins if both
     /// hold. Does nothing while either panel is missing or the player's row is hidden.
     /// </summary>
-    private void CheckAndShowStickyPanel(Vector2 arg0)
+    private void CheckAndShowStickyPanel(Vector2 scrollPosition)
     {
         if (_userPanel == null || _stickyPanel == null || !_userPanel.activeInHierarchy)
         {
