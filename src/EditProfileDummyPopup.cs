@@ -39,7 +39,7 @@ public class EditProfileDummyPopup : MonoBehaviour
         
         // The cooldown is in hours; e.g. 24 gives 86400 s since the last show.
         bool isCorrectTimeToShowPopup = PSUtil.GetCurrentTimestamp() - Game.GameInstance.LastProfilePopupShownTs
-                                        > RuntimeWrapper.ProfilePopupPrompts.homeScreenPromptCooldown * 3600;
+                                        > RuntimeWrapper.ProfilePopupPrompts.homeScreenPromptCooldown * Constants.SECONDS_IN_AN_HOUR;
         // Only for players not logged in with Facebook or Apple, after at least one finished game
         // this session, shown at most twice.
         bool shouldShowPopup = (!Util.IsFbLoggedIn() 

@@ -131,7 +131,7 @@ public class GamePrivacyHelper : PSPrivacyHelper{
   private void OnApplicationResumed(){
     // Throttles status checks to at most one per hour of resumes (3600 seconds since the last
     // check).
-    if (LastStatusCheckTimestamp + 3600 < PSUtil.GetCurrentTimestamp()){
+    if (LastStatusCheckTimestamp + Constants.SECONDS_IN_AN_HOUR < PSUtil.GetCurrentTimestamp()){
       PerformStatusCheck();
     }
   }

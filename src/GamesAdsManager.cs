@@ -1109,7 +1109,7 @@ public class GamesAdsManager : MonoBehaviour
             // seconds from the cooldown start.
             if (PSUtil.PassesBasicSyncChecks(
                 GamesAdsDataManager.Instance.LocalData.RewardedVideoCooldownStartTimeControl,
-                cooldownPeriodInHours * 3600))
+                cooldownPeriodInHours * Constants.SECONDS_IN_AN_HOUR))
             {
                 cannotExceedWatchCount = false;
             }
@@ -1151,7 +1151,7 @@ public class GamesAdsManager : MonoBehaviour
 
             if (PSUtil.PassesBasicSyncChecks(
                 GamesAdsDataManager.Instance.LocalData.RewardedVideoRollingWindowStartTimeControl,
-                rewardedVideoResetTimeInHrs * 3600))
+                rewardedVideoResetTimeInHrs * Constants.SECONDS_IN_AN_HOUR))
             {
                 GamesAdsDataManager.Instance.LocalData.RewardedVideosShownBeforeCooldownResetCountControl = 0;
             }
@@ -1200,7 +1200,7 @@ public class GamesAdsManager : MonoBehaviour
                 : RuntimeWrapper.W2EStoreScreenCooldownForNonPayerInHours;
             // Control: cooldown start plus hours times 3600. A cooldown start that was never
             // stamped gives an end time in the past.
-            cooldownEnd = GamesAdsDataManager.Instance.LocalData.RewardedVideoCooldownStartTimeControl + (3600 * cooldownPeriodInHours);
+            cooldownEnd = GamesAdsDataManager.Instance.LocalData.RewardedVideoCooldownStartTimeControl + (Constants.SECONDS_IN_AN_HOUR * cooldownPeriodInHours);
         }
         else
         {

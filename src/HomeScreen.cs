@@ -254,7 +254,7 @@ public class HomeScreen : TweenedScreen
             EngagementMetrics.Instance != null && Game.GameInstance != null &&
             EngagementMetrics.Instance.GetTotalGamesWonToday() >= 1 &&
             EngagementMetrics.Instance.GetTotalTurnsPlayedToday() >= 1 &&
-            PSUtil.PassesBasicSyncChecks(lastRateUsPopupShownTs, 72 * 3600) && Game.GameInstance.LastRatedBuildVersion < Util.GetVersionCode() && Game.GameInstance.CalculateDaysSinceInstall() >= 1;
+            PSUtil.PassesBasicSyncChecks(lastRateUsPopupShownTs, 72 * Constants.SECONDS_IN_AN_HOUR) && Game.GameInstance.LastRatedBuildVersion < Util.GetVersionCode() && Game.GameInstance.CalculateDaysSinceInstall() >= 1;
     }
 
     /// <summary>

@@ -116,12 +116,12 @@ public class LeaderBoard :
         bool canAllocate = false;
         long diff        = PSUtil.GetCurrentTimestamp();
         // 12 hours gives 43200 seconds.
-        long allocationIntervalInSeconds = (long)ALLOCATION_INTERVAL_VALUE * 3600;
+        long allocationIntervalInSeconds = (long)ALLOCATION_INTERVAL_VALUE * Constants.SECONDS_IN_AN_HOUR;
         long leaderboardStartTime  = GetLeaderBoardStartTimeStamp();
         long activeDays            = (long)GetLeaderBoardActiveDays();
         // The active period ends activedays days after the start, e.g. 3 days add 259200 seconds;
         // this is distinct from the stored end time.
-        long leaderBoardEndTime    = leaderboardStartTime + (activeDays * 86400);
+        long leaderBoardEndTime    = leaderboardStartTime + (activeDays * Constants.twentyFourHoursInSeconds);
         if (diff >= leaderboardStartTime && diff <= leaderBoardEndTime && (diff + allocationIntervalInSeconds) > leaderBoardEndTime)
         {
             canAllocate = true;
@@ -154,7 +154,7 @@ public class LeaderBoard :
         long diff                 = PSUtil.GetCurrentTimestamp();
         long leaderboardStartTime = GetLeaderBoardStartTimeStamp();
         long activeDays           = (long)GetLeaderBoardActiveDays();
-        long leaderboardEndTime   = leaderboardStartTime + (activeDays * 86400);
+        long leaderboardEndTime   = leaderboardStartTime + (activeDays * Constants.twentyFourHoursInSeconds);
         if (diff >= leaderboardStartTime && diff <= leaderboardEndTime)
         {
             return true;
@@ -166,7 +166,7 @@ public class LeaderBoard :
     {
         long leaderboardStartTime = GetLeaderBoardStartTimeStamp();
         long activeDays           = (long)GetLeaderBoardActiveDays();
-        long leaderboardEndTime   = leaderboardStartTime + (activeDays * 86400);
+        long leaderboardEndTime   = leaderboardStartTime + (activeDays * Constants.twentyFourHoursInSeconds);
         return leaderboardEndTime;
     }
 
@@ -179,7 +179,7 @@ public class LeaderBoard :
         long leaderboardStartTime  = GetLeaderBoardStartTimeStamp();
         long leaderboardEndTime    = GetLeaderBoardEndTimeStamp();
         long activeDays            = (long)GetLeaderBoardActiveDays();
-        long leaderboardRewardTime = leaderboardStartTime + (activeDays * 86400);
+        long leaderboardRewardTime = leaderboardStartTime + (activeDays * Constants.twentyFourHoursInSeconds);
         if (diff >= leaderboardRewardTime && diff <= leaderboardEndTime)
         {
             return true;

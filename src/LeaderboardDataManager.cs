@@ -1440,7 +1440,7 @@ public class LeaderBoardDataManager : BaseGameDataManager
         }
         // Days are counted starting at 1 on the board's first day. Each bot starts with that count
         // times a random factor from GetRandomIntInRange(5, 10). On day 3 a factor of 7 gives 21.
-        int daysSinceStart = (int) ((PSUtil.GetCurrentTimestamp() - CurrentLeaderBoard.GetLeaderBoardStartTimeStamp()) / 86400) + 1;
+        int daysSinceStart = (int) ((PSUtil.GetCurrentTimestamp() - CurrentLeaderBoard.GetLeaderBoardStartTimeStamp()) / Constants.twentyFourHoursInSeconds) + 1;
         foreach (string refId in refSet)
         {
             int score = daysSinceStart * PSUtil.GetRandomIntInRange(5, 10);
@@ -1452,7 +1452,7 @@ public class LeaderBoardDataManager : BaseGameDataManager
     public void CheckAndUpdateLeaderboardBotScores()
     {
         // Bot scores move at most once an hour, and only while the board is active and bots exist.
-        if (LeaderBoardBots.Count == 0 || PSUtil.GetCurrentTimestamp() < (LastBotsScoreUpdate + 3600) || !IsLeaderBoardActive())
+        if (LeaderBoardBots.Count == 0 || PSUtil.GetCurrentTimestamp() < (LastBotsScoreUpdate + Constants.SECONDS_IN_AN_HOUR) || !IsLeaderBoardActive())
             return;
         List<KeyValuePair<string, int>> leaderboardList = GetSortedLeaderboardList();
         KeyValuePair<string, int> groupBher = new KeyValuePair<string, int>(UserWrapper.Instance.SyncId, leaderboardScore);
@@ -1460,7 +1460,7 @@ public class LeaderBoardDataManager : BaseGameDataManager
         // IndexOf gives -1 and the rank becomes 0, which counts as the top tier, so no bots are
         // pushed.
         int ourRank = leaderboardList.IndexOf(groupBher) + 1;
-        long timestampToKeep = PSUtil.GetCurrentTimestamp() - 3600;
+        long timestampToKeep = PSUtil.GetCurrentTimestamp() - Constants.SECONDS_IN_AN_HOUR;
         Dictionary<string, int> botsDict = new Dictionary<string, int>();
         // Looping over a copy lets AddOrUpdateList write to LeaderBoardBots during the loop
         // without breaking the enumerator.
