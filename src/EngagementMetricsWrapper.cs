@@ -171,14 +171,14 @@ public class EngagementMetricsWrapper<T> where T : Enum
         {
             return;
         }
-        EngagementMetricsWrapper<T> tmpObject = JsonConvert.DeserializeObject<EngagementMetricsWrapper<T>>(jsonStr);
+        EngagementMetricsWrapper<T> savedWrapper = JsonConvert.DeserializeObject<EngagementMetricsWrapper<T>>(jsonStr);
         
         // If this instance already tracks more metrics than were saved, the saved values are
         // merged into the existing entries instead of replacing the map, so the extra metrics
         // survive.
-        if (_trackedEngagementMetricsClasses != null && _trackedEngagementMetricsClasses.Count > tmpObject._trackedEngagementMetricsClasses.Count)
+        if (_trackedEngagementMetricsClasses != null && _trackedEngagementMetricsClasses.Count > savedWrapper._trackedEngagementMetricsClasses.Count)
         {
-            foreach (var kvPair in tmpObject._trackedEngagementMetricsClasses)
+            foreach (var kvPair in savedWrapper._trackedEngagementMetricsClasses)
             {
                 if (_trackedEngagementMetricsClasses.ContainsKey(kvPair.Key))
                 {
@@ -190,22 +190,22 @@ public class EngagementMetricsWrapper<T> where T : Enum
         }
         else
         {
-            _trackedEngagementMetricsClasses = tmpObject._trackedEngagementMetricsClasses;   
+            _trackedEngagementMetricsClasses = savedWrapper._trackedEngagementMetricsClasses;   
         }
         
-        LastPeriodEndTimeStamp = tmpObject._lastPeriodEndTimeStamp;
+        LastPeriodEndTimeStamp = savedWrapper._lastPeriodEndTimeStamp;
 
         // Older saves kept a single login timestamp. It is moved into the Day period end and then
         // cleared, so it is migrated only once.
-        if (tmpObject.LastLoginTimestamp != 0)
+        if (savedWrapper.LastLoginTimestamp != 0)
         {
             if (LastPeriodEndTimeStamp.ContainsKey(EngagementMetricPeriodType.Day))
             {
-                LastPeriodEndTimeStamp[EngagementMetricPeriodType.Day] = tmpObject.LastLoginTimestamp;
+                LastPeriodEndTimeStamp[EngagementMetricPeriodType.Day] = savedWrapper.LastLoginTimestamp;
             }
             else
             {
-                LastPeriodEndTimeStamp.Add(EngagementMetricPeriodType.Day, tmpObject.LastLoginTimestamp);
+                LastPeriodEndTimeStamp.Add(EngagementMetricPeriodType.Day, savedWrapper.LastLoginTimestamp);
             }
 
             LastLoginTimestamp = 0;

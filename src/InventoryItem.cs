@@ -37,27 +37,27 @@ public class InventoryItem
             {
                 var itemsVal = Eachitem.Split(':');
 
-                InventoryItem gItem = null;
-                int val = 0;
+                InventoryItem groupedItem = null;
+                int grantValue = 0;
                 // The loop has no break, so with duplicate ids the last match wins. int.Parse
                 // throws if the amount is missing or not numeric.
                 foreach (var i in items)
                 {
                     if(i.ItemId == itemsVal[0])
                     {
-                        gItem = i;
-                        val = int.Parse(itemsVal[1]);
+                        groupedItem = i;
+                        grantValue = int.Parse(itemsVal[1]);
                     }
                 }
 
-                if (gItem == null)
+                if (groupedItem == null)
                 {
                     Debug.LogError("Unrecognized item" + itemsVal[0]);
                 }
                 else
                 {
-                    item.GroupedItems.Add(gItem);
-                    item.GroupedItemsGrantValue.Add(val);
+                    item.GroupedItems.Add(groupedItem);
+                    item.GroupedItemsGrantValue.Add(grantValue);
                 }
             }
         });

@@ -221,10 +221,10 @@ public class InventoryManager : MonoBehaviour
     {
         if (gameData.HasField(INVENTORY_DATA))
         {            
-            var val = gameData.GetField(INVENTORY_DATA).str;
-            if (!string.IsNullOrEmpty(val))
+            var inventoryDataString = gameData.GetField(INVENTORY_DATA).str;
+            if (!string.IsNullOrEmpty(inventoryDataString))
             {     
-                var json = PSUtil.DestringifyInnerJsonString(val);
+                var json = PSUtil.DestringifyInnerJsonString(inventoryDataString);
                 if(!string.IsNullOrEmpty(json)){
                     // Replaces the whole list; a missing or empty field leaves the current list
                     // unchanged.

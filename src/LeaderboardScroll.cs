@@ -316,9 +316,9 @@ public class LeaderboardScroll : MonoBehaviour, IBeginDragHandler, IEndDragHandl
         int length = _playerPanels.Count;
         if (index < length)
         {
-            var ret = _playerPanels[0];
+            var panel = _playerPanels[0];
             _playerPanels.RemoveAt(0);
-            return ret;
+            return panel;
         }
         else
         {

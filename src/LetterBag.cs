@@ -395,9 +395,9 @@ public class LetterBag
         string letter = vowels[PSUtil.GetRandomIntInRange(0, vowels.Length)];
         if (letterOccurenceMap[letter] > 0)
         {
-            int val = letterOccurenceMap[letter];
-            val -= 1;
-            letterOccurenceMap[letter] = val;
+            int occurrences = letterOccurenceMap[letter];
+            occurrences -= 1;
+            letterOccurenceMap[letter] = occurrences;
             return letter;
         }
         else
