@@ -480,8 +480,7 @@ public class GameboardFtueScreenV2 : BaseGameboardScreen, IPointerClickHandler
         {
             string wordToBePlayed =
                 OnboardingFtueManager.GetWordAndScoreToBePlayedInCurrentRoundForPlayer().Item1;
-            string letters = OnboardingFtueManager.GetWordAndScoreToBePlayedInCurrentRoundForPlayer().Item3;
-            firstSwapLetters = letters;
+            firstSwapLetters = OnboardingFtueManager.GetWordAndScoreToBePlayedInCurrentRoundForPlayer().Item3;
             
             wordToBePlayedInThisTurn = wordToBePlayed;
             FtueUiTile.AllowMovement = false;

@@ -2352,8 +2352,7 @@ public class GameboardScreen : BaseGameboardScreen
         if (string.IsNullOrEmpty(associatedGame.CurrentPlayer.WordPrompt))
         {
             List<int> _activeRows = associatedGame.CurrentPlayer.playerMoves.Keys.ToList();
-            string _wordPrompt = ClassifiedDictionaryScriptableObject.GetContextualWordPrompt(associatedGame, _activeRows);
-            associatedGame.CurrentPlayer.WordPrompt = _wordPrompt;
+            associatedGame.CurrentPlayer.WordPrompt = ClassifiedDictionaryScriptableObject.GetContextualWordPrompt(associatedGame, _activeRows);
         }
 
         return associatedGame.CurrentPlayer.WordPrompt;

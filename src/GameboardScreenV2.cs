@@ -1949,8 +1949,7 @@ public class GameboardScreenV2 : BaseGameboardScreen
         if (string.IsNullOrEmpty(this.associatedGame.CurrentPlayer.WordPrompt))
         {
             List<int> usedrowIndices = new List<int>(this.associatedGame.CurrentPlayer.playerMoves.Keys.ToList());
-            string wordPrompt = ClassifiedDictionaryScriptableObject.GetContextualWordPrompt(this.associatedGame.CurrentPlayer.Rack, usedrowIndices);
-            this.associatedGame.CurrentPlayer.WordPrompt = wordPrompt;
+            this.associatedGame.CurrentPlayer.WordPrompt = ClassifiedDictionaryScriptableObject.GetContextualWordPrompt(this.associatedGame.CurrentPlayer.Rack, usedrowIndices);
         }
         return this.associatedGame.CurrentPlayer.WordPrompt;
     }

@@ -18,8 +18,7 @@ public class GuestNamesScriptableObject : ScriptableObject
             // Assuming the upper bound is exclusive, indices run 0 to Count-1; an empty Guests
             // list fails here.
             int randomNameIndex = PSUtil.GetRandomIntInRange(0, data.Guests.Count);
-            GuestProfile guestProfileVar = data.Guests[randomNameIndex];
-            GuestProfile = guestProfileVar;
+            GuestProfile = data.Guests[randomNameIndex];
         }
         
         return GuestProfile;

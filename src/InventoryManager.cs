@@ -84,8 +84,7 @@ public class InventoryManager : MonoBehaviour
 
                     if (consumablesData.ContainsKey(subItem.ItemId))
                     {
-                        int  val = consumablesData[subItem.ItemId] + value;
-                        consumablesData[subItem.ItemId] = val;
+                        consumablesData[subItem.ItemId] = consumablesData[subItem.ItemId] + value;
                     }
                     else
                     {
@@ -127,8 +126,7 @@ public class InventoryManager : MonoBehaviour
 
         if (InventoryItemsList.ContainsKey(item.ItemId))
         {
-            int val = InventoryItemsList[item.ItemId] + value ;
-            InventoryItemsList[item.ItemId] = val;
+            InventoryItemsList[item.ItemId] = InventoryItemsList[item.ItemId] + value ;
         }
         else
         {

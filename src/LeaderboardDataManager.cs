@@ -996,16 +996,14 @@ public class LeaderBoardDataManager : BaseGameDataManager
         int savedeventId = int.Parse(data.GetField(LEADERBOARD_CURRENT_EVENT_ID).str);
         if (leaderboardCurrentEventId == savedeventId || leaderboardCurrentEventId == 0)
         {
-            int lbscore = int.Parse(data.GetField(LEADERBOARD_SCORE).str);
-            leaderboardScore = lbscore;
+            leaderboardScore = int.Parse(data.GetField(LEADERBOARD_SCORE).str);
             leaderboardCurrentBucketId = data.GetField(LEADERBOARD_CURRENT_BUCKET_ID).str;
             leaderboardNextBucketId = data.GetField(LEADERBOARD_NEXT_BUCKET_ID).str;
             leaderboardCurrentEventId = int.Parse(data.GetField(LEADERBOARD_CURRENT_EVENT_ID).str);
         }
         if (data.HasField(BOOSTER_COUNT))
         {
-            int savedBoosterCount = int.Parse(data.GetField(BOOSTER_COUNT).str);
-            boosterCount = savedBoosterCount;
+            boosterCount = int.Parse(data.GetField(BOOSTER_COUNT).str);
         }
         if (data.HasField(IS_FTUE_PLAYED))
         {
