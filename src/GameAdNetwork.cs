@@ -692,12 +692,11 @@ public class GameAdNetwork : MonoBehaviour
 
     public bool CanWatchW2EAdOnStoreScreen()
     {
-        bool canWatchRewardedVideo1 = CanShowRewardedVideoAd();
-        // Despite their names, both flags mean the result is true only if a rewarded ad is
+        bool canShowRewardedVideoAd = CanShowRewardedVideoAd();
+        // Together, both flags mean the result is true only if a rewarded ad is
         // available and the store limit is not in cooldown.
-        bool canWatchRewardedVideo2 = !CanWatchLimitedRewardedAd();
-        bool successfullyWatchedRewardedVideo = canWatchRewardedVideo1 && !canWatchRewardedVideo2;
-        return successfullyWatchedRewardedVideo;
+        bool cannotWatchLimitedRewardedAd = !CanWatchLimitedRewardedAd();
+        return canShowRewardedVideoAd && !cannotWatchLimitedRewardedAd;
     }
     
     public bool CanWatchLimitedRewardedAd()

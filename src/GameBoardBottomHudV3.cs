@@ -243,20 +243,20 @@ public class GameBoardBottomHudV3 : MonoBehaviour
 		if (args is TileRackSlot[])
 		{
 			TileRackSlot[] array = args as TileRackSlot[];
-			// Despite its name, this flag becomes true as soon as any slot still holds a tile.
+			// This flag becomes true as soon as any slot still holds a tile.
 			// Shuffle is then hidden and Recall shown; an empty rack, or an array with no slots,
 			// shows Shuffle only.
-			bool areAllSlotsEmpty = false;
+			bool isAnySlotFilled = false;
 			for (int tileRackSlotIndex = 0; tileRackSlotIndex < array.Length; tileRackSlotIndex++)
 			{
 				if (!array[tileRackSlotIndex].IsEmpty)
 				{
-					areAllSlotsEmpty = true;
+					isAnySlotFilled = true;
 					break;
 				}
 			}
-			ToggleShuffleButton(!areAllSlotsEmpty);
-			ToggleRecallButton(areAllSlotsEmpty);
+			ToggleShuffleButton(!isAnySlotFilled);
+			ToggleRecallButton(isAnySlotFilled);
 		}
 	}
 

@@ -1075,9 +1075,9 @@ public class GamesAdsManager : MonoBehaviour
     public bool CanWatchW2EAdOnStoreScreen()
     {
         bool canShowRewardedVideoAd = CanShowRewardedVideoAd();
-        bool canWatchLimitedRewardedAd = !CanWatchLimitedRewardedAd();
+        bool cannotWatchLimitedRewardedAd = !CanWatchLimitedRewardedAd();
 
-        bool canShowAd = (canShowRewardedVideoAd && !canWatchLimitedRewardedAd);
+        bool canShowAd = (canShowRewardedVideoAd && !cannotWatchLimitedRewardedAd);
         
         return canShowAd;
     }
