@@ -178,11 +178,11 @@ public class FriendsDataManager : BaseGameDataManager
 
             foreach (KeyValuePair<string, JSONObject> KeyVal in psFriendsDictionary)
             {
-                Friend df = new Friend();
-                df.RestoreContent(KeyVal.Value);
+                Friend restoredFriend = new Friend();
+                restoredFriend.RestoreContent(KeyVal.Value);
                 // Restored friends are appended to the existing list, so restoring twice without
                 // Initialize or ResetContent doubles them.
-                _psFriendsList.Add(df);
+                _psFriendsList.Add(restoredFriend);
             }
         }
 

@@ -1156,11 +1156,11 @@ public class Game : BaseGameDataManager
             // Empty falls back to the device country.
             Country = gameData.GetField(COUNTRY).str;
 
-            long lastSyncertp;
+            long savedLastSync;
             // A missing or non-numeric last-sync value becomes 0, which CalculateDaysPassed treats
             // as unknown.
-            long.TryParse(gameData.GetField(LAST_SYNC).str, out lastSyncertp);
-            LastSync = lastSyncertp;
+            long.TryParse(gameData.GetField(LAST_SYNC).str, out savedLastSync);
+            LastSync = savedLastSync;
 
             if (gameData.HasField(MPGAME_BUILD_VERSION))
             {

@@ -244,19 +244,19 @@ using Random = UnityEngine.Random;
 				playerPanel.transform.localScale = Constants.VECTOR3_ONE;
 
 				playerPanel.SetActive( true );
-				LeaderboardPlayerPanel lp = playerPanel.GetComponent<LeaderboardPlayerPanel>();
-				lp.Init( item.Key, item.Value, index, true, true );
+				LeaderboardPlayerPanel playerPanelScript = playerPanel.GetComponent<LeaderboardPlayerPanel>();
+				playerPanelScript.Init( item.Key, item.Value, index, true, true );
 
 				// Map keys are 1-based ranks in the shown list, matching the index passed to Init
 				// and the sibling order.
-				_playerPosGameObjectMap.Add( index, lp );
+				_playerPosGameObjectMap.Add( index, playerPanelScript );
 				if ( item.Key == UserWrapper.Instance.SyncId )
 				{
 					_selfPanel = playerPanel.GetComponent<RectTransform>();
 					selfPanelPosInScrollView = index;
 					// The scroll snap index is 0-based, while selfPanelPosInScrollView is 1-based.
 					_scrollSnapIndex = index - 1;
-					lp.SetupGemRewardText( _gemRewardValue );
+					playerPanelScript.SetupGemRewardText( _gemRewardValue );
 				}
 			}
 
@@ -376,8 +376,8 @@ using Random = UnityEngine.Random;
 			{
 				// The scroll goes to where the row now holding the target rank sits, because the
 				// player will take that slot.
-				var vec = ScrollViewFocusFunctions.CalculateFocusedScrollPosition( scrollRect, _playerPosGameObjectMap[rankToUseForAnim].GetComponent<RectTransform>() );
-				sequence.Insert( RANK_ANIMATION_SELF_PANEL_SCALE_DURATION, DOTweenModuleUI.DONormalizedPos( scrollRect, vec, 0.5f ).SetEase( Ease.InOutSine ) );
+				var focusedScrollPosition = ScrollViewFocusFunctions.CalculateFocusedScrollPosition( scrollRect, _playerPosGameObjectMap[rankToUseForAnim].GetComponent<RectTransform>() );
+				sequence.Insert( RANK_ANIMATION_SELF_PANEL_SCALE_DURATION, DOTweenModuleUI.DONormalizedPos( scrollRect, focusedScrollPosition, 0.5f ).SetEase( Ease.InOutSine ) );
 			}
 
 			sequence.OnComplete(()=>

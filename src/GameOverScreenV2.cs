@@ -312,10 +312,10 @@ public class GameOverScreenV2 : WellaLor.PopupScreen
 
     private void SetupVsStats()
     {
-        var vsstat = VersusStatsDataManager.instance.GetVersusStatForOpponentRefId(_mpGame.GetOpponentRefId());
+        var versusStats = VersusStatsDataManager.instance.GetVersusStatForOpponentRefId(_mpGame.GetOpponentRefId());
 
-        _userWinCount.text = vsstat.PlayerWins.ToString();
-        _oppWinCount.text = vsstat.OpponentWins.ToString();
+        _userWinCount.text = versusStats.PlayerWins.ToString();
+        _oppWinCount.text = versusStats.OpponentWins.ToString();
 
     }
 
@@ -1472,8 +1472,8 @@ public class GameOverScreenV2 : WellaLor.PopupScreen
 
         // Grows to 1.1x over 0.1s, then shrinks to zero by 0.3s, with the fade-out at 0.15s to
         // 0.2s.
-        var og = _addFriendButton.transform.localScale;
-        s.Insert(0f, _addFriendButton.transform.DOScale(og * 1.1f, 0.1f));
+        var originalScale = _addFriendButton.transform.localScale;
+        s.Insert(0f, _addFriendButton.transform.DOScale(originalScale * 1.1f, 0.1f));
         s.Insert(0.1f, _addFriendButton.transform.DOScale(0f, 0.2f));
         s.Insert(0.15f, _addFriendButtonCanvasGroup.DOFade(0f, 0.05f));
     }

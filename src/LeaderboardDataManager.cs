@@ -1453,11 +1453,11 @@ public class LeaderBoardDataManager : BaseGameDataManager
         if (LeaderBoardBots.Count == 0 || PSUtil.GetCurrentTimestamp() < (LastBotsScoreUpdate + Constants.SECONDS_IN_AN_HOUR) || !IsLeaderBoardActive())
             return;
         List<KeyValuePair<string, int>> leaderboardList = GetSortedLeaderboardList();
-        KeyValuePair<string, int> groupBher = new KeyValuePair<string, int>(UserWrapper.Instance.SyncId, leaderboardScore);
+        KeyValuePair<string, int> playerEntry = new KeyValuePair<string, int>(UserWrapper.Instance.SyncId, leaderboardScore);
         // The player's rank comes from an exact (SyncId, score) pair match. If it is not found,
         // IndexOf gives -1 and the rank becomes 0, which counts as the top tier, so no bots are
         // pushed.
-        int ourRank = leaderboardList.IndexOf(groupBher) + 1;
+        int ourRank = leaderboardList.IndexOf(playerEntry) + 1;
         long timestampToKeep = PSUtil.GetCurrentTimestamp() - Constants.SECONDS_IN_AN_HOUR;
         Dictionary<string, int> botsDict = new Dictionary<string, int>();
         // Looping over a copy lets AddOrUpdateList write to LeaderBoardBots during the loop

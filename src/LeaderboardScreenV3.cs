@@ -353,9 +353,9 @@ public class LeaderboardScreenV3 : TweenedScreen
 
         int _player_no = 0;
         int _fakePlayersNo = 0;
-        int _cout = _playersList.Count;
+        int _playerCount = _playersList.Count;
         //Draw users panel
-        for (int i = 0; i < _cout; i++)
+        for (int i = 0; i < _playerCount; i++)
         {
             KeyValuePair<string, int> _stateData = _playersList[i];
 
