@@ -6,12 +6,12 @@ using UnityEngine.EventSystems;
 /// </summary>
 public class GameboardScroll : MonoBehaviour, IBeginDragHandler, IEndDragHandler {
     private bool positiveDirection = false;
-    private float xDir = 0f;
+    private float dragStartX = 0f;
 
     public void OnBeginDrag(PointerEventData eventData) {
         //get current x position
         Vector3 currentMousePosition = Camera.main.ScreenToWorldPoint(eventData.position);
-        xDir = currentMousePosition.x;
+        dragStartX = currentMousePosition.x;
     }
 
     public void OnEndDrag(PointerEventData eventData) {
@@ -19,7 +19,7 @@ public class GameboardScroll : MonoBehaviour, IBeginDragHandler, IEndDragHandler
         Vector3 currentMousePosition = Camera.main.ScreenToWorldPoint(eventData.position);
         // A drag that ends at the start x, or to its left, counts as negative. Only the
         // world-space x difference is compared, so vertical movement is ignored.
-        if (currentMousePosition.x - xDir > 0) {
+        if (currentMousePosition.x - dragStartX > 0) {
             positiveDirection = true;
         } else {
             positiveDirection = false;
