@@ -642,7 +642,7 @@ public class PSScreenManager : MonoBehaviour
                     else
                     {
                         // For bottom notch unstreched variation purpose
-                        WellaLor.PopupScreen popupScreen = returnValue as WellaLor.PopupScreen;
+                        WellaLor.PopupScreen popupScreen = returnValue;
                         if (popupScreen != null && popupScreen.bottomNotchUnstreched && unstrechedPopupCanvas != null)
                         {
                             GameObject poopupGo = returnValue.gameObject;
@@ -663,8 +663,8 @@ public class PSScreenManager : MonoBehaviour
                 }
 
                 //setting current screen as focused screen.
-                (Focus as WellaLor.TweenedScreen)?.Popups.Add((WellaLor.PopupScreen)returnValue);
-                ((WellaLor.PopupScreen)returnValue).ParentScreen = Focus as WellaLor.TweenedScreen;
+                (Focus as WellaLor.TweenedScreen)?.Popups.Add(returnValue);
+                returnValue.ParentScreen = Focus as WellaLor.TweenedScreen;
                 returnValue.Initialize(parameters);
             }
             else
