@@ -224,20 +224,20 @@ public partial class MultiPlayerGame : IStateMachineSaver<StateMachineManager.Ga
 
             if (playerMetaJson.HasField(ROW_TO_TICKET_STATUS_MAP))
             {
-                string tt = playerMetaJson.GetField(ROW_TO_TICKET_STATUS_MAP).str;
+                string rowToTicketStatusMapString = playerMetaJson.GetField(ROW_TO_TICKET_STATUS_MAP).str;
                 // Escaped quotes are turned back into plain quotes before the [:] / [*] pair
                 // parser runs.
-                tt = tt.Replace("\\\"", "\"");
+                rowToTicketStatusMapString = rowToTicketStatusMapString.Replace("\\\"", "\"");
 
-                returnPmd.RowToTicketStatusMap = PSUtil.ConvertStringToIntIntDictionary(tt, "[:]", "[*]");
+                returnPmd.RowToTicketStatusMap = PSUtil.ConvertStringToIntIntDictionary(rowToTicketStatusMapString, "[:]", "[*]");
             }
 
             if (playerMetaJson.HasField(ROW_TO_TICKET_COUNT_MAP))
             {
-                string tt = playerMetaJson.GetField(ROW_TO_TICKET_COUNT_MAP).str;
-                tt = tt.Replace("\\\"", "\"");
+                string rowToTicketCountMapString = playerMetaJson.GetField(ROW_TO_TICKET_COUNT_MAP).str;
+                rowToTicketCountMapString = rowToTicketCountMapString.Replace("\\\"", "\"");
 
-                returnPmd.RowToTicketCountMap = PSUtil.ConvertStringToIntIntDictionary(tt, "[:]", "[*]");
+                returnPmd.RowToTicketCountMap = PSUtil.ConvertStringToIntIntDictionary(rowToTicketCountMapString, "[:]", "[*]");
             }
         }
         catch (Exception e)
@@ -471,18 +471,18 @@ public partial class MultiPlayerGame : IStateMachineSaver<StateMachineManager.Ga
 
             if (playerMetaJson.HasField(ROW_TO_TICKET_STATUS_MAP))
             {
-                string tt = playerMetaJson.GetField(ROW_TO_TICKET_STATUS_MAP).str;
-                tt = tt.Replace("\\\"", "\"");
+                string rowToTicketStatusMapString = playerMetaJson.GetField(ROW_TO_TICKET_STATUS_MAP).str;
+                rowToTicketStatusMapString = rowToTicketStatusMapString.Replace("\\\"", "\"");
 
-                returnPmd.RowToTicketStatusMap = PSUtil.ConvertStringToIntIntDictionary(tt, "[:]", "[*]");
+                returnPmd.RowToTicketStatusMap = PSUtil.ConvertStringToIntIntDictionary(rowToTicketStatusMapString, "[:]", "[*]");
             }
 
             if (playerMetaJson.HasField(ROW_TO_TICKET_COUNT_MAP))
             {
-                string tt = playerMetaJson.GetField(ROW_TO_TICKET_COUNT_MAP).str;
-                tt = tt.Replace("\\\"", "\"");
+                string rowToTicketCountMapString = playerMetaJson.GetField(ROW_TO_TICKET_COUNT_MAP).str;
+                rowToTicketCountMapString = rowToTicketCountMapString.Replace("\\\"", "\"");
 
-                returnPmd.RowToTicketCountMap = PSUtil.ConvertStringToIntIntDictionary(tt, "[:]", "[*]");
+                returnPmd.RowToTicketCountMap = PSUtil.ConvertStringToIntIntDictionary(rowToTicketCountMapString, "[:]", "[*]");
             }
         }
         catch (Exception e)

@@ -146,7 +146,7 @@ public partial class MultiPlayerGame : IStateMachineSaver<StateMachineManager.Ga
 
     /// <summary>
     /// Scores are stored as strings per row. Any value that does not parse counts as 0, because
-    /// TryParse leaves temp at 0.
+    /// TryParse leaves rowScore at 0.
     /// </summary>
     public int GetUserScore(bool addBingoScore = true)
     {
@@ -158,9 +158,9 @@ public partial class MultiPlayerGame : IStateMachineSaver<StateMachineManager.Ga
 
         foreach (KeyValuePair<int, string> kpair in _currentPlayer.playerScores)
         {
-            int temp;
-            Int32.TryParse(kpair.Value, out temp);
-            retScore = retScore + temp;
+            int rowScore;
+            Int32.TryParse(kpair.Value, out rowScore);
+            retScore = retScore + rowScore;
         }
         // A bingo game adds a flat 100 on top of the row totals, unless the caller asks for the
         // raw total.
@@ -192,9 +192,9 @@ public partial class MultiPlayerGame : IStateMachineSaver<StateMachineManager.Ga
                 break;
             }
 
-            int temp;
-            Int32.TryParse(kpair.Value, out temp);
-            retScore = retScore + temp;
+            int rowScore;
+            Int32.TryParse(kpair.Value, out rowScore);
+            retScore = retScore + rowScore;
             round = round + 1;
         }
 
@@ -333,7 +333,7 @@ public partial class MultiPlayerGame : IStateMachineSaver<StateMachineManager.Ga
     {
         if (!AreSelfMovesGenerated() || !CanShowGratificationPopup()) return;
 
-        bool flag = false;
+        bool showPopup = false;
         int index = -1;
 
         int bestScorePossible = possibleMovesForSelf[0].CalculatedScore;
@@ -345,26 +345,26 @@ public partial class MultiPlayerGame : IStateMachineSaver<StateMachineManager.Ga
         if (actualScorePlayed > 0.25f * bestScorePossible && actualScorePlayed <= 0.4f * bestScorePossible)
         {
             index = 0;
-            flag = true;
+            showPopup = true;
         }
         else if (actualScorePlayed > 0.4f * bestScorePossible && actualScorePlayed <= 0.55f * bestScorePossible)
         {
             index = 1;
-            flag = true;
+            showPopup = true;
         }
         else if (actualScorePlayed > 0.55f * bestScorePossible && actualScorePlayed <= 0.8f * bestScorePossible)
         {
             index = 2;
-            flag = true;
+            showPopup = true;
         }
         else if (actualScorePlayed > 0.8f * bestScorePossible)
         {
             index = 3;
-            flag = true;
+            showPopup = true;
         }
 
         // Bingo games never show the popup, although the index is still recorded.
-        _showGratificationPopup = new KeyValuePair<bool, int>(flag && !isBingoGame(CurrentPlayer), index);
+        _showGratificationPopup = new KeyValuePair<bool, int>(showPopup && !isBingoGame(CurrentPlayer), index);
     }
 
     public int GetGratificationPopupIndex()

@@ -141,11 +141,11 @@ public partial class MultiPlayerGame : IStateMachineSaver<StateMachineManager.Ga
                 JSONObject playersMetaObj = new JSONObject(PSUtil.DestringifyInnerJsonString(obj.GetField(PLAYER_META).str));
                 JSONObject opponentsMetaObj = new JSONObject(PSUtil.DestringifyInnerJsonString(obj.GetField(OPPONENT_PLAYER_META).str));
 
-                string temp = playersMetaObj.GetField(PLAYER_ID).str;
+                string firstMetaPlayerId = playersMetaObj.GetField(PLAYER_ID).str;
                 // The match is stored from the creator's point of view. If the first meta block is
                 // not this user's, the two blocks swap roles below, so the local user is always
                 // _currentPlayer.
-                _isPlayingAsOpponent = (UserWrapper.Instance.SyncId != temp);
+                _isPlayingAsOpponent = (UserWrapper.Instance.SyncId != firstMetaPlayerId);
 
                 MoveType prevMoveType = _opponentPlayer!=null && _opponentPlayer.LastPlayedMove!=null ?  _opponentPlayer.LastPlayedMove.LastMoveType : MoveType.NONE;
 
@@ -396,8 +396,8 @@ public partial class MultiPlayerGame : IStateMachineSaver<StateMachineManager.Ga
                     opponentsMetaObj = new JSONObject(PSUtil.DestringifyInnerJsonString(obj.GetField(OPPONENT_PLAYER_META).str));
                 }
 
-                string temp = playersMetaObj.GetField(PLAYER_ID).str;
-                _isPlayingAsOpponent = (UserWrapper.Instance.SyncId != temp);
+                string firstMetaPlayerId = playersMetaObj.GetField(PLAYER_ID).str;
+                _isPlayingAsOpponent = (UserWrapper.Instance.SyncId != firstMetaPlayerId);
 
                 MoveType prevMoveType = _opponentPlayer != null && _opponentPlayer.LastPlayedMove != null ? _opponentPlayer.LastPlayedMove.LastMoveType : MoveType.NONE;
 
