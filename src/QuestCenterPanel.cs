@@ -260,10 +260,10 @@ public class QuestCenterPanel : MonoBehaviour
 
 	private string GetGameIconKeyFromURL()
 	{
-		string text = _questData.iconUrl;
-		text = text.Replace("https://quests.example/misc_web_server/quests/images/icons/icon_", "");
-		text = text.Replace(".png", "");
-		return text;
+		string iconKey = _questData.iconUrl;
+		iconKey = iconKey.Replace("https://quests.example/misc_web_server/quests/images/icons/icon_", "");
+		iconKey = iconKey.Replace(".png", "");
+		return iconKey;
 	}
 
 	private void SaveGameIconLocally(Texture2D texture, string key, Sprite sprite)
@@ -284,7 +284,7 @@ public class QuestCenterPanel : MonoBehaviour
 			return;
 		}
 		_questCenterPanelStruct.dailyQuestTickObj.SetActive(false);
-		bool flag = false;
+		bool showJewelNotif = false;
 		string sprite = "";
 		Color32 color = COLOR_WHITE;
 		bool active = true;
@@ -305,7 +305,7 @@ public class QuestCenterPanel : MonoBehaviour
 			_questCenterPanelStruct.rewardButtonImage.color = (Color)COLOR_WHITE;
 			_questCenterPanelStruct.rewardButtonWelreRenGradient.color1 = (Color)COMPLETED_QUEST_BUTTON_SPRITE_COLOR_TOP;
 			_questCenterPanelStruct.rewardButtonWelreRenGradient.color2 = (Color)COMPLETED_QUEST_BUTTON_SPRITE_COLOR_BOTTOM;
-			flag = true;
+			showJewelNotif = true;
 			color = COLOR_WHITE;
 			active = false;
 			break;
@@ -316,7 +316,7 @@ public class QuestCenterPanel : MonoBehaviour
 		}
 		_questCenterPanelStruct.rewardButtonImage.sprite = WordOnAssetLoader.LoadSpriteAssetFromCurrentAtlas(sprite, false);
 		_questCenterPanelStruct.rewardValueText.text = "{REWARD}<size=45><sprite index=2></size>".Replace("{REWARD}", _questData.coinReward.ToString());
-		_questCenterPanelStruct.rewardButtonJewelNotif.SetActive(flag);
+		_questCenterPanelStruct.rewardButtonJewelNotif.SetActive(showJewelNotif);
 		_questCenterPanelStruct.rewardValueText.color = (Color)color;
 		// Active means the whole card takes taps; in status 2 and 3 only the reward button does,
 		// and that button claims.
@@ -449,14 +449,14 @@ public class QuestCenterPanel : MonoBehaviour
 	{
 		// Actions are tried in map order until one returns true, so the order acts as a fallback
 		// chain.
-		List<string> list = QuestConstants.QUEST_TYPE_TO_CLICK_ACTION_MAP[_questType];
-		for (int i = 0; i < list.Count; i++)
+		List<string> actionKeys = QuestConstants.QUEST_TYPE_TO_CLICK_ACTION_MAP[_questType];
+		for (int i = 0; i < actionKeys.Count; i++)
 		{
-			string quest_ID = QuestConstants.QUEST_ACTION_MAP[list[i]];
+			string actionMethodName = QuestConstants.QUEST_ACTION_MAP[actionKeys[i]];
 			Type typeFromHandle = typeof(QuestCenterPanel);
 			// Each action name must be a public static method on this class taking one string and
 			// returning bool, or this call fails.
-			bool flag = (bool)typeFromHandle.GetMethod(quest_ID, BindingFlags.Static | BindingFlags.Public).Invoke(null, new object[1] { _questData.questId });
+			bool flag = (bool)typeFromHandle.GetMethod(actionMethodName, BindingFlags.Static | BindingFlags.Public).Invoke(null, new object[1] { _questData.questId });
 			if (flag)
 			{
 				break;
@@ -505,9 +505,9 @@ public class QuestCenterPanel : MonoBehaviour
 		{
 			string type_of_quest = questId;
 			string text = "quest_center";
-			string text2 = FriendsDataManager.FriendsDataManagerInstance.TypeOfFriend(randomBotToPlay.RefId);
+			string friendType = FriendsDataManager.FriendsDataManagerInstance.TypeOfFriend(randomBotToPlay.RefId);
 			MultiPlayerGame.BotGameType botGameType = MultiPlayerGame.BotGameType.BOT_INSTANT;
-			MultiPlayerGame.CreateNewGame(randomBotToPlay, MultiPlayerGame.GameType.BOT, botGameType, true, MultiPlayerGame.GameCreationType.SELF_STARTED_MANUAL, true, false, MultiPlayerGame.GameboardGridType.GbDefault, false, false, type_of_quest, text, text2);
+			MultiPlayerGame.CreateNewGame(randomBotToPlay, MultiPlayerGame.GameType.BOT, botGameType, true, MultiPlayerGame.GameCreationType.SELF_STARTED_MANUAL, true, false, MultiPlayerGame.GameboardGridType.GbDefault, false, false, type_of_quest, text, friendType);
 		}
 		return true;
 	}
