@@ -409,8 +409,7 @@ public class QuestCenterPanel : MonoBehaviour
 	{
 		// The status part is always true, so the timer depends only on not being daily and expiry
 		// above zero.
-		bool flag = !_questData.isDailyQuest && _questData.expiry > 0 && (_questData.status != 3 || !(_questData.status == 2));
-		if (flag)
+		if (!_questData.isDailyQuest && _questData.expiry > 0 && (_questData.status != 3 || !(_questData.status == 2)))
 		{
 			_questCenterPanelStruct.timer.SetActive(true);
 			bool forceHundredFormat = false;
@@ -453,11 +452,9 @@ public class QuestCenterPanel : MonoBehaviour
 		for (int i = 0; i < actionKeys.Count; i++)
 		{
 			string actionMethodName = QuestConstants.QUEST_ACTION_MAP[actionKeys[i]];
-			Type typeFromHandle = typeof(QuestCenterPanel);
 			// Each action name must be a public static method on this class taking one string and
 			// returning bool, or this call fails.
-			bool flag = (bool)typeFromHandle.GetMethod(actionMethodName, BindingFlags.Static | BindingFlags.Public).Invoke(null, new object[1] { _questData.questId });
-			if (flag)
+			if ((bool)typeof(QuestCenterPanel).GetMethod(actionMethodName, BindingFlags.Static | BindingFlags.Public).Invoke(null, new object[1] { _questData.questId }))
 			{
 				break;
 			}
@@ -499,8 +496,7 @@ public class QuestCenterPanel : MonoBehaviour
 		// Runs before the bot lookup and returns true even with no bot, so the card animates and
 		// later actions are skipped either way.
 		PlayPanelAction?.Invoke(questId);
-		MultiplayerGameDataManager instance = MultiplayerGameDataManager.instance;
-		ProfileData randomBotToPlay = instance.GetRandomBotToPlay();
+		ProfileData randomBotToPlay = MultiplayerGameDataManager.instance.GetRandomBotToPlay();
 		if (randomBotToPlay != null)
 		{
 			string type_of_quest = questId;
