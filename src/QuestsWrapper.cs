@@ -417,14 +417,14 @@ public class QuestsWrapper : PSGameManager.IGameData, PSGameManager.IRegistry
 
     public static void CheckQuestsVersion ()
 	{
-		JSONObject instance = new JSONObject ();
+		JSONObject requestData = new JSONObject ();
 
 		env = "staging";
-		instance.AddField ("env", env);
+		requestData.AddField ("env", env);
 
 		JSONObject requestMain = new JSONObject ();
 
-		requestMain.AddField ("d", instance);
+		requestMain.AddField ("d", requestData);
 		requestMain.AddField ("c", CONTROLLER_NAME);
 		requestMain.AddField ("a", ACTION_CHECK_VERSION);
         ConnectionWrapper  instanceToAssign = ConnectionWrapper.Conn;
@@ -480,13 +480,13 @@ public class QuestsWrapper : PSGameManager.IGameData, PSGameManager.IRegistry
 
     private static void CheckDollarValue ()
 	{
-        JSONObject instance = new JSONObject();
+        JSONObject requestData = new JSONObject();
         env = "staging";
-        instance.AddField("env", env);
-        instance.AddField("gid", "20");
+        requestData.AddField("env", env);
+        requestData.AddField("gid", "20");
 
         JSONObject requestMain = new JSONObject();
-		requestMain.AddField("d", instance);
+		requestMain.AddField("d", requestData);
 		requestMain.AddField("c", CONTROLLER_NAME);
 		requestMain.AddField("a", ACTION_GET_DOLLAR);
         ConnectionWrapper instanceToAssign = ConnectionWrapper.Conn;
@@ -495,7 +495,7 @@ public class QuestsWrapper : PSGameManager.IGameData, PSGameManager.IRegistry
 
 	private static void GetInGameProgress ()
 	{
-		JSONObject instance = new JSONObject ();
+		JSONObject requestData = new JSONObject ();
 
 		if (string.IsNullOrEmpty (User.UserInstance.SyncId)) 
 		{
@@ -504,15 +504,15 @@ public class QuestsWrapper : PSGameManager.IGameData, PSGameManager.IRegistry
 		else 
 		{
 			env = "staging";
-			instance.AddField ("refId", User.UserInstance.SyncId);
+			requestData.AddField ("refId", User.UserInstance.SyncId);
 		}
 
-        instance.AddField("env", env);
-        instance.AddField("gid", "20");
-        instance.AddField("lastUpdate", inGameLastUpdate.ToString());
+        requestData.AddField("env", env);
+        requestData.AddField("gid", "20");
+        requestData.AddField("lastUpdate", inGameLastUpdate.ToString());
 
         JSONObject requestMain = new JSONObject();
-        requestMain.AddField("d", instance);
+        requestMain.AddField("d", requestData);
         requestMain.AddField("c", CONTROLLER_NAME);
         requestMain.AddField("a", ACTION_GET_IN_GAME_PROGRESS);
         ConnectionWrapper instanceToAssign = ConnectionWrapper.Conn;
@@ -526,20 +526,20 @@ public class QuestsWrapper : PSGameManager.IGameData, PSGameManager.IRegistry
             return;
         }
         env = "staging";
-        JSONObject instance = new JSONObject ();
+        JSONObject requestData = new JSONObject ();
 
-        instance.AddField("env", env);
-        instance.AddField("lastUpdate", "0");
+        requestData.AddField("env", env);
+        requestData.AddField("lastUpdate", "0");
         string advertiserId = GetOptimizedAdvertiserId();
         if (String.IsNullOrEmpty(advertiserId))
         {
             return;
         }
-        instance.AddField("advertiserId", advertiserId);
+        requestData.AddField("advertiserId", advertiserId);
 
         JSONObject requestMain = new JSONObject ();
 
-		requestMain.AddField ("d", instance);
+		requestMain.AddField ("d", requestData);
 		requestMain.AddField ("c", CONTROLLER_NAME);
 		requestMain.AddField ("a", ACTION_GET_CROSS_GAME_PROGRESS);
         ConnectionWrapper instanceToAssign = ConnectionWrapper.Conn;
@@ -949,7 +949,7 @@ public class QuestsWrapper : PSGameManager.IGameData, PSGameManager.IRegistry
 			return;
 		}
 
-        JSONObject instance = new JSONObject ();
+        JSONObject requestData = new JSONObject ();
 
 		if (String.IsNullOrEmpty(User.UserInstance.SyncId))
 		{
@@ -957,16 +957,16 @@ public class QuestsWrapper : PSGameManager.IGameData, PSGameManager.IRegistry
 		}
 
         env = "staging";
-        instance.AddField("refId", User.UserInstance.SyncId);
+        requestData.AddField("refId", User.UserInstance.SyncId);
 
 		string progressData = EncodeGameProgress (inGameProgress);
 
-        instance.AddField("progress", progressData);
-        instance.AddField("env", env);
-        instance.AddField("gid", "20");
+        requestData.AddField("progress", progressData);
+        requestData.AddField("env", env);
+        requestData.AddField("gid", "20");
 
         JSONObject requestMain = new JSONObject();
-		requestMain.AddField("d", instance);
+		requestMain.AddField("d", requestData);
 		requestMain.AddField("c", CONTROLLER_NAME);
 		requestMain.AddField("a", ACTION_UPDATE_IN_GAME_PROGRESS);
         ConnectionWrapper instanceToAssign = ConnectionWrapper.Conn;
@@ -1339,24 +1339,24 @@ public class QuestsWrapper : PSGameManager.IGameData, PSGameManager.IRegistry
             Debug.Log("Not updating update cross game, since crossgameprogress is empty");
             return;
         }
-        JSONObject instance = new JSONObject();
+        JSONObject requestData = new JSONObject();
 
-        instance.SetField("env", "staging");
+        requestData.SetField("env", "staging");
         // Both encodings are sent: "progress" is the compressed ';'/':' form, and
         // "progressDecompressed" is the '^'/'~' form.
-        instance.SetField("progress", progressData);
-        instance.SetField("progressDecompressed", EncodeGameProgress(crossGameProgress));
-        instance.SetField(ALL_GAMES_DATA, allGameData);
+        requestData.SetField("progress", progressData);
+        requestData.SetField("progressDecompressed", EncodeGameProgress(crossGameProgress));
+        requestData.SetField(ALL_GAMES_DATA, allGameData);
         string advertiserId = GetOptimizedAdvertiserId();
         if (String.IsNullOrEmpty(advertiserId))
         {
             return;
         }
-        instance.SetField("advertiserId", advertiserId);
+        requestData.SetField("advertiserId", advertiserId);
 
         JSONObject requestMain = new JSONObject();
 
-		requestMain.AddField ("d", instance);
+		requestMain.AddField ("d", requestData);
 		requestMain.AddField ("c", CONTROLLER_NAME);
 		requestMain.AddField ("a", ACTION_UPDATE_CROSS_GAME_PROGRESS);
         ConnectionWrapper instanceToAssign = ConnectionWrapper.Conn;
