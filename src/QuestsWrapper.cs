@@ -427,8 +427,7 @@ public class QuestsWrapper : PSGameManager.IGameData, PSGameManager.IRegistry
 		requestMain.AddField ("d", requestData);
 		requestMain.AddField ("c", CONTROLLER_NAME);
 		requestMain.AddField ("a", ACTION_CHECK_VERSION);
-        ConnectionWrapper  instanceToAssign = ConnectionWrapper.Conn;
-        instanceToAssign.SendRequest(PSConstants.LOGIN_SERVER_REST, requestMain, false, null, true);
+        ConnectionWrapper.Conn.SendRequest(PSConstants.LOGIN_SERVER_REST, requestMain, false, null, true);
 	}
 
 	/// <summary>
@@ -489,8 +488,7 @@ public class QuestsWrapper : PSGameManager.IGameData, PSGameManager.IRegistry
 		requestMain.AddField("d", requestData);
 		requestMain.AddField("c", CONTROLLER_NAME);
 		requestMain.AddField("a", ACTION_GET_DOLLAR);
-        ConnectionWrapper instanceToAssign = ConnectionWrapper.Conn;
-        instanceToAssign.SendRequest(PSConstants.LOGIN_SERVER_REST, requestMain, false, null, true);
+        ConnectionWrapper.Conn.SendRequest(PSConstants.LOGIN_SERVER_REST, requestMain, false, null, true);
 	}
 
 	private static void GetInGameProgress ()
@@ -515,8 +513,7 @@ public class QuestsWrapper : PSGameManager.IGameData, PSGameManager.IRegistry
         requestMain.AddField("d", requestData);
         requestMain.AddField("c", CONTROLLER_NAME);
         requestMain.AddField("a", ACTION_GET_IN_GAME_PROGRESS);
-        ConnectionWrapper instanceToAssign = ConnectionWrapper.Conn;
-        instanceToAssign.SendRequest(PSConstants.LOGIN_SERVER_REST, requestMain);
+        ConnectionWrapper.Conn.SendRequest(PSConstants.LOGIN_SERVER_REST, requestMain);
     }
 
     public static void GetCrossGameProgress ()
@@ -542,8 +539,7 @@ public class QuestsWrapper : PSGameManager.IGameData, PSGameManager.IRegistry
 		requestMain.AddField ("d", requestData);
 		requestMain.AddField ("c", CONTROLLER_NAME);
 		requestMain.AddField ("a", ACTION_GET_CROSS_GAME_PROGRESS);
-        ConnectionWrapper instanceToAssign = ConnectionWrapper.Conn;
-        instanceToAssign.SendRequest(PSConstants.LOGIN_SERVER_REST, requestMain, false, null, true);
+        ConnectionWrapper.Conn.SendRequest(PSConstants.LOGIN_SERVER_REST, requestMain, false, null, true);
 	}
 
     public static bool AllowCrossGameCalls()
@@ -969,8 +965,7 @@ public class QuestsWrapper : PSGameManager.IGameData, PSGameManager.IRegistry
 		requestMain.AddField("d", requestData);
 		requestMain.AddField("c", CONTROLLER_NAME);
 		requestMain.AddField("a", ACTION_UPDATE_IN_GAME_PROGRESS);
-        ConnectionWrapper instanceToAssign = ConnectionWrapper.Conn;
-        instanceToAssign.SendRequest(PSConstants.LOGIN_SERVER_REST, requestMain);
+        ConnectionWrapper.Conn.SendRequest(PSConstants.LOGIN_SERVER_REST, requestMain);
 	}
 
 	/// <summary>
@@ -1359,8 +1354,7 @@ public class QuestsWrapper : PSGameManager.IGameData, PSGameManager.IRegistry
 		requestMain.AddField ("d", requestData);
 		requestMain.AddField ("c", CONTROLLER_NAME);
 		requestMain.AddField ("a", ACTION_UPDATE_CROSS_GAME_PROGRESS);
-        ConnectionWrapper instanceToAssign = ConnectionWrapper.Conn;
-        instanceToAssign.SendRequest(PSConstants.LOGIN_SERVER_REST, requestMain, false, null, true);
+        ConnectionWrapper.Conn.SendRequest(PSConstants.LOGIN_SERVER_REST, requestMain, false, null, true);
 	}
 
 	private static Dictionary<int, AllGamesDataModel> allGamesDataMap = new Dictionary<int, AllGamesDataModel>();
