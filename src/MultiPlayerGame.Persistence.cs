@@ -771,8 +771,7 @@ public partial class MultiPlayerGame : IStateMachineSaver<StateMachineManager.Ga
     {
         if (CurrentPlayer != null)
         {
-            var gameState = Initializable<StateMachineManager.GameStates>.Initialized(CurrentPlayer.GameStatus);
-            return gameState;
+            return Initializable<StateMachineManager.GameStates>.Initialized(CurrentPlayer.GameStatus);
         }
 
         return null;

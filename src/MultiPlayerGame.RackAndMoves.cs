@@ -770,8 +770,7 @@ public partial class MultiPlayerGame : IStateMachineSaver<StateMachineManager.Ga
         }
 
         // PlayerLevel starts at 1, while LEVEL values start at 0.
-        var level = (Game.LEVEL) (Game.GameInstance.PlayerLevel - 1);
-        return level;
+        return (Game.LEVEL) (Game.GameInstance.PlayerLevel - 1);
     }
 
     /// <summary>

@@ -791,8 +791,7 @@ public partial class MultiPlayerGame : IComparable<MultiPlayerGame>, IEqualityCo
     {
         // The upper bound is exclusive here only if GetRandomIntInRange follows that convention;
         // the row index must stay in 0 to 4 for the fill loop above.
-        int randomRow = PSUtil.GetRandomIntInRange(0, 5);
-        return randomRow;
+        return PSUtil.GetRandomIntInRange(0, 5);
     }
 
     private Dictionary<int, List<ScoreMultiplier>> EncodeGrid(string gridData)

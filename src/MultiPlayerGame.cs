@@ -734,8 +734,7 @@ public partial class MultiPlayerGame : Appccelerate.StateMachine.Persistence.ISt
     }
 
     public virtual JSONObject SaveContent(int index = -1) {
-        JSONObject multiPlayerObj = GetMultiPlayerGameObject(true);
-        return multiPlayerObj;
+        return GetMultiPlayerGameObject(true);
     }
 
     public virtual JSONObject GetMultiPlayerGameObject(bool localCopy = false, bool AsOpponent = false, bool tofetch = false) {

@@ -125,8 +125,7 @@ public class NotifIdGenerator
     {
         // Key is type plus game id, for example "Move_abc", so each game has separate ids for Move
         // and GameOver.
-        string notifKey = notifType.ToString() + "_" + gameId;
-        return notifKey;
+        return notifType.ToString() + "_" + gameId;
     }
 
     public enum MpGameNotifType

@@ -223,8 +223,7 @@ public class PSAnimationManager : MonoBehaviour
 
     public Tween AnimateAnchoredMove(RectTransform rt, Vector3 targetPos, float tweenTime = 0.5f)
     {
-        Tween newTween = rt.DOAnchorPos(targetPos, tweenTime);
-        return newTween;
+        return rt.DOAnchorPos(targetPos, tweenTime);
     }
 
     public Sequence AnimateSlideupPopupNew(GameObject panel, Image backgroundOverlay = null)

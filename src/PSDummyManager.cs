@@ -22,8 +22,7 @@ public class PSDummyManager : BaseMonoGameDataManager
     public override JSONObject ResetContent()
     {
         base.ResetContent();
-        JSONObject obj = new JSONObject();
-        return obj;
+        return new JSONObject();
     }
 
     public override JSONObject SaveContent(int index)

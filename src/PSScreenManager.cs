@@ -259,8 +259,7 @@ public class PSScreenManager : MonoBehaviour
 
     T ShowInternalScreen<T>(params object[] parameters) where T : WellaLor.BaseScreen
     {
-        T returnValue = ShowInternalScreen(typeof(T), parameters) as T;
-        return returnValue;
+        return ShowInternalScreen(typeof(T), parameters) as T;
     }
 
     public virtual WellaLor.BaseScreen ShowInternalScreen(System.Type baseScreenType, params object[] parameters)

@@ -444,8 +444,7 @@ public class ProfileData
 	
 	public JSONObject SaveContent(bool localCopy)
 	{
-		JSONObject obj = GetProfileData(localCopy);
-		return obj;		
+		return GetProfileData(localCopy);
 	}
 	
 	public void RestoreContent(JSONObject obj, bool localCopy = false)

@@ -245,8 +245,7 @@ public class QuestsWrapper : PSGameManager.IGameData, PSGameManager.IRegistry
 
     public JSONObject ResetContent()
     {
-        JSONObject savedData = new JSONObject();
-        return savedData;
+        return new JSONObject();
     }
 
     /// <summary>

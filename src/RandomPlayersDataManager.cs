@@ -186,8 +186,7 @@ public class RandomPlayersDataManager : BaseGameDataManager
 
     public override JSONObject ResetContent()
     {
-        JSONObject obj = new JSONObject();
-        return obj;
+        return new JSONObject();
     }
 
     public void CreateBestMatchList(string matchMakingData)
@@ -632,8 +631,7 @@ public class RandomPlayersDataManager : BaseGameDataManager
             }
         }
 
-        float botPercentage = RuntimeWrapper.BmAssignPercentage[index]/100f;
-        return botPercentage;
+        return RuntimeWrapper.BmAssignPercentage[index]/100f;
     }
 
     private void MakeBestMatchList()
@@ -801,8 +799,7 @@ public class RandomPlayersDataManager : BaseGameDataManager
 
     public List<ProfileData> GetRandomPlayersFromServer()
     {
-        List<ProfileData> bestMatchListArray = bestMatchList.Values.ToList();
-        return bestMatchListArray;
+        return bestMatchList.Values.ToList();
     }
 
     public string GetBucketNameProfileBelongsTo(string syncid)
