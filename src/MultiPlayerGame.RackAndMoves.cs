@@ -86,7 +86,7 @@ public partial class MultiPlayerGame : IStateMachineSaver<StateMachineManager.Ga
                 string givenRack = _currentPlayer.LetterBag.Substring(0, 7);
                 // In the first five rounds, a player who has not finished the initial-racks
                 // onboarding gets the next easy rack instead of the bag's letters.
-                if (CurrentPlayer.LastPlayedMove.PlayerRoundNo < 5)
+                if (CurrentPlayer.LastPlayedMove.PlayerRoundNo < MAX_NO_OF_ROUNDS)
                 {
                     if (!FTUEManager.Instance.isFTUEPlayed("FTUE_Initial_Racks")
                         &&

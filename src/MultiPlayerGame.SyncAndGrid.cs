@@ -48,7 +48,7 @@ public partial class MultiPlayerGame : IComparable<MultiPlayerGame>, IEqualityCo
                 lastMove.LastMoveType = moveType;
                 // Rounds are numbered 0 to 4; once five are played, or on resign, only the move
                 // type changes and no score or round advance is recorded.
-                if (lastMove.PlayerRoundNo >= 0 && lastMove.PlayerRoundNo < 5 && moveType != MoveType.RESIGN) // max 5 rounds
+                if (lastMove.PlayerRoundNo >= 0 && lastMove.PlayerRoundNo < MAX_NO_OF_ROUNDS && moveType != MoveType.RESIGN) // max 5 rounds
                 {
                     lastMove.LastWordPlayed = wordPlayed;
                     lastMove.LastRowPlayed = rowNo;
@@ -552,7 +552,7 @@ public partial class MultiPlayerGame : IComparable<MultiPlayerGame>, IEqualityCo
     public void CheckAndAssignRack(PlayerType type = PlayerType.PLAYER)
     {
         // Past round five no rack is refilled.
-        if (GetLastPlayedSet(type).PlayerRoundNo > 5)
+        if (GetLastPlayedSet(type).PlayerRoundNo > MAX_NO_OF_ROUNDS)
         {
             return;
         }

@@ -459,10 +459,10 @@ public partial class MultiPlayerGame : Appccelerate.StateMachine.Persistence.ISt
     public static bool IsGameCompleted(PlayerMetaData m1, PlayerMetaData m2) {
         // A game counts as completed when both players have reached round 5, or when either has
         // gone past 5. With one player on 5 and the other on 4, the game is not completed.
-        if (m1.LastPlayedMove.PlayerRoundNo == m2.LastPlayedMove.PlayerRoundNo && m1.LastPlayedMove.PlayerRoundNo == 5) {
+        if (m1.LastPlayedMove.PlayerRoundNo == m2.LastPlayedMove.PlayerRoundNo && m1.LastPlayedMove.PlayerRoundNo == MAX_NO_OF_ROUNDS) {
             return true;
         }
-        if (m1.LastPlayedMove.PlayerRoundNo > 5 || m2.LastPlayedMove.PlayerRoundNo > 5) {
+        if (m1.LastPlayedMove.PlayerRoundNo > MAX_NO_OF_ROUNDS || m2.LastPlayedMove.PlayerRoundNo > MAX_NO_OF_ROUNDS) {
             return true;
         }
         return false;

@@ -257,7 +257,7 @@ public partial class MultiPlayerGame : IStateMachineSaver<StateMachineManager.Ga
 
         MultiPlayerGame game = StateMachineManager.Instance.CurrentlyPlayedGame;
 
-        return IsCurrentGameBingoGameForOpponent() && game.CurrentPlayer.LastPlayedMove.PlayerRoundNo == 5;
+        return IsCurrentGameBingoGameForOpponent() && game.CurrentPlayer.LastPlayedMove.PlayerRoundNo == MAX_NO_OF_ROUNDS;
     }
 
     /// <summary>
