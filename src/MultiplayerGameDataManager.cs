@@ -2364,7 +2364,7 @@ public class MultiplayerGameDataManager : BaseMonoGameDataManager
 			{
 				// A bot game where the player's last round number is 5 is scheduled as a time-out
 				// notice.
-				bool isTimeOut = game.CurrentPlayer.LastPlayedMove.PlayerRoundNo == 5;
+				bool isTimeOut = game.CurrentPlayer.LastPlayedMove.PlayerRoundNo == MultiPlayerGame.MAX_NO_OF_ROUNDS;
 				BotGameOverNotif botGameOverNotif = new BotGameOverNotif(game, isTimeOut);
 				LocalNotificationsV2.Instance.ScheduleLocalNotif(botGameOverNotif, true);
 			}
@@ -2377,7 +2377,7 @@ public class MultiplayerGameDataManager : BaseMonoGameDataManager
 		foreach (MultiPlayerGame game in theirMoveGames)
 		{
 			// No bot-turn reminder is scheduled once the player's last round is 5.
-			if (game.Bot && game.SelectedMove != null && !(game.CurrentPlayer.LastPlayedMove.PlayerRoundNo == 5))
+			if (game.Bot && game.SelectedMove != null && !(game.CurrentPlayer.LastPlayedMove.PlayerRoundNo == MultiPlayerGame.MAX_NO_OF_ROUNDS))
 			{
 				BotTurnNotif botTurnNotif = new BotTurnNotif(game, false);
 				LocalNotificationsV2.Instance.ScheduleLocalNotif(botTurnNotif, true);
