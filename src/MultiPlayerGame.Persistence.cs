@@ -705,18 +705,18 @@ public partial class MultiPlayerGame : IStateMachineSaver<StateMachineManager.Ga
         if (currentStateId.IsInitialized && CurrentPlayer != null)
         {
             bool saveAndSyncGame = false;
-            var tempCurrentStateId = currentStateId.ExtractOrThrow();
-            var tempCurrentPlayerGameStatus = CurrentPlayer.GameStatus;
-            if (CurrentPlayer.GameStatus != tempCurrentStateId || GameId.Contains("nogid"))
+            var newGameStatus = currentStateId.ExtractOrThrow();
+            var previousGameStatus = CurrentPlayer.GameStatus;
+            if (CurrentPlayer.GameStatus != newGameStatus || GameId.Contains("nogid"))
             {
-                CurrentPlayer.GameStatus = tempCurrentStateId;
+                CurrentPlayer.GameStatus = newGameStatus;
                 mpGameDataManager.UpdateAssociatedLists(this);
                 if (!gameOver)
                 {
                     if (!Bot)
                     {
                         // A human game is not synced when it is leaving WaitForTurnState.
-                        if (tempCurrentPlayerGameStatus != StateMachineManager.GameStates.WaitForTurnState)
+                        if (previousGameStatus != StateMachineManager.GameStates.WaitForTurnState)
                         {
                             saveAndSyncGame = true;
                         }
@@ -725,7 +725,7 @@ public partial class MultiPlayerGame : IStateMachineSaver<StateMachineManager.Ga
                     {
                         //To account for the game start screen view where we save. current state but dont save and sync game to server.
                         if (!(GetBotGameType == BotGameType.BOT_INSTANT &&
-                             tempCurrentPlayerGameStatus != StateMachineManager.GameStates.BotTurnState) ||
+                             previousGameStatus != StateMachineManager.GameStates.BotTurnState) ||
                             CurrentPlayer.LastPlayedMove != null && CurrentPlayer.LastPlayedMove.PlayerRoundNo == 0)
                         {
                             saveAndSyncGame = true;

@@ -506,34 +506,34 @@ public partial class MultiPlayerGame : Appccelerate.StateMachine.Persistence.ISt
                 int wordMultiplier = 1;
                 for (int i = 0; i < wordSelected.Length; i++)
                 {
-                    var l = wordSelected[i];
-                    l = char.ToUpper(l);
+                    var letter = wordSelected[i];
+                    letter = char.ToUpper(letter);
                     // Letters not found in the score map score nothing. Letters past the row's
                     // square count score nothing either.
-                    if (map.ContainsKey(l.ToString()) && i < scoreMultiplierList.Count)
+                    if (map.ContainsKey(letter.ToString()) && i < scoreMultiplierList.Count)
                     {
                         var wordMultiplierType = scoreMultiplierList[i];
                         switch (wordMultiplierType)
                         {
                             case ScoreMultiplier.DL:
-                                score += 2 * map[l.ToString()];
+                                score += 2 * map[letter.ToString()];
                                 break;
                             case ScoreMultiplier.TL:
-                                score += 3 * map[l.ToString()];
+                                score += 3 * map[letter.ToString()];
                                 break;
                             case ScoreMultiplier.DW:
                                 // Word bonuses are not multiplied together. The last DW or TW
                                 // square covered sets the multiplier. For example, letters worth
                                 // 1, 2 and 3 on NONE, DL and DW score (1 + 4 + 3) × 2 = 16.
                                 wordMultiplier = 2;
-                                score += map[l.ToString()];
+                                score += map[letter.ToString()];
                                 break;
                             case ScoreMultiplier.TW:
                                 wordMultiplier = 3;
-                                score += map[l.ToString()];
+                                score += map[letter.ToString()];
                                 break;
                             default:
-                                score += map[l.ToString()];
+                                score += map[letter.ToString()];
                                 break;
                         }
                     }
