@@ -477,8 +477,7 @@ public partial class MultiPlayerGame : IStateMachineSaver<StateMachineManager.Ga
     /// </summary>
     public void GenerateMoves(object sender, DoWorkEventArgs e)
     {
-        var arg = e.Argument;
-        var moveType = (MoveManager.MoveType) arg;
+        var moveType = (MoveManager.MoveType) e.Argument;
         isBackgroundWorkerRunning[moveType] = true;
 
         // The limit passed here becomes maxLength, but only the PLAYER and BOT cases are handled

@@ -85,8 +85,7 @@ public class MultiPlayerGameNotifDataManager : BaseMonoGameDataManager
                             gameIdsObject.AddField(i.ToString(), game.GameId);
                             ++i;
                         }
-                        int av = MpGameDataManager.GetOpenYourMoveBotGamesCount();
-                        jsonObject.AddField("mpbotGames", av.ToString());
+                        jsonObject.AddField("mpbotGames", MpGameDataManager.GetOpenYourMoveBotGamesCount().ToString());
                         jsonObject.AddField("mpbotCheckTime", PSUtil.GetCurrentTimestamp().ToString());
                         jsonObject.AddField("maxmpbotGames", RuntimeWrapper.NewBotGameRepeatCount.ToString());
                         keyObj.AddField("notifInfo", jsonObject);

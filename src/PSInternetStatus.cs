@@ -65,8 +65,7 @@ public class PSInternetStatus : BaseMonoGameDataManager {
             postJson.AddField("c", Constants.NetworkController.user.ToString());
             postJson.AddField("a", "ping");
 
-            ConnectionWrapper conn = ConnectionWrapper.Conn;
-            conn.SendRequest(PSConstants.LOGIN_SERVER_REST, postJson,false);
+            ConnectionWrapper.Conn.SendRequest(PSConstants.LOGIN_SERVER_REST, postJson,false);
 
         }
     }

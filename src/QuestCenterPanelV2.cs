@@ -371,8 +371,7 @@ public class QuestCenterPanelV2 : MonoBehaviour
                 method = ReflectionHandler.GetPublicMethodInfo(nameof(QuestCenterPanelV2), actionQuestName, true, true);
             }
             // Each action takes only the quest id and returns whether it handled the tap.
-            bool valueRet = (bool)method.Invoke(null, new object[] { QuestData.questId });
-            if (valueRet)
+            if ((bool)method.Invoke(null, new object[] { QuestData.questId }))
             {
                 break;
             }
@@ -596,8 +595,7 @@ public class QuestCenterPanelV2 : MonoBehaviour
         // created.
         PlayPanelAction?.Invoke(questId);
         //Start quick game
-        MultiplayerGameDataManager mpGameDataManager = MultiplayerGameDataManager.instance;
-        ProfileData randomBotProfileData = mpGameDataManager.GetRandomBotToPlay();
+        ProfileData randomBotProfileData = MultiplayerGameDataManager.instance.GetRandomBotToPlay();
         if (randomBotProfileData != null)
         {
             //Create game and navigate to it

@@ -434,8 +434,7 @@ public class RateUsPopupV2 : BaseDealsAndSalesPopup
                 feedback.Append("\n");
             }
 
-            string f = feedback.ToString();
-            Track.TrackCounter("dialog", "", "", "rate_us", "feedback", f, "", "", "");
+            Track.TrackCounter("dialog", "", "", "rate_us", "feedback", feedback.ToString(), "", "", "");
             Util.ShowHelpCenter("Feedback", false, true, feedback);
         }
         else

@@ -3687,8 +3687,7 @@ public class RuntimeWrapper : BaseGameDataManager
 		if(CheckForSync() || forceSync)
 		{
 			base.SyncToServer(actionController,forceSync);
-			ConnectionWrapper conn = ConnectionWrapper.Conn;
-			conn.DownloadSmallFile(Constants.RUNTIME_DOWNLOAD_URL,HandleServerResponse);
+			ConnectionWrapper.Conn.DownloadSmallFile(Constants.RUNTIME_DOWNLOAD_URL,HandleServerResponse);
 		}
 	}
 	
