@@ -2047,7 +2047,7 @@ public class MultiplayerGameDataManager : BaseMonoGameDataManager
 		}
 		else if (Application.platform == RuntimePlatform.IPhonePlayer)
 		{
-			long tempTS = PSUtil.GetCurrentTimestamp();
+			long currentTimestamp = PSUtil.GetCurrentTimestamp();
 			List<KeyValuePair<string, string>> tempLocalNotifInfo = new List<KeyValuePair<string, string>>();
 			List<string> gameIds = new List<string>();
 			foreach (KeyValuePair<string, string> tempPair in localNotifInfo)
@@ -2059,7 +2059,7 @@ public class MultiplayerGameDataManager : BaseMonoGameDataManager
 				{
 					// Starts bot games whose start notification is due within the next 10 seconds
 					// or is already overdue.
-					if (scheduledTime <= tempTS + 10 /*10 seconds buffer*/ )
+					if (scheduledTime <= currentTimestamp + 10 /*10 seconds buffer*/ )
 					{
 						tempLocalNotifInfo.Add(tempPair);
 						gameIds.Add(tempNotifInfoJson.GetField("gameId").str);

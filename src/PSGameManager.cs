@@ -106,8 +106,8 @@ public class PSGameManager : MonoBehaviour
     {
         try
         {
-            JSONObject dummyObj = new JSONObject();
-            JSONObject dummyObject = new JSONObject();
+            JSONObject resetFileData = new JSONObject();
+            JSONObject resetScriptsData = new JSONObject();
 
             var registeredManagers = PSGameUtil.RegisteredManagers;
 
@@ -116,12 +116,12 @@ public class PSGameManager : MonoBehaviour
                 for (int i = 0; i < manager.Value.FileNames.Count; i++)
                 {
                     string fileName = manager.Value.FileNames[i];
-                    // The same dummyObject gathers entries from every manager, so each file
+                    // The same resetScriptsData gathers entries from every manager, so each file
                     // written also holds reset data from the managers written before it.
-                    dummyObject.AddField(manager.Key, manager.Value.GameDataManager.ResetContent());
-                    dummyObj.AddField("scriptsData", dummyObject);
+                    resetScriptsData.AddField(manager.Key, manager.Value.GameDataManager.ResetContent());
+                    resetFileData.AddField("scriptsData", resetScriptsData);
 
-                    PSUtil.WriteTextToFile(fileName, dummyObj.Print(false));
+                    PSUtil.WriteTextToFile(fileName, resetFileData.Print(false));
                 }
             }
         }
