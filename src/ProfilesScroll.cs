@@ -43,10 +43,10 @@ public class ProfilesScroll : MonoBehaviour
     public static bool uploadedPhoto = false;
 
     private static event System.Action<bool> OnSuccessfulProfilePicChosen;
-    public static void RaiseOnSuccessfulProfilePicChosen(bool flag = false)
+    public static void RaiseOnSuccessfulProfilePicChosen(bool picUploadedFromDevice = false)
     {
         if(OnSuccessfulProfilePicChosen != null)
-            OnSuccessfulProfilePicChosen(flag);
+            OnSuccessfulProfilePicChosen(picUploadedFromDevice);
     }
 
     public static Game.ProfilePicType profilePicType = Game.ProfilePicType.NONE;
