@@ -499,11 +499,8 @@ public class QuestCenterPanel : MonoBehaviour
 		ProfileData randomBotToPlay = MultiplayerGameDataManager.instance.GetRandomBotToPlay();
 		if (randomBotToPlay != null)
 		{
-			string type_of_quest = questId;
-			string text = "quest_center";
 			string friendType = FriendsDataManager.FriendsDataManagerInstance.TypeOfFriend(randomBotToPlay.RefId);
-			MultiPlayerGame.BotGameType botGameType = MultiPlayerGame.BotGameType.BOT_INSTANT;
-			MultiPlayerGame.CreateNewGame(randomBotToPlay, MultiPlayerGame.GameType.BOT, botGameType, true, MultiPlayerGame.GameCreationType.SELF_STARTED_MANUAL, true, false, MultiPlayerGame.GameboardGridType.GbDefault, false, false, type_of_quest, text, friendType);
+			MultiPlayerGame.CreateNewGame(randomBotToPlay, MultiPlayerGame.GameType.BOT, MultiPlayerGame.BotGameType.BOT_INSTANT, true, MultiPlayerGame.GameCreationType.SELF_STARTED_MANUAL, true, false, MultiPlayerGame.GameboardGridType.GbDefault, false, false, questId, "quest_center", friendType);
 		}
 		return true;
 	}
