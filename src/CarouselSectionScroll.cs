@@ -131,7 +131,7 @@ public class CarouselSectionScroll : OSA<CarouselParams, BaseItemViewsHolder>
 	/// </summary>
 	protected override bool IsRecyclable(BaseItemViewsHolder potentiallyRecyclable, int indexOfItemThatWillBecomeVisible, double sizeOfItemThatWillBecomeVisible)
 	{
-		var currentCarouselCardType = ((Component)potentiallyRecyclable.root).GetComponent<CarouselCard>().CarouselCardDataModel.CarouselCardType;
+		var currentCarouselCardType = potentiallyRecyclable.root.GetComponent<CarouselCard>().CarouselCardDataModel.CarouselCardType;
 		var newCarouselCardType = _Params.data[indexOfItemThatWillBecomeVisible].CarouselCardType;
 		return currentCarouselCardType == newCarouselCardType;
 	}
@@ -169,23 +169,23 @@ public class CarouselSectionScroll : OSA<CarouselParams, BaseItemViewsHolder>
 	{
 		// Here for initialising, the instantiated prefab
 		var carouselCardModel = _Params.data[newOrRecycled.ItemIndex];
-		((Component)newOrRecycled.root).gameObject.SetActive(true);
+		newOrRecycled.root.gameObject.SetActive(true);
 
 		// Each card type has its own component; the root must carry the one matching the model's
 		// type.
 		switch (carouselCardModel.CarouselCardType)
 		{
 			case CarouselCardType.Invite:
-				((Component)newOrRecycled.root).GetComponent<InviteCarouselCard>().Init(carouselCardModel, newOrRecycled.ItemIndex);
+				newOrRecycled.root.GetComponent<InviteCarouselCard>().Init(carouselCardModel, newOrRecycled.ItemIndex);
 				break;
 			case CarouselCardType.Motd:
-				((Component)newOrRecycled.root).GetComponent<MotdCard>().Init(carouselCardModel, newOrRecycled.ItemIndex);
+				newOrRecycled.root.GetComponent<MotdCard>().Init(carouselCardModel, newOrRecycled.ItemIndex);
 				break;
 			case CarouselCardType.Wotd:
-				((Component)newOrRecycled.root).GetComponent<WOTDCarouselCard>().Init(carouselCardModel, newOrRecycled.ItemIndex);
+				newOrRecycled.root.GetComponent<WOTDCarouselCard>().Init(carouselCardModel, newOrRecycled.ItemIndex);
 				break;
 			case CarouselCardType.BestMatch:
-				((Component)newOrRecycled.root).GetComponent<BestMatchCard>().Init(carouselCardModel, newOrRecycled.ItemIndex);
+				newOrRecycled.root.GetComponent<BestMatchCard>().Init(carouselCardModel, newOrRecycled.ItemIndex);
 				break;
 			default:
 				break;
@@ -207,12 +207,12 @@ public class CarouselSectionScroll : OSA<CarouselParams, BaseItemViewsHolder>
 			{
 				if (_VisibleItems[i].ItemIndex == currentlyClosestToViewportSnapPivotVH.ItemIndex)
 				{
-					((Component)_VisibleItems[i].root).GetComponent<CarouselCard>().SetupShadowProperties(CarouselCard.ShadowPropertiesType.CENTER);
+					_VisibleItems[i].root.GetComponent<CarouselCard>().SetupShadowProperties(CarouselCard.ShadowPropertiesType.CENTER);
 					_VisibleItems[i].root.SetAsLastSibling();
 				}
 				else
 				{
-					((Component)_VisibleItems[i].root).GetComponent<CarouselCard>().SetupShadowProperties(CarouselCard.ShadowPropertiesType.TERMINAL);
+					_VisibleItems[i].root.GetComponent<CarouselCard>().SetupShadowProperties(CarouselCard.ShadowPropertiesType.TERMINAL);
 				}
 				// Visible items past the third are pushed to the back of the draw order.
 				if (i > 2)

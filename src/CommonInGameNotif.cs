@@ -18,6 +18,6 @@ public class CommonInGameNotif : InGameNotifPanel
             return;
         }
 
-        profileImage.Setup((ProfileData) _profileData);
+        profileImage.Setup(_profileData);
     }
 }

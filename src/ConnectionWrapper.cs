@@ -185,7 +185,7 @@ public class ConnectionWrapper : MonoBehaviour
 
         if (www.error == null)
         {
-            byte[] arr = (byte[])www.downloadHandler.data;
+            byte[] arr = www.downloadHandler.data;
             results = Encoding.UTF8.GetString(arr);
             if (onComplete != null)
                 onComplete(results);

@@ -779,7 +779,7 @@ public class Game : BaseGameDataManager
     {
         // Only sync requests aimed at this manager and not forced are routed here; forced ones
         // take another path.
-        if (manager == (PSGameManager.IGameDataManager)this && !forceSync)
+        if (manager == this && !forceSync)
             PSGameUtil.RequestedSyncToServer(this, actionController);
 
     }

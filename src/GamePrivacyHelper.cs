@@ -38,7 +38,7 @@ public class GamePrivacyHelper : PSPrivacyHelper{
       var currentScreen = PSScreenManager.GetTopMostBaseScreen();
 
       if (currentScreen != null){
-        return ((Object) currentScreen).GetType() == typeof(PrivacyPolicyPopupNew);
+        return currentScreen.GetType() == typeof(PrivacyPolicyPopupNew);
       }
 
       return false;

@@ -454,7 +454,7 @@ public class HomeScreen : TweenedScreen
 
         if (bestMatchContainer == null)
         {
-            bestMatchContainer = Instantiate(BestMatchContainerPrefabGetter) as GameObject;
+            bestMatchContainer = Instantiate(BestMatchContainerPrefabGetter);
         }
 
         bestMatchContainer.transform.SetParent(scrollContentTransform, false);
@@ -760,7 +760,7 @@ public class HomeScreen : TweenedScreen
 
     private void CreateMpGamePanelContainer(ref GameObject panelContainer)
     {
-        panelContainer = Instantiate(MovesPanelContainerPrefabGetter, scrollContentTransform, false) as GameObject;
+        panelContainer = Instantiate(MovesPanelContainerPrefabGetter, scrollContentTransform, false);
         panelContainer.SetActive(true);
     }
 

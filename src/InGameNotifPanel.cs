@@ -136,7 +136,7 @@ public abstract class InGameNotifPanel : MonoBehaviour
                 !FTUEManager.Instance.isFTUEPlayed("ftueGamesCompleted"))
             {
                 // Assumes the current game is a MultiPlayerGame whenever a gameboard is on top.
-                var game = StateMachineManager.Instance.CurrentlyPlayedGame as MultiPlayerGame;
+                var game = StateMachineManager.Instance.CurrentlyPlayedGame;
                 if (game.IsFTUEGame)
                 {
                     isFtueGamesFinished = false;

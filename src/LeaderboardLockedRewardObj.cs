@@ -26,13 +26,13 @@ public class LeaderboardLockedRewardObj : MonoBehaviour
 		switch (rank)
 		{
 			case LeaderboardRankV2.Tier_1:
-				(_rankText as TMP_Text).text = RANK_1;
+				_rankText.text = RANK_1;
 				break;
 			case LeaderboardRankV2.Tier_2:
-				(_rankText as TMP_Text).text = RANK_2;
+				_rankText.text = RANK_2;
 				break;
 			case LeaderboardRankV2.Tier_3:
-				(_rankText as TMP_Text).text = RANK_3;
+				_rankText.text = RANK_3;
 				break;
 		}
 		
@@ -46,7 +46,7 @@ public class LeaderboardLockedRewardObj : MonoBehaviour
 			"leaderboardv2",
 			true);
 		
-		(_rewardText as TMP_Text).text = LeaderboardPlayerRankHelperV2.GetPlayerRewardFromLeaderboardRank(rank).ToString();
+		_rewardText.text = LeaderboardPlayerRankHelperV2.GetPlayerRewardFromLeaderboardRank(rank).ToString();
 	}
 	
 	/// <summary>
@@ -57,13 +57,13 @@ public class LeaderboardLockedRewardObj : MonoBehaviour
 		switch (rank)
 		{
 			case LeaderboardRankV3.Tier_1:
-				(_rankText as TMP_Text).text = RANK_1;
+				_rankText.text = RANK_1;
 				break;
 			case LeaderboardRankV3.Tier_2:
-				(_rankText as TMP_Text).text = RANK_2;
+				_rankText.text = RANK_2;
 				break;
 			case LeaderboardRankV3.Tier_3:
-				(_rankText as TMP_Text).text = RANK_3;
+				_rankText.text = RANK_3;
 				break;
 		}
 		
@@ -75,6 +75,6 @@ public class LeaderboardLockedRewardObj : MonoBehaviour
 			"leaderboardv3",
 			true);
 		
-		(_rewardText as TMP_Text).text = LeaderboardPlayerRankHelperV3.GetPlayerRewardFromLeaderboardRank(rank).ToString();
+		_rewardText.text = LeaderboardPlayerRankHelperV3.GetPlayerRewardFromLeaderboardRank(rank).ToString();
 	}
 }
