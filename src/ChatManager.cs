@@ -757,8 +757,8 @@ public class ChatManager : BaseGameDataManager
         MultiPlayerGame botGame = eligibleBotGamesList[0];
         botSyncId = botGame.GetOpponentRefId();
         long oneHourInSeconds = Constants.SECONDS_IN_AN_HOUR;
-        // This is in seconds. Example: the last move was 1200 s
-        // ago, so 3600 - 1200 = 2400 s, which gives a 40-minute delay.
+        // In seconds. Example: the last move was 1200 s ago, so 3600 - 1200 = 2400 s, which gives a
+        // 40-minute delay.
         long lastPlayedTime = PSUtil.GetCurrentTimestamp() - botGame.CurrentPlayer.LastPlayedTimeStamp;
         var deltaInMins = 0;
         var secondsToTrigger = oneHourInSeconds - lastPlayedTime;

@@ -861,8 +861,7 @@ public class ConnectionWrapper : MonoBehaviour
     private void OnNativeNetworkRefresh(string data)
     {
         JSONObject dat = new JSONObject(data, -2, false, false);
-        // b holds the connected flag reported by the
-        // native layer.
+        // b holds the connected flag reported by the native layer.
         bool nativeConnected = dat.GetField("data").b;
         // A full check runs only when the native state disagrees with the cached one, and it is
         // forced so the 60 window does not skip it.

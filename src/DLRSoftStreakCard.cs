@@ -60,8 +60,7 @@ public RectTransform GreenTickObjRt => _greenTickObjRt;
 
     private void SetupResetTimer()
     {
-        // Only the two largest non-zero units are
-        // shown, e.g. 2 days 5 hours gives "2d 5h".
+        // Only the two largest non-zero units are shown, e.g. 2 days 5 hours gives "2d 5h".
         var timeRemaining = _monthlyMileStoneEvent.GetTimeRemainingForEvent() ;
 
         var result = new StringBuilder();
