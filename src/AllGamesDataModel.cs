@@ -40,19 +40,15 @@ public class AllGamesDataModel
         builder.Append(lastGameOpenTime);
         builder.Append(":");
         builder.Append(movesPlayed);
-        // The last four fields are written only when advertiserId is set, giving six fields
-        // instead of ten, e.g. "3:r1:12:1700:1710:40".
-        if (!string.IsNullOrEmpty(advertiserId))
-        {
-            builder.Append(":");
-            builder.Append(advertiserId);
-            builder.Append(":");
-            builder.Append(coinWallet);
-            builder.Append(":");
-            builder.Append(payerflag);
-            builder.Append(":");
-            builder.Append(fbFlag);
-        }
+        // An empty advertiserId leaves its field empty, e.g. "3:r1:12:1700:1710:40::500:1:0".
+        builder.Append(":");
+        builder.Append(advertiserId);
+        builder.Append(":");
+        builder.Append(coinWallet);
+        builder.Append(":");
+        builder.Append(payerflag);
+        builder.Append(":");
+        builder.Append(fbFlag);
 
         return builder.ToString();
     }

@@ -33,6 +33,7 @@ public class DictionaryPopup : WellaLor.PopupScreen
     private string _word;
     private bool _isOpponent;
     private DictionaryWord _dictionaryWord;
+    private System.Action<DictionaryWord> _onWordFetched;
 
     public override WellaLor.BaseScreen Initialize(params object[] parameters)
     {
@@ -59,7 +60,7 @@ public class DictionaryPopup : WellaLor.PopupScreen
     {
         // The callback runs when a lookup that is not cached finishes; a cached word is returned
         // directly.
-        var word = DictionaryManager.instance.GetWordInfo(_word.ToLower(), (word) =>
+        var word = DictionaryManager.instance.GetWordInfo(_word.ToLower(), _onWordFetched = (word) =>
         {
             ToggleLoadingLogo(false);
             TogglePopup(true);
@@ -233,5 +234,8 @@ public class DictionaryPopup : WellaLor.PopupScreen
     private void OnDestroy()
     {
         CancelInvoke();
+        // A fetch that fails or times out leaves the callback subscribed; a later fetch must not
+        // run it on this destroyed popup.
+        DictionaryManager.instance.OnSuccessfullWordFetched -= _onWordFetched;
     }
 }

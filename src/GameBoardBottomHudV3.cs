@@ -804,14 +804,14 @@ public class GameBoardBottomHudV3 : MonoBehaviour
 	{
 		if (IsMoreGamesPopupTopMost())
 		{
-			// The scale is captured before the old sequence is killed. Killing it restores the
+			// The scale is captured after the old sequence is killed. Killing it restores the
 			// earlier base scale, so a new pulse never grows from a scale that is already
 			// enlarged.
-			Vector3 moreGamesButtonOriginalScale = moreGamesButtonV2.transform.localScale;
 			if (_pulseAnimationSequence != null)
 			{
 				_pulseAnimationSequence.Kill();
 			}
+			Vector3 moreGamesButtonOriginalScale = moreGamesButtonV2.transform.localScale;
 			_pulseAnimationSequence = DOTween.Sequence();
 			// One cycle lasts 0.8 s: up to 108% over 0.2 s, to 110% by 0.4 s, then back to the
 			// base size by 0.8 s. It repeats until killed.

@@ -158,12 +158,10 @@ public class InventoryManager : MonoBehaviour
             case InventoryItemType.CONSUMABLE:
 
                 value = overrideValue != null && overrideValue.ContainsKey(item.ItemId) ? overrideValue[item.ItemId] : value;
-                // Coins go through Economy so the balance changes; AddCoins runs before the list
-                // update, so a first entry's seed from TotalCoins may already include this grant.
+                // Coins go through Economy so the balance changes; AddCoins also updates the list.
                 if (item.ItemId.Equals("Coins", StringComparison.OrdinalIgnoreCase))
                 {
                     Economy.instance.AddCoins(value, "", "", "");
-                    AddItemToInventoryList(item, value);
                 }
                 else
                 {

@@ -825,6 +825,10 @@ public class ProfileManager : BaseGameDataManager
             {
                 updateLastSync = true;
             }
+            else
+            {
+                return;
+            }
         }
         else
         {

@@ -210,6 +210,7 @@ public class RateUsPopup : PopupScreen
     public override void DoBeforeHide()
     {
         _feedbackPanelGroup.OnActiveTogglesChanged -= OnActiveTogglesUpdated;
+        _feedbackPanelGroup.Release();
         base.DoBeforeHide();
     }
 

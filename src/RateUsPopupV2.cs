@@ -459,6 +459,7 @@ public class RateUsPopupV2 : BaseDealsAndSalesPopup
         // Detaches the handler added in InitFeedbackToggles so that the next PostShow does not
         // register it a second time.
         _feedbackTogglePanelGroup.OnActiveTogglesChanged -= OnActiveTogglesUpdated;
+        _feedbackTogglePanelGroup.Release();
         base.DoBeforeHide();
     }
 }

@@ -18,10 +18,8 @@ public class TileRackSlot : MonoBehaviour
     {
         isEmpty = true;
         _uiTile = null;
-        // ShowSlot runs before index is assigned, so the active-slot set is updated with the old
-        // index (-1 on first Init).
-        ShowSlot(showSlot);
         this.index = index;
+        ShowSlot(showSlot);
         TileRack.instance.RegisterTileRackSlot(this);
     }
 

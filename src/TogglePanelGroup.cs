@@ -24,9 +24,13 @@ public class TogglePanelGroup <T> where T : TogglePanel
         }
         _activeToggleIDs = new List<string>();
 
-        // The static event keeps this group reachable, so the finalizer cannot run while
-        // subscribed.
+        // The static event keeps this group reachable until its owner calls Release.
         TogglePanel.OnToggled += ToggleToggled;
+    }
+
+    public void Release()
+    {
+        TogglePanel.OnToggled -= ToggleToggled;
     }
 
     ~TogglePanelGroup()

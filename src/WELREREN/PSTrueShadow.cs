@@ -137,9 +137,6 @@ namespace WELREREN
                 CheckAndSetOffsetDistance(currentShadowProperty);
                 CheckAndSetBlurrSize(currentShadowProperty.blurrSize);
                 
-                // This overwrites the doubled inner-shadow size set by the blur helper, so inner
-                // shadows end up with the undoubled size.
-                Size = currentShadowProperty.blurrSize;
                 OffsetAngle = currentShadowProperty.offsetAngle;
                 Color = _themedColor.color;
                 Inset = currentShadowProperty.innerShadow;
