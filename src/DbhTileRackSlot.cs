@@ -28,16 +28,12 @@ public class DbhTileRackSlot : MonoBehaviour
     
     #region Public Functions
 
-    /// <summary>
-    /// The slot shows or hides before the index is set, so ShowSlot adds or removes under the old
-    /// index, -1 on first init.
-    /// </summary>
     public void Init(int index, bool showSlot = false)
     {
         isEmpty = true;
         _dbhUITile = null;
-        ShowSlot(showSlot);
         this.index = index;
+        ShowSlot(showSlot);
         DbhTileRack.instance.RegisterTileRackSlot(this);
     }
 

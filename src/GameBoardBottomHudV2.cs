@@ -738,10 +738,10 @@ public class GameBoardBottomHudV2: MonoBehaviour
         if (!IsMoreGamesPopupTopMost())
             return;
 
-        // The scale is captured before any tween starts, and OnKill restores exactly this value.
-        Vector3 moreGamesButtonOriginalScale = moreGamesButton.transform.localScale;
-
         _pulseAnimationSequence?.Kill();
+
+        // The scale is captured after the old pulse is killed, and OnKill restores exactly this value.
+        Vector3 moreGamesButtonOriginalScale = moreGamesButton.transform.localScale;
 
         _pulseAnimationSequence = DOTween.Sequence();
         // One loop lasts 0.8 seconds. The button grows to 1.08x over 0–0.2 s and to 1.1x over
