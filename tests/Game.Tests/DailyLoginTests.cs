@@ -47,10 +47,14 @@ public class DailyLoginTests
         Assert.True(DailyLoginDummyPopup.CheckPopupRequirements());
         Engine.Run(5);
         var popup = Assert.IsType<DailyLoginPopupV2>(PSScreenManager.GetTopMostBaseScreen());
-        int claimed = Economy.Instance.TotalCoins + RuntimeWrapper.DailyBonusRuntimeValues[1].dailyBonusRewards[0];
+        int before = Economy.Instance.TotalCoins, claimed = before + RuntimeWrapper.DailyBonusRuntimeValues[1].dailyBonusRewards[0];
+        var inventory = InventoryManager.Instance.InventoryItemsList;
+        int listed = inventory.TryGetValue("Coins", out int n) ? n : before;
 
         popup.ClaimButtonClicked();
         Assert.Equal(claimed, Economy.Instance.TotalCoins);
+        // The inventory's coins grow by the day's coins once, as the wallet does.
+        Assert.Equal(listed + claimed - before, inventory["Coins"]);
         Assert.Equal(1, Daily.GetCurrentProgress());
         Assert.True(Engine.RunUntil(() => PSScreenManager.GetTopMostBaseScreen() is HomeScreenV2, 600));
         Assert.False(DailyBonusEvent.CanClaimDailyLoginReward());

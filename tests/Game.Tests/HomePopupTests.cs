@@ -130,6 +130,9 @@ public class HomePopupTests
         Assert.True(Engine.RunUntil(() => GameServerHost.Server.GameSaves.TryGetValue(syncId, out var save) && (string)save["nm"] == "Robin", 300));
         Engine.Run(120);
 
+        var toggled = typeof(TogglePanel).GetField("OnToggled", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+        int Handlers() => ((System.Delegate)toggled.GetValue(null))?.GetInvocationList().Length ?? 0;
+        int handlers = Handlers();
         var rate = HomeShows<RateUsPopupV2>();
         rate.StarClicked(5);
         Engine.Run(30);
@@ -137,5 +140,8 @@ public class HomePopupTests
         Assert.StartsWith("market://details?id=", DeviceLog.OpenedUrls.Last());
         Assert.Equal(Util.GetVersionCode(), Game.GameInstance.LastRatedBuildVersion);
         Assert.False(RateUsDummyPopup.CheckPopupRequirements());
+        // The closed popup's feedback toggles no longer listen to every toggle in the game.
+        Assert.True(Engine.RunUntil(() => !PSScreenManager.IsScreenAlive(typeof(RateUsPopupV2)), 600));
+        Assert.Equal(handlers, Handlers());
     }
 }
