@@ -261,6 +261,16 @@ public class BotGameTests
             ((GameboardMoreGamesPopup)PSScreenManager.GetTopMostBaseScreen()).CloseMoreGamesPopup(false);
         }
         while (game.CurrentPlayer.GameStatus != States.BotTurnState);
+        // Home and back while the bot thinks: the board opens with its rack unset; a rack slot shown by its Init is
+        // tracked under its own index, and the rack's recall hides it again.
+        World.HomeModes();
+        FirstScene.Current.GetComponentsInChildren<MovePanelV2>(true).Single(p => p.MpGame == game).OnPanelButtonClicked();
+        Engine.Run(60);
+        var slot = FirstScene.Current.GetComponentsInChildren<TileRackSlot>(true)[2];
+        slot.Init(2, showSlot: true);
+        Assert.Equal(new[] { 2 }, TileRack.instance.ActiveTileRackSlots);
+        TileRack.instance.Recall();
+        Assert.False(slot.gameObject.activeSelf);
         var board = (GameboardScreen)FirstScene.Current;
         World.Tap(board.GetComponentsInChildren<GridRow>(true).Single(r => r.name == "UserRow" + row).OnRowTouched);
         Engine.Run(30);
