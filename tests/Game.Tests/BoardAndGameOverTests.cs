@@ -89,9 +89,10 @@ public class BoardAndGameOverTests
         Assert.Equal(bot.Value.ToUpper(), TilesOn("OppRow" + bot.Key));
     }
 
-    // A played row tapped opens the dictionary popup with the word's meaning from the server; tapped again, the
-    // meaning comes from the game's cache (the server is asked once). (A new player's first racks are the easy
-    // racks; the server's definitions hold a short word of each.)
+    // A played row tapped while the dictionary cannot be reached shows the popup loading until it times out and
+    // closes; tapped again, the popup shows the word's meaning from the server; tapped once more, the meaning comes
+    // from the game's cache (the server is asked once). (A new player's first racks are the easy racks; the
+    // server's definitions hold a short word of each.)
     [Fact]
     public void TappedRowShowsThePlayedWordsDefinition()
     {
@@ -103,9 +104,20 @@ public class BoardAndGameOverTests
         Assert.True(Engine.RunUntil(() => !ActionSequenceManager.Instance.IsAnySequenceInPlay(), 300));
         int asked = 0;
         var server = UnityEngine.Networking.WebTransport.InProcess;
-        UnityEngine.Networking.WebTransport.InProcess = ex => { asked += ex.url.Contains("/dictionary/") ? 1 : 0; return server(ex); };
+        UnityEngine.Networking.WebTransport.InProcess = ex =>
+        {
+            if (!ex.url.Contains("/dictionary/")) return server(ex);
+            ex.error = "Cannot connect to destination host";
+            return true;
+        };
         try
         {
+            Row("UserRow0").OnRowTouched();
+            Engine.Run(60);
+            Assert.IsType<DictionaryPopup>(PSScreenManager.GetTopMostBaseScreen());
+            Engine.Run(180);
+            Assert.IsNotType<DictionaryPopup>(PSScreenManager.GetTopMostBaseScreen());
+            UnityEngine.Networking.WebTransport.InProcess = ex => { asked += ex.url.Contains("/dictionary/") ? 1 : 0; return server(ex); };
             Row("UserRow0").OnRowTouched();
             Engine.Run(60);
 

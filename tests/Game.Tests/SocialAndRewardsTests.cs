@@ -183,6 +183,7 @@ public class SocialAndRewardsTests
         var other = Newtonsoft.Json.Linq.JObject.Parse(Game.GameInstance.GetMiniProfile().ToString());
         other["syncId"] = "opp-search";
         other["nm"] = other["fnm"] = "Zorabel";
+        other["ls"] = 2000;
         GameServerHost.Server.SearchProfiles["opp-search"] = other;
         PSScreenManager.ShowScreen<SearchScreen>();
         var screen = Assert.IsType<SearchScreen>(FirstScene.Current);
@@ -193,6 +194,15 @@ public class SocialAndRewardsTests
         Engine.Run(10);
         Assert.Equal("Zorabel", ProfileManager.profileManager.GetProfile("opp-search").Name);
         Assert.True(World.Field<GameObject>(screen, "_showingResultLabelSection").activeSelf);
+
+        // A later search answering an older copy of the player's profile leaves the newer one the game keeps.
+        other["nm"] = other["fnm"] = "Zoradine";
+        other["ls"] = 1000;
+        input.text = "Zor";
+        screen.SearchButtonClicked();
+        Engine.Run(10);
+        Assert.Equal("Zorabel", ProfileManager.profileManager.GetProfile("opp-search").Name);
+        Assert.Equal(2000, ProfileManager.profileManager.GetProfile("opp-search").LastSync);
 
         input.text = "Xqxq";
         screen.SearchButtonClicked();
