@@ -104,6 +104,30 @@ public class RulesTests
         Assert.Equal(350, MultiPlayerGame.MaximumCoinsForSwap);
     }
 
+    // A cross-game record of a user without an advertiser id, read back, keeps their coin wallet, payer flag and social flag.
+    [Fact]
+    public void CrossGameRecordWithoutAdvertiserIdKeepsItsLastFields()
+    {
+        var s = new AllGamesDataModel { gameId = 3, refId = "r1", advertiserId = "", coinWallet = 500, payerflag = 1, fbFlag = 1 }.Serialize();
+        var back = new AllGamesDataModel().Deserialize(s.Split(':'));
+        Assert.Equal((500, 1, 1), (back.coinWallet, back.payerflag, back.fbFlag));
+    }
+
+    // A themed inner shadow (as a prefab sets it) shows at twice the table's blur size and offset.
+    [Fact]
+    public void ThemedInnerShadowDoublesItsSizeAndOffset()
+    {
+        World.Fresh();
+        var shadow = new GameObject("Counter").AddComponent<PSTrueShadow>();
+        var level = WELRERENTheme.InnerShadowLevels.Counter_InnerShadow;
+        foreach (var (field, value) in new (string, object)[] { ("_useThemes", true), ("_shadowType", WELRERENTheme.WELRERENShadowType.Inner),
+            ("_innerShadowLevel", level), ("_themedColor", new WELRERENColorInPalette(WELRERENColorType.Neutrals, WELRERENIndexInPalette._1)) })
+            typeof(PSTrueShadow).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(shadow, value);
+        shadow.OnThemedSetup();
+        var row = WELRERENTheme.innerShadowPropertyMap[level];
+        Assert.Equal((2f * row.blurrSize, 2f * row.offsetDistance), (shadow.Size, shadow.OffsetDistance));
+    }
+
     // A serialized reference as the popup's prefab sets it: a child object holding the component.
     static T Wire<T>(Component owner, string field) where T : Component
     {
