@@ -265,6 +265,33 @@ public class RealOpponentTests
         Assert.True(GameServerHost.Server.Games.ContainsKey(next.GameId));
     }
 
+    // Waiting on the board with the more-games popup up (the bottom bar of the server's mg_panel_opts_v1 experiment),
+    // the opponent's moves pulse its next-game button; closed, the popup leaves the button its size again, however
+    // many moves pulsed it.
+    [Fact]
+    public void MoreGamesButtonIsItsSizeAgainAfterMovesPulseIt() => World.InExperiment("mg_panel_opts_v1:1:0:1:1:{0,1};", () => Experiments.MoreGamesOpts == 1, () =>
+    {
+        SignedIn();
+        var game = Challenge(NewOpponent("Ida Jun"));
+        PlayFirstWord(game);
+        World.ClaimDailyLogin();
+        var popup = Assert.IsType<GameboardMoreGamesPopup>(PSScreenManager.GetTopMostBaseScreen());
+        var button = World.Field<UnityEngine.UI.Button>(GameBoardBottomHudV2.Instance, "moreGamesButton").transform;
+        var size = button.localScale;
+        // Their word, then two more each a round ahead of the player's (the moves that show a banner, on this board a
+        // pulse some seconds on), the last while the one before has the button grown.
+        System.Action<int> plays = row => OpponentPlays(game.GameId, WordListManager.ScoreDictMap.Keys.First(w => w.Length == game.GetSlotsForRow(row) && WordListManager.CheckIfWordPlayable(w)), row, 5);
+        plays(0);
+        Engine.Run(30);
+        plays(1);
+        Assert.True(Engine.RunUntil(() => button.localScale.x > size.x * 1.05f, 600));
+        plays(2);
+        Engine.Run(300);
+        popup.CloseMoreGamesPopup(false);
+        Engine.Run(30);
+        Assert.Equal(size, button.localScale);
+    });
+
     // The board's next-game button, for players in the server's pop_up_ui experiment, opens the new more-games popup;
     // each of its cards opens its game on the board and closes the popup. With games on the player's move it lists
     // them (a challenge from another user with its accept card), the match of the day and the quick game; with none,
